@@ -1,0 +1,6 @@
+namespace CameraCompanion.Recordings.MotionDetection.Private;
+
+internal interface IVmdConfigControlViewModelProvider
+{
+    IVmdConfigControlViewModel Provide(IVmdConfiguration vmdConfiguration);
+}

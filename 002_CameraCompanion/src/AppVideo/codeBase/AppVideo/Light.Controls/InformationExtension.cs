@@ -1,0 +1,17 @@
+using System.Diagnostics.CodeAnalysis;
+using Telvonex.Themes.ThemeImage;
+using Common.DependencyInjection;
+
+namespace CameraCompanion.Themes
+{
+    [SuppressMessage("StyleCop.CSharp.MaintainabilityRules", "SA1402:FileMayOnlyContainASingleClass", Justification = "Same type.")]
+    internal class InformationExtension : ThemeImageExtension
+    {
+        public static readonly string ImageFileName = "Information.png";
+
+        public InformationExtension()
+            : base(ServiceResolver.Resolve<Telvonex.Themes.IThemeService>(), ServiceResolver.Resolve<IThemeImageCache>(), ImageFileName, "CameraCompanion")
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Components.ApplicationWindow
+{
+    public interface IContentSelector
+    {
+        IMainWindowContent InitialContent { get; }
+
+        void ShowLogIn();        
+    }
+}

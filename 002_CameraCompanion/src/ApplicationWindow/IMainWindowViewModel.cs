@@ -1,0 +1,21 @@
+using System;
+using Telvonex.Core.DependencyInjection;
+using Telvonex.UI.Mvvm;
+
+namespace CameraCompanion.Components.ApplicationWindow
+{
+    [SingleInstance]
+    public interface IMainWindowViewModel : IWindowViewModelBase
+    {
+        IMainWindowContent CurrentContent { get; set; }
+        string Title { get; }
+        System.Windows.WindowState State { get; set; }
+        double Top { get; }
+        double Left { get; }
+        double Height { get; set; }
+        double Width { get; set; }
+
+        IHelpButtonControlViewModel HelpButtonControlViewModel { get; }
+        Action ShowSignInPageAction { get; set; }
+    }
+}

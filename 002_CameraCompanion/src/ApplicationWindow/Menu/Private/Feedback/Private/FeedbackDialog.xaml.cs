@@ -1,0 +1,12 @@
+namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback.Private
+{
+    using System.Windows;
+
+    sealed partial class FeedbackDialog : Window
+    {
+        public FeedbackDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

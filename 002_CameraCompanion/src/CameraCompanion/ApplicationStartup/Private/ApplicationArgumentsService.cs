@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using Telvonex.Core.DependencyInjection;
+
+namespace CameraCompanion.ApplicationStartup.Private
+{
+    /// <inheritdoc />
+    [SingleInstance]
+    internal class ApplicationArgumentsService : IApplicationArgumentsService
+    {
+        /// <inheritdoc />
+        public IEnumerable<string> ApplicationArguments { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace CameraCompanion.Components.ApplicationWindow
+{
+
+    public interface ITrayIconService : IDisposable
+    {
+        void Init();
+        void Hide();            
+    }
+}

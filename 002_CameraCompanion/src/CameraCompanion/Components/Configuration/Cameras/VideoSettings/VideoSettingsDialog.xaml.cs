@@ -1,0 +1,10 @@
+namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings
+{
+  public partial class VideoSettingsDialog
+  {
+    public VideoSettingsDialog()
+    {
+      InitializeComponent();
+    }
+  }
+}

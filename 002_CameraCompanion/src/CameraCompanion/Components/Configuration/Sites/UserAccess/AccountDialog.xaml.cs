@@ -1,0 +1,14 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace CameraCompanion.Components.Configuration.Sites.UserAccess
+{
+    public partial class AccountDialog
+    {
+        public AccountDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace CameraCompanion.Components.MotionDetection.Vmd
+{
+}

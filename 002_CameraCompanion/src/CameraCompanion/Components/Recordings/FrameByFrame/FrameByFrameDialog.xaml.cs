@@ -1,0 +1,16 @@
+using CameraCompanion.Components.Recordings.Timeline;
+using CameraCompanion.Controls;
+
+namespace CameraCompanion.Components.Recordings.FrameByFrame
+{
+    /// <summary>
+    /// Interaction logic for FrameByFrameDialog.xaml
+    /// </summary>
+    public partial class FrameByFrameDialog
+    {
+        public FrameByFrameDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
+{
+    internal class Convert
+    {
+        public static int MbToGb(int quotaMB)
+        {
+            if (quotaMB <= 0)
+            {
+                return quotaMB;
+            }
+
+            return (int)System.Math.Round(quotaMB / 1024.0 + 0.5);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace CameraCompanion.LogIn
+{
+    using System;
+    using Telvonex.Core.Exceptions;
+
+    [Serializable]
+    public class WrongDeviceException : Exception
+    {
+        public WrongDeviceException(string message = null, Exception innerException = null) : base(message, innerException)
+        {
+        }
+    }
+}

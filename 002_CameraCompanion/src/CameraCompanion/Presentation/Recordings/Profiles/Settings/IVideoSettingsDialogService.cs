@@ -1,0 +1,15 @@
+namespace CameraCompanion.Recordings.Profiles.Settings
+{
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+    using CameraCompanion.Media.StreamProfiles;
+    using CameraCompanion.Media.StreamProfiles.Resolutions;
+    using Cameras;
+
+    internal interface IVideoSettingsDialogService
+    {
+        Task<VideoSettingsDialogParameters> GetVideoSettingsDialogParametersAsync(Camera camera, VapixCamera vapixCamera, StreamProfile highStreamProfile, StreamProfile lowStreamProfile, IEnumerable<Resolution> resolutions, bool isStorageSet);
+
+        Task ApplyDialogChangesAsync(Camera camera, bool isMultiplePortDevice, bool isMultipleViewDevice, bool isMultistreamingPreviouslyEnabled, IVideoSettingsDialogViewModel viewModel);
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Recordings.Profiles.Settings.Private.Bitrate
+{
+    using System;
+
+    internal interface IStorageSampleTimeProvider
+    {
+        TimeSpan SampleTime { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo
+{
+    using System;
+
+    internal interface IProfileChangeDelay
+    {
+        TimeSpan Delay { get; }
+    }
+}

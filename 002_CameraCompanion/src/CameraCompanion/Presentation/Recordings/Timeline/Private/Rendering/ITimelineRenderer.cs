@@ -1,0 +1,12 @@
+namespace CameraCompanion.Recordings.Timeline.Private.Rendering
+{
+    using CameraCompanion.Recordings.Playback.Scheduling;
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+    using System.Windows.Media;
+
+    internal interface ITimelineRenderer
+    {
+        Task<Brush> RenderTimelineAsync(IList<RecordingClip> recordings, DateTimeInterval interval, int timelineWidth);
+    }
+}

@@ -1,0 +1,10 @@
+namespace CameraCompanion.Recordings.Timeline.Private
+{
+    internal enum TimelineTickType
+    {
+        Unknown,
+        WithText,
+        WithoutText,
+        InFuture
+    }
+}

@@ -1,0 +1,8 @@
+namespace CameraCompanion.Recordings.Timeline.Private
+{
+    internal enum ZoomAction
+    {
+        ZoomIn,
+        ZoomOut,
+    }
+}

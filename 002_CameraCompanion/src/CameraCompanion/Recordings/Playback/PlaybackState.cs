@@ -1,0 +1,8 @@
+namespace CameraCompanion.Recordings.Playback;
+
+public enum PlaybackState
+{
+    Stopped,
+    Playing,
+    Paused
+}

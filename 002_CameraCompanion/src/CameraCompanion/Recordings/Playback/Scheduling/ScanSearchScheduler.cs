@@ -1,0 +1,3 @@
+namespace CameraCompanion.Recordings.Playback.Scheduling
+{
+}

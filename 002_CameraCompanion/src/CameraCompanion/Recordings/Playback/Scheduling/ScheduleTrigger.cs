@@ -1,0 +1,8 @@
+namespace CameraCompanion.Recordings.Playback.Scheduling;
+
+public enum ScheduleTrigger
+{
+    StartPlayback,
+    BeforePlayback,
+    NoRecordingAvailable
+}

@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using Telvonex.Core.Contracts;
+using CameraCompanion.Cameras;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+
+namespace CameraCompanion.Recordings.Profiles.Private
+{
+    internal class ProfileSelectionControlParameters
+    {
+        public ProfileSelectionControlParameters(Camera camera,
+                                                 IEnumerable<Resolution> resolutions,
+                                                 StreamProfile selectedStreamProfile,
+                                                 IEnumerable<StreamProfile> availableProfiles,
+                                                 bool isMultiplePortDevice,
+                                                 bool isMultipleViewDevice)
+        {
+            Parameter.RequiresNotNull(camera);
+            Parameter.RequiresNotNull(resolutions);
+            Parameter.RequiresNotNull(selectedStreamProfile);
+            Parameter.RequiresNotNull(availableProfiles);
+            Parameter.Requires(resolutions.Any());
+            Parameter.Requires(availableProfiles.Any());
+
+            Camera = camera;
+            SelectedStreamProfile = selectedStreamProfile;
+            AvailableProfiles = availableProfiles;
+            Resolutions = resolutions;
+            IsMultipleViewDevice = isMultipleViewDevice;
+            IsMultiplePortDevice = isMultiplePortDevice;
+        }
+
+        public Camera Camera { get; private set; }
+
+        public bool IsMultipleViewDevice { get; private set; }
+
+        public bool IsMultiplePortDevice { get; private set; }
+
+        public StreamProfile SelectedStreamProfile { get; private set; }
+
+        public IEnumerable<StreamProfile> AvailableProfiles { get; private set; }
+
+        public IEnumerable<Resolution> Resolutions { get; private set; }
+    }
+}

@@ -1,0 +1,22 @@
+namespace CameraCompanion.RemoteAccess.Acap
+{
+    public enum AcapStatus
+    {
+        Ok,
+        NoContact,
+        InvalidCredentials,
+        Error,
+        NotSupported,
+        Configuring,
+        Disabling,
+        Running,
+        Stopped,
+        NotInstalled,
+        WaitingToBeConfigured,
+        CheckingStatus,
+        CheckingConnectivity,
+        NoConnectivity,
+        NoInternetConnection,
+        UpnpConnected
+    }
+}

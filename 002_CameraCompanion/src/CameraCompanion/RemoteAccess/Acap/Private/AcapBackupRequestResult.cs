@@ -1,0 +1,10 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private
+{
+    internal enum AcapBackupRequestResult
+    {
+        Ok,
+        Failed,
+        Canceled,
+        Unknown
+    }
+}

@@ -1,0 +1,11 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private
+{
+    internal enum AcapRequestType
+    {
+        PublicKey,
+        Signature,
+        SetAddress,
+        SetDeviceCredentials,
+        SetSalt
+    }
+}

@@ -1,0 +1,11 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private.Net
+{
+    using System;
+
+    internal interface ISetupReadyTimeoutProvider
+    {
+        TimeSpan Timeout { get; }
+
+        TimeSpan PollingInterval { get; }
+    }
+}

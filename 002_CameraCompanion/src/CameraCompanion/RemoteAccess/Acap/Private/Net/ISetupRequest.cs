@@ -1,0 +1,9 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private.Net
+{
+    internal interface ISetupRequest
+    {
+        AcapRequestType RequestType { get; }
+
+        string Message { get; }
+    }
+}

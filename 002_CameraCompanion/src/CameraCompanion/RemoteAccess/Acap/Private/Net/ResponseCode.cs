@@ -1,0 +1,8 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private.Net
+{
+    internal enum ResponseCode
+    {
+        Success,
+        Error
+    }
+}

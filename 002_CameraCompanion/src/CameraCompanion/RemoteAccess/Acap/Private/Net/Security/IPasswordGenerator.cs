@@ -1,0 +1,7 @@
+namespace CameraCompanion.RemoteAccess.Acap.Private.Net.Security
+{
+    internal interface IPasswordGenerator
+    {
+        RemotePassword GeneratePassword();
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.RemoteAccess.Certificates.Private
+{
+    using System;
+
+    internal interface IRemoteStorageDataUploadTimeoutProvider
+    {
+        TimeSpan Timeout { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CameraCompanion.RemoteAccess
+{
+    public enum RemoteAccessInstallationResult
+    {
+        Unknown,
+        Successfully,
+        NotSupported,
+        AlreadyInstalled,
+        OnetimeSetupNotReady,
+        Failed
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.RemoteAccess
+{
+    public enum RemoteAccessUpgradeResult
+    {
+        Ok,
+        ClientUpgradeNeeded,
+        AcapIncompatibleAndRemote
+    }
+}

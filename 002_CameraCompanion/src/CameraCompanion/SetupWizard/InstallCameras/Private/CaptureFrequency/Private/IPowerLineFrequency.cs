@@ -1,0 +1,7 @@
+namespace CameraCompanion.SetupWizard.InstallCameras.Private.CaptureFrequency.Private
+{
+    internal interface IPowerLineFrequency
+    {
+        RegionFrequency GetFrequency(int geoId);
+    }
+}

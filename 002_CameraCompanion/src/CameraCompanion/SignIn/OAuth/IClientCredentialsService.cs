@@ -1,0 +1,9 @@
+namespace CameraCompanion.SignIn.OAuth
+{
+    using Telvonex.Web.OAuth;
+
+    public interface IClientCredentialsService
+    {
+        ClientCredentials GetClientCredentials();
+    }
+}

@@ -1,0 +1,8 @@
+namespace CameraCompanion.Sites.Access.User.Private
+{
+    internal enum AccountType
+    {
+        Operator,
+        Viewer
+    }
+}

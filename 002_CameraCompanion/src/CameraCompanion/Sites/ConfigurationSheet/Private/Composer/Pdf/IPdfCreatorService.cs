@@ -1,0 +1,11 @@
+namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
+{
+    using System.Threading.Tasks;
+
+    using MigraDoc.DocumentObjectModel;
+
+    internal interface IPdfCreatorService
+    {
+        Task SavePdfDocumentAsync(PdfDocument pdfDocument, string filePath);
+    }
+}

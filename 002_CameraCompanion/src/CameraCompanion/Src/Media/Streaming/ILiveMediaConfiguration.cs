@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace CameraCompanion.Media.Streaming
+{
+    public interface ILiveMediaConfiguration
+    {
+        IDictionary<string, string> GetUrlStreamParameters();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Net;
+
+namespace CameraCompanion.Media.StreamingSessions.Private
+{
+    internal interface IServerSocket
+    {
+        IPEndPoint GetLocalEndPoint();
+        void Start();
+    }
+}

@@ -1,0 +1,10 @@
+namespace CameraCompanion.Media.Video
+{
+    public enum RequestedState
+    {
+        NoChange,
+        Stop,
+        Pause,
+        Play
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
+{
+    internal interface IFile
+    {
+        bool DeleteIfExisting();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
+{
+    internal interface IFilePlayerExporter
+    {
+        Task<bool> CopyFilePlayerAsync(string destinationFolder);
+
+        void CleanupDestinationFolder(string destinationFolder);
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Recordings.Export.Private.RecordingExport.Private
+{
+    internal enum IndividualExportResult
+    {
+        Successful,
+        MediaRuntimeException,
+        Failed
+    }
+}

@@ -1,0 +1,10 @@
+using Telvonex.Dewarp;
+using Telvonex.UI.Mvvm;
+
+namespace CameraCompanion.Recordings.Investigation
+{
+    internal interface IFrameByFrameDialogViewModel : IDialogViewModelBase
+    {
+        void SetInitialDewarpData(DewarpData dewarpData);
+    }
+}

@@ -1,0 +1,9 @@
+using Telvonex.MediaStreaming;
+
+namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private
+{
+    internal interface IMediaFrameTranscodeFilter : IMediaFrameWriteFilter
+    {
+        IMediaFrameWriteFilter Output { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Net;
+
+namespace CameraCompanion.Cameras.AddCameras.Private
+{
+    internal class NetworkCredentialFactory : INetworkCredentialFactory
+    {
+        public NetworkCredential CreateNetworkCredential(string userName, string password)
+        {
+            return new NetworkCredential(userName, password);
+        }
+    }
+}

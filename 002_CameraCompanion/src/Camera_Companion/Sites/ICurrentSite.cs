@@ -1,0 +1,7 @@
+namespace CameraCompanion.Sites
+{
+    public interface ICurrentSite
+    {
+        Site Value { get; set; }
+    }
+}

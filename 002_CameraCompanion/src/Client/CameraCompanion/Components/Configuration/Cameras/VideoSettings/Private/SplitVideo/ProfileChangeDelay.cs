@@ -1,0 +1,12 @@
+using System;
+
+namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private.SplitVideo
+{
+    internal class ProfileChangeDelay : IProfileChangeDelay
+    {
+        public TimeSpan Delay
+        {
+            get { return TimeSpan.FromMilliseconds(400); }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+using CameraCompanion.Cameras;
+using CameraCompanion.Recordings.ActionRules;
+
+namespace CameraCompanion.Recordings.MotionDetection;
+
+public interface ISupportedMotionRecordingTypeService
+{
+    Task<RecordingType> GetSupportedMotionRecordingTypeAsync(VapixCamera device);
+}

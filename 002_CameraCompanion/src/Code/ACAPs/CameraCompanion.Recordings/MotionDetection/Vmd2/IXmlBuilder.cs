@@ -1,0 +1,8 @@
+using System.Xml.Linq;
+
+namespace CameraCompanion.Recordings.MotionDetection.Private.Vmd2;
+
+internal interface IXmlBuilder
+{
+    XDocument UpdateConfiguration(XDocument template, Vmd2Configuration newConfiguration);
+}

@@ -1,0 +1,6 @@
+namespace CameraCompanion.Components.Status
+{
+    public class PausedStatus : CameraStatusBase
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace CameraCompanion.Media.StreamingSessions
+{
+	public enum StreamingSessionError
+	{
+		NoError,
+		Unknown,
+		NoContact,
+		UnauthorizedAccess
+	}
+}

@@ -1,0 +1,13 @@
+using Services.Components.Cameras;
+using Services.Components.SetupParameters;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace CameraCompanion.Components.SetupWizard.Finish
+{
+    public interface IFinishControlViewModel : IWizardPage
+    {
+        IList<WizardCamera> FailedCameras { get; }
+        ObservableCollection<IProgressStep> InstallationSteps { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.SetupWizard.ReadyToInstall
+{
+    public interface IStorageSizeFormatter
+    {
+        string Format(long sizeInKilobytes);
+    }
+}

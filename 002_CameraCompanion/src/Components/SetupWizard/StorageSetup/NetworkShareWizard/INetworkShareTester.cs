@@ -1,0 +1,26 @@
+using Services.Components.SetupParameters;
+using Services.Components.Storage;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
+{
+    public interface INetworkShareTester
+    {
+        Task<NetworkShareStatus> TestShareAsync(NetworkShareInfo networkShareInfo, WizardCamera cameraToTest, CancellationToken cancellationToken = default(CancellationToken));
+    }
+
+    public enum NetworkShareStatus
+    {
+        Default,
+        Working,
+        ContactError,
+        Ok,
+        MountError,
+        WriteError,
+        ReadError,
+        GeneralError,
+        Canceling,
+        Canceled,
+    }
+}

@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
+{
+    public interface INetworkShareWizardPage : Telvonex.UI.Mvvm.IViewModelBase, CameraCompanion.Components.Help.IHelpSource
+    {
+        bool CanNavigateToPrevious { get; }
+
+        bool CanNavigateToNext { get; }
+
+        bool IsSkipped { get; }
+
+        Task<bool> OnNavigatingToNextAsync();
+
+        Task ApplyConfigurationResultAsync(NetworkShareWizardConfiguration configuration, bool navigatesToPrevious = false);
+
+        void AppendConfigurationResult(NetworkShareWizardConfiguration configuration);
+
+        void Cancel();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Information
+{
+    public interface INetworkShareInfoControlViewModel : INetworkShareWizardPage
+    {
+        string AdminAddress { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using Services.Components.CameraCapabilities;
+using Services.Components.SetupParameters;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection
+{
+    internal interface IDeviceTiltOrientationViewModel
+    {
+        TiltOrientationDevice TiltOrientationDevice { get; }
+        string CameraNames { get; }
+        TiltOrientation TiltOrientation { get; }
+
+        Task OnLoadedAsync();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.Components.Snapshot
+{
+    public interface ISnapshotFileNamer
+    {
+        string CreateSnapshotFilePath(string cameraName, DateTime? snapshotTime = null);
+    }
+}

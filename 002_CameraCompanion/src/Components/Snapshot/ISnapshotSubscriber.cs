@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.Snapshot
+{
+    public interface ISnapshotSubscriber
+    {
+        void SnapshotCompleted(string path);
+    }
+}

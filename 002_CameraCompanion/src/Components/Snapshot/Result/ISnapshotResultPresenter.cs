@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.Snapshot.Result
+{
+    public interface ISnapshotResultPresenter
+    {
+        void ShowResult(string snapshotPath);
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.Snapshot.Result
+{
+    public interface ISnapshotResultService
+    {
+        ISnapshotResultPresenter GetPresenter(ISnapshotVisualizerViewModel viewModel, bool isSuccessfullyTaken);
+    }
+}

@@ -1,0 +1,9 @@
+using Telvonex.UI.Mvvm;
+
+namespace CameraCompanion.Components.Snapshot.Result
+{
+    public interface ISnapshotVisualizerViewModel : IViewModelBase
+    {
+        void ShowSnapshotTakenIndication(string path);
+    }
+}

@@ -1,0 +1,10 @@
+using Telvonex.Core.DependencyInjection;
+
+namespace CameraCompanion.Components.Startup
+{
+    [SingleInstance]
+    public interface IComputerStateMonitor
+    {
+        void StartMonitoring();
+    }
+}

@@ -1,0 +1,8 @@
+namespace CameraCompanion.Components.Startup
+{
+    public interface IRenderCapabilityService
+    {
+        bool IsHardwareRenderingSupported { get; }
+        bool IsWPFDewarpSupported { get; }
+    }
+}

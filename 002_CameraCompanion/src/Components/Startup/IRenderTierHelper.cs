@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.Startup
+{
+    public interface IRenderTierHelper
+    {
+        int? GetRenderCapabilityTier();
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Components.Startup
+{
+    public interface IServiceStarter
+    {
+        void StartServices();
+    }
+}

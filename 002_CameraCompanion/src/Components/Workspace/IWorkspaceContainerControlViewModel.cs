@@ -1,0 +1,11 @@
+using CameraCompanion.Components.ApplicationWindow;
+using CameraCompanion.Components.Help;
+
+namespace CameraCompanion.Components.Workspace
+{
+    public interface IWorkspaceContainerControlViewModel : IMainWindowContent, IHelpSource
+    {
+        IWorkspace CurrentWorkspace { get; set; }
+        INavigationControlViewModel NavigationControlViewModel { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Controls.Messages
+{
+    public enum ArrowPlacement
+    {
+        Bottom,
+        Left,
+        Right
+    }
+}

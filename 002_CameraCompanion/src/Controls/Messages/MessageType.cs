@@ -1,0 +1,10 @@
+namespace CameraCompanion.Controls.Messages
+{
+    public enum MessageType
+    {
+        Information,
+        Warning,
+        Error,
+        Modest
+    }
+}

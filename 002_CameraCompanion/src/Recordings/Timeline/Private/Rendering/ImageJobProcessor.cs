@@ -1,0 +1,95 @@
+namespace CameraCompanion.Recordings.Timeline.Private.Rendering
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Threading.Tasks;
+    using System.Windows.Media;
+
+    using CameraCompanion.Recordings.Playback.Scheduling;
+
+    internal class ImageJobProcessor : IImageJobProcessor
+    {
+        private readonly ITimelineRenderer timelineRenderer;
+
+        private readonly object syncRoot = new object();
+
+        private bool isRunning = false;
+
+        private TimelineBrushJob queuedJob = null;
+
+        public ImageJobProcessor(ITimelineRenderer timelineRenderer)
+        {
+            this.timelineRenderer = timelineRenderer;
+        }
+
+        public Task<Brush> RenderBrushAsync(IList<RecordingClip> recordings, DateTimeInterval interval, int timelineWidth)
+        {
+            var tcs = new TaskCompletionSource<Brush>();
+            lock (this.syncRoot)
+            {
+                if (this.isRunning)
+                {
+                    if (this.queuedJob != null)
+                    {
+                        this.queuedJob.TaskCompletionSource.TrySetCanceled();
+                    }
+
+                    this.queuedJob = new TimelineBrushJob(
+                        async () => await this.StartAsync(recordings, interval, timelineWidth, tcs),
+                        tcs);
+                }
+                else
+                {
+                    this.isRunning = true;
+
+                    this.StartAsync(recordings, interval, timelineWidth, tcs).FailOnFaulted();
+                }
+            }
+
+            return tcs.Task;
+        }
+
+        private async Task StartAsync(
+            IList<RecordingClip> recordings,
+            DateTimeInterval interval,
+            int timelineWidth,
+            TaskCompletionSource<Brush> tcs)
+        {
+            var timelineBrush = await this.timelineRenderer.RenderTimelineAsync(recordings, interval, timelineWidth);
+            this.SetResultAndStartQueuedJob(timelineBrush, tcs);
+        }
+
+        private void SetResultAndStartQueuedJob(Brush timelineBrush, TaskCompletionSource<Brush> tcs)
+        {
+            tcs.TrySetResult(timelineBrush);
+            lock (this.syncRoot)
+            {
+                if (this.queuedJob != null)
+                {
+                    var action = this.queuedJob.Action;
+
+                    this.queuedJob = null;
+
+                    action();
+                }
+                else
+                {
+                    this.isRunning = false;
+                }
+            }
+        }
+
+        private class TimelineBrushJob
+        {
+            public TimelineBrushJob(Action action, TaskCompletionSource<Brush> tcs)
+            {
+                this.Action = action;
+                this.TaskCompletionSource = tcs;
+            }
+
+            public Action Action { get; private set; }
+
+            public TaskCompletionSource<Brush> TaskCompletionSource { get; private set; }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private
+{
+    internal interface ITcpTaskClient
+    {
+        Task<IEnumerable<byte>> WriteAndReadAsync(string dnsAddress, IEnumerable<byte> data, CancellationToken ct);
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.UIResources.Behaviors.PopupBehaviors
+{
+    public enum VerticalPlacement
+    {
+        Top,
+        Bottom,
+        Center
+    }
+}

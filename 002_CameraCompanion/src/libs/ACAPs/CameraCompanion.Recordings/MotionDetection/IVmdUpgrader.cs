@@ -1,0 +1,11 @@
+using System.Threading;
+using System.Threading.Tasks;
+
+using CameraCompanion.Cameras;
+
+namespace CameraCompanion.Recordings.MotionDetection;
+
+public interface IVmdUpgrader
+{
+    Task UpgradeToVmd3Async(VapixCamera camera, CancellationToken ct);
+}

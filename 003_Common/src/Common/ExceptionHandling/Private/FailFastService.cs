@@ -1,0 +1,16 @@
+namespace Common.ExceptionHandling.Private
+{
+    using System;
+
+    /// <summary>
+    /// Internal Fail fast service.
+    /// </summary>
+    internal class FailFastService : IFailFastService
+    {
+        /// <inheritdoc />
+        public void FailFast(string errorMessage, Exception fatalException)
+        {
+            ExceptionHandler.FailFast(errorMessage, fatalException);
+        }
+    }
+}

@@ -1,0 +1,30 @@
+namespace Common.FileSystem.Private
+{
+    using System.IO;
+    using System.Linq;
+    using System.Reflection;
+
+    using Telvonex.Core.Contracts;
+
+    using JetBrains.Annotations;
+
+    /// <summary>
+    /// Responsible for loading resources that are embedded in the currently executing assembly.
+    /// </summary>
+    internal class AssemblyResourceLoader : IAssemblyResourceLoader
+    {
+        public Stream GetResourceStreamFromName([NotNull] string resourceName)
+        {
+            Parameter.RequiresNotNull(resourceName);
+
+            var manifestResourceName = Assembly.GetEntryAssembly().GetManifestResourceNames()
+                .FirstOrDefault(resource => resource.EndsWith(resourceName, System.StringComparison.OrdinalIgnoreCase));
+            if (manifestResourceName == null)
+            {
+                return null;
+            }
+
+            return Assembly.GetEntryAssembly().GetManifestResourceStream(manifestResourceName);
+        }
+    }
+}

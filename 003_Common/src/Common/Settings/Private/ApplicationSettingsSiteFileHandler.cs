@@ -1,0 +1,10 @@
+namespace Common.Settings.Private
+{
+    internal class ApplicationSiteSettingsFileHandler : SettingsFileHandler, IApplicationSiteSettingsFileHandler
+    {
+        public ApplicationSiteSettingsFileHandler(IApplicationDataPath directoryPath, IApplicationSiteSettingsFileName fileName)
+            : base(directoryPath, fileName)
+        {
+        }
+    }
+}

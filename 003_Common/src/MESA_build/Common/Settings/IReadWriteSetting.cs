@@ -1,0 +1,7 @@
+namespace Common.Settings
+{
+    public interface IReadWriteSetting<T> : IReadSetting<T>
+    {
+        new T Value { get; set; }
+    }
+}

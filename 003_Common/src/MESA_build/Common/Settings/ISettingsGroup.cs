@@ -1,0 +1,11 @@
+using System;
+
+namespace Common.Settings
+{
+    public interface ISettingsGroup
+    {
+        Guid Id { get; }
+
+        string Name { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Help
+{
+    public interface IHelpSource
+    {
+        HelpId HelpId { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Localization
+{
+    public interface ILanguageSetting
+    {
+        string CurrentLanguage { get; set; }
+    }
+}

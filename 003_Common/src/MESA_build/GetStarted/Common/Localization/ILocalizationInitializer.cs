@@ -1,0 +1,9 @@
+using System.Threading;
+
+namespace Common.Localization
+{
+    public interface ILocalizationInitializer
+    {
+        bool SetCurrentLanguage(Thread uiThread);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Localization
+{
+    public interface ILocalizationService
+    {
+        string GetCurrentLanguageCode();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Common.Localization.Private
+{
+    internal interface IDirectoryHelper
+    {
+        IEnumerable<string> EnumerateDirectories(string path);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Net
+{
+    public interface IServicePointConfigurator
+    {
+        void ConfigureServicePoint();
+    }
+}

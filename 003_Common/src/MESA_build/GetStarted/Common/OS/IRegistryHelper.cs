@@ -1,0 +1,7 @@
+namespace Common.OS
+{
+    public interface IRegistryHelper
+    {
+        bool IsAutomaticallyAdjustClockForDstEnabled();
+    }
+}

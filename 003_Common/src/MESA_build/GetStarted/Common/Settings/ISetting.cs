@@ -1,0 +1,12 @@
+using Telvonex.Core.DependencyInjection;
+
+namespace Common.Settings
+{
+    [SingleInstance]
+    public interface ISetting
+    {
+        void WriteSetting();
+
+        void SetSettingsService(ISettingsService settingsService);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.Settings
+{
+    public interface ISettingsSerializer
+    {
+        string Serialize<T>(string settingsName, T value);
+
+        T Deserialize<T>(string xmlValue);
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Common.System
+{
+    public interface IPosixTimeConverter
+    {
+        string CreatePosixString(TimeZoneInfo timeZoneInfo, DateTime time);
+
+        bool HasCorrectId(string posixValue);
+    }
+}

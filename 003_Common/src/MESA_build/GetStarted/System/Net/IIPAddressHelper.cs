@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace System.Net
+{
+    public interface IIPAddressHelper
+    {
+        IEnumerable<IPAddress> LocalIpv4Addresses();
+    }
+}

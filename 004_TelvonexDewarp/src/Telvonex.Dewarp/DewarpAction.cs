@@ -1,0 +1,14 @@
+namespace Telvonex.Dewarp
+{
+    public enum DewarpAction
+    {
+        Unknown,
+        ZoomIn,
+        ZoomOut,
+        Left,
+        Right,
+        Up,
+        Down,
+        ResetZoom
+    }
+}

@@ -1,0 +1,8 @@
+using System.Collections.ObjectModel;
+
+namespace Telvonex.Dewarp
+{
+	public class DewarpKeyBindingCollection : Collection<DewarpKeyBinding>
+	{
+	}
+}

@@ -1,0 +1,10 @@
+namespace Telvonex.Dewarp
+{
+    public enum TiltOrientation
+    {
+        NotApplicable = 0, 
+        Ceiling, 
+        Desk, 
+        Wall
+    }
+}
