@@ -1,7 +1,7 @@
+using System.Threading.Tasks;
+using System.Windows.Input;
 namespace Common.Commands
 {
-    using System.Threading.Tasks;
-    using System.Windows.Input;
 
     /// <summary>
     /// IAsyncCommand base class.
@@ -9,7 +9,7 @@ namespace Common.Commands
     public abstract class AsyncCommandBase : IAsyncCommand
     {
         /// <inheritdoc />
-        public event System.EventHandler CanExecuteChanged
+        public event global::System.EventHandler CanExecuteChanged
         {
             add
             {

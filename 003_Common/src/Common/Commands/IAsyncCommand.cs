@@ -1,7 +1,7 @@
+using System.Threading.Tasks;
+using System.Windows.Input;
 namespace Common.Commands
 {
-    using System.Threading.Tasks;
-    using System.Windows.Input;
 
     /// <summary>
     /// Async ICommand interface.

@@ -1,6 +1,6 @@
+using System;
 namespace Common.DependencyInjection
 {
-    using System;
 
     using Autofac;
 

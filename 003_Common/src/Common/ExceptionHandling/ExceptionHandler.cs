@@ -1,11 +1,11 @@
+using System;
+using System.Diagnostics;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
 namespace Common.ExceptionHandling
 {
-    using System;
-    using System.Diagnostics;
-    using System.Reflection;
-    using System.Threading.Tasks;
-    using System.Windows;
-    using System.Windows.Threading;
 
     using Telvonex.Core.Logging;
 

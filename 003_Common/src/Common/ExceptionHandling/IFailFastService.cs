@@ -1,6 +1,6 @@
+using System;
 namespace Common.ExceptionHandling
 {
-    using System;
 
     /// <summary>
     /// Fail fast service interface.

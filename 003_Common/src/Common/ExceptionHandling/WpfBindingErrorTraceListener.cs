@@ -1,7 +1,7 @@
+using System.Diagnostics;
+using System.Text;
 namespace Common.ExceptionHandling
 {
-    using System.Diagnostics;
-    using System.Text;
 
     using Telvonex.Core.Logging;
 

@@ -1,6 +1,6 @@
+using System.IO;
 namespace Common.FileSystem
 {
-    using System.IO;
 
     using JetBrains.Annotations;
 

@@ -1,7 +1,7 @@
+using System;
+using System.Globalization;
 namespace Common.Localization
 {
-    using System;
-    using System.Globalization;
 
     using Telvonex.Core.Logging;
 

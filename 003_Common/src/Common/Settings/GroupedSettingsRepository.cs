@@ -1,9 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 namespace Common.Settings
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
-    using System.Xml.Linq;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;

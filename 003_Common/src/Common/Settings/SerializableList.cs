@@ -1,8 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
 namespace Common.Settings
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Xml.Serialization;
 
     /// <summary>
     /// Serializable list, since List does not get serialized by XmlSerializer

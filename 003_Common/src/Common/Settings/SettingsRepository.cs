@@ -1,11 +1,11 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using System.Xml.Linq;
 namespace Common.Settings
 {
-    using System;
-    using System.Globalization;
-    using System.IO;
-    using System.Linq;
-    using System.Xml;
-    using System.Xml.Linq;
 
     using Telvonex.Core.Logging;
 
@@ -274,7 +274,7 @@ namespace Common.Settings
                             Log.Warn("Unable to save settings to file. Exception {0}.", unauthorizedAccessException);
                             return;
                         }
-                        catch (System.Security.SecurityException securityException)
+                        catch (global::System.Security.SecurityException securityException)
                         {
                             Log.Warn("Unable to save settings to file. Exception {0}.", securityException);
                             return;

@@ -1,9 +1,9 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
 namespace Common.Net
 {
-    using System;
-    using System.Net;
-    using System.Threading;
-    using System.Threading.Tasks;
 
     internal class HttpTaskClient : IHttpTaskClient
     {

@@ -1,6 +1,6 @@
+using System;
 namespace Common.ExceptionHandling.Private
 {
-    using System;
 
     /// <summary>
     /// Internal Fail fast service.

@@ -1,8 +1,8 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
 namespace Common.FileSystem.Private
 {
-    using System.IO;
-    using System.Linq;
-    using System.Reflection;
 
     using Telvonex.Core.Contracts;
 
@@ -18,7 +18,7 @@ namespace Common.FileSystem.Private
             Parameter.RequiresNotNull(resourceName);
 
             var manifestResourceName = Assembly.GetEntryAssembly().GetManifestResourceNames()
-                .FirstOrDefault(resource => resource.EndsWith(resourceName, System.StringComparison.OrdinalIgnoreCase));
+                .FirstOrDefault(resource => resource.EndsWith(resourceName, global::System.StringComparison.OrdinalIgnoreCase));
             if (manifestResourceName == null)
             {
                 return null;

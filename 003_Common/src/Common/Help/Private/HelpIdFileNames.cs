@@ -1,6 +1,6 @@
+using System.Collections.Generic;
 namespace Common.Help.Private
 {
-    using System.Collections.Generic;
 
     /// <summary>
     /// The locations of the files for the help items.

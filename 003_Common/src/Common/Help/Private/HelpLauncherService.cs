@@ -1,11 +1,11 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
 namespace Common.Help.Private
 {
-    using System;
-    using System.ComponentModel;
-    using System.Globalization;
-    using System.Threading;
-    using System.Windows;
-    using System.Windows.Threading;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Themes;

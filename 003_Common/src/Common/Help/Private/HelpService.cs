@@ -1,7 +1,7 @@
+using System;
+using System.IO;
 namespace Common.Help.Private
 {
-    using System;
-    using System.IO;
 
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Core.Logging;

@@ -1,11 +1,11 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
 namespace Common.KeyboardManagement.Private 
 {
-    using System;
-    using System.Collections.Generic;
-    using System.Linq;
-    using System.Windows;
-    using System.Windows.Input;
-    using System.Windows.Media;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.DependencyInjection;

@@ -1,8 +1,8 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 namespace Common.Localization.Private
 {
-    using System.Collections.Generic;
-    using System.IO;
-    using System.Linq;
 
     internal class DirectoryHelper : IDirectoryHelper
     {

@@ -1,6 +1,6 @@
+using System;
 namespace Common.Localization.Private
 {
-    using System;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.DependencyInjection;

@@ -1,10 +1,10 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using System.Windows;
+using System.Windows.Input;
 namespace Common.Localization.Private
 {
-    using System;
-    using System.Globalization;
-    using System.Threading;
-    using System.Windows;
-    using System.Windows.Input;
 
     using Telvonex.Core.Logging;
 

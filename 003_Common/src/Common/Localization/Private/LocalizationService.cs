@@ -1,7 +1,7 @@
+using System;
+using System.Linq;
 namespace Common.Localization.Private
 {
-    using System;
-    using System.Linq;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
@@ -33,7 +33,7 @@ namespace Common.Localization.Private
                 {
                     try
                     {
-                        var culture = new System.Globalization.CultureInfo(languageDirectory);
+                        var culture = new global::System.Globalization.CultureInfo(languageDirectory);
                         return culture.Name;
                     }
                     catch (ArgumentException)

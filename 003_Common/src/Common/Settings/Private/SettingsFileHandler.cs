@@ -1,8 +1,8 @@
+using System;
+using System.IO;
+using System.Text;
 namespace Common.Settings.Private
 {
-    using System;
-    using System.IO;
-    using System.Text;
 
     using Telvonex.Core.Logging;
 

@@ -1,10 +1,10 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Xml.Serialization;
 namespace Common.Settings.Private
 {
-    using System;
-    using System.Globalization;
-    using System.IO;
-    using System.Text;
-    using System.Xml.Serialization;
 
     internal class SettingsSerializer : ISettingsSerializer
     {

@@ -4,9 +4,9 @@ using System.Xml.Linq;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.Core.Logging;
 
+using System.Globalization;
 namespace Common.Settings.Private
 {
-    using System.Globalization;
 
     [SingleInstance]
     internal class SettingsUpgradeService : ISettingsUpgradeService

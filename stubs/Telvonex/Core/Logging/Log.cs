@@ -1,0 +1,63 @@
+// Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Logging): writes through log4net.
+using System;
+using System.Globalization;
+using log4net;
+
+namespace Telvonex.Core.Logging
+{
+    public static class Log
+    {
+        private static readonly ILog Logger = LogManager.GetLogger("CameraCompanion");
+
+        public static void Debug(string format, params object[] args)
+        {
+            if (Logger.IsDebugEnabled)
+            {
+                Logger.Debug(Format(format, args));
+            }
+        }
+
+        public static void Info(string format, params object[] args)
+        {
+            if (Logger.IsInfoEnabled)
+            {
+                Logger.Info(Format(format, args));
+            }
+        }
+
+        public static void Warn(string format, params object[] args)
+        {
+            if (Logger.IsWarnEnabled)
+            {
+                Logger.Warn(Format(format, args));
+            }
+        }
+
+        public static void Error(string format, params object[] args)
+        {
+            Logger.Error(Format(format, args));
+        }
+
+        public static void Fatal(string format, params object[] args)
+        {
+            Logger.Fatal(Format(format, args));
+        }
+
+        private static string Format(string format, object[] args)
+        {
+            if (args == null || args.Length == 0)
+            {
+                return format;
+            }
+
+            try
+            {
+                return string.Format(CultureInfo.InvariantCulture, format, args);
+            }
+            catch (FormatException)
+            {
+                return format + " " + string.Join(", ", args);
+            }
+        }
+    }
+}

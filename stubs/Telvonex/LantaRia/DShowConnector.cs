@@ -1,0 +1,9 @@
+// Stand-in for the maker's library LantaRia (DirectShow video element): the native renderer's graph connector.
+namespace LantaRia
+{
+    public unsafe struct DShowConnector
+    {
+        // Null in the stand-in: it renders no frames.
+        public BackBuffer* pBackBuffer;
+    }
+}
