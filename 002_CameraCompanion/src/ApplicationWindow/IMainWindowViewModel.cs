@@ -1,6 +1,7 @@
 using System;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.UI.Mvvm;
+using CameraCompanion.ApplicationWindow.Menu;
 
 namespace CameraCompanion.Components.ApplicationWindow
 {
@@ -15,7 +16,7 @@ namespace CameraCompanion.Components.ApplicationWindow
         double Height { get; set; }
         double Width { get; set; }
 
-        IHelpButtonControlViewModel HelpButtonControlViewModel { get; }
+        IMenuButtonControlViewModel MenuButtonControlViewModel { get; }
         Action ShowSignInPageAction { get; set; }
     }
 }

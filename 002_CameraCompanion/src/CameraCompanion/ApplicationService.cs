@@ -5,8 +5,9 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Components.ApplicationWindow;
+using CameraCompanion.Common.UI.ConsistentDialogs;
 using CameraCompanion.Components.Startup;
-using Core.Components.Settings;
+using CameraCompanion.ApplicationWindow.Private;
 
 namespace CameraCompanion
 {

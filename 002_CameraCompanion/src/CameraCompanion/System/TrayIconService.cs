@@ -9,9 +9,9 @@ namespace CameraCompanion.Components.ApplicationWindow
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Core.Logging;
     using Telvonex.UI.UIDispatcher;
-    using CameraCompanion.Components.ExceptionHandling;
+    using global::Common.ExceptionHandling;
     using CameraCompanion.Properties;
-    using Services.Components.ProductUpdates;
+    using CameraCompanion.ApplicationWindow.Menu.ProductUpdates;
 
     [SingleInstance]
     public class TrayIconService  : ITrayIconService, IDisposable

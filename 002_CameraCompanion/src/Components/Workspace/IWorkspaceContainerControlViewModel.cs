@@ -1,5 +1,5 @@
 using CameraCompanion.Components.ApplicationWindow;
-using CameraCompanion.Components.Help;
+using Common.Help;
 
 namespace CameraCompanion.Components.Workspace
 {

@@ -1,5 +1,9 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): view-model bases and the view they are shown in.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): view-model bases that keep property values and raise change notifications, and the view they are shown in.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 
@@ -10,7 +14,7 @@ namespace Telvonex.UI.Mvvm
         DependencyObject Element { get; }
     }
 
-    public interface IViewModelBase
+    public interface IViewModelBase : INotifyPropertyChanged
     {
         IView View { get; set; }
 
@@ -24,9 +28,18 @@ namespace Telvonex.UI.Mvvm
 
     public abstract class ViewModelBase : IViewModelBase
     {
+        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
         public IView View { get; set; }
 
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public event EventHandler Unloaded;
+
+        public virtual Task OnLoadedAsync()
+        {
+            return Task.CompletedTask;
+        }
 
         public virtual void OnUnloaded()
         {
@@ -36,6 +49,45 @@ namespace Telvonex.UI.Mvvm
                 handler(this, EventArgs.Empty);
             }
         }
+
+        protected T Get<T>([CallerMemberName] string propertyName = null)
+        {
+            lock (values)
+            {
+                object value;
+                return values.TryGetValue(propertyName, out value) ? (T)value : default(T);
+            }
+        }
+
+        protected void Set<T>(T value, [CallerMemberName] string propertyName = null)
+        {
+            lock (values)
+            {
+                object old;
+                if (values.TryGetValue(propertyName, out old) && Equals(old, value))
+                {
+                    return;
+                }
+
+                values[propertyName] = value;
+            }
+
+            RaisePropertyChanged(propertyName);
+        }
+
+        protected void NotifyAllPropertiesChanged()
+        {
+            RaisePropertyChanged(string.Empty);
+        }
+
+        private void RaisePropertyChanged(string propertyName)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
     }
 
     public abstract class WindowViewModelBase : ViewModelBase, IWindowViewModelBase
@@ -43,17 +95,27 @@ namespace Telvonex.UI.Mvvm
         public ICommand CloseCommand { get; set; }
     }
 
-    public abstract class ExtendedDialogViewModelBase : WindowViewModelBase
+    public abstract class ExtendedWindowViewModelBase : WindowViewModelBase
     {
-        protected ExtendedDialogViewModelBase()
+        protected ExtendedWindowViewModelBase()
         {
             HelpCommand = new RelayCommand(ShowHelp);
         }
 
         public ICommand HelpCommand { get; private set; }
 
+        public WindowState State
+        {
+            get { return Get<WindowState>(); }
+            set { Set(value); }
+        }
+
         protected virtual void ShowHelp()
         {
         }
+    }
+
+    public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase
+    {
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Telvonex.Core.DependencyInjection;
+using CameraCompanion.Components.Startup;
 
 namespace CameraCompanion.ApplicationStartup.Private
 {

@@ -3,10 +3,12 @@ namespace CameraCompanion.ApplicationWindow.Private
     using System;
     using Telvonex.Core.DependencyInjection;
     using Telvonex.Core.Logging;
-    using CameraCompanion.ApplicationWindow.Workspace;
+    using CameraCompanion.Components.Workspace;
     using CameraCompanion.LogIn;
     using CameraCompanion.SetupWizard;
     using CameraCompanion.SignIn;
+    using CameraCompanion.Components.ApplicationWindow;
+    using CameraCompanion.Components.Startup;
 
     [SingleInstance]
     internal class ContentSelector : IContentSelector
@@ -33,8 +35,8 @@ namespace CameraCompanion.ApplicationWindow.Private
             this.workspaceContainerControl = workspaceContainerControl;
 
             this.logInControl = logInControlProvider(new LogInExecuteActions(
-                showWizard: this.ShowWizard,
-                showLiveView: this.ShowLiveViewWorkspace,
+                showWizardAction: this.ShowWizard,
+                showWorkspaceAction: this.ShowLiveViewWorkspace,
                 showGetStartedPage: this.ShowGetStartedPage, 
                 showSignInPage: this.ShowSignInPage));
 

@@ -4,6 +4,7 @@ namespace CameraCompanion.ApplicationWindow.Private
     using System.Windows;
     using Telvonex.UI.Mvvm;
     using CameraCompanion.ApplicationWindow.Menu;
+    using CameraCompanion.Components.ApplicationWindow;
     using CameraCompanion.Common.UI.ConsistentDialogs;
     using CameraCompanion.Sites;
     using global::Common.KeyboardManagement;

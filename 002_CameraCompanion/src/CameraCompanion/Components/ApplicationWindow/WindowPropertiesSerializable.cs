@@ -1,4 +1,4 @@
-namespace CameraCompanion.Components.ApplicationWindow
+namespace CameraCompanion.Common.UI.ConsistentDialogs
 {
     using System;
     using System.Xml.Serialization;

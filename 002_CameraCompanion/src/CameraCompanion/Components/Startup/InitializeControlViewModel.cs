@@ -6,14 +6,14 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using CameraCompanion.Components.ApplicationWindow;
-using CameraCompanion.Components.Help;
-using Services.Components.Sites.Import;
+using Common.Help;
+using CameraCompanion.Sites.Import;
 using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
-using Services.Components.ContactInformation;
-using Services.Components.OS;
-using Services.Components.ProductUpdates;
-using Services.Components.Sites;
+using CameraCompanion.Configuration.ContactInformation;
+using Common.OS;
+using CameraCompanion.ApplicationWindow.Menu.ProductUpdates;
+using CameraCompanion.Sites.InternetSites;
 using System.Text.RegularExpressions;
 using System.Windows;
 
@@ -115,11 +115,11 @@ namespace CameraCompanion.Components.Startup
 
         private async Task ShowImportResultAsync(ImportResult importResult)
         {
-            if (importResult == ImportResult.Success)
+            if (importResult == ImportResult.Successful)
             {
                 Log.Info("Successful import directly from file.");
             }
-            else if (importResult == ImportResult.WrongVersion)
+            else if (importResult == ImportResult.UnreadableFileVersion)
             {
                 var message = viewService.ShowMessageBox(this, Regex.Unescape(Resources.ImportSiteControlViewModel_WrongVersionMessage), Resources.ImportSiteControlViewModel_WrongVersionTitle, MessageBoxButton.YesNo, MessageBoxImage.Exclamation);
                 if (message == MessageBoxResult.Yes)

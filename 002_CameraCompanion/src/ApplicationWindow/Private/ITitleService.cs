@@ -1,0 +1,7 @@
+namespace CameraCompanion.ApplicationWindow.Private
+{
+    internal interface ITitleService
+    {
+        string Title { get; }
+    }
+}

@@ -1,0 +1,57 @@
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Autofac;
+using Telvonex.Core.DependencyInjection;
+using Common.Settings;
+
+namespace CameraCompanion
+{
+    /// <summary>
+    /// Builds the object graph of the program: every class of the program and of the Telvonex libraries
+    /// as its interfaces and as itself, one instance where the class or an interface carries [SingleInstance].
+    /// </summary>
+    internal class CameraCompanionModule : Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+            var assemblies = new[] { typeof(CameraCompanionModule).Assembly, typeof(SingleInstanceAttribute).Assembly };
+
+            builder.RegisterAssemblyTypes(assemblies)
+                .Where(type => IsComponent(type) && !IsSingleInstance(type))
+                .AsImplementedInterfaces()
+                .AsSelf()
+                .OnActivated(args => SetSettingsService(args.Context, args.Instance));
+
+            builder.RegisterAssemblyTypes(assemblies)
+                .Where(type => IsComponent(type) && IsSingleInstance(type))
+                .AsImplementedInterfaces()
+                .AsSelf()
+                .SingleInstance()
+                .OnActivated(args => SetSettingsService(args.Context, args.Instance));
+        }
+
+        private static bool IsComponent(Type type)
+        {
+            return type.IsClass && !type.IsAbstract && !type.IsGenericTypeDefinition
+                && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Attribute).IsAssignableFrom(type)
+                && !typeof(Exception).IsAssignableFrom(type) && !typeof(Module).IsAssignableFrom(type)
+                && !type.IsDefined(typeof(CompilerGeneratedAttribute), false);
+        }
+
+        private static bool IsSingleInstance(Type type)
+        {
+            return type.IsDefined(typeof(SingleInstanceAttribute), false)
+                || type.GetInterfaces().Any(i => i.IsDefined(typeof(SingleInstanceAttribute), false));
+        }
+
+        private static void SetSettingsService(IComponentContext context, object instance)
+        {
+            var setting = instance as ISetting;
+            if (setting != null)
+            {
+                setting.SetSettingsService(context.Resolve<ISettingsService>());
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Help;
+
+namespace CameraCompanion.Components.ApplicationWindow
+{
+    public interface IMainWindowContent : IHelpSource
+    {
+    }
+}

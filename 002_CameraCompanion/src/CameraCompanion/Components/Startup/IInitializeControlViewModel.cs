@@ -1,0 +1,8 @@
+using CameraCompanion.Components.ApplicationWindow;
+
+namespace CameraCompanion.Components.Startup
+{
+    public interface IInitializeControlViewModel : IMainWindowContent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Configuration.ContactInformation
+{
+    public interface IContactInformationService
+    {
+        Task ImportContactInformationAsync();
+    }
+}

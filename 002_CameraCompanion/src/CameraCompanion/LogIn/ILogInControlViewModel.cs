@@ -1,0 +1,8 @@
+using CameraCompanion.Components.ApplicationWindow;
+
+namespace CameraCompanion.LogIn
+{
+    internal interface ILogInControlViewModel : IMainWindowContent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.ApplicationWindow.Menu.ProductUpdates
+{
+    public interface IProductUpdateAddress
+    {
+        string UpdateServerAddress { get; }
+
+        string DownloadProductAddress { get; }
+    }
+}

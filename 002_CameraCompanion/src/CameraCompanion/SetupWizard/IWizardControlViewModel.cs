@@ -1,0 +1,8 @@
+using CameraCompanion.Components.ApplicationWindow;
+
+namespace CameraCompanion.SetupWizard
+{
+    internal interface IWizardControlViewModel : IMainWindowContent
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using CameraCompanion.Components.ApplicationWindow;
+
+namespace CameraCompanion.SignIn
+{
+    internal interface ISignInControlViewModel : IMainWindowContent
+    {
+    }
+}

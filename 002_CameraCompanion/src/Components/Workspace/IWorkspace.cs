@@ -1,0 +1,6 @@
+namespace CameraCompanion.Components.Workspace
+{
+    public interface IWorkspace
+    {
+    }
+}

@@ -1,0 +1,82 @@
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): creates a view by type, sets its view model and tells the view model when its view is loaded and unloaded.
+using System.Windows;
+using Telvonex.Core.Logging;
+
+namespace Telvonex.UI.Mvvm
+{
+    public interface IViewService
+    {
+        void Show<TWindow>(IWindowViewModelBase viewModel) where TWindow : Window, new();
+
+        MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
+    }
+
+    public class ViewService : IViewService
+    {
+        static ViewService()
+        {
+            EventManager.RegisterClassHandler(typeof(FrameworkElement), FrameworkElement.LoadedEvent, new RoutedEventHandler(OnViewLoaded));
+            EventManager.RegisterClassHandler(typeof(FrameworkElement), FrameworkElement.UnloadedEvent, new RoutedEventHandler(OnViewUnloaded));
+        }
+
+        public void Show<TWindow>(IWindowViewModelBase viewModel) where TWindow : Window, new()
+        {
+            var window = new TWindow { DataContext = viewModel };
+            viewModel.CloseCommand = new RelayCommand(window.Close);
+            window.Show();
+        }
+
+        public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon)
+        {
+            var window = owner != null && owner.View != null ? Window.GetWindow(owner.View.Element) : null;
+            return window != null ? MessageBox.Show(window, text, caption, button, icon) : MessageBox.Show(text, caption, button, icon);
+        }
+
+        private static ViewModelBase ViewModelOf(object sender)
+        {
+            var element = sender as FrameworkElement;
+            var parent = element == null ? null : (element.Parent ?? System.Windows.Media.VisualTreeHelper.GetParent(element)) as FrameworkElement;
+            var viewModel = element == null ? null : element.DataContext as ViewModelBase;
+            return viewModel != null && (parent == null || !ReferenceEquals(parent.DataContext, viewModel)) ? viewModel : null;
+        }
+
+        private static async void OnViewLoaded(object sender, RoutedEventArgs e)
+        {
+            var viewModel = ViewModelOf(sender);
+            if (viewModel == null || e.OriginalSource != sender)
+            {
+                return;
+            }
+
+            viewModel.View = new View((FrameworkElement)sender);
+            try
+            {
+                await viewModel.OnLoadedAsync();
+            }
+            catch (System.Exception ex)
+            {
+                Log.Error("Loading view model {0} failed: {1}", viewModel.GetType().Name, ex);
+                throw;
+            }
+        }
+
+        private static void OnViewUnloaded(object sender, RoutedEventArgs e)
+        {
+            var viewModel = ViewModelOf(sender);
+            if (viewModel != null && e.OriginalSource == sender)
+            {
+                viewModel.OnUnloaded();
+            }
+        }
+
+        private class View : IView
+        {
+            public View(FrameworkElement element)
+            {
+                Element = element;
+            }
+
+            public DependencyObject Element { get; private set; }
+        }
+    }
+}

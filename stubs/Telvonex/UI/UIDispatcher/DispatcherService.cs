@@ -1,0 +1,27 @@
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.UIDispatcher): runs work on the UI thread through the WPF dispatcher.
+using System;
+using System.Windows;
+
+namespace Telvonex.UI.UIDispatcher
+{
+    public interface IDispatcherService
+    {
+        void DispatchOnUIThread(Action action);
+    }
+
+    public class DispatcherService : IDispatcherService
+    {
+        public void DispatchOnUIThread(Action action)
+        {
+            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.BeginInvoke(action);
+            }
+        }
+    }
+}
