@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace CameraCompanion.Configuration.ContactInformation.Private
+{
+    internal interface ICompanyDetailsImporter
+    {
+        Task<string> GetCompanyDetailsAsync(string folder);
+    }
+}

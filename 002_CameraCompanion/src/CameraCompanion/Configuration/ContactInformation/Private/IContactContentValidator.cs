@@ -1,0 +1,7 @@
+namespace CameraCompanion.Configuration.ContactInformation.Private
+{
+    internal interface IContactContentValidator
+    {
+        bool IsValidContent(string content);
+    }
+}

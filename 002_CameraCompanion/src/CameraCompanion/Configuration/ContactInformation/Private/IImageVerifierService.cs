@@ -1,0 +1,7 @@
+namespace CameraCompanion.Configuration.ContactInformation.Private
+{
+    internal interface IImageVerifierService
+    {
+        bool IsImageFile(string filePath);
+    }
+}
