@@ -7,7 +7,7 @@ namespace CameraCompanion.Settings
 
     using Cameras;
 
-    using Common.Settings;
+    using global::Common.Settings;
 
     using Sites.InternetSites;
 

@@ -440,30 +440,30 @@ namespace CameraCompanion.Settings
         Justification =
         "It is convenient to implement all settings in the same file")]
     internal class MainWindowProperties
-        : UserSetting<Common.UI.ConsistentDialogs.WindowPropertiesSerializable>, ApplicationWindow.Private.IMainWindowPropertiesSetting
+        : UserSetting<Components.ApplicationWindow.WindowPropertiesSerializable>, ApplicationWindow.Private.IMainWindowPropertiesSetting
     {
         public MainWindowProperties()
-            : base(new Common.UI.ConsistentDialogs.WindowPropertiesSerializable())
+            : base(new Components.ApplicationWindow.WindowPropertiesSerializable())
         {
         }
     }
 
     internal class FrameByFrameDialogSettings
-        : UserSetting<Common.UI.ConsistentDialogs.WindowPropertiesSerializable>,
+        : UserSetting<Components.ApplicationWindow.WindowPropertiesSerializable>,
             Recordings.Investigation.Private.IFrameByFrameDialogSettings
     {
         public FrameByFrameDialogSettings()
-            : base(new Common.UI.ConsistentDialogs.WindowPropertiesSerializable())
+            : base(new Components.ApplicationWindow.WindowPropertiesSerializable())
         {
         }
     }
 
     internal class VideoSettingsDialogSettings
-        : UserSetting<Common.UI.ConsistentDialogs.WindowPropertiesSerializable>,
+        : UserSetting<Components.ApplicationWindow.WindowPropertiesSerializable>,
             Recordings.Profiles.Settings.IVideoSettingsDialogSettings
     {
         public VideoSettingsDialogSettings()
-            : base(new Common.UI.ConsistentDialogs.WindowPropertiesSerializable())
+            : base(new Components.ApplicationWindow.WindowPropertiesSerializable())
         {
         }
     }

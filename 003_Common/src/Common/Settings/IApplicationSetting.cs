@@ -1,6 +1,6 @@
 namespace Common.Settings
 {
-    public interface IApplicationSetting<T> : IReadWriteSetting<T>
+    public interface IApplicationSetting<T> : IReadSetting<T>
     {
     }
 }

@@ -46,7 +46,7 @@ namespace CameraCompanion.Settings.Private
 
             try
             {  
-                var camerasSerializable = SettingsSerializer.Deserialize<SerializableList<CameraSerializable>>(cameraListElement.InnerXml()).List;
+                var camerasSerializable = SettingsSerializer.Deserialize<SerializableList<CameraSerializable>>(InnerXml(cameraListElement)).List;
                 return camerasSerializable.Select(c => new StoredCamera(c));
             }
             catch (System.InvalidCastException exception)
@@ -108,7 +108,7 @@ namespace CameraCompanion.Settings.Private
             try
             {
                 InternetSiteSerializable internetSiteSerializable =
-                    SettingsSerializer.Deserialize<InternetSiteSerializable>(internetSiteElement.InnerXml());
+                    SettingsSerializer.Deserialize<InternetSiteSerializable>(InnerXml(internetSiteElement));
                 return new StoredInternetSite(System.Guid.Parse(groupId.Value), internetSiteSerializable);
             }
             catch (System.InvalidCastException exception)

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.ApplicationStartup.AutoStart
+{
+    public interface IStartInFullScreenSetting : IUserSiteSetting<bool>
+    {
+    }
+}

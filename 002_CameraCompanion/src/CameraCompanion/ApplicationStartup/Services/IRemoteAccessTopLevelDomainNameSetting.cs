@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.ApplicationStartup.Services
+{
+    public interface IRemoteAccessTopLevelDomainNameSetting : IReadSetting<string>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.ApplicationStartup.Services.Private
+{
+    [Serializable]
+    public class AutomaticCheckForUpdateSettings
+    {
+    }
+}

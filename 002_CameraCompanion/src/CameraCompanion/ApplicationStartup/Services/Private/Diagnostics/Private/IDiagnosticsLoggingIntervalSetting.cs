@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.ApplicationStartup.Services.Private.Diagnostics.Private
+{
+    public interface IDiagnosticsLoggingIntervalSetting : IReadSetting<int>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.ApplicationStartup.Services.Private
+{
+    public interface IAutomaticCheckForUpdateSettings : IReadSetting<AutomaticCheckForUpdateSettings>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using CameraCompanion.Components.ApplicationWindow;
+using Common.Settings;
+
+namespace CameraCompanion.ApplicationWindow.Private
+{
+    public interface IMainWindowPropertiesSetting : IUserSetting<WindowPropertiesSerializable>, IReadWriteSetting<WindowPropertiesSerializable>
+    {
+    }
+}

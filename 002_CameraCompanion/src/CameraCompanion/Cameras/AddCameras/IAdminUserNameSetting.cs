@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Cameras.AddCameras
+{
+    public interface IAdminUserNameSetting : IReadSetting<string>
+    {
+    }
+}

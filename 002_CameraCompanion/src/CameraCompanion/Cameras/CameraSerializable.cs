@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.Cameras
+{
+    [Serializable]
+    public class CameraSerializable
+    {
+    }
+}

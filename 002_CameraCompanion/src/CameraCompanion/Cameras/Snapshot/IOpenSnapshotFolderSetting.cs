@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Cameras.Snapshot
+{
+    public interface IOpenSnapshotFolderSetting : IApplicationSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CameraCompanion.Cameras
+{
+    public class StoredCamera
+    {
+        public StoredCamera(CameraSerializable cameraSerializable)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Configuration.ContactInformation
+{
+    public interface IContactInformationSetting : IApplicationSetting<ContactInformationSerializable>, IReadWriteSetting<ContactInformationSerializable>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Devices.Discovery.Private
+{
+    public interface IDiscoveryOptionsSettings : IReadSetting<DiscoveryOptionsSettings>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Devices.Storage
+{
+    public interface ICleanupAgeNetworkShareDefaultSetting : IReadSetting<int>
+    {
+    }
+}

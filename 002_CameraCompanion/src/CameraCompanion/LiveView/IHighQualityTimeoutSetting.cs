@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.LiveView
+{
+    public interface IHighQualityTimeoutSetting : IApplicationSetting<HighQualityTimeoutSerializable>
+    {
+    }
+}

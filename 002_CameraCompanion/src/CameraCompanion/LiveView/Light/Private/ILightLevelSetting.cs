@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.LiveView.Light.Private
+{
+    public interface ILightLevelSetting : IApplicationSetting<int>
+    {
+    }
+}

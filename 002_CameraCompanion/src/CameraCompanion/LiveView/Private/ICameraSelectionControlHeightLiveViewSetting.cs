@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.LiveView.Private
+{
+    public interface ICameraSelectionControlHeightLiveViewSetting : IUserSetting<double>, IReadWriteSetting<double>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Media.StreamProfiles
+{
+    public interface IDefaultStreamProfileHighQualitySetting : IReadSetting<DefaultStreamProfile>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Media.Streaming
+{
+    public interface IFrameRateLimitThumbnailPlayback : IReadSetting<double>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.Media.Video.Private
+{
+    [Serializable]
+    public class ConnectionConfiguration
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.ActionRules
+{
+    public interface IContinuousActionRuleNameSetting : IReadSetting<string>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using CameraCompanion.Recordings.ActionRules.Private;
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.ActionRules
+{
+    public interface IDefaultMotionBuffersSetting : IReadSetting<BufferDurationsSerializable>
+    {
+    }
+}

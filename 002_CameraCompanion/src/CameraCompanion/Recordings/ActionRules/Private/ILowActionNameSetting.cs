@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.ActionRules.Private
+{
+    public interface ILowActionNameSetting : IReadSetting<string>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.ActionRules.Private
+{
+    public interface IMotionActionNameSetting : IReadSetting<string>
+    {
+    }
+}

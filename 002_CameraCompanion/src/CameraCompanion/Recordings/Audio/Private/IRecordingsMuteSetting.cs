@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Audio.Private
+{
+    public interface IRecordingsMuteSetting : IUserSetting<bool>, IReadWriteSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Audio.Private
+{
+    public interface IRecordingsVolumeSetting : IUserSetting<int>, IReadWriteSetting<int>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Playback
+{
+    public interface IPreferHigherQualityVideoSetting : IUserSetting<bool>, IReadWriteSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Playback
+{
+    public interface IShowVideoInThumbnailsSetting : IUserSetting<bool>, IReadWriteSetting<bool>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using CameraCompanion.Components.ApplicationWindow;
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Profiles.Settings
+{
+    public interface IVideoSettingsDialogSettings : IUserSetting<WindowPropertiesSerializable>, IReadWriteSetting<WindowPropertiesSerializable>
+    {
+    }
+}

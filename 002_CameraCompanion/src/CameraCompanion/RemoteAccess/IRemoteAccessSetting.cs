@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.RemoteAccess
+{
+    public interface IRemoteAccessSetting : IApplicationSiteSetting<RemoteAccessSettingsSerializable>, IReadWriteSetting<RemoteAccessSettingsSerializable>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.RemoteAccess
+{
+    public interface IRemoteAccessTopLevelDomainNameSetting : IReadSetting<string>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.RemoteAccess
+{
+    [Serializable]
+    public class RemoteAccessSettingsSerializable
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace CameraCompanion.SignIn.OAuth
+{
+    [Serializable]
+    public class OAuthCredentials
+    {
+    }
+}

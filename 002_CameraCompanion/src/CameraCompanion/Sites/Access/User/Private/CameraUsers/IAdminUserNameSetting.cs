@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Sites.Access.User.Private.CameraUsers
+{
+    public interface IAdminUserNameSetting : IReadSetting<string>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Sites
+{
+    public interface ICameraLimitSetting : IReadSetting<int>
+    {
+    }
+}

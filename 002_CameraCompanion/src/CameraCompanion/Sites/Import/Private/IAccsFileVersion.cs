@@ -1,0 +1,9 @@
+using System;
+using Common.Settings;
+
+namespace CameraCompanion.Sites.Import.Private
+{
+    public interface IAccsFileVersion : IProductSetting<Version>
+    {
+    }
+}

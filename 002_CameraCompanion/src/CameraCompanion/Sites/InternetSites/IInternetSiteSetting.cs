@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Sites.InternetSites
+{
+    public interface IInternetSiteSetting : IApplicationSiteSetting<InternetSiteSerializable>, IReadWriteSetting<InternetSiteSerializable>
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CameraCompanion.Sites.Private
+{
+    public interface ICurrentSettingsGroupSetting : global::Common.Settings.ICurrentSettingsGroupSetting
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Common.Settings;
+
+namespace CameraCompanion.Sites.Private
+{
+    public interface ISettingsGroupListSetting : IApplicationSetting<SerializableList<SettingsGroupSerializable>>
+    {
+    }
+}

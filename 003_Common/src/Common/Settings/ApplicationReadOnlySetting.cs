@@ -1,0 +1,9 @@
+namespace Common.Settings
+{
+    public class ApplicationReadOnlySetting<T> : ReadSetting<T>, IApplicationSetting<T>
+    {
+        public ApplicationReadOnlySetting(T defaultValue) : base(defaultValue)
+        {
+        }
+    }
+}

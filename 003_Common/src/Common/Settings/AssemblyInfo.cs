@@ -1,0 +1,17 @@
+using System.Diagnostics;
+
+namespace Common.Settings
+{
+    public class AssemblyInfo
+    {
+        public AssemblyInfo(FileVersionInfo fileVersionInfo)
+        {
+            CompanyName = fileVersionInfo.CompanyName;
+            ProductName = fileVersionInfo.ProductName;
+        }
+
+        public string CompanyName { get; private set; }
+
+        public string ProductName { get; private set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Settings
+{
+    public interface IApplicationSiteSetting<T> : IReadSetting<T>
+    {
+    }
+}

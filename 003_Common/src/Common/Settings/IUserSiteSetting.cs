@@ -1,0 +1,6 @@
+namespace Common.Settings
+{
+    public interface IUserSiteSetting<T> : IReadSetting<T>
+    {
+    }
+}
