@@ -1,9 +1,12 @@
 using System;
+using System.Threading.Tasks;
 
 namespace CameraCompanion.ApplicationWindow.Menu.ProductUpdates
 {
     public interface IProductUpdatesService
     {
         event EventHandler<NewUpdateEventArgs> NewUpdateAvailable;
+
+        Task DownloadLatestVersionAsync();
     }
 }

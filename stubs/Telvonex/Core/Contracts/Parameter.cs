@@ -35,3 +35,14 @@ namespace Telvonex.Core.Contracts
         }
     }
 }
+
+namespace Telvonex.Core.Contracts
+{
+    public static class ParameterExtensions
+    {
+        public static void RequiresNotNull(this object value, string parameterName)
+        {
+            Parameter.RequiresNotNull(value, parameterName);
+        }
+    }
+}

@@ -31,13 +31,43 @@ namespace Telvonex.Core.Logging
     }
 }
 
-namespace System.Threading.Tasks
+// Task extensions of the maker's library: declared outside any namespace, as their callers use them without a using line.
+public static class FailOnFaultedExtensions
 {
-    public static class FailOnFaultedExtensions
+    public static void FailOnFaulted(this Task task)
     {
-        public static void FailOnFaulted(this Task task)
-        {
-            task.ContinueWith(FailOnFaultedTaskExtensions.Report, TaskContinuationOptions.OnlyOnFaulted);
-        }
+        task.ContinueWith(FailOnFaultedTaskExtensions.Report, TaskContinuationOptions.OnlyOnFaulted);
+    }
+
+    public static TaskCatcher Catch(this Task task)
+    {
+        return new TaskCatcher(task);
+    }
+}
+
+public class TaskCatcher
+{
+    private readonly Task task;
+
+    public TaskCatcher(Task task)
+    {
+        this.task = task;
+    }
+
+    public Task Exception<TException>(Action<TException> handler) where TException : Exception
+    {
+        return task.ContinueWith(
+            t =>
+            {
+                var exception = t.Exception == null ? null : t.Exception.GetBaseException() as TException;
+                if (exception == null)
+                {
+                    t.GetAwaiter().GetResult();
+                    return;
+                }
+
+                handler(exception);
+            },
+            TaskScheduler.Default);
     }
 }

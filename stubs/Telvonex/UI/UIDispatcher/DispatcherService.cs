@@ -7,6 +7,8 @@ namespace Telvonex.UI.UIDispatcher
     public interface IDispatcherService
     {
         void DispatchOnUIThread(Action action);
+
+        void BeginDispatchOnUIThread(Action action);
     }
 
     public class DispatcherService : IDispatcherService
@@ -15,6 +17,19 @@ namespace Telvonex.UI.UIDispatcher
         {
             var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
             if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                dispatcher.Invoke(action);
+            }
+        }
+
+        public void BeginDispatchOnUIThread(Action action)
+        {
+            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
+            if (dispatcher == null)
             {
                 action();
             }

@@ -93,7 +93,7 @@ namespace CameraCompanion.ApplicationWindow.Private
 
         public bool IsShowingWorkspaces
         {
-            get { return this.CurrentContent is Workspace.IWorkspaceContainerControlViewModel; }
+            get { return this.CurrentContent is Components.Workspace.IWorkspaceContainerControlViewModel; }
         }
 
         public IMenuButtonControlViewModel MenuButtonControlViewModel { get; private set; }

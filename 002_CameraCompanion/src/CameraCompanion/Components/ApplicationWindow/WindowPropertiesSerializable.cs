@@ -3,6 +3,7 @@ namespace CameraCompanion.Common.UI.ConsistentDialogs
     using System;
     using System.Xml.Serialization;
     using System.Windows;
+    using CameraCompanion.Components.ApplicationWindow;
 
     [Serializable]
     [XmlRoot("WindowProperties")]

@@ -1,0 +1,9 @@
+using CameraCompanion.Common.UI.ConsistentDialogs;
+using Common.Settings;
+
+namespace CameraCompanion.Recordings.Investigation.Private
+{
+    public interface IFrameByFrameDialogSettings : IUserSetting<WindowPropertiesSerializable>, IReadWriteSetting<WindowPropertiesSerializable>
+    {
+    }
+}
