@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autofac;
@@ -36,7 +37,25 @@ namespace CameraCompanion
             return type.IsClass && !type.IsAbstract && !type.IsGenericTypeDefinition
                 && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Attribute).IsAssignableFrom(type)
                 && !typeof(Exception).IsAssignableFrom(type) && !typeof(Module).IsAssignableFrom(type)
-                && !type.IsDefined(typeof(CompilerGeneratedAttribute), false);
+                && !type.IsDefined(typeof(CompilerGeneratedAttribute), false)
+                && HasLoadableConstructors(type);
+        }
+
+        /// <summary>
+        /// A component has a public constructor. As the scan leaves out types it cannot load, it leaves out those whose
+        /// constructors name a type of an assembly that is not there.
+        /// </summary>
+        private static bool HasLoadableConstructors(Type type)
+        {
+            try
+            {
+                var constructors = type.GetConstructors();
+                return constructors.Length > 0 && constructors.All(constructor => constructor.GetParameters() != null);
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         private static bool IsSingleInstance(Type type)
