@@ -8,10 +8,13 @@ namespace Common.Settings
         {
             CompanyName = fileVersionInfo.CompanyName;
             ProductName = fileVersionInfo.ProductName;
+            ProductVersion = fileVersionInfo.ProductVersion;
         }
 
         public string CompanyName { get; private set; }
 
         public string ProductName { get; private set; }
+
+        public string ProductVersion { get; private set; }
     }
 }
