@@ -1,5 +1,6 @@
 // Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Contracts): argument checks.
 using System;
+using System.Globalization;
 
 namespace Telvonex.Core.Contracts
 {
@@ -10,6 +11,14 @@ namespace Telvonex.Core.Contracts
             if (!condition)
             {
                 throw new ArgumentException(message ?? "Precondition failed");
+            }
+        }
+
+        public static void Requires(bool condition, string messageFormat, params object[] args)
+        {
+            if (!condition)
+            {
+                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, messageFormat, args));
             }
         }
 
@@ -32,6 +41,17 @@ namespace Telvonex.Core.Contracts
             {
                 throw new ArgumentException("Value is empty", parameterName);
             }
+        }
+    }
+}
+
+namespace Telvonex.Core.Contracts
+{
+    public static class ParameterExtensions
+    {
+        public static void RequiresNotNull(this object value, string parameterName = null)
+        {
+            Parameter.RequiresNotNull(value, parameterName);
         }
     }
 }

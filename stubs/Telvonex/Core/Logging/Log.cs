@@ -1,6 +1,8 @@
 // Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Logging): writes through log4net.
 using System;
 using System.Globalization;
+using System.Threading;
+using System.Threading.Tasks;
 using log4net;
 
 namespace Telvonex.Core.Logging
@@ -8,6 +10,7 @@ namespace Telvonex.Core.Logging
     public static class Log
     {
         private static readonly ILog Logger = LogManager.GetLogger("CameraCompanion");
+        private static int lastContextId;
 
         public static void Debug(string format, params object[] args)
         {
@@ -41,6 +44,19 @@ namespace Telvonex.Core.Logging
         public static void Fatal(string format, params object[] args)
         {
             Logger.Fatal(Format(format, args));
+        }
+
+        /// <summary>
+        /// Runs asynchronous work in a logging context of its own: a number pushed on log4net's logical thread
+        /// context stack (NDC), which flows with the work across awaits and threads.
+        /// </summary>
+        public static Task Context(Func<Task> work)
+        {
+            var contextId = Interlocked.Increment(ref lastContextId);
+            using (LogicalThreadContext.Stacks["NDC"].Push(contextId.ToString(CultureInfo.InvariantCulture)))
+            {
+                return work();
+            }
         }
 
         private static string Format(string format, object[] args)

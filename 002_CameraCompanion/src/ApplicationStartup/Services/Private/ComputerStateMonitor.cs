@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Telvonex.Core.Logging;
+using CameraCompanion.Components.Startup;
 using Microsoft.Win32;
 
 namespace CameraCompanion.ApplicationStartup.Services.Private

@@ -2,6 +2,7 @@ using Telvonex.Core.Logging;
 using Telvonex.RemoteAccess.Proxy;
 using Telvonex.Vapix;
 using CameraCompanion.ApplicationStartup.Services.Private.Diagnostics;
+using CameraCompanion.Components.Startup;
 using CameraCompanion.LiveView.Joystick;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.Video;

@@ -1,3 +1,4 @@
+using System;
 using Telvonex.Core.Logging;
 using CameraCompanion.ApplicationStartup.Services.Private.Diagnostics.Private;
 

@@ -1,0 +1,7 @@
+namespace CameraCompanion.ApplicationStartup.Services.Private.Diagnostics
+{
+    public interface ICpuMonitor
+    {
+        void Start();
+    }
+}
