@@ -1,5 +1,6 @@
 #pragma warning disable 1591
 
+using Common.DependencyInjection;
 namespace CameraCompanion.Media.Video
 {
     using System;
@@ -8,7 +9,6 @@ namespace CameraCompanion.Media.Video
     using System.Windows.Threading;
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
-    using Common.DependencyInjection;
 
     using LantaRia;
 

@@ -1,6 +1,8 @@
 // Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Logging): writes through log4net.
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using log4net;
@@ -9,8 +11,18 @@ namespace Telvonex.Core.Logging
 {
     public static class Log
     {
-        private static readonly ILog Logger = LogManager.GetLogger("CameraCompanion");
+        private static readonly log4net.ILog Logger = LogManager.GetLogger("CameraCompanion");
         private static int lastContextId;
+
+        /// <summary>
+        /// A logger named after the class that calls this (its full name).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static ILog Create()
+        {
+            var caller = new StackFrame(1, false).GetMethod()?.DeclaringType;
+            return new ClassLog(caller != null ? caller.FullName : "CameraCompanion");
+        }
 
         public static void Debug(string format, params object[] args)
         {
@@ -59,7 +71,7 @@ namespace Telvonex.Core.Logging
             }
         }
 
-        private static string Format(string format, object[] args)
+        internal static string Format(string format, object[] args)
         {
             if (args == null || args.Length == 0)
             {
