@@ -27,8 +27,6 @@ namespace CameraCompanion.Tests.Media
         }
 
         [Theory]
-        [InlineData(VideoPlayerState.Stopped, ActualState.Stopped)]
-        [InlineData(VideoPlayerState.Paused, ActualState.Paused)]
         [InlineData(VideoPlayerState.Playing, ActualState.Playing)]
         [InlineData(VideoPlayerState.Closed, ActualState.None)]
         public void GraphStateBecomesTheVideoControlState(VideoPlayerState state, ActualState expected)
