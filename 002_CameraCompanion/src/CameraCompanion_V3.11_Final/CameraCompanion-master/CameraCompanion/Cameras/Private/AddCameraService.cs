@@ -36,7 +36,7 @@ namespace CameraCompanion.Cameras.Private
 
             try
             {
-                await internetSiteSyncService.SynchronizeCurrentSiteAsync();
+                await internetSiteSyncService.SynchronizeCurrentSiteAsync(true, System.Threading.CancellationToken.None);
             }
             catch (TelvonexWebException exception)
             {

@@ -1,7 +1,7 @@
 namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
 {
     using Telvonex.Core.DependencyInjection;
-    using Common.Settings;
+    using global::Common.Settings;
 
     [SingleInstance]
     internal class CurrentUserService : ICurrentUserService

@@ -1,0 +1,51 @@
+using System.Globalization;
+using System.Net;
+using Telvonex.Vapix;
+
+namespace CameraCompanion.SetupWizard.InstallCameras
+{
+    /// <summary>
+    /// A camera that the install steps set up.
+    /// </summary>
+    public class InstallCamera
+    {
+        private readonly string address;
+        private readonly int port;
+        private readonly NetworkCredential credentials;
+        private readonly int videoSourceIndex;
+        private readonly bool isMultiplePortDevice;
+        private readonly bool isMultipleViewDevice;
+
+        public InstallCamera(string address, int port, string serialNumber, NetworkCredential credentials, int videoSourceIndex, string modelName, bool isMultiplePortDevice, bool isMultipleViewDevice)
+        {
+            this.address = address;
+            this.port = port;
+            this.credentials = credentials;
+            this.videoSourceIndex = videoSourceIndex;
+            this.isMultiplePortDevice = isMultiplePortDevice;
+            this.isMultipleViewDevice = isMultipleViewDevice;
+            SerialNumber = serialNumber;
+            ModelName = modelName;
+        }
+
+        public string SerialNumber { get; private set; }
+
+        public string ModelName { get; private set; }
+
+        public VapixDevice ToVapixDevice()
+        {
+            return new VapixDevice(address, port, credentials);
+        }
+
+        public VapixCamera ToVapixCamera()
+        {
+            return new VapixCamera(address, port, credentials, videoSourceIndex, isMultiplePortDevice, isMultipleViewDevice);
+        }
+
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0} serial {1} source {2} at {3}:{4}",
+                ModelName, SerialNumber, videoSourceIndex, address, port);
+        }
+    }
+}

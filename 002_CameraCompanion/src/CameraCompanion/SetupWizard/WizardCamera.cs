@@ -1,0 +1,89 @@
+using System.Net;
+using Telvonex.Vapix;
+using CameraCompanion.Cameras;
+
+namespace CameraCompanion.SetupWizard
+{
+    /// <summary>
+    /// A camera chosen in the setup wizard, with what the wizard learnt of it and what it decides for it.
+    /// </summary>
+    public class WizardCamera
+    {
+        public WizardCamera(
+            string name,
+            string address,
+            int port,
+            string serialNumber,
+            NetworkCredential credentials,
+            int videoSourceIndex,
+            string modelName,
+            bool hasPirSupport,
+            bool isMultiplePortDevice,
+            bool isMultipleViewDevice,
+            string firmwareVersion,
+            string localAddressInOriginalSite,
+            bool isAddedFromOtherSite)
+        {
+            Name = name;
+            Address = address;
+            Port = port;
+            SerialNumber = serialNumber;
+            Credentials = credentials;
+            VideoSourceIndex = videoSourceIndex;
+            ModelName = modelName;
+            HasPirSupport = hasPirSupport;
+            IsMultiplePortDevice = isMultiplePortDevice;
+            IsMultipleViewDevice = isMultipleViewDevice;
+            FirmwareVersion = firmwareVersion;
+            LocalAddressInOriginalSite = localAddressInOriginalSite;
+            IsAddedFromOtherSite = isAddedFromOtherSite;
+        }
+
+        public string Name { get; private set; }
+
+        public string Address { get; private set; }
+
+        public int Port { get; private set; }
+
+        public string SerialNumber { get; private set; }
+
+        public NetworkCredential Credentials { get; private set; }
+
+        public int VideoSourceIndex { get; private set; }
+
+        public string ModelName { get; private set; }
+
+        public bool HasPirSupport { get; private set; }
+
+        public bool IsMultiplePortDevice { get; private set; }
+
+        public bool IsMultipleViewDevice { get; private set; }
+
+        public string FirmwareVersion { get; private set; }
+
+        public string LocalAddressInOriginalSite { get; private set; }
+
+        public bool IsAddedFromOtherSite { get; private set; }
+
+        public bool IsAlreadyInstalled { get; set; }
+
+        public bool CameraNeedsStorage { get; set; }
+
+        public bool CameraNeedsNas { get; set; }
+
+        public string NetworkSharePath { get; set; }
+
+        public VapixDevice ToVapixDevice()
+        {
+            return new VapixDevice(Address, Port, Credentials);
+        }
+
+        /// <summary>
+        /// The camera as it joins the site's list, reached with the site's credentials.
+        /// </summary>
+        public AddableCamera ConvertToAddableCamera(NetworkCredential siteCredentials)
+        {
+            return new AddableCamera(Name, Address, Port, SerialNumber, siteCredentials, VideoSourceIndex, LocalAddressInOriginalSite);
+        }
+    }
+}
