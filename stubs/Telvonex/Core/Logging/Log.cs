@@ -12,6 +12,14 @@ namespace Telvonex.Core.Logging
         private static readonly ILog Logger = LogManager.GetLogger("CameraCompanion");
         private static int lastContextId;
 
+        public static void Trace(string format, params object[] args)
+        {
+            if (Logger.Logger.IsEnabledFor(log4net.Core.Level.Trace))
+            {
+                Logger.Logger.Log(typeof(Log), log4net.Core.Level.Trace, Format(format, args), null);
+            }
+        }
+
         public static void Debug(string format, params object[] args)
         {
             if (Logger.IsDebugEnabled)

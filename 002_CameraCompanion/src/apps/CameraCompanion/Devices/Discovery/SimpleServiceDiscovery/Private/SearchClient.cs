@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
     using System.Threading.Tasks;
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
-    using Common.Net;
+    using global::Common.Net;
 
     internal class SearchClient : ISearchClient
     {
@@ -161,7 +161,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
                 string deviceAddress;
                 try
                 {
-                    deviceAddress = new Uri(parserPacket["LOCATION"]).Host;
+                    deviceAddress = new Uri(parserPacket["LOCATION"]).Authority;
                 }
                 catch (UriFormatException e)
                 {
@@ -190,7 +190,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
             try
             {
                 var device = await packetProcessor.GetSsdpDeviceAsync(ssdpPacket["LOCATION"], ct);
-                HandleDevice(device, response.Sender, reportedDeviceAddresses, reportedDeviceServiceNames, devicesOnHold, startedTasks, progress);
+                HandleDevice(device, response.RemoteEndPoint, reportedDeviceAddresses, reportedDeviceServiceNames, devicesOnHold, startedTasks, progress);
             }
             catch (SsdpException e)
             {
@@ -207,9 +207,9 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
         {
             foreach (var ssdpDevice in devices)
             {
-                var deviceDescriptionUri = ssdpDevice.DeviceDescriptionAddress.Host;
+                var deviceDescriptionUri = ssdpDevice.DeviceDescriptionAddress.Authority;
                 var deviceServiceName = ssdpDevice.UniqueDeviceName;
-                if (!reportedDeviceAddresses.Contains(ssdpDevice.DeviceDescriptionAddress.Host)
+                if (!reportedDeviceAddresses.Contains(ssdpDevice.DeviceDescriptionAddress.Authority)
                     && !reportedDeviceServiceNames.Contains(deviceServiceName))
                 {
                     Log.Trace("Found device with SSDP: {0} - {1}", ssdpDevice.Address, ssdpDevice.SerialNumber);
@@ -228,7 +228,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
                                          ConcurrentDictionary<string, SsdpDevice> devicesOnHold,
                                          IList<Task> startedTasks, Action<SsdpDevice> progress)
         {
-            var deviceDescriptionUri = device.DeviceDescriptionAddress.Host;
+            var deviceDescriptionUri = device.DeviceDescriptionAddress.Authority;
             var deviceServiceName = device.UniqueDeviceName;
             if (reportedAddresses.Contains(deviceDescriptionUri) || reportedServiceNames.Contains(deviceServiceName))
             {

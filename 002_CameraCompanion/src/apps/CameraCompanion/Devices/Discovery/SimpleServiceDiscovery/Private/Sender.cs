@@ -5,7 +5,8 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
     using System.Threading.Tasks;
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
-    using Common.Net;
+    using global::Common.Net;
+    using Discovery.Private;
 
     internal class Sender : ISender
     {
@@ -19,16 +20,18 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
         private const int SearchPacketsToSend = 6;
 
         private readonly TimeSpan delayBetweenSearchPackets;
+        private readonly IDiscoveryOptionsSettings discoveryOptions;
 
-        public Sender()
-            : this(TimeSpan.FromSeconds(DefaultDelayBetweenSearchPacketsInSeconds))
+        public Sender(IDiscoveryOptionsSettings discoveryOptions)
+            : this(discoveryOptions, TimeSpan.FromSeconds(DefaultDelayBetweenSearchPacketsInSeconds))
         {
         }
 
         private readonly TimeSpan maxSearchWaitTime = TimeSpan.FromSeconds(5);
 
-        public Sender(TimeSpan delayBetweenSearchPackets)
+        public Sender(IDiscoveryOptionsSettings discoveryOptions, TimeSpan delayBetweenSearchPackets)
         {
+            this.discoveryOptions = discoveryOptions;
             this.delayBetweenSearchPackets = delayBetweenSearchPackets;
         }
 
@@ -41,7 +44,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
             Log.Info("SSDP sender started on interface {0}", iF);
 
             string searchTarget = searchOptions == SearchOption.TelvonexDevices ? TelvonexBasicDeviceSearchTarget : RootDeviceSearchTarget;
-            var packet = SsdpPacket.CreateSearchPacket(maxSearchWaitTime, searchTarget);
+            var packet = SsdpPacket.CreateSearchPacket(maxSearchWaitTime, searchTarget, SsdpConstants.SsdpMulticastEndpoint(discoveryOptions));
             var rawPacket = packet.ConvertToBytePacket();
             for (var i = 0; i < SearchPacketsToSend; i++)
             {

@@ -2,20 +2,16 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
 {
     using System.Net;
     using System.Text;
+    using Discovery.Private;
 
     internal static class SsdpConstants
     {
         #region Scope defined packet settings
 
-        // The UDP multicast address for SSDP.
-        private static readonly IPAddress SsdpMulticastAddress = IPAddress.Parse("239.255.255.250");
-
-        private const int DefaultPort = 1900;
-
         // Standard endpoint constructed with the scope specific settings.
-        internal static IPEndPoint SsdpMulticastEndpoint()
+        internal static IPEndPoint SsdpMulticastEndpoint(IDiscoveryOptionsSettings discoveryOptions)
         {
-            return new IPEndPoint(SsdpMulticastAddress, DefaultPort);
+            return IPEndPoint.Parse(discoveryOptions.Value.SsdpAddress);
         }
 
         // Encoding used for the raw packet, should be utf-8.

@@ -5,7 +5,7 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
     using System.Threading;
     using System.Threading.Tasks;
     using Telvonex.Core.Contracts;
-    using Common.Net;
+    using global::Common.Net;
 
     internal class SsdpDeviceFactory : ISsdpDeviceFactory
     {

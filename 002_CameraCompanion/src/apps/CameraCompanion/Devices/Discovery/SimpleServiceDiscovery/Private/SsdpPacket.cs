@@ -71,12 +71,12 @@ namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery.Private
             return SsdpConstants.SsdpEncoding.GetBytes(rawPacket.ToString());
         }
 
-        internal static SsdpPacket CreateSearchPacket(TimeSpan maxTime, string searchTarget)
+        internal static SsdpPacket CreateSearchPacket(TimeSpan maxTime, string searchTarget, IPEndPoint destination)
         {
             Parameter.Requires(maxTime >= TimeSpan.Zero, "maxTime cannot be less than zero.");
 
             var packet = new SsdpPacket(RequestMethodMSearch);
-            packet.DestinationIPEndPoint = SsdpConstants.SsdpMulticastEndpoint();
+            packet.DestinationIPEndPoint = destination;
 
             // Set the standard headers to be included in a m-search request.
             // The only mandatory header is HOST, MA, MX and ST.

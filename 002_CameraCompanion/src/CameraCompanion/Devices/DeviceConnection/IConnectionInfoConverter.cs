@@ -1,0 +1,7 @@
+namespace CameraCompanion.Devices.DeviceConnection
+{
+    public interface IConnectionInfoConverter
+    {
+        DeviceConnectionInfo ConvertToRemote(DeviceConnectionInfo connectionInfo);
+    }
+}

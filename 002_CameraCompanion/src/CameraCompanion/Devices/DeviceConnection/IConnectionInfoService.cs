@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace CameraCompanion.Devices.DeviceConnection
+{
+    public interface IConnectionInfoService
+    {
+        void UpdateConnectionInfo(IEnumerable<DeviceConnectionInfo> deviceConnections);
+
+        ConnectionInfo GetConnectionInfo(string serialNumber);
+    }
+}

@@ -1,0 +1,7 @@
+namespace CameraCompanion.Devices.Discovery.Private
+{
+    internal interface IAddressRangeFilter
+    {
+        bool IsAllowed(string address);
+    }
+}

@@ -1,0 +1,8 @@
+namespace CameraCompanion.Devices.Discovery.SimpleServiceDiscovery
+{
+    public enum SearchOption
+    {
+        AllDevices,
+        TelvonexDevices
+    }
+}
