@@ -24,6 +24,14 @@ namespace Telvonex.Core.Logging
             return new ClassLog(caller != null ? caller.FullName : "CameraCompanion");
         }
 
+        public static void Trace(string format, params object[] args)
+        {
+            if (Logger.Logger.IsEnabledFor(log4net.Core.Level.Trace))
+            {
+                Logger.Logger.Log(typeof(Log), log4net.Core.Level.Trace, Format(format, args), null);
+            }
+        }
+
         public static void Debug(string format, params object[] args)
         {
             if (Logger.IsDebugEnabled)
