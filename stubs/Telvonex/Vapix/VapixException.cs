@@ -25,6 +25,15 @@ namespace Telvonex.Vapix
             : base(message, innerException)
         {
         }
+
+        public InvalidCredentialsException(string message, string serialNumber, Exception innerException)
+            : base(message, innerException)
+        {
+            SerialNumber = serialNumber;
+        }
+
+        /// <summary>The serial number of the device that refused the credentials, as its authentication realm names it; null when it does not.</summary>
+        public string SerialNumber { get; private set; }
     }
 
     public class NoContactException : VapixException

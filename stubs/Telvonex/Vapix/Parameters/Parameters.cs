@@ -1,0 +1,166 @@
+// Stand-in for the maker's library Telvonex.Vapix: the names of the device parameters that the program reads and sets (the groups under root).
+namespace Telvonex.Vapix.Parameters
+{
+    public static class Brand
+    {
+        public const string ProdShortName = "Brand.ProdShortName";
+        public const string ProdType = "Brand.ProdType";
+    }
+
+    public static class ImageSource
+    {
+        public const string NbrOfSources = "ImageSource.NbrOfSources";
+
+        public static Group I(int index)
+        {
+            return new Group("ImageSource.I" + index);
+        }
+
+        public sealed class Group
+        {
+            private readonly string name;
+
+            internal Group(string name)
+            {
+                this.name = name;
+            }
+
+            public string CameraTiltOrientation
+            {
+                get { return name + ".CameraTiltOrientation"; }
+            }
+
+            public SensorGroup Sensor
+            {
+                get { return new SensorGroup(name + ".Sensor"); }
+            }
+        }
+
+        public sealed class SensorGroup
+        {
+            private readonly string name;
+
+            internal SensorGroup(string name)
+            {
+                this.name = name;
+            }
+
+            public string AspectRatio
+            {
+                get { return name + ".AspectRatio"; }
+            }
+        }
+    }
+
+    public static class Image
+    {
+        public static Group I(int index)
+        {
+            return new Group("Image.I" + index);
+        }
+
+        public sealed class Group
+        {
+            private readonly string name;
+
+            internal Group(string name)
+            {
+                this.name = name;
+            }
+
+            public string Enabled
+            {
+                get { return name + ".Enabled"; }
+            }
+
+            public string Name
+            {
+                get { return name + ".Name"; }
+            }
+
+            public AppearanceGroup Appearance
+            {
+                get { return new AppearanceGroup(name + ".Appearance"); }
+            }
+        }
+
+        public sealed class AppearanceGroup
+        {
+            private readonly string name;
+
+            internal AppearanceGroup(string name)
+            {
+                this.name = name;
+            }
+
+            public string Resolution
+            {
+                get { return name + ".Resolution"; }
+            }
+        }
+    }
+
+    public static class PIRSensor
+    {
+        public const string Sensitivity = "PIRSensor.Sensitivity";
+    }
+
+    public static class PTZ
+    {
+        public static class Limit
+        {
+            public static Group L(int index)
+            {
+                return new Group("PTZ.Limit.L" + index);
+            }
+
+            public sealed class Group
+            {
+                private readonly string name;
+
+                internal Group(string name)
+                {
+                    this.name = name;
+                }
+
+                public string MinPan
+                {
+                    get { return name + ".MinPan"; }
+                }
+
+                public string MaxPan
+                {
+                    get { return name + ".MaxPan"; }
+                }
+
+                public string MinTilt
+                {
+                    get { return name + ".MinTilt"; }
+                }
+
+                public string MaxTilt
+                {
+                    get { return name + ".MaxTilt"; }
+                }
+            }
+        }
+    }
+
+    public static class Time
+    {
+        public const string SyncSource = "Time.SyncSource";
+        public const string POSIXTimeZone = "Time.POSIXTimeZone";
+        public const string ObtainFromDHCP = "Time.ObtainFromDHCP";
+
+        public static class NTP
+        {
+            public const string Server = "Time.NTP.Server";
+            public const string VolatileServer = "Time.NTP.VolatileServer";
+        }
+
+        public static class DST
+        {
+            public const string Enabled = "Time.DST.Enabled";
+        }
+    }
+}
