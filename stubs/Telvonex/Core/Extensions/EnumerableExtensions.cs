@@ -10,4 +10,10 @@ public static class EnumerableExtensions
     {
         return source.Any(predicate);
     }
+
+    /// <summary>The item that remains when <paramref name="choose"/> picks one of each two in turn.</summary>
+    public static T Min<T>(this IEnumerable<T> source, Func<T, T, T> choose)
+    {
+        return source.Aggregate(choose);
+    }
 }

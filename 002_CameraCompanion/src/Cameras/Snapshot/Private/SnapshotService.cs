@@ -26,7 +26,7 @@ namespace CameraCompanion.Cameras.Snapshot.Private
             this.resolutionsService = resolutionsService;
         }
 
-        public async Task<Stream> GetSnapshotAsync(string address, int port, NetworkCredential credentials, int videoSourceIndex, CancellationToken ct, Resolution desiredResolution = null, bool useOverview = false)
+        public async Task<Stream> GetSnapshotAsync(string address, int port, NetworkCredential credentials, int videoSourceIndex, bool isMultiplePortDevice, CancellationToken ct, Resolution desiredResolution = null, bool useOverview = false)
         {
             VapixVideoSource device = new VapixVideoSource(address, port, credentials, videoSourceIndex);
             return await Task.Run(async () => await GetSnapshotAsync(device, desiredResolution ?? defaultSnapshotResolution, useOverview, ct), ct);

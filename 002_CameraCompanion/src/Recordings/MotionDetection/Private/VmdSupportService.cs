@@ -7,7 +7,7 @@ using Telvonex.Core.Logging;
 using Telvonex.Vapix.Parameters;
 using static Telvonex.Vapix.Parameters.Properties.EmbeddedDevelopment;
 using static Telvonex.Vapix.Parameters.Properties.EmbeddedDevelopment.RuleEngine;
-using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd2;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd3;

@@ -106,7 +106,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
                     storageConfig = null;
                 }
                 
-                var stream = await snapshotService.GetSnapshotAsync(camera.Address, camera.Port, camera.Credentials, camera.VideoSourceIndex, ct, snapshotResolution, false);
+                var stream = await snapshotService.GetSnapshotAsync(camera.Address, camera.Port, camera.Credentials, camera.VideoSourceIndex, isMultiplePortDevice, ct, snapshotResolution, false);
 
                 var audioStatus = await audioConfigurationService.GetAudioStatusAsync(camera, ct);
 

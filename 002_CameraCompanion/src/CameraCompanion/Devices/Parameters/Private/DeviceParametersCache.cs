@@ -15,6 +15,7 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
+using Telvonex.Dewarp;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Ptz;
 using IResolutionsService = CameraCompanion.Media.StreamProfiles.Resolutions.IResolutionsService;

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.DependencyInjection;
-using Telvonex.Core.Exceptions;
 using Telvonex.Core.Logging;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
@@ -17,6 +16,8 @@ using Telvonex.Vapix.Parameters;
 
 namespace CameraCompanion.Media.StreamProfiles.Resolutions.Private
 {
+    using Properties = Telvonex.Vapix.Parameters.Properties;
+
     [SingleInstance]
     internal class ResolutionsService : IResolutionsService
     {

@@ -10,8 +10,6 @@ using Telvonex.Core.Logging;
 using CameraCompanion.Devices.Parameters;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Parameters;
-using Telvonex.Core.Contracts.Private;
-using Telvonex.Core.Logging.Private;
 using Telvonex.Vapix.Parameters.Properties;
 using SystemParameters = Telvonex.Vapix.Parameters.Properties.System;
 using PropertiesImage = Telvonex.Vapix.Parameters.Properties.Image;
@@ -116,18 +114,18 @@ namespace CameraCompanion.Cameras.AddCameras.Private
             }
 
             return new CameraInfo(
-                ipAddress: address,
+                address: address,
                 port: port,
                 serialNumber: serialNumber.ToUpperInvariant(),
-                numberOfSources: sources.Value,
+                videoSourceCount: sources.Value,
                 firmwareVersion: firmwareVersion,
-                productName: productName,
-                isPtzCapable: isPtzCapable,
+                modelName: productName,
+                hasPirSupport: isPtzCapable,
                 hasLocalStorage: hasLocalStorage,
                 isMultipleViewDevice: isMultipleViewDevice,
-                sceneNames: viewAreaNames,
-                sceneEnabled: viewAreaEnabled,
-                addCameraFailureFlag: false);
+                viewAreaNames: viewAreaNames,
+                viewAreaEnabledParameters: viewAreaEnabled,
+                isAddedFromOtherSite: false);
         }
     }
 }

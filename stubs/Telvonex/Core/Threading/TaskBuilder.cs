@@ -1,0 +1,14 @@
+// Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Threading): tasks that have already ended.
+using System;
+using System.Threading.Tasks;
+
+namespace Telvonex.Core.Threading
+{
+    public static class TaskBuilder
+    {
+        public static Task<T> FromException<T>(Exception exception)
+        {
+            return Task.FromException<T>(exception);
+        }
+    }
+}
