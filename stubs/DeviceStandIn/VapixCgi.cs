@@ -27,8 +27,6 @@ namespace DeviceStandIn
                     return Authorized(device, request, ParamCgi.RightsFor(action, "operator"), () => ParamCgi.Handle(device, request, action));
                 case "admin/param.cgi":
                     return Authorized(device, request, "admin", () => ParamCgi.Handle(device, request, action));
-                case "pwdgrp.cgi":
-                    return Authorized(device, request, "admin", () => ListUsers(device, action));
                 case "jpg/image.cgi":
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
 
@@ -42,25 +40,6 @@ namespace DeviceStandIn
         {
             var user = Authentication.Authenticate(request, device);
             return user != null && user.HasRightsOf(group) ? answer() : Authentication.Challenge(device);
-        }
-
-        /// <summary>pwdgrp.cgi?action=get: the user names of each group, as lines group="name,name".</summary>
-        private static HttpResponse ListUsers(StandInDevice device, string action)
-        {
-            if (action != "get")
-            {
-                return HttpResponse.BadRequest("# Error: unknown action '" + action + "'");
-            }
-
-            var text = new StringBuilder();
-            foreach (var group in new[] { "admin", "operator", "viewer" })
-            {
-                text.Append(group).Append("=\"").Append(string.Join(",", device.Users.Where(u => u.HasRightsOf(group)).Select(u => u.Name))).Append("\"\r\n");
-            }
-
-            text.Append("ptz=\"").Append(string.Join(",", device.Users.Where(u => u.HasPtz).Select(u => u.Name))).Append("\"\r\n");
-            text.Append("digusers=\"").Append(string.Join(",", device.Users.Select(u => u.Name))).Append("\"\r\n");
-            return HttpResponse.Text(text.ToString());
         }
 
         /// <summary>jpg/image.cgi?camera=N&amp;resolution=WxH: a JPEG of the camera's colour at one of its resolutions.</summary>
