@@ -17,6 +17,7 @@ using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.Tests.Devices;
 using Common.Settings;
 using Telvonex.Web;
 using Xunit;
@@ -242,8 +243,8 @@ namespace CameraCompanion.Tests.Cameras
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
-            builder.RegisterInstance(new SitePasswordService()).As<IPasswordService>();
-            builder.RegisterInstance(new NoCameraLimit()).As<ICamerasPerSiteLimitService>();
+            builder.RegisterInstance(new StandInProgram.SitePassword(SitePassword)).As<IPasswordService>();
+            builder.RegisterInstance(new StandInProgram.NoCameraLimit()).As<ICamerasPerSiteLimitService>();
             builder.RegisterInstance(new RemoteAddresses()).As<IRemoteAccessInformationService>();
             builder.RegisterInstance(internetSiteSync).As<IInternetSiteSyncService>();
             builder.RegisterInstance(changes).As<ICameraChanged>();
@@ -279,28 +280,6 @@ namespace CameraCompanion.Tests.Cameras
             void ICameraChanged.Changed(IEnumerable<Camera> cameras) => Changed.Add(cameras.ToList());
 
             void ICameraChanged.Reordered(IEnumerable<Camera> cameras) => Reordered.Add(cameras.ToList());
-        }
-
-        private class SitePasswordService : IPasswordService
-        {
-            public string Password => SitePassword;
-
-            public bool SavePassword => false;
-
-            public void SetPassword(string password, bool savePassword) => throw new NotSupportedException();
-
-            public void ResetSavedPassword() => throw new NotSupportedException();
-
-            public void ResetInMemoryPassword() => throw new NotSupportedException();
-        }
-
-        private class NoCameraLimit : ICamerasPerSiteLimitService
-        {
-            public int DefaultCameraLimit => int.MaxValue;
-
-            public bool CameraLimitReached(int cameraNumber) => false;
-
-            public bool CameraLimitExceeded(int cameraNumber) => false;
         }
 
         private class RemoteAddresses : IRemoteAccessInformationService

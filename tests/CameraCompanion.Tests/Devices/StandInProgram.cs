@@ -85,7 +85,7 @@ namespace CameraCompanion.Tests.Devices
             }
         }
 
-        private class SitePassword : IPasswordService
+        internal class SitePassword : IPasswordService
         {
             public SitePassword(string password)
             {
@@ -103,7 +103,7 @@ namespace CameraCompanion.Tests.Devices
             public void ResetInMemoryPassword() => throw new NotSupportedException();
         }
 
-        private class NoCameraLimit : ICamerasPerSiteLimitService
+        internal class NoCameraLimit : ICamerasPerSiteLimitService
         {
             public int DefaultCameraLimit => int.MaxValue;
 
