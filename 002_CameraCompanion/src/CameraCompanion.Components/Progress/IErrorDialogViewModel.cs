@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using Telvonex.UI.Mvvm;
-using Services.Components.Cameras;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Components.Progress
 {

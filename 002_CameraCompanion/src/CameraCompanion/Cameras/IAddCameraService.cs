@@ -5,6 +5,8 @@ namespace CameraCompanion.Cameras
 {
     public interface IAddCameraService
     {
+        void AddCameras(IEnumerable<AddableCamera> cameras);
+
         Task AddCamerasAndUpdateInternetSiteAsync(IEnumerable<AddableCamera> cameras);
     }
 }

@@ -89,7 +89,7 @@ namespace CameraCompanion.Sites.Private
       public async Task RenameSiteAsync(string newSiteName)
       {
          this.siteListSettingService.RenameSite(this.CurrentSite.Id, newSiteName);
-         await this.internetSiteSyncService.Value.SynchronizeAsync(relaxTime: true);
+         await this.internetSiteSyncService.Value.SynchronizeAsync(incrementLocalVersion: true, ct: System.Threading.CancellationToken.None);
       }
 
       public void RefreshSites()

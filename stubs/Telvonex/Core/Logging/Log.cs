@@ -40,11 +40,11 @@ namespace Telvonex.Core.Logging
             }
         }
 
-        public static void Info(string format, params object[] args)
+        public static void Info(string message, params object[] args)
         {
             if (Logger.IsInfoEnabled)
             {
-                Logger.Info(Format(format, args));
+                Logger.Info(Format(message, args));
             }
         }
 

@@ -20,6 +20,22 @@ public static class TaskOutcomeExtensions
         return next();
     }
 
+    /// <summary>Runs <paramref name="canceled"/> when the task is canceled; the returned task ends as the task ends otherwise.</summary>
+    public static Task Canceled(this Task task, Action canceled)
+    {
+        return task.ContinueWith(t =>
+        {
+            if (t.IsCanceled)
+            {
+                canceled();
+            }
+            else
+            {
+                t.GetAwaiter().GetResult();
+            }
+        }, TaskContinuationOptions.ExecuteSynchronously);
+    }
+
     /// <summary>Ends the source as the task ends (at once when it has ended): with its value, its exceptions or canceled.</summary>
     public static void TrySetOutcome<T>(this TaskCompletionSource<T> source, Task<T> task)
     {

@@ -6,10 +6,15 @@ namespace Telvonex.UI.Mvvm
 {
     public class RelayCommand : ICommand
     {
-        private readonly Action execute;
-        private readonly Func<bool> canExecute;
+        private readonly Action<object> execute;
+        private readonly Func<object, bool> canExecute;
 
         public RelayCommand(Action execute, Func<bool> canExecute = null)
+            : this(parameter => execute(), canExecute == null ? (Func<object, bool>)null : parameter => canExecute())
+        {
+        }
+
+        public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
         {
             this.execute = execute;
             this.canExecute = canExecute;
@@ -19,12 +24,48 @@ namespace Telvonex.UI.Mvvm
 
         public bool CanExecute(object parameter)
         {
-            return canExecute == null || canExecute();
+            return canExecute == null || canExecute(parameter);
         }
 
         public void Execute(object parameter)
         {
-            execute();
+            execute(parameter);
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
+
+namespace Telvonex.UI.Mvvm
+{
+    public class RelayCommand<T> : ICommand
+    {
+        private readonly Action<T> execute;
+        private readonly Func<T, bool> canExecute;
+
+        public RelayCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute((T)parameter);
+        }
+
+        public void Execute(object parameter)
+        {
+            execute((T)parameter);
         }
 
         public void RaiseCanExecuteChanged()

@@ -26,6 +26,15 @@ namespace Telvonex.UI.Mvvm
         ICommand CloseCommand { get; set; }
     }
 
+    public interface IDialogViewModelBase : IWindowViewModelBase
+    {
+        ICommand DialogResultCommand { get; set; }
+    }
+
+    public interface IExtendedDialogViewModelBase : IDialogViewModelBase
+    {
+    }
+
     public abstract class ViewModelBase : IViewModelBase
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -104,6 +113,16 @@ namespace Telvonex.UI.Mvvm
 
         public ICommand HelpCommand { get; private set; }
 
+        public virtual Visibility HelpVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
+        public virtual Visibility CloseVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
         public WindowState State
         {
             get { return Get<WindowState>(); }
@@ -115,7 +134,13 @@ namespace Telvonex.UI.Mvvm
         }
     }
 
-    public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase
+    public abstract class DialogViewModelBase : WindowViewModelBase, IDialogViewModelBase
     {
+        public ICommand DialogResultCommand { get; set; }
+    }
+
+    public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase, IExtendedDialogViewModelBase
+    {
+        public ICommand DialogResultCommand { get; set; }
     }
 }

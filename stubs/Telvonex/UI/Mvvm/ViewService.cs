@@ -8,6 +8,8 @@ namespace Telvonex.UI.Mvvm
     {
         void Show<TWindow>(IWindowViewModelBase viewModel) where TWindow : Window, new();
 
+        bool? ShowDialog<TWindow>(IViewModelBase owner, IDialogViewModelBase viewModel) where TWindow : Window, new();
+
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
     }
 
@@ -26,10 +28,23 @@ namespace Telvonex.UI.Mvvm
             window.Show();
         }
 
+        public bool? ShowDialog<TWindow>(IViewModelBase owner, IDialogViewModelBase viewModel) where TWindow : Window, new()
+        {
+            var window = new TWindow { DataContext = viewModel, Owner = WindowOf(owner) };
+            viewModel.CloseCommand = new RelayCommand(window.Close);
+            viewModel.DialogResultCommand = new RelayCommand<bool?>(result => window.DialogResult = result);
+            return window.ShowDialog();
+        }
+
         public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
-            var window = owner != null && owner.View != null ? Window.GetWindow(owner.View.Element) : null;
+            var window = WindowOf(owner);
             return window != null ? MessageBox.Show(window, text, caption, button, icon) : MessageBox.Show(text, caption, button, icon);
+        }
+
+        private static Window WindowOf(IViewModelBase owner)
+        {
+            return owner != null && owner.View != null ? Window.GetWindow(owner.View.Element) : null;
         }
 
         private static ViewModelBase ViewModelOf(object sender)

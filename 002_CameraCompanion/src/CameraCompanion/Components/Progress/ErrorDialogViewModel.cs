@@ -4,7 +4,7 @@ using System.Windows;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Components.Progress
 {
