@@ -1,3 +1,4 @@
+// Stand-in for a network device's HTTP authentication: Basic and Digest against the device's users.
 using System;
 using System.Collections.Generic;
 using System.Linq;

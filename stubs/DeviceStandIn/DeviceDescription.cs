@@ -1,3 +1,4 @@
+// Stand-in for a network device's UPnP description document and presentation page.
 using System.Net;
 using System.Text;
 using System.Xml.Linq;

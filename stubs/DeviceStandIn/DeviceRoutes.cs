@@ -1,3 +1,4 @@
+// Stand-in for a network device's web server: what each device answers on its HTTP port.
 using System;
 
 namespace DeviceStandIn

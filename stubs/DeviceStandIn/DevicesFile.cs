@@ -1,3 +1,4 @@
+// Stand-in for the network devices' own configuration: reads devices.json, the devices played and their state at start.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,7 +11,7 @@ namespace DeviceStandIn
 {
     /// <summary>
     /// Reads devices.json: { "devices": [ { "kind", "serialNumber", "manufacturer", "model", "friendlyName", "firmware",
-    /// "address", "snapshotColor", "users": [ { "name", "password", "group", "ptz" } ], "parameters": { name: value },
+    /// "address", "snapshotColor", "users": [ { "name", "password", "group", "ptz", "comment" } ], "parameters": { name: value },
     /// "templates": { template: { name: default } }, "shares": [ name ] } ] }.
     /// </summary>
     internal static class DevicesFile
@@ -35,7 +36,7 @@ namespace DeviceStandIn
 
             var users = Items(device, "users")
                 .Select(user => new StandInUser(Text(user, "name"), Text(user, "password"), Text(user, "group") ?? "viewer",
-                    user.TryGetProperty("ptz", out var ptz) && ptz.GetBoolean()))
+                    user.TryGetProperty("ptz", out var ptz) && ptz.GetBoolean(), Text(user, "comment")))
                 .ToList();
 
             var parameters = new List<KeyValuePair<string, string>>();

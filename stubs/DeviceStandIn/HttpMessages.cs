@@ -1,3 +1,4 @@
+// Stand-in for a network device's web server: the HTTP requests it reads and the answers it writes.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+// Stand-in for a network device's web server: one listening port of a loopback address per device.
 using System;
 using System.IO;
 using System.Net;

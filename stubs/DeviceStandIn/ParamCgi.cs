@@ -1,3 +1,4 @@
+// Stand-in for a camera's parameter CGI (VAPIX param.cgi).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +10,7 @@ namespace DeviceStandIn
     /// <summary>
     /// param.cgi: action=list (lines root.Name=value, "# Error:" lines for groups that match nothing), listdefinitions
     /// (XML), update (Name=value pairs; "OK"), add (group, template, Group.X.Name=value pairs; "X3 OK") and remove
-    /// (groups; "OK").
+    /// (groups; "OK"). The read-only groups (Properties, Brand) are refused with an "# Error" line.
     /// </summary>
     internal static class ParamCgi
     {
@@ -33,7 +34,7 @@ namespace DeviceStandIn
                 case "listdefinitions":
                     return ListDefinitions(device, groups);
                 case "update":
-                    return Answer(device.UpdateParameters(values).Select(name => "Error setting '" + name + "'."));
+                    return Answer(device.UpdateParameters(values));
                 case "add":
                     string error;
                     var added = device.AddGroup(request.QueryValue("group"), request.QueryValue("template"), values, out error);

@@ -1,3 +1,4 @@
+// Stand-in for the network devices' SSDP (UPnP discovery) answers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

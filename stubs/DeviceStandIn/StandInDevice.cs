@@ -1,3 +1,4 @@
+// Stand-in for one network device (an IP camera or a NAS): its identity, users and parameters as the device keeps them.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -7,15 +8,21 @@ using System.Net;
 namespace DeviceStandIn
 {
     /// <summary>
-    /// One played device (a camera or a NAS): what devices.json says of it, the port it answers on, and its
-    /// parameters, kept in memory and changed by the requests that set them.
+    /// One played device (a camera or a NAS): what devices.json says of it, the port it answers on, and its users and
+    /// parameters, kept in memory and changed by the requests that set them. Like a camera, it refuses to change its
+    /// read-only parameters (<see cref="ReadOnlyGroups"/>); a test that needs another value sets it with
+    /// <see cref="SetParameter"/>.
     /// </summary>
     public sealed class StandInDevice
     {
         public const string CameraKind = "camera";
         public const string NasKind = "nas";
 
+        /// <summary>The groups of parameters that a camera only reports: no request changes, adds or removes them.</summary>
+        public static readonly IReadOnlyList<string> ReadOnlyGroups = new[] { "Properties", "Brand" };
+
         private readonly object sync = new object();
+        private readonly List<StandInUser> users;
         private readonly OrderedDictionary<string, string> parameters = new OrderedDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, IList<KeyValuePair<string, string>>> templates;
 
@@ -30,7 +37,7 @@ namespace DeviceStandIn
             FriendlyName = friendlyName;
             Firmware = firmware;
             IPAddress = address;
-            Users = users.ToList();
+            this.users = users.ToList();
             Shares = shares.ToList();
             SnapshotColor = snapshotColor;
             this.templates = new Dictionary<string, IList<KeyValuePair<string, string>>>(templates, StringComparer.OrdinalIgnoreCase);
@@ -66,7 +73,17 @@ namespace DeviceStandIn
         /// <summary>The UPnP description document that its SSDP answers point at (LOCATION).</summary>
         public Uri DescriptionUri => new Uri(BaseUri, DeviceDescription.Path);
 
-        public IReadOnlyList<StandInUser> Users { get; }
+        /// <summary>The device's user accounts now (a copy: requests add, change and remove accounts).</summary>
+        public IReadOnlyList<StandInUser> Users
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return users.ToList();
+                }
+            }
+        }
 
         /// <summary>The NAS's shares (names); empty for a camera.</summary>
         public IReadOnlyList<string> Shares { get; }
@@ -101,6 +118,18 @@ namespace DeviceStandIn
         }
 
         /// <summary>
+        /// Sets a parameter in the device's own state, as other firmware or settings made on the device would, read-only
+        /// ones included (no request can); adds it when the device lacks it.
+        /// </summary>
+        public void SetParameter(string name, string value)
+        {
+            lock (sync)
+            {
+                parameters[StripRoot(name)] = value;
+            }
+        }
+
+        /// <summary>
         /// The parameters in the given groups ("Brand", "Image.I0.Name", "Image.*.Enabled"), in the device's order, or all
         /// of them when no group is given; the groups that match nothing are added to <paramref name="missingGroups"/>.
         /// </summary>
@@ -130,26 +159,33 @@ namespace DeviceStandIn
             }
         }
 
-        /// <summary>Sets the parameters that exist; returns the names that do not.</summary>
+        /// <summary>
+        /// Sets the parameters that exist and may be changed; returns an error for each of the others (unknown or
+        /// read-only), which keep their value.
+        /// </summary>
         internal IList<string> UpdateParameters(IList<KeyValuePair<string, string>> values)
         {
             lock (sync)
             {
-                var unknown = new List<string>();
+                var errors = new List<string>();
                 foreach (var value in values)
                 {
                     var name = StripRoot(value.Key);
-                    if (parameters.ContainsKey(name))
+                    if (IsReadOnly(name))
+                    {
+                        errors.Add("Error setting '" + value.Key + "': the parameter is read-only.");
+                    }
+                    else if (parameters.ContainsKey(name))
                     {
                         parameters[name] = value.Value;
                     }
                     else
                     {
-                        unknown.Add(value.Key);
+                        errors.Add("Error setting '" + value.Key + "'.");
                     }
                 }
 
-                return unknown;
+                return errors;
             }
         }
 
@@ -164,7 +200,7 @@ namespace DeviceStandIn
             {
                 group = StripRoot(group);
                 IList<KeyValuePair<string, string>> defaults;
-                if (string.IsNullOrEmpty(group) || string.IsNullOrEmpty(template) || !templates.TryGetValue(template, out defaults))
+                if (string.IsNullOrEmpty(group) || IsReadOnly(group) || string.IsNullOrEmpty(template) || !templates.TryGetValue(template, out defaults))
                 {
                     error = "Error adding group '" + group + "' from template '" + template + "'";
                     return null;
@@ -203,12 +239,14 @@ namespace DeviceStandIn
             }
         }
 
-        /// <summary>Removes the groups ("Motion.M0"); returns the groups that did not exist, removing nothing then.</summary>
+        /// <summary>
+        /// Removes the groups ("Motion.M0"); returns the groups that did not exist or are read-only, removing nothing then.
+        /// </summary>
         internal IList<string> RemoveGroups(IList<string> groups)
         {
             lock (sync)
             {
-                var missing = groups.Where(group => !parameters.Keys.Any(name => IsInGroup(name, StripRoot(group)))).ToList();
+                var missing = groups.Where(group => IsReadOnly(StripRoot(group)) || !parameters.Keys.Any(name => IsInGroup(name, StripRoot(group)))).ToList();
                 if (missing.Count == 0)
                 {
                     foreach (var group in groups)
@@ -226,7 +264,53 @@ namespace DeviceStandIn
 
         internal StandInUser FindUser(string name)
         {
-            return Users.FirstOrDefault(user => user.Name == name);
+            lock (sync)
+            {
+                return users.FirstOrDefault(user => user.Name == name);
+            }
+        }
+
+        /// <summary>Adds an account; returns an error when one of that name exists.</summary>
+        internal string AddUser(StandInUser user)
+        {
+            lock (sync)
+            {
+                if (users.Any(existing => existing.Name == user.Name))
+                {
+                    return "the user '" + user.Name + "' already exists.";
+                }
+
+                users.Add(user);
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Changes an account: what <paramref name="change"/> makes of the present one takes its place. Returns an error
+        /// when there is no account of that name.
+        /// </summary>
+        internal string UpdateUser(string name, Func<StandInUser, StandInUser> change)
+        {
+            lock (sync)
+            {
+                var index = users.FindIndex(user => user.Name == name);
+                if (index < 0)
+                {
+                    return "no user '" + name + "'.";
+                }
+
+                users[index] = change(users[index]);
+                return null;
+            }
+        }
+
+        /// <summary>Removes an account; returns an error when there is no account of that name.</summary>
+        internal string RemoveUser(string name)
+        {
+            lock (sync)
+            {
+                return users.RemoveAll(user => user.Name == name) == 0 ? "no user '" + name + "'." : null;
+            }
         }
 
         public override string ToString()
@@ -253,6 +337,11 @@ namespace DeviceStandIn
             }
 
             return true;
+        }
+
+        private static bool IsReadOnly(string name)
+        {
+            return ReadOnlyGroups.Any(group => IsInGroup(name, group));
         }
 
         private static string StripRoot(string name)

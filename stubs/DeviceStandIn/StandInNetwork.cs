@@ -1,3 +1,4 @@
+// Stand-in for the local network of IP cameras and a NAS: every device of devices.json on 127.0.0.1, started in-process by tests.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,9 @@
+// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi) as the camera's web server answers them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 
 namespace DeviceStandIn
 {
@@ -26,6 +28,8 @@ namespace DeviceStandIn
                     return Authorized(device, request, ParamCgi.RightsFor(action, "operator"), () => ParamCgi.Handle(device, request, action));
                 case "admin/param.cgi":
                     return Authorized(device, request, "admin", () => ParamCgi.Handle(device, request, action));
+                case "pwdgrp.cgi":
+                    return Authorized(device, request, "admin", () => Users(device, request, action));
                 case "jpg/image.cgi":
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
 
@@ -39,6 +43,87 @@ namespace DeviceStandIn
         {
             var user = Authentication.Authenticate(request, device);
             return user != null && user.HasRightsOf(group) ? answer() : Authentication.Challenge(device);
+        }
+
+        /// <summary>
+        /// pwdgrp.cgi: action=get lists the user names of each group, as lines group="name,name" (admin, operator, viewer,
+        /// ptz, digusers); action=add (user, pwd, sgrp, comment), update (user and what changes: pwd, sgrp, comment) and
+        /// remove (user) change the camera's accounts and answer "Created account NAME." (Modified, Removed), or an
+        /// "# Error" line when the request does not fit the accounts. sgrp names the groups separated by colons
+        /// ("viewer:operator:ptz"): the highest is the account's group, "ptz" its PTZ right.
+        /// </summary>
+        private static HttpResponse Users(StandInDevice device, HttpRequest request, string action)
+        {
+            var name = request.QueryValue("user");
+            if (action != "get" && string.IsNullOrEmpty(name))
+            {
+                return HttpResponse.Text("# Error: no user given\r\n");
+            }
+
+            string error;
+            switch (action)
+            {
+                case "get":
+                    return ListUsers(device);
+                case "add":
+                    var password = request.QueryValue("pwd");
+                    string group;
+                    bool ptz;
+                    if (string.IsNullOrEmpty(password) || !TryReadGroups(request.QueryValue("sgrp"), out group, out ptz))
+                    {
+                        return HttpResponse.Text("# Error: adding a user needs pwd and sgrp\r\n");
+                    }
+
+                    error = device.AddUser(new StandInUser(name, password, group, ptz, request.QueryValue("comment")));
+                    return UsersAnswer(error, "Created account " + name + ".");
+                case "update":
+                    var groups = request.QueryValue("sgrp");
+                    string newGroup = null;
+                    var newPtz = false;
+                    if (groups != null && !TryReadGroups(groups, out newGroup, out newPtz))
+                    {
+                        return HttpResponse.Text("# Error: unknown groups '" + groups + "'\r\n");
+                    }
+
+                    error = device.UpdateUser(name, user => new StandInUser(
+                        user.Name,
+                        request.QueryValue("pwd") ?? user.Password,
+                        groups != null ? newGroup : user.Group,
+                        groups != null ? newPtz : user.HasPtz,
+                        request.QueryValue("comment") ?? user.Comment));
+                    return UsersAnswer(error, "Modified account " + name + ".");
+                case "remove":
+                    return UsersAnswer(device.RemoveUser(name), "Removed account " + name + ".");
+                default:
+                    return HttpResponse.BadRequest("# Error: unknown action '" + action + "'");
+            }
+        }
+
+        private static HttpResponse ListUsers(StandInDevice device)
+        {
+            var users = device.Users;
+            var text = new StringBuilder();
+            foreach (var group in new[] { "admin", "operator", "viewer" })
+            {
+                text.Append(group).Append("=\"").Append(string.Join(",", users.Where(u => u.HasRightsOf(group)).Select(u => u.Name))).Append("\"\r\n");
+            }
+
+            text.Append("ptz=\"").Append(string.Join(",", users.Where(u => u.HasPtz).Select(u => u.Name))).Append("\"\r\n");
+            text.Append("digusers=\"").Append(string.Join(",", users.Select(u => u.Name))).Append("\"\r\n");
+            return HttpResponse.Text(text.ToString());
+        }
+
+        private static bool TryReadGroups(string groups, out string group, out bool ptz)
+        {
+            var names = (groups ?? string.Empty).Split(':', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            ptz = names.Contains("ptz");
+            group = new[] { "admin", "operator", "viewer" }.FirstOrDefault(names.Contains);
+            return group != null && names.All(name => name == "ptz" || StandInUser.IsGroup(name));
+        }
+
+        private static HttpResponse UsersAnswer(string error, string done)
+        {
+            return HttpResponse.Text((error == null ? done : "# Error: " + error) + "\r\n");
         }
 
         /// <summary>jpg/image.cgi?camera=N&amp;resolution=WxH: a JPEG of the camera's colour at one of its resolutions.</summary>

@@ -36,6 +36,26 @@ namespace CameraCompanion.Tests.Devices
         }
 
         [Fact]
+        public async Task CameraRefusesToChangeItsReadOnlyParameters()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var camera = network.Cameras[0];
+                var device = new VapixDevice(camera.Address, camera.Port, camera.AdminCredentials);
+                var paramClient = program.Resolve<IDeviceParamClient>();
+
+                foreach (var readOnly in new[] { LightControl, "Brand.ProdShortName" })
+                {
+                    var before = camera.GetParameter(readOnly);
+                    await Assert.ThrowsAsync<VapixException>(() =>
+                        paramClient.SetParametersAsync(device, new NameValueCollection { { readOnly, "changed" } }, CancellationToken.None));
+                    Assert.Equal(before, camera.GetParameter(readOnly));
+                }
+            }
+        }
+
+        [Fact]
         public async Task CacheTellsWhatEachCameraOfTheSiteCanDo()
         {
             using (var network = StandInNetwork.Start())
@@ -68,9 +88,8 @@ namespace CameraCompanion.Tests.Devices
                 var cache = program.Resolve<IDeviceParametersCache>();
                 Assert.True((await cache.GetRefreshedParametersAsync(camera.Id, CancellationToken.None)).HasLightSupport);
 
-                // The camera loses its light control, as with other firmware.
-                await program.Resolve<IDeviceParamClient>().SetParametersAsync(
-                    camera.ToVapixDevice(), new NameValueCollection { { LightControl, "no" } }, CancellationToken.None);
+                // The camera loses its light control, as with other firmware (no request may change it).
+                standInCamera.SetParameter(LightControl, "no");
 
                 Assert.True((await cache.GetParametersAsync(camera.Id)).HasLightSupport);
                 Assert.False((await cache.GetRefreshedParametersAsync(camera.Id, CancellationToken.None)).HasLightSupport);

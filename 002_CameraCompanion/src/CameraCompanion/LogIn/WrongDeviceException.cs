@@ -1,7 +1,7 @@
 namespace CameraCompanion.LogIn
 {
     using System;
-    using Telvonex.Core.Exceptions;
+    // using Telvonex.Core.Exceptions; (no such namespace in the maker's library stand-in; nothing of it is used here)
 
     [Serializable]
     public class WrongDeviceException : Exception

@@ -1,10 +1,11 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action.
 using System;
+using System.Collections.Generic;
 using System.Windows.Input;
 
 namespace Telvonex.UI.Mvvm
 {
-    public class RelayCommand : ICommand
+    public class RelayCommand : ICommand, IRequeryableCommand
     {
         private readonly Action<object> execute;
         private readonly Func<object, bool> canExecute;
@@ -18,6 +19,7 @@ namespace Telvonex.UI.Mvvm
         {
             this.execute = execute;
             this.canExecute = canExecute;
+            RelayCommands.Add(this);
         }
 
         public event EventHandler CanExecuteChanged;
@@ -45,7 +47,7 @@ namespace Telvonex.UI.Mvvm
 
 namespace Telvonex.UI.Mvvm
 {
-    public class RelayCommand<T> : ICommand
+    public class RelayCommand<T> : ICommand, IRequeryableCommand
     {
         private readonly Action<T> execute;
         private readonly Func<T, bool> canExecute;
@@ -54,6 +56,7 @@ namespace Telvonex.UI.Mvvm
         {
             this.execute = execute;
             this.canExecute = canExecute;
+            RelayCommands.Add(this);
         }
 
         public event EventHandler CanExecuteChanged;
@@ -74,6 +77,49 @@ namespace Telvonex.UI.Mvvm
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
+
+namespace Telvonex.UI.Mvvm
+{
+    internal interface IRequeryableCommand
+    {
+        void RaiseCanExecuteChanged();
+    }
+
+    /// <summary>The relay commands alive (held weakly), for <see cref="ICommandManagerService.InvalidateRequerySuggested"/>.</summary>
+    internal static class RelayCommands
+    {
+        private static readonly List<WeakReference<IRequeryableCommand>> Commands = new List<WeakReference<IRequeryableCommand>>();
+
+        public static void Add(IRequeryableCommand command)
+        {
+            lock (Commands)
+            {
+                Commands.Add(new WeakReference<IRequeryableCommand>(command));
+            }
+        }
+
+        public static void RaiseCanExecuteChanged()
+        {
+            var alive = new List<IRequeryableCommand>();
+            lock (Commands)
+            {
+                Commands.RemoveAll(reference => !reference.TryGetTarget(out _));
+                foreach (var reference in Commands)
+                {
+                    if (reference.TryGetTarget(out var command))
+                    {
+                        alive.Add(command);
+                    }
+                }
+            }
+
+            foreach (var command in alive)
+            {
+                command.RaiseCanExecuteChanged();
             }
         }
     }

@@ -2,10 +2,13 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Telvonex.UI.Mvvm.Validation;
 
 namespace Telvonex.UI.Mvvm
 {
@@ -35,9 +38,14 @@ namespace Telvonex.UI.Mvvm
     {
     }
 
-    public abstract class ViewModelBase : IViewModelBase
+    /// <summary>
+    /// Keeps its properties' values and raises their change notifications. Its validators (RegisterValidators) answer
+    /// <see cref="IDataErrorInfo"/>, which the views' bindings ask (ValidatesOnDataErrors) and the dialogs' OK waits for.
+    /// </summary>
+    public abstract class ViewModelBase : IViewModelBase, IDataErrorInfo
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly List<Validator> validators = new List<Validator>();
 
         public IView View { get; set; }
 
@@ -87,6 +95,76 @@ namespace Telvonex.UI.Mvvm
         protected void NotifyAllPropertiesChanged()
         {
             RaisePropertyChanged(string.Empty);
+        }
+
+        /// <summary>The first error of the property's rules, or null.</summary>
+        string IDataErrorInfo.this[string columnName]
+        {
+            get { return ErrorOf(columnName); }
+        }
+
+        /// <summary>The first error of any property, or null.</summary>
+        string IDataErrorInfo.Error
+        {
+            get { return validators.Select(validator => validator.PropertyName).Distinct().Select(ErrorOf).FirstOrDefault(error => error != null); }
+        }
+
+        /// <summary>The property's value must keep each rule.</summary>
+        protected void RegisterValidators<T>(Expression<Func<T>> property, params IValidationRule[] rules)
+        {
+            RegisterValidators(property, () => true, rules);
+        }
+
+        /// <summary>The property's value must keep each rule while <paramref name="isActive"/> is true.</summary>
+        protected void RegisterValidators<T>(Expression<Func<T>> property, Func<bool> isActive, params IValidationRule[] rules)
+        {
+            var getValue = property.Compile();
+            var name = PropertyName(property.Body);
+            validators.AddRange(rules.Select(rule => new Validator(name, () => getValue(), isActive, rule)));
+        }
+
+        private string ErrorOf(string propertyName)
+        {
+            foreach (var validator in validators.Where(v => v.PropertyName == propertyName && v.IsActive()))
+            {
+                if (!validator.Rule.Validate(validator.GetValue()))
+                {
+                    return validator.Rule.ErrorMessage ?? string.Empty;
+                }
+            }
+
+            return null;
+        }
+
+        private static string PropertyName(System.Linq.Expressions.Expression body)
+        {
+            var unary = body as UnaryExpression;
+            var member = (unary != null ? unary.Operand : body) as MemberExpression;
+            if (member == null)
+            {
+                throw new ArgumentException("A validated property is given as () => Property.", "property");
+            }
+
+            return member.Member.Name;
+        }
+
+        private sealed class Validator
+        {
+            public Validator(string propertyName, Func<object> getValue, Func<bool> isActive, IValidationRule rule)
+            {
+                PropertyName = propertyName;
+                GetValue = getValue;
+                IsActive = isActive;
+                Rule = rule;
+            }
+
+            public string PropertyName { get; }
+
+            public Func<object> GetValue { get; }
+
+            public Func<bool> IsActive { get; }
+
+            public IValidationRule Rule { get; }
         }
 
         private void RaisePropertyChanged(string propertyName)

@@ -32,7 +32,9 @@ namespace Telvonex.UI.Mvvm
         {
             var window = new TWindow { DataContext = viewModel, Owner = WindowOf(owner) };
             viewModel.CloseCommand = new RelayCommand(window.Close);
-            viewModel.DialogResultCommand = new RelayCommand<bool?>(result => window.DialogResult = result);
+            var dialogResult = new RelayCommand<bool?>(result => window.DialogResult = result, result => result != true || IsValid(viewModel));
+            viewModel.DialogResultCommand = dialogResult;
+            viewModel.PropertyChanged += (sender, e) => dialogResult.RaiseCanExecuteChanged();
             return window.ShowDialog();
         }
 
@@ -40,6 +42,13 @@ namespace Telvonex.UI.Mvvm
         {
             var window = WindowOf(owner);
             return window != null ? MessageBox.Show(window, text, caption, button, icon) : MessageBox.Show(text, caption, button, icon);
+        }
+
+        /// <summary>A dialog closes with true (OK) only when its view model reports no validation error.</summary>
+        private static bool IsValid(IDialogViewModelBase viewModel)
+        {
+            var errors = viewModel as System.ComponentModel.IDataErrorInfo;
+            return errors == null || string.IsNullOrEmpty(errors.Error);
         }
 
         private static Window WindowOf(IViewModelBase owner)

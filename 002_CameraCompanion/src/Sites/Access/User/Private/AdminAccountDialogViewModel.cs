@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using Telvonex.UI.Mvvm.Validation;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.Access.Password;
+using CameraCompanion.Components.Configuration.Sites.UserAccess;
 using System.Security;
 using Common.Help;
 
@@ -20,7 +21,7 @@ namespace CameraCompanion.Sites.Access.User.Private
         /// Initializes a new instance of the <see cref="AdminAccountDialogViewModel" /> class.
         /// </summary>
         public AdminAccountDialogViewModel(IPasswordService passwordService, IHelpService helpService)
-            : base(HelpId.IpDeviceUserAccountsAdmin, helpService)
+            : base(HelpId.AdminAccountDialog, helpService)
         {
             this.passwordService = passwordService;
             RegisterValidators();

@@ -10,8 +10,8 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
-using Common.UI.Wpf;
-using Common.Utility;
+// using Common.UI.Wpf; (no such namespace in the tree; nothing of it is used here)
+// using Common.Utility; (no such namespace in the tree; nothing of it is used here)
 
 namespace CameraCompanion.Sites.Access.User.Private
 {

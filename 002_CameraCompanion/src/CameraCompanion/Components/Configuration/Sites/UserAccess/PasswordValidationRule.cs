@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Telvonex.UI.Mvvm.Validation;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
+using CameraCompanion.Sites.Access.Password;
 
 namespace CameraCompanion.Components.Configuration.Sites.UserAccess
 {

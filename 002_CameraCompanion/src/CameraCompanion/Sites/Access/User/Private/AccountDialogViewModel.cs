@@ -4,6 +4,7 @@ using Telvonex.UI.Mvvm.Validation;
 using Common.Help;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.Access.Password;
+using CameraCompanion.Components.Configuration.Sites.UserAccess;
 
 namespace CameraCompanion.Sites.Access.User.Private
 {
@@ -14,7 +15,7 @@ namespace CameraCompanion.Sites.Access.User.Private
         private readonly bool isEditing;
 
         public AccountDialogViewModel(IPasswordService passwordService, IHelpService helpService, AccountType accountType, bool isEditing)
-            : base(HelpId.UsersDialog, helpService)
+            : base(HelpId.AccountDialog, helpService)
         {
             this.passwordService = passwordService;
             this.accountType = accountType;

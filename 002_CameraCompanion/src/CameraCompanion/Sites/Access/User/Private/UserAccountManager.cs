@@ -5,10 +5,11 @@ using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
+using CameraCompanion.Components.Configuration.Sites.UserAccess;
 
 namespace CameraCompanion.Sites.Access.User.Private
 {
@@ -112,7 +113,7 @@ namespace CameraCompanion.Sites.Access.User.Private
 
                 progressService.ShowProgressDialog(host, changePasswordTask, Resources.UserAccess_EditAdminTitle, Resources.UserAccess_UpdateAdminText);
 
-                var unsuccessfulResults = changePasswordTask.Result.Where(result => result.ResultType != Enums.ChangeAdminPasswordResult.Successful).ToList();
+                var unsuccessfulResults = changePasswordTask.Result.Where(result => result.ResultType != ChangePasswordResultType.Ok).ToList();
 
 
                 var camerasWithError = unsuccessfulResults.Select(result => result.Camera).ToList();

@@ -7,7 +7,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
     using Telvonex.Core.Logging;
     using Telvonex.Vapix;
     using Telvonex.Vapix.Users;
-    using Common.Settings;
+    using global::Common.Settings;
     using CameraCompanion.Devices.Parameters;
     using CameraCompanion.Sites.Access.Password;
     using User = Telvonex.Vapix.Users.User;
@@ -168,7 +168,7 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
             var parameters = new List<string> { Telvonex.Vapix.Parameters.Properties.System.SerialNumber };
             try
             {
-                await this.paramClient.GetParametersAsync(userDevice, parameters);
+                await this.paramClient.GetParametersAsync(userDevice, parameters, System.Threading.CancellationToken.None);
 
                 return false; // The default password was accepted, so the user has no own password.
             }
