@@ -19,5 +19,7 @@ namespace CameraCompanion.Sites
         public string InternetId { get; private set; }
 
         public int? InternetVersion { get; private set; }
+
+        public bool IsInternetSite => !string.IsNullOrEmpty(InternetId);
     }
 }

@@ -11,6 +11,21 @@ public static class EnumerableExtensions
         return source.Any(predicate);
     }
 
+    /// <summary>The items in order, each left out when <paramref name="equals"/> finds it equal to one before it.</summary>
+    public static IEnumerable<T> Distinct<T>(this IEnumerable<T> source, Func<T, T, bool> equals)
+    {
+        var kept = new List<T>();
+        foreach (var item in source)
+        {
+            if (!kept.Any(other => equals(other, item)))
+            {
+                kept.Add(item);
+            }
+        }
+
+        return kept;
+    }
+
     /// <summary>The item that remains when <paramref name="choose"/> picks one of each two in turn.</summary>
     public static T Min<T>(this IEnumerable<T> source, Func<T, T, T> choose)
     {

@@ -1,12 +1,17 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): base of the attached behaviors; holds the element it is attached to and calls Initialize/Uninitialize.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): base of the attached behaviors (attached through System.Windows.Interactivity's Interaction.Behaviors); holds the element it is attached to and calls Initialize/Uninitialize.
 using System;
 using System.Windows;
 using System.Windows.Media.Animation;
 
 namespace Telvonex.UI.Mvvm
 {
-    public abstract class BehaviorBase<T> : Animatable where T : DependencyObject
+    public abstract class BehaviorBase<T> : Animatable, System.Windows.Interactivity.IAttachedObject where T : DependencyObject
     {
+        DependencyObject System.Windows.Interactivity.IAttachedObject.AssociatedObject
+        {
+            get { return AssociatedObject; }
+        }
+
         private T associatedObject;
 
         protected T AssociatedObject

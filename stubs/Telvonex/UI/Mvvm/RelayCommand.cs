@@ -1,5 +1,6 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action, and one that runs an asynchronous action.
 using System;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace Telvonex.UI.Mvvm
@@ -14,7 +15,7 @@ namespace Telvonex.UI.Mvvm
         {
         }
 
-        public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
+        public RelayCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
             this.execute = execute;
             this.canExecute = canExecute;
@@ -66,6 +67,55 @@ namespace Telvonex.UI.Mvvm
         public void Execute(object parameter)
         {
             execute((T)parameter);
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
+
+namespace Telvonex.UI.Mvvm
+{
+    /// <summary>
+    /// A command that runs an asynchronous action (with or without the command's parameter).
+    /// </summary>
+    public class RelayCommandAsync : ICommand
+    {
+        private readonly Func<object, Task> execute;
+        private readonly Func<bool> canExecute;
+
+        public RelayCommandAsync(Func<Task> execute, Func<bool> canExecute = null)
+            : this(parameter => execute(), canExecute)
+        {
+        }
+
+        public RelayCommandAsync(Func<object, Task> execute, Func<bool> canExecute = null)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute();
+        }
+
+        public async void Execute(object parameter)
+        {
+            await ExecuteAsync(parameter);
+        }
+
+        public Task ExecuteAsync(object parameter)
+        {
+            return execute(parameter);
         }
 
         public void RaiseCanExecuteChanged()

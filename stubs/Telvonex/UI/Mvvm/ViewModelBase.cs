@@ -139,8 +139,36 @@ namespace Telvonex.UI.Mvvm
         public ICommand DialogResultCommand { get; set; }
     }
 
-    public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase, IExtendedDialogViewModelBase
+    /// <summary>
+    /// A dialog (its result command closes it with a result) with the help and close buttons and state of an extended window.
+    /// </summary>
+    public abstract class ExtendedDialogViewModelBase : DialogViewModelBase, IExtendedDialogViewModelBase
     {
-        public ICommand DialogResultCommand { get; set; }
+        protected ExtendedDialogViewModelBase()
+        {
+            HelpCommand = new RelayCommand(ShowHelp);
+        }
+
+        public ICommand HelpCommand { get; private set; }
+
+        public virtual Visibility HelpVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
+        public virtual Visibility CloseVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
+        public WindowState State
+        {
+            get { return Get<WindowState>(); }
+            set { Set(value); }
+        }
+
+        protected virtual void ShowHelp()
+        {
+        }
     }
 }

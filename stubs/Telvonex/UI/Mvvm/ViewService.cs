@@ -1,4 +1,5 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): creates a view by type, sets its view model and tells the view model when its view is loaded and unloaded.
+using System.Threading.Tasks;
 using System.Windows;
 using Telvonex.Core.Logging;
 
@@ -9,6 +10,8 @@ namespace Telvonex.UI.Mvvm
         void Show<TWindow>(IWindowViewModelBase viewModel) where TWindow : Window, new();
 
         bool? ShowDialog<TWindow>(IViewModelBase owner, IDialogViewModelBase viewModel) where TWindow : Window, new();
+
+        Task ShowAsync<TWindow>(IViewModelBase owner, IWindowViewModelBase viewModel) where TWindow : Window, new();
 
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
     }
@@ -34,6 +37,16 @@ namespace Telvonex.UI.Mvvm
             viewModel.CloseCommand = new RelayCommand(window.Close);
             viewModel.DialogResultCommand = new RelayCommand<bool?>(result => window.DialogResult = result);
             return window.ShowDialog();
+        }
+
+        public Task ShowAsync<TWindow>(IViewModelBase owner, IWindowViewModelBase viewModel) where TWindow : Window, new()
+        {
+            var closed = new TaskCompletionSource<bool>();
+            var window = new TWindow { DataContext = viewModel, Owner = WindowOf(owner) };
+            viewModel.CloseCommand = new RelayCommand(window.Close);
+            window.Closed += (sender, e) => closed.TrySetResult(true);
+            window.Show();
+            return closed.Task;
         }
 
         public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon)

@@ -10,17 +10,16 @@ namespace CameraCompanion.Components.ApplicationWindow
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
 
-    using CameraCompanion.Components.Help;
-    using CameraCompanion.Components.OAuth;
-    using CameraCompanion.Controls;
+    using global::Common.Help;
+    using CameraCompanion.SignIn;
 
-    using Services.Components.Cameras;
-    using Services.Components.InternetAccess.User;
+    using CameraCompanion.Cameras;
+    using CameraCompanion.SignIn.UserAccount;
 
     /// <summary>
     /// User account dialog view model
     /// </summary>
-    public class UserAccountDialogViewModel : HelpEnabledDialogViewModelBase, IUserAccountDialogViewModel
+    internal class UserAccountDialogViewModel : HelpEnabledDialogViewModelBase, IUserAccountDialogViewModel
     {
         /// <summary>
         /// The user service

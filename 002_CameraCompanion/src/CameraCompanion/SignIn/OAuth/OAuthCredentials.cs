@@ -5,5 +5,18 @@ namespace CameraCompanion.SignIn.OAuth
     [Serializable]
     public class OAuthCredentials
     {
+        public OAuthCredentials()
+        {
+        }
+
+        public OAuthCredentials(string token, string tokenSecret)
+        {
+            Token = token;
+            TokenSecret = tokenSecret;
+        }
+
+        public string Token { get; set; }
+
+        public string TokenSecret { get; set; }
     }
 }

@@ -57,6 +57,8 @@ namespace Common.Help.Private
             { HelpId.TroubleshootingAddCameras, "troubleshooting_camera_discovery.html" },
             { HelpId.TroubleshootingStorage, "troubleshooting_storage.html" },
             { HelpId.UserAccountSignInDialog, "user_account_dialog.html" },
+            { HelpId.SignIn, "user_account_dialog.html" },
+            { HelpId.SolmeBexAccount, "user_account_dialog.html" },
             { HelpId.VideoOverlayDialog, "video_overlay.html" },
             { HelpId.VideoQualitySettings, "video_quality_settings.html" },
             { HelpId.VmdDialog, "vmd_config.html" },

@@ -1,3 +1,5 @@
+using Telvonex.Web.Sites;
+
 namespace CameraCompanion.Sites.InternetSites.Private
 {
 	using System.Collections.Generic;
@@ -8,7 +10,6 @@ namespace CameraCompanion.Sites.InternetSites.Private
 	using Telvonex.Core.Logging;
 	using Telvonex.Web;
 	using Telvonex.Web.OAuth;
-	using Telvonex.Web.Sites;
 	using CameraCompanion.Cameras;
 	using CameraCompanion.RemoteAccess;
 
@@ -96,7 +97,7 @@ namespace CameraCompanion.Sites.InternetSites.Private
 				externalPort: c.ExternalPort));
 
 			return new InternetSite(
-				siteId: webSite.Id,
+				id: webSite.Id,
 				version: webSite.Version,
 				localVersion: webSite.Version,
 				name: webSite.Name,

@@ -27,7 +27,7 @@ namespace CameraCompanion.Sites.InternetSites.Private
 			var internetSiteSerializable = this.internetSiteSetting.Value;
 
 			return new InternetSite(
-				siteId: internetSiteSerializable.Id,
+				id: internetSiteSerializable.Id,
 				version: internetSiteSerializable.Version,
 				localVersion: internetSiteSerializable.LocalVersion,
 				name: internetSiteSerializable.Name,

@@ -51,6 +51,8 @@ namespace Common.Help
         NetworkShareSelectionControl,
         VideoQualitySettings,
         RemoveCameraDialog,
-        UserAccountDialog
+        UserAccountDialog,
+        SignIn,
+        SolmeBexAccount
     }
 }

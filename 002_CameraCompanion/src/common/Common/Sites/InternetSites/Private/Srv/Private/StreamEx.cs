@@ -9,6 +9,7 @@ namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private
     using System.Threading.Tasks;
     using Telvonex.Core.Threading;
     using JetBrains.Annotations;
+    using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 
     [SuppressMessage(
         "Microsoft.Naming",

@@ -1,0 +1,10 @@
+namespace CameraCompanion.SignIn.Private
+{
+    internal partial class SignInView
+    {
+        public SignInView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace CameraCompanion.SignIn.UserAccount
+{
+    internal partial class UserAccountDialog
+    {
+        public UserAccountDialog()
+        {
+            InitializeComponent();
+        }
+    }
+}
