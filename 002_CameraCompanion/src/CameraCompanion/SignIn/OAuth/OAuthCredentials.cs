@@ -6,6 +6,7 @@ namespace CameraCompanion.SignIn.OAuth
     public class OAuthCredentials
     {
         public OAuthCredentials()
+            : this(string.Empty, string.Empty)
         {
         }
 

@@ -66,6 +66,11 @@ namespace CameraCompanion.Sites.Access.Password.Private
             {
                 aes.Key = Key(scope);
                 var blockSize = aes.BlockSize / 8;
+                if (data.Length <= blockSize)
+                {
+                    throw new CryptographicException("The protected data is too short.");
+                }
+
                 return Encoding.UTF8.GetString(aes.DecryptCbc(data.AsSpan(blockSize), data.AsSpan(0, blockSize)));
             }
         }
