@@ -22,7 +22,7 @@ namespace CameraCompanion.LogIn
 
         public DeviceLogInResult(DeviceConnectionInfo deviceConnectionInfo, LogInResultForDevice logInResult) : this(deviceConnectionInfo, logInResult, UserAccessLevel.Unknown)
         {
-            Parameter.Requires(logInResult != LogInResultForDevice.Success);
+            Parameter.Requires(logInResult != LogInResultForDevice.Ok);
         }
 
         public DeviceConnectionInfo DeviceConnectionInfo

@@ -9,18 +9,18 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.LogIn.Private;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Controls.Messages;
+using CameraCompanion.Controls.Messages;
 using CameraCompanion.RemoteAccess;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Import;
 using CameraCompanion.Sites.LogIn;
-using CameraCompanion.ApplicationWindow;
+using CameraCompanion.Components.ApplicationWindow;
 using CameraCompanion.Properties;
 using Common.Help;
 using Common.Settings;
 using Telvonex.Core.Contracts;
-using Telvonex.Core.Text;
+// using Telvonex.Core.Text; (FormatUI is System.StringFormatExtensions)
 
 namespace CameraCompanion.LogIn
 {

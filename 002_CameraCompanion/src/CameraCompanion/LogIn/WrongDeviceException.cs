@@ -1,7 +1,7 @@
 namespace CameraCompanion.LogIn
 {
     using System;
-    using Telvonex.Core.Exceptions;
+    // using Telvonex.Core.Exceptions; (nothing of it is used)
 
     [Serializable]
     public class WrongDeviceException : Exception

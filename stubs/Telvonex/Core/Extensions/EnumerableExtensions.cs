@@ -11,6 +11,20 @@ public static class EnumerableExtensions
         return source.Any(predicate);
     }
 
+    /// <summary>The items in order, leaving out each that <paramref name="equals"/> finds equal to one before it.</summary>
+    public static IEnumerable<T> Distinct<T>(this IEnumerable<T> source, Func<T, T, bool> equals)
+    {
+        var kept = new List<T>();
+        foreach (var item in source)
+        {
+            if (!kept.Any(earlier => equals(earlier, item)))
+            {
+                kept.Add(item);
+                yield return item;
+            }
+        }
+    }
+
     /// <summary>The item that remains when <paramref name="choose"/> picks one of each two in turn.</summary>
     public static T Min<T>(this IEnumerable<T> source, Func<T, T, T> choose)
     {

@@ -10,5 +10,10 @@ namespace Telvonex.Core.Threading
         {
             return Task.FromException<T>(exception);
         }
+
+        public static Task<T> FromResult<T>(T result)
+        {
+            return Task.FromResult(result);
+        }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action, one that runs an asynchronous action.
 using System;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace Telvonex.UI.Mvvm
@@ -66,6 +67,50 @@ namespace Telvonex.UI.Mvvm
         public void Execute(object parameter)
         {
             execute((T)parameter);
+        }
+
+        public void RaiseCanExecuteChanged()
+        {
+            var handler = CanExecuteChanged;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
+
+namespace Telvonex.UI.Mvvm
+{
+    /// <summary>
+    /// A command that runs an asynchronous action; <see cref="ExecuteAsync"/> lets the caller wait for it.
+    /// </summary>
+    public class RelayCommandAsync : ICommand
+    {
+        private readonly Func<Task> execute;
+        private readonly Func<bool> canExecute;
+
+        public RelayCommandAsync(Func<Task> execute, Func<bool> canExecute = null)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return canExecute == null || canExecute();
+        }
+
+        public async void Execute(object parameter)
+        {
+            await ExecuteAsync().ConfigureAwait(true);
+        }
+
+        public Task ExecuteAsync()
+        {
+            return execute();
         }
 
         public void RaiseCanExecuteChanged()

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Telvonex.UI.Mvvm;
 using Common.Help;
-using CameraCompanion.ApplicationWindow;
+using CameraCompanion.Components.ApplicationWindow;
 using CameraCompanion.Sites.Import;
 using Telvonex.Core.Contracts;
 
@@ -29,7 +29,7 @@ namespace CameraCompanion.LogIn
 
         public HelpId HelpId
         {
-            get { return HelpId.GetStarted; }
+            get { return HelpId.GetStartedPage; }
         }
     }
 }

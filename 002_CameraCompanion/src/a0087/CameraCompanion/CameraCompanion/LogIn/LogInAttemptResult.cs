@@ -25,7 +25,7 @@ namespace CameraCompanion.LogIn
 
         public LogInAttemptResult(LogInResult logInResult) : this(logInResult, UserAccessLevel.Unknown, null)
         {
-            Parameter.Requires(logInResult != LogInResult.Success);
+            Parameter.Requires(logInResult != LogInResult.Ok);
         }
 
         public LogInResult LogInResult

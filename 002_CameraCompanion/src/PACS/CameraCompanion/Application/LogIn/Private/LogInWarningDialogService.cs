@@ -4,6 +4,7 @@ using Telvonex.UI.Mvvm;
 using CameraCompanion.RemoteAccess;
 using CameraCompanion.Properties;
 using System.Windows;
+using CameraCompanion.Components.LogIn.Private;
 
 namespace CameraCompanion.LogIn.Private
 {

@@ -1,0 +1,8 @@
+using Telvonex.UI.Mvvm;
+
+namespace CameraCompanion.LogIn.Private
+{
+    internal interface IClientNeedUpgradeWarningViewModel : IExtendedDialogViewModelBase
+    {
+    }
+}

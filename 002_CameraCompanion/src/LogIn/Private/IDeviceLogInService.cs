@@ -1,0 +1,13 @@
+using System.Threading;
+using System.Threading.Tasks;
+using CameraCompanion.Devices.DeviceConnection;
+
+namespace CameraCompanion.LogIn.Private
+{
+    internal interface IDeviceLogInService
+    {
+        Task<DeviceLogInResult> TryLogInAsync(DeviceConnectionInfo connectionInfo, string password, CancellationToken ct);
+
+        Task<DeviceLogInResult> TryRemoteLogInAsync(DeviceConnectionInfo deviceConnection, string password, CancellationToken ct);
+    }
+}
