@@ -11,6 +11,7 @@ using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.InternetSites;
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
+using Telvonex.Web;
 
 namespace CameraCompanion.Sites.LogIn.Private
 {
@@ -100,7 +101,7 @@ namespace CameraCompanion.Sites.LogIn.Private
             {
                 return LogInResult.Canceled;
             }
-            catch (Exception ex)
+            catch (TelvonexWebException ex)
             {
                 Log.Warn("Could not synchronise internet site {0}: {1}", site.Name, ex.Message);
                 return LogInResult.SiteSyncFailed;

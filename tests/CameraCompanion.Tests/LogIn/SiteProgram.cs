@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Discovery.Private;
+using CameraCompanion.LogIn.Private;
+using CameraCompanion.RemoteAccess;
+using CameraCompanion.Settings;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers;
+using CameraCompanion.Sites.InternetSites;
+using Common.Settings;
+using DeviceStandIn;
+
+namespace CameraCompanion.Tests.LogIn
+{
+    /// <summary>
+    /// The program's container on the stand-in network, started again on the same application data (a folder of the
+    /// test) each time <see cref="Start"/> is called, as the program is started again on a machine. Its SSDP address
+    /// points at the stand-in, the cameras' administrator user is the stand-in's, and discovery waits a second for a
+    /// camera that gives no answer. Internet site sync and remote access have no class in the build yet: the test
+    /// supplies them (an internet site cannot be reached here, so its sync fails; every camera is on the local network).
+    /// </summary>
+    internal sealed class SiteProgram : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "cc-sites-" + Guid.NewGuid().ToString("N"));
+        private readonly StandInNetwork network;
+        private IContainer container;
+
+        public SiteProgram(StandInNetwork network)
+        {
+            this.network = network;
+            Start();
+        }
+
+        public string Folder => folder;
+
+        public SiteProgram Start()
+        {
+            container?.Dispose();
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new CameraCompanionModule());
+            builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
+            builder.RegisterInstance(new UnreachableInternetSites()).As<IInternetSiteSyncService>();
+            builder.RegisterInstance(new LocalAddresses()).As<IRemoteAccessInformationService>();
+            container = builder.Build();
+
+            var settings = container.Resolve<ISettingsService>();
+            settings.WriteSetting(container.Resolve<IDiscoveryOptionsSettings>(),
+                new DiscoveryOptionsSettings { Filter = string.Empty, SsdpAddress = network.SsdpEndPoint.ToString() });
+            settings.WriteSetting(container.Resolve<IAdminUserNameSetting>(), network.Cameras[0].AdminCredentials.UserName);
+            settings.WriteSetting(container.Resolve<IDiscoveryTimeoutSetting>(), 1);
+            return this;
+        }
+
+        public T Resolve<T>()
+        {
+            return container.Resolve<T>();
+        }
+
+        /// <summary>
+        /// Creates a site with the first video source of each camera given, as the setup wizard does.
+        /// </summary>
+        public Site CreateSite(string name, string password, params StandInDevice[] cameras)
+        {
+            Resolve<ICreateSiteService>().CreateSite(name, password, cameras.Select(ToAddable).ToList());
+            return Resolve<ISiteService>().CurrentSite;
+        }
+
+        public void Dispose()
+        {
+            container.Dispose();
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private static AddableCamera ToAddable(StandInDevice device)
+        {
+            return new AddableCamera(device.Model, device.Address, device.Port, device.SerialNumber, new NetworkCredential(), 0, device.Address);
+        }
+
+        private class TestPath : ProductSetting<string>, IApplicationDataPath, ICurrentUserApplicationDataPath
+        {
+            public TestPath(string value) : base(value)
+            {
+            }
+        }
+
+        private class LocalAddresses : IRemoteAccessInformationService
+        {
+            public bool IsRemote(Camera camera) => false;
+
+            public bool IsRemote(string address) => false;
+        }
+
+        private class UnreachableInternetSites : IInternetSiteSyncService
+        {
+            public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => Unreachable();
+
+            public Task SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct) => Unreachable();
+
+            public Task SynchronizeSiteListAsync(CancellationToken ct) => Unreachable();
+
+            public void SynchronizeCurrentSiteWithLocalInternetSettings()
+            {
+            }
+
+            private static Task Unreachable() => Task.FromException(new Telvonex.Web.TelvonexWebException("No internet site service on this machine."));
+        }
+    }
+}
