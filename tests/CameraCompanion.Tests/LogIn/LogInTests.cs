@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
@@ -7,7 +9,9 @@ using CameraCompanion.LogIn;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers;
 using CameraCompanion.Sites.LogIn;
+using Common.Settings;
 using DeviceStandIn;
 using Xunit;
 
@@ -25,7 +29,7 @@ namespace CameraCompanion.Tests.LogIn
             using (var program = new SiteProgram(network))
             {
                 var camera = network.Cameras[0];
-                program.CreateSite("Shop", camera.AdminCredentials.Password, camera);
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera));
                 program.Start();
 
                 var wrong = await program.Resolve<ILogInService>().LogInAsync("not-the-password", false, CancellationToken.None);
@@ -43,6 +47,87 @@ namespace CameraCompanion.Tests.LogIn
                 Assert.Equal(UserAccessLevel.Administrator, program.Resolve<ICurrentUserService>().CurrentUserAccessLevel);
                 Assert.True(program.Resolve<IPasswordService>().SavePassword);
             }
+        }
+
+        [Fact]
+        public async Task CameraMovedToAnotherAddressIsFoundByDiscoveryAndReachedThere()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new SiteProgram(network))
+            {
+                var camera = network.Cameras[1];
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort()));
+                program.Start();
+
+                var result = await program.Resolve<ILogInService>().LogInAsync(camera.AdminCredentials.Password, false, CancellationToken.None);
+
+                Assert.Equal(LogInResult.Ok, result);
+                var loggedIn = program.Resolve<ICameraService>().Cameras.Single();
+                Assert.Equal(camera.Port, loggedIn.Port);
+            }
+        }
+
+        [Fact]
+        public async Task CameraThatNoAddressReachesIsReportedAsNoContact()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new SiteProgram(network))
+            {
+                var camera = network.Cameras[0];
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort(), "ACCC8E0F0F0F"));
+                program.Start();
+
+                var result = await program.Resolve<ILogInService>().LogInAsync(camera.AdminCredentials.Password, false, CancellationToken.None);
+
+                Assert.Equal(LogInResult.NoContact, result);
+                Assert.False(program.Resolve<ICameraService>().IsLoggedIn);
+            }
+        }
+
+        [Fact]
+        public async Task OneCameraThatAcceptsThePasswordLogsInToTheSiteWhateverTheOthersAnswer()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new SiteProgram(network))
+            {
+                var first = network.Cameras[0];
+                var operatorUser = first.Users.Single(user => user.Group == "operator");
+                program.CreateSite("Shop", operatorUser.Password, SiteProgram.Camera(first), SiteProgram.Camera(network.Cameras[1]), SiteProgram.Camera(first, FreePort(), "ACCC8E0F0F0F"));
+                program.Start();
+                program.Resolve<ISettingsService>().WriteSetting(program.Resolve<IOperatorUserNameSetting>(), operatorUser.Name);
+
+                var result = await program.Resolve<ILogInService>().LogInAsync(operatorUser.Password, false, CancellationToken.None);
+
+                Assert.Equal(LogInResult.Ok, result);
+                Assert.Equal(UserAccessLevel.Operator, program.Resolve<ICurrentUserService>().CurrentUserAccessLevel);
+            }
+        }
+
+        [Fact]
+        public async Task LogInCanceledIsReportedAsCanceledAndKeepsTheSiteLoggedOut()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new SiteProgram(network))
+            {
+                var camera = network.Cameras[0];
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort(), "ACCC8E0F0F0F"));
+                program.Start();
+                var cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(200));
+
+                var result = await program.Resolve<ILogInService>().LogInAsync(camera.AdminCredentials.Password, false, cts.Token);
+
+                Assert.Equal(LogInResult.Canceled, result);
+                Assert.False(program.Resolve<ICameraService>().IsLoggedIn);
+            }
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
     }
 }

@@ -64,11 +64,20 @@ namespace CameraCompanion.Tests.LogIn
         }
 
         /// <summary>
-        /// Creates a site with the first video source of each camera given, as the setup wizard does.
+        /// The first video source of a stand-in camera as the setup wizard adds it, at its address or at another port
+        /// (and with another serial number) given.
         /// </summary>
-        public Site CreateSite(string name, string password, params StandInDevice[] cameras)
+        public static AddableCamera Camera(StandInDevice device, int? port = null, string serialNumber = null)
         {
-            Resolve<ICreateSiteService>().CreateSite(name, password, cameras.Select(ToAddable).ToList());
+            return new AddableCamera(device.Model, device.Address, port ?? device.Port, serialNumber ?? device.SerialNumber, new NetworkCredential(), 0, device.Address);
+        }
+
+        /// <summary>
+        /// Creates a site with the cameras given, as the setup wizard does.
+        /// </summary>
+        public Site CreateSite(string name, string password, params AddableCamera[] cameras)
+        {
+            Resolve<ICreateSiteService>().CreateSite(name, password, cameras.ToList());
             return Resolve<ISiteService>().CurrentSite;
         }
 
@@ -79,11 +88,6 @@ namespace CameraCompanion.Tests.LogIn
             {
                 Directory.Delete(folder, true);
             }
-        }
-
-        private static AddableCamera ToAddable(StandInDevice device)
-        {
-            return new AddableCamera(device.Model, device.Address, device.Port, device.SerialNumber, new NetworkCredential(), 0, device.Address);
         }
 
         private class TestPath : ProductSetting<string>, IApplicationDataPath, ICurrentUserApplicationDataPath
