@@ -1,17 +1,18 @@
 using System.Collections.Concurrent;
 using System.Security.Cryptography.X509Certificates;
-using CameraCompanion.Devices;
 using Telvonex.RemoteAccess.Connection;
+using CameraCompanion.Devices;
 
 namespace CameraCompanion.RemoteAccess
 {
     /// <summary>
-    /// The certificates kept in the user's remote storage: the application's own and one per device, with the
-    /// storage's version of them (null until they are stored).
+    /// The certificates of remote access that are kept in the user's internet storage: the application's certificate and
+    /// each device's, with the storage version they were read at (none when not stored yet).
     /// </summary>
     public class CertificateData
     {
-        public CertificateData(X509Certificate2 applicationCertificate, ConcurrentDictionary<DeviceSerialNumber, DeviceCertificate> deviceCertificates, int? version)
+        public CertificateData(X509Certificate2 applicationCertificate,
+            ConcurrentDictionary<DeviceSerialNumber, DeviceCertificate> deviceCertificates, int? version)
         {
             ApplicationCertificate = applicationCertificate;
             DeviceCertificates = deviceCertificates;

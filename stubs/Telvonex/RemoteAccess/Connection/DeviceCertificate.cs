@@ -1,4 +1,5 @@
-// Stand-in for the maker's library Telvonex.RemoteAccess (Telvonex.RemoteAccess.Connection): a device's certificate, known by its fingerprint.
+// Stand-in for the maker's library Telvonex.RemoteAccess (Telvonex.RemoteAccess.Connection): the certificate a device's remote
+// access is known by, kept by its fingerprint.
 namespace Telvonex.RemoteAccess.Connection
 {
     public class DeviceCertificate

@@ -1,4 +1,4 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action, one that runs an asynchronous action.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): a command that runs an action, and one that runs an asynchronous action.
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -15,7 +15,7 @@ namespace Telvonex.UI.Mvvm
         {
         }
 
-        public RelayCommand(Action<object> execute, Func<object, bool> canExecute)
+        public RelayCommand(Action<object> execute, Func<object, bool> canExecute = null)
         {
             this.execute = execute;
             this.canExecute = canExecute;
@@ -83,14 +83,19 @@ namespace Telvonex.UI.Mvvm
 namespace Telvonex.UI.Mvvm
 {
     /// <summary>
-    /// A command that runs an asynchronous action; <see cref="ExecuteAsync"/> lets the caller wait for it.
+    /// A command that runs an asynchronous action (with or without the command's parameter).
     /// </summary>
     public class RelayCommandAsync : ICommand
     {
-        private readonly Func<Task> execute;
+        private readonly Func<object, Task> execute;
         private readonly Func<bool> canExecute;
 
         public RelayCommandAsync(Func<Task> execute, Func<bool> canExecute = null)
+            : this(parameter => execute(), canExecute)
+        {
+        }
+
+        public RelayCommandAsync(Func<object, Task> execute, Func<bool> canExecute = null)
         {
             this.execute = execute;
             this.canExecute = canExecute;
@@ -105,12 +110,12 @@ namespace Telvonex.UI.Mvvm
 
         public async void Execute(object parameter)
         {
-            await ExecuteAsync().ConfigureAwait(true);
+            await ExecuteAsync(parameter);
         }
 
-        public Task ExecuteAsync()
+        public Task ExecuteAsync(object parameter)
         {
-            return execute();
+            return execute(parameter);
         }
 
         public void RaiseCanExecuteChanged()
