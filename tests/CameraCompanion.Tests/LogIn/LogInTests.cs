@@ -71,7 +71,7 @@ namespace CameraCompanion.Tests.LogIn
         public async Task CameraThatNoAddressReachesIsReportedAsNoContact()
         {
             using (var network = StandInNetwork.Start())
-            using (var program = new SiteProgram(network))
+            using (var program = new SiteProgram(network, discoveryTimeout: 1))
             {
                 var camera = network.Cameras[0];
                 program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort(), "ACCC8E0F0F0F"));
@@ -88,7 +88,7 @@ namespace CameraCompanion.Tests.LogIn
         public async Task OneCameraThatAcceptsThePasswordLogsInToTheSiteWhateverTheOthersAnswer()
         {
             using (var network = StandInNetwork.Start())
-            using (var program = new SiteProgram(network))
+            using (var program = new SiteProgram(network, discoveryTimeout: 1))
             {
                 var first = network.Cameras[0];
                 var operatorUser = first.Users.Single(user => user.Group == "operator");

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
-using System.Threading.Tasks;
 using Autofac;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Discovery.Private;
@@ -13,7 +11,6 @@ using CameraCompanion.RemoteAccess;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
-using CameraCompanion.Sites.InternetSites;
 using Common.Settings;
 using DeviceStandIn;
 
@@ -22,19 +19,21 @@ namespace CameraCompanion.Tests.LogIn
     /// <summary>
     /// The program's container on the stand-in network, started again on the same application data (a folder of the
     /// test) each time <see cref="Start"/> is called, as the program is started again on a machine. Its SSDP address
-    /// points at the stand-in, the cameras' administrator user is the stand-in's, and discovery waits a second for a
-    /// camera that gives no answer. Internet site sync and remote access have no class in the build yet: the test
-    /// supplies them (an internet site cannot be reached here, so its sync fails; every camera is on the local network).
+    /// points at the stand-in, the cameras' administrator user is the stand-in's, and discovery waits the seconds
+    /// given (ten unless a test waits for a camera that is not there) for a camera that gives no answer. Remote access has no class in the build yet: the test supplies it (every camera is
+    /// on the local network).
     /// </summary>
     internal sealed class SiteProgram : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cc-sites-" + Guid.NewGuid().ToString("N"));
         private readonly StandInNetwork network;
+        private readonly int discoveryTimeout;
         private IContainer container;
 
-        public SiteProgram(StandInNetwork network)
+        public SiteProgram(StandInNetwork network, int discoveryTimeout = 10)
         {
             this.network = network;
+            this.discoveryTimeout = discoveryTimeout;
             Start();
         }
 
@@ -46,7 +45,6 @@ namespace CameraCompanion.Tests.LogIn
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
-            builder.RegisterInstance(new UnreachableInternetSites()).As<IInternetSiteSyncService>();
             builder.RegisterInstance(new LocalAddresses()).As<IRemoteAccessInformationService>();
             container = builder.Build();
 
@@ -54,7 +52,7 @@ namespace CameraCompanion.Tests.LogIn
             settings.WriteSetting(container.Resolve<IDiscoveryOptionsSettings>(),
                 new DiscoveryOptionsSettings { Filter = string.Empty, SsdpAddress = network.SsdpEndPoint.ToString() });
             settings.WriteSetting(container.Resolve<IAdminUserNameSetting>(), network.Cameras[0].AdminCredentials.UserName);
-            settings.WriteSetting(container.Resolve<IDiscoveryTimeoutSetting>(), 1);
+            settings.WriteSetting(container.Resolve<IDiscoveryTimeoutSetting>(), discoveryTimeout);
             return this;
         }
 
@@ -102,21 +100,6 @@ namespace CameraCompanion.Tests.LogIn
             public bool IsRemote(Camera camera) => false;
 
             public bool IsRemote(string address) => false;
-        }
-
-        private class UnreachableInternetSites : IInternetSiteSyncService
-        {
-            public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => Unreachable();
-
-            public Task SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct) => Unreachable();
-
-            public Task SynchronizeSiteListAsync(CancellationToken ct) => Unreachable();
-
-            public void SynchronizeCurrentSiteWithLocalInternetSettings()
-            {
-            }
-
-            private static Task Unreachable() => Task.FromException(new Telvonex.Web.TelvonexWebException("No internet site service on this machine."));
         }
     }
 }

@@ -6,16 +6,17 @@ using System.Windows.Input;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Components.Progress;
-using CameraCompanion.Services.Components.Sites;
-using CameraCompanion.Services.Components.Sites.Import;
-using CameraCompanion.Services.Components.ProductUpdates;
-using CameraCompanion.Services.Components.OS;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.Sites.Import;
+using CameraCompanion.ApplicationWindow.Menu.ProductUpdates;
+using Common.OS;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 
 namespace CameraCompanion.Components.LogIn
 {
-    public class ImportSiteControlViewModel : ViewModelBase, IImportSiteControlViewModel
+    internal class ImportSiteControlViewModel : ViewModelBase, IImportSiteControlViewModel
     {
         private const string SiteFileExtension = @".accs";
         private static readonly string DefaultImportDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -92,10 +93,10 @@ namespace CameraCompanion.Components.LogIn
         {
             switch (importResult)
             {
-                case ImportResult.Success:
+                case ImportResult.Successful:
                     importSuccessfulAction();
                     break;
-                case ImportResult.WrongVersion:
+                case ImportResult.UnreadableFileVersion:
                     ShowWrongVersionMessage();
                     break;
                 default:

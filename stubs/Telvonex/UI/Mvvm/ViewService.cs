@@ -1,4 +1,4 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): creates a view by type, sets its view model and tells the view model when its view is loaded and unloaded.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): creates a view by type, sets its view model and tells the view model when its view is loaded and unloaded; message boxes and the open and save file dialogs.
 using System.Threading.Tasks;
 using System.Windows;
 using Telvonex.Core.Logging;
@@ -14,6 +14,10 @@ namespace Telvonex.UI.Mvvm
         Task ShowAsync<TWindow>(IViewModelBase owner, IWindowViewModelBase viewModel) where TWindow : Window, new();
 
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
+
+        bool? ShowOpenFileDialog(IViewModelBase owner, OpenFileDialogSettings settings);
+
+        bool? ShowSaveFileDialog(IViewModelBase owner, SaveFileDialogSettings settings);
     }
 
     public class ViewService : IViewService
@@ -53,6 +57,34 @@ namespace Telvonex.UI.Mvvm
         {
             var window = WindowOf(owner);
             return window != null ? MessageBox.Show(window, text, caption, button, icon) : MessageBox.Show(text, caption, button, icon);
+        }
+
+        public bool? ShowOpenFileDialog(IViewModelBase owner, OpenFileDialogSettings settings)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog { Multiselect = settings.MultipleSelect };
+            return ShowFileDialog(owner, dialog, settings);
+        }
+
+        public bool? ShowSaveFileDialog(IViewModelBase owner, SaveFileDialogSettings settings)
+        {
+            return ShowFileDialog(owner, new Microsoft.Win32.SaveFileDialog(), settings);
+        }
+
+        private static bool? ShowFileDialog(IViewModelBase owner, Microsoft.Win32.FileDialog dialog, FileDialogSettings settings)
+        {
+            dialog.DefaultExt = settings.DefaultExt ?? string.Empty;
+            dialog.Filter = settings.Filter ?? string.Empty;
+            dialog.Title = settings.Title ?? string.Empty;
+            dialog.InitialDirectory = settings.InitialDirectory ?? string.Empty;
+            dialog.FileName = settings.FileName ?? string.Empty;
+            var window = WindowOf(owner);
+            var result = window != null ? dialog.ShowDialog(window) : dialog.ShowDialog();
+            if (result == true)
+            {
+                settings.FileName = dialog.FileName;
+            }
+
+            return result;
         }
 
         private static Window WindowOf(IViewModelBase owner)

@@ -8,7 +8,7 @@ namespace CameraCompanion.Sites.Export.Private
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
 
-    using Common.FileSystem;
+    using global::Common.FileSystem;
 
     using CameraCompanion.Cameras;
     using CameraCompanion.Sites.Import;

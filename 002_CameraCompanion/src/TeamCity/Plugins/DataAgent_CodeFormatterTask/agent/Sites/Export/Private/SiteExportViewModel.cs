@@ -12,7 +12,7 @@ namespace CameraCompanion.Sites.Export.Private
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
 
-    using Common.OS;
+    using global::Common.OS;
 
     using CameraCompanion.Cameras;
     using CameraCompanion.Properties;
