@@ -62,12 +62,13 @@ namespace CameraCompanion.Tests.LogIn
         }
 
         /// <summary>
-        /// The first video source of a stand-in camera as the setup wizard adds it, at its address or at another port
+        /// A video source of a stand-in camera (the first unless another is given) as the setup wizard adds it, at its address or at another port
         /// (and with another serial number) given.
         /// </summary>
-        public static AddableCamera Camera(StandInDevice device, int? port = null, string serialNumber = null)
+        public static AddableCamera Camera(StandInDevice device, int? port = null, string serialNumber = null, int videoSourceIndex = 0)
         {
-            return new AddableCamera(device.Model, device.Address, port ?? device.Port, serialNumber ?? device.SerialNumber, new NetworkCredential(), 0, device.Address);
+            var name = device.Model + (videoSourceIndex == 0 ? string.Empty : " " + (videoSourceIndex + 1));
+            return new AddableCamera(name, device.Address, port ?? device.Port, serialNumber ?? device.SerialNumber, new NetworkCredential(), videoSourceIndex, device.Address);
         }
 
         /// <summary>
