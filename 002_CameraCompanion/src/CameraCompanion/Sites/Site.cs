@@ -18,7 +18,7 @@ namespace CameraCompanion.Sites
 
         public string InternetId { get; private set; }
 
-        public int? InternetVersion { get; private set; }
+        public int? InternetVersion { get; set; }
 
         public bool IsInternetSite => !string.IsNullOrEmpty(InternetId);
     }

@@ -15,6 +15,8 @@ namespace Telvonex.UI.Mvvm
 
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
 
+        MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult);
+
         bool? ShowOpenFileDialog(IViewModelBase owner, OpenFileDialogSettings settings);
 
         bool? ShowSaveFileDialog(IViewModelBase owner, SaveFileDialogSettings settings);
@@ -51,6 +53,12 @@ namespace Telvonex.UI.Mvvm
             window.Closed += (sender, e) => closed.TrySetResult(true);
             window.Show();
             return closed.Task;
+        }
+
+        public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
+        {
+            var window = WindowOf(owner);
+            return window != null ? MessageBox.Show(window, text, caption, button, icon, defaultResult) : MessageBox.Show(text, caption, button, icon, defaultResult);
         }
 
         public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon)

@@ -1,5 +1,6 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.UIDispatcher): runs work on the UI thread through the WPF dispatcher.
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace Telvonex.UI.UIDispatcher
@@ -9,6 +10,8 @@ namespace Telvonex.UI.UIDispatcher
         void DispatchOnUIThread(Action action);
 
         void BeginDispatchOnUIThread(Action action);
+
+        Task DispatchOnUIThreadAsync(Action action);
     }
 
     public class DispatcherService : IDispatcherService
@@ -37,6 +40,18 @@ namespace Telvonex.UI.UIDispatcher
             {
                 dispatcher.BeginInvoke(action);
             }
+        }
+
+        public Task DispatchOnUIThreadAsync(Action action)
+        {
+            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                action();
+                return Task.CompletedTask;
+            }
+
+            return dispatcher.InvokeAsync(action).Task;
         }
     }
 }

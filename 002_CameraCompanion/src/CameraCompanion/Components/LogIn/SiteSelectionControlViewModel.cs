@@ -6,8 +6,9 @@ using System.Windows;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
-using Services.Components.Sites;
-using CameraCompanion.Components.LogIn.Private;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.LogIn;
+using CameraCompanion.Sites.LogIn.Private;
 
 namespace CameraCompanion.Components.LogIn
 {

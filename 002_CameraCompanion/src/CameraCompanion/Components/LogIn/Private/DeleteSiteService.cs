@@ -5,12 +5,13 @@ using System.Threading.Tasks;
 using System.Windows;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.OAuth;
+using CameraCompanion.SignIn;
 using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
-using Services.Components.InternetAccess;
-using Services.Components.InternetAccess.OAuth;
-using Services.Components.Sites;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.SignIn.OAuth;
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.LogIn.Private;
 using Telvonex.Web;
 
 namespace CameraCompanion.Components.LogIn.Private
