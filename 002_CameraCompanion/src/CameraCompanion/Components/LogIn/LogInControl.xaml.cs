@@ -36,6 +36,11 @@ namespace CameraCompanion.Components.LogIn
             ((PasswordBox)sender).SelectAll();
         }
 
+        private void PasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((CameraCompanion.LogIn.LogInControlViewModel)DataContext).Password = PasswordBox.Password;
+        }
+
         private void ExecuteSiteSelectionEnter(object sender, ExecutedRoutedEventArgs e)
         {
             if (RememberMeCheckBox.IsChecked == true)
