@@ -24,10 +24,13 @@ namespace CameraCompanion.Tests.Sites
             {
                 var dual = network.Cameras[2];
                 var exported = program.CreateSite("Shop", "pass", SiteProgram.Camera(network.Cameras[0]), SiteProgram.Camera(dual), SiteProgram.Camera(dual, videoSourceIndex: 1));
+                var cameraList = program.Resolve<ICameraListSettingService>();
+                cameraList.RenameCamera(cameraList.Cameras[0], "Door; north: 2");
                 var file = Path.Combine(program.Folder, "Shop.accs");
                 await program.Resolve<ISiteExportService>().ExportSiteToFileAsync(file);
                 var exportedCameras = program.Resolve<ICameraListSettingService>().Cameras.Select(Describe).ToList();
                 Assert.Equal(3, exportedCameras.Count);
+                Assert.EndsWith(";Door; north: 2", exportedCameras[0]);
 
                 var imports = program.Resolve<IImportSiteService>();
                 Assert.True(imports.IsSiteNameUsedByAnySite("shop"));
