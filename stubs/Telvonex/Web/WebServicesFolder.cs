@@ -11,7 +11,8 @@ namespace Telvonex.Web
 {
     /// <summary>
     /// The folder that plays the maker's web services: Accounts/ (one file per account: e-mail, password, name), OAuth/
-    /// (temporary and token credentials handed out) and Sites/ (each account's sites and their cameras).
+    /// (temporary and token credentials handed out), Sites/ (each account's sites and their cameras) and Data/ (each account's
+    /// remote storage).
     /// </summary>
     public class WebServicesFolder
     {
