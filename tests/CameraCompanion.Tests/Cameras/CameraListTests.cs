@@ -10,7 +10,6 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraServiceChanges;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.RemoteAccess;
 using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.Sites;
@@ -27,8 +26,8 @@ namespace CameraCompanion.Tests.Cameras
     /// <summary>
     /// The current site's camera list, built as the program builds it. The application and site settings go to a
     /// folder of the test instead of the machine's application data folder. The site password, the camera limit,
-    /// remote access, internet site sync and the listeners of camera changes belong to areas not in the build yet:
-    /// the test supplies them.
+    /// internet site sync and the listeners of camera changes belong to areas not in the build yet: the test supplies
+    /// them.
     /// </summary>
     public sealed class CameraListTests : IDisposable
     {
@@ -158,7 +157,7 @@ namespace CameraCompanion.Tests.Cameras
                 service.AddRange(new[] { entrance, yard });
                 container.Resolve<IConnectionInfoService>().UpdateConnectionInfo(new[]
                 {
-                    new DeviceConnectionInfo("ACCC8E000001", "accc8e000001.3f2a.remote.test", 80)
+                    container.Resolve<IConnectionInfoConverter>().ConvertToRemote(new DeviceConnectionInfo("ACCC8E000001", "192.168.0.20", 80))
                 });
 
                 service.ReorderCameras(service.Cameras.Reverse().ToList());
@@ -245,7 +244,6 @@ namespace CameraCompanion.Tests.Cameras
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
             builder.RegisterInstance(new StandInProgram.SitePassword(SitePassword)).As<IPasswordService>();
             builder.RegisterInstance(new StandInProgram.NoCameraLimit()).As<ICamerasPerSiteLimitService>();
-            builder.RegisterInstance(new RemoteAddresses()).As<IRemoteAccessInformationService>();
             builder.RegisterInstance(internetSiteSync).As<IInternetSiteSyncService>();
             builder.RegisterInstance(changes).As<ICameraChanged>();
             var container = builder.Build();
@@ -280,13 +278,6 @@ namespace CameraCompanion.Tests.Cameras
             void ICameraChanged.Changed(IEnumerable<Camera> cameras) => Changed.Add(cameras.ToList());
 
             void ICameraChanged.Reordered(IEnumerable<Camera> cameras) => Reordered.Add(cameras.ToList());
-        }
-
-        private class RemoteAddresses : IRemoteAccessInformationService
-        {
-            public bool IsRemote(Camera camera) => IsRemote(camera.Address);
-
-            public bool IsRemote(string address) => address.EndsWith(".remote.test", StringComparison.Ordinal);
         }
 
         private class InternetSiteSync : IInternetSiteSyncService

@@ -7,7 +7,6 @@ using Autofac;
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.CameraServiceChanges;
 using CameraCompanion.Devices.Discovery.Private;
-using CameraCompanion.RemoteAccess;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
@@ -21,8 +20,8 @@ namespace CameraCompanion.Tests.Devices
     /// <summary>
     /// The program's container on the stand-in network: its application data in a folder of the test, its SSDP address
     /// set to the stand-in's, and a current site whose cameras it reaches, as the site's administrator, with the
-    /// stand-in cameras' administrator user. The site password, the camera limit, remote access and the listeners of
-    /// camera changes have no class in the tree yet: this supplies them.
+    /// stand-in cameras' administrator user. The site password, the camera limit and the listeners of camera changes
+    /// have no class in the tree yet: this supplies them.
     /// </summary>
     internal sealed class StandInProgram : IDisposable
     {
@@ -37,7 +36,6 @@ namespace CameraCompanion.Tests.Devices
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
             builder.RegisterInstance(new SitePassword(administrator.Password)).As<IPasswordService>();
             builder.RegisterInstance(new NoCameraLimit()).As<ICamerasPerSiteLimitService>();
-            builder.RegisterInstance(new LocalAddresses()).As<IRemoteAccessInformationService>();
             builder.RegisterInstance(new NoListeners()).As<ICameraChanged>();
             container = builder.Build();
 
@@ -110,13 +108,6 @@ namespace CameraCompanion.Tests.Devices
             public bool CameraLimitReached(int cameraNumber) => false;
 
             public bool CameraLimitExceeded(int cameraNumber) => false;
-        }
-
-        private class LocalAddresses : IRemoteAccessInformationService
-        {
-            public bool IsRemote(Camera camera) => false;
-
-            public bool IsRemote(string address) => false;
         }
 
         private class NoListeners : ICameraChanged

@@ -7,7 +7,6 @@ using Autofac;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Discovery.Private;
 using CameraCompanion.LogIn.Private;
-using CameraCompanion.RemoteAccess;
 using CameraCompanion.Settings;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
@@ -20,8 +19,7 @@ namespace CameraCompanion.Tests.LogIn
     /// The program's container on the stand-in network, started again on the same application data (a folder of the
     /// test) each time <see cref="Start"/> is called, as the program is started again on a machine. Its SSDP address
     /// points at the stand-in, the cameras' administrator user is the stand-in's, and discovery waits the seconds
-    /// given (ten unless a test waits for a camera that is not there) for a camera that gives no answer. Remote access has no class in the build yet: the test supplies it (every camera is
-    /// on the local network).
+    /// given (ten unless a test waits for a camera that is not there) for a camera that gives no answer.
     /// </summary>
     internal sealed class SiteProgram : IDisposable
     {
@@ -45,7 +43,6 @@ namespace CameraCompanion.Tests.LogIn
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
-            builder.RegisterInstance(new LocalAddresses()).As<IRemoteAccessInformationService>();
             container = builder.Build();
 
             var settings = container.Resolve<ISettingsService>();
@@ -94,13 +91,6 @@ namespace CameraCompanion.Tests.LogIn
             public TestPath(string value) : base(value)
             {
             }
-        }
-
-        private class LocalAddresses : IRemoteAccessInformationService
-        {
-            public bool IsRemote(Camera camera) => false;
-
-            public bool IsRemote(string address) => false;
         }
     }
 }

@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
-using CameraCompanion.Cameras;
 using CameraCompanion.RemoteAccess;
-using CameraCompanion.RemoteAccess.Certificates.Private;
 using CameraCompanion.RemoteAccess.Private.TelvonexWebHostAddresses;
 using CameraCompanion.SignIn.OAuth;
 using CameraCompanion.SignIn.Private;
@@ -44,8 +41,7 @@ namespace CameraCompanion.Tests.SignIn
 
     /// <summary>
     /// The program's container with its application data in a folder of the test and the web-service hosts setting pointing
-    /// at the web services' folder (or at an address that cannot be reached). Remote access (its information service and
-    /// the internet storage of its certificates) has no class in the tree yet: this supplies them.
+    /// at the web services' folder (or at an address that cannot be reached).
     /// </summary>
     internal sealed class WebServicesProgram : IDisposable
     {
@@ -59,8 +55,6 @@ namespace CameraCompanion.Tests.SignIn
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
-            builder.RegisterInstance(new LocalAddresses()).As<IRemoteAccessInformationService>();
-            builder.RegisterInstance(new NoRemoteStorage()).As<IRemoteStorageService>();
             container = builder.Build();
             Resolve<ICurrentSite>().Value = new Site("Home", Guid.NewGuid(), null, null);
 
@@ -124,20 +118,6 @@ namespace CameraCompanion.Tests.SignIn
             public TestPath(string value) : base(value)
             {
             }
-        }
-
-        private class LocalAddresses : IRemoteAccessInformationService
-        {
-            public bool IsRemote(Camera camera) => false;
-
-            public bool IsRemote(string address) => false;
-        }
-
-        private class NoRemoteStorage : IRemoteStorageService
-        {
-            public Task<CertificateData> GetStoredCertificatesAsync(CancellationToken ct) => throw new NotSupportedException();
-
-            public Task<CertificateData> SaveCertificatesAsync(CertificateData certificateData, CancellationToken ct) => throw new NotSupportedException();
         }
     }
 }
