@@ -1,7 +1,7 @@
 namespace CameraCompanion.LogIn
 {
     using System;
-    // using Telvonex.Core.Exceptions; (no such namespace in the maker's library stand-in; nothing of it is used here)
+    // using Telvonex.Core.Exceptions; (nothing of it is used)
 
     [Serializable]
     public class UnknownDeviceException : Exception

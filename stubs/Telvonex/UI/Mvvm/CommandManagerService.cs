@@ -1,4 +1,9 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): tells the commands' sources to ask again whether the commands can run.
+using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Windows.Input;
+
 namespace Telvonex.UI.Mvvm
 {
     public interface ICommandManagerService
@@ -8,10 +13,22 @@ namespace Telvonex.UI.Mvvm
 
     public class CommandManagerService : ICommandManagerService
     {
-        /// <summary>Raises CanExecuteChanged of every relay command alive (buttons bound to them ask CanExecute again).</summary>
         public void InvalidateRequerySuggested()
         {
+            // The relay commands alive raise CanExecuteChanged (buttons bound to them ask CanExecute again).
             RelayCommands.RaiseCanExecuteChanged();
+
+            // Only a process that has loaded WPF shows commands; the others have nothing to query again.
+            if (AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationCore"))
+            {
+                InvalidateWpfCommands();
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void InvalidateWpfCommands()
+        {
+            CommandManager.InvalidateRequerySuggested();
         }
     }
 }
