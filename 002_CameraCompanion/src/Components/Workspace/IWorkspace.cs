@@ -1,6 +1,8 @@
+using Common.Help;
+
 namespace CameraCompanion.Components.Workspace
 {
-    public interface IWorkspace
+    public interface IWorkspace : IHelpSource
     {
     }
 }

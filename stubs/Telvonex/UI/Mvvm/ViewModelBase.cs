@@ -1,11 +1,14 @@
-// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): view-model bases that keep property values and raise change notifications, and the view they are shown in.
+// Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Mvvm): view-model bases that keep property values and raise change notifications, check the values of properties with registered validation rules, and the view they are shown in.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+using Telvonex.UI.Mvvm.Validation;
 
 namespace Telvonex.UI.Mvvm
 {
@@ -35,9 +38,10 @@ namespace Telvonex.UI.Mvvm
     {
     }
 
-    public abstract class ViewModelBase : IViewModelBase
+    public abstract class ViewModelBase : IViewModelBase, IDataErrorInfo
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        private readonly Dictionary<string, Validator> validators = new Dictionary<string, Validator>();
 
         public IView View { get; set; }
 
@@ -47,7 +51,12 @@ namespace Telvonex.UI.Mvvm
 
         public virtual Task OnLoadedAsync()
         {
+            OnLoaded();
             return Task.CompletedTask;
+        }
+
+        public virtual void OnLoaded()
+        {
         }
 
         public virtual void OnUnloaded()
@@ -87,6 +96,60 @@ namespace Telvonex.UI.Mvvm
         protected void NotifyAllPropertiesChanged()
         {
             RaisePropertyChanged(string.Empty);
+        }
+
+        protected void OnPropertiesChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(NameOf(property));
+        }
+
+        /// <summary>
+        /// Checks the value of a property with the rules: a view bound to it shows the message of the first rule it breaks.
+        /// </summary>
+        protected void RegisterValidators<T>(Expression<Func<T>> property, params IValidationRule[] rules)
+        {
+            var value = property.Compile();
+            validators[NameOf(property)] = new Validator(() => value(), rules);
+        }
+
+        string IDataErrorInfo.Error
+        {
+            get { return string.Empty; }
+        }
+
+        string IDataErrorInfo.this[string columnName]
+        {
+            get
+            {
+                Validator validator;
+                if (columnName == null || !validators.TryGetValue(columnName, out validator))
+                {
+                    return null;
+                }
+
+                var value = validator.Value();
+                var broken = validator.Rules.FirstOrDefault(rule => !rule.Validate(value));
+                return broken == null ? null : broken.ErrorMessage;
+            }
+        }
+
+        private static string NameOf(LambdaExpression property)
+        {
+            var body = property.Body is UnaryExpression ? ((UnaryExpression)property.Body).Operand : property.Body;
+            return ((MemberExpression)body).Member.Name;
+        }
+
+        private class Validator
+        {
+            public Validator(Func<object> value, IValidationRule[] rules)
+            {
+                Value = value;
+                Rules = rules;
+            }
+
+            public Func<object> Value { get; private set; }
+
+            public IValidationRule[] Rules { get; private set; }
         }
 
         private void RaisePropertyChanged(string propertyName)
@@ -141,6 +204,29 @@ namespace Telvonex.UI.Mvvm
 
     public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase, IExtendedDialogViewModelBase
     {
+        protected ExtendedDialogViewModelBase()
+        {
+            OkCommand = new RelayCommand(Ok);
+        }
+
         public ICommand DialogResultCommand { get; set; }
+
+        /// <summary>
+        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
+        /// </summary>
+        public ICommand OkCommand { get; private set; }
+
+        protected virtual bool OnOk()
+        {
+            return true;
+        }
+
+        private void Ok()
+        {
+            if (OnOk() && DialogResultCommand != null)
+            {
+                DialogResultCommand.Execute(true);
+            }
+        }
     }
 }

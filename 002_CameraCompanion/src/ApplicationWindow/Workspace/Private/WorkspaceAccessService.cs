@@ -1,3 +1,4 @@
+using CameraCompanion.Components.Workspace;
 using CameraCompanion.Sites.Access.User;
 
 namespace CameraCompanion.ApplicationWindow.Workspace.Private

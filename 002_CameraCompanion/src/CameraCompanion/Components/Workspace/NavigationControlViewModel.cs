@@ -1,10 +1,11 @@
 using System;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.Core.Logging;
-using CameraCompanion.Components.Configuration;
+using CameraCompanion.ApplicationWindow.Workspace;
 using CameraCompanion.Components.Configuration.Sites.WorkspaceAccess;
-using CameraCompanion.Components.LiveView;
-using CameraCompanion.Components.Recordings;
+using CameraCompanion.LiveView;
+using CameraCompanion.Recordings;
+using CameraCompanion.Sites.Access.Workspace;
 using Telvonex.UI.Mvvm;
 using System.Windows;
 using System.Windows.Input;
@@ -12,7 +13,7 @@ using System.Windows.Input;
 namespace CameraCompanion.Components.Workspace
 {
     [SingleInstance]
-    public class NavigationControlViewModel 
+    internal class NavigationControlViewModel 
         : ViewModelBase, INavigationControlViewModel
     {
         private readonly IConfigurationAccessControlViewModel configurationAccessControlViewModel;

@@ -1,11 +1,12 @@
 using System;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Components.ApplicationWindow;
-using CameraCompanion.Components.Help;
+using CameraCompanion.Sites.SwitchToSite;
+using Common.Help;
 
 namespace CameraCompanion.Components.Workspace
 {
-    public class WorkspaceContainerControlViewModel : ViewModelBase, IWorkspaceContainerControlViewModel, IMainWindowContent, IHelpSource
+    internal class WorkspaceContainerControlViewModel : ViewModelBase, IWorkspaceContainerControlViewModel, IMainWindowContent, IHelpSource
     {
 
         public WorkspaceContainerControlViewModel(Func<IWorkspaceContainerControlViewModel, INavigationControlViewModel> provider, ISwitchSiteFlyOutControlViewModel switchSiteFlyOutControlViewModel)

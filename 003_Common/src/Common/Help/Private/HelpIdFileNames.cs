@@ -30,6 +30,7 @@ namespace Common.Help.Private
             { HelpId.EditStorageDialog, "edit_storage.html" },
             { HelpId.AccountDialog, "enable_edit_user_account_dialog.html" },
             { HelpId.EnterPassword, "enter_password.html" },
+            { HelpId.SiteProtection, "enter_password.html" },
             { HelpId.FinishPage, "finish.html" },
             { HelpId.RemoteAccess, "remote_access.html" },
             { HelpId.GetStartedPage, "intro.html" },

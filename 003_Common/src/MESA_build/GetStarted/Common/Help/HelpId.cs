@@ -31,6 +31,7 @@ namespace Common.Help
         Site,
         RemovePassword,
         EnterPassword,
+        SiteProtection,
         TakeSnapshotDialog,
         TroubleshootingAddCameras,
         StorageEstimate,

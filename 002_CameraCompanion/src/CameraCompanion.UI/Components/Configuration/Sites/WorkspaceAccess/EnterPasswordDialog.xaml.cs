@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
+using CameraCompanion.Sites.Access.Workspace;
 
 namespace CameraCompanion.Components.Configuration.Sites.WorkspaceAccess
 {
@@ -8,6 +9,11 @@ namespace CameraCompanion.Components.Configuration.Sites.WorkspaceAccess
         public EnterPasswordDialog()
         {
             InitializeComponent();
+        }
+
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((IEnterPasswordDialogViewModel)DataContext).EnteredPassword = PasswordBox.Password;
         }
     }
 }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using Telvonex.Core.DependencyInjection;
-using CameraCompanion.ApplicationWindow.Workspace;
+using CameraCompanion.Components.Workspace;
 using CameraCompanion.Cameras;
 using Common.Help;
 
