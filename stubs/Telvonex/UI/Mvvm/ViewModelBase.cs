@@ -202,19 +202,43 @@ namespace Telvonex.UI.Mvvm
         public ICommand DialogResultCommand { get; set; }
     }
 
-    public abstract class ExtendedDialogViewModelBase : ExtendedWindowViewModelBase, IExtendedDialogViewModelBase
+    /// <summary>
+    /// A dialog (its result command closes it with a result) with the help and close buttons and state of an extended window.
+    /// </summary>
+    public abstract class ExtendedDialogViewModelBase : DialogViewModelBase, IExtendedDialogViewModelBase
     {
         protected ExtendedDialogViewModelBase()
         {
+            HelpCommand = new RelayCommand(ShowHelp);
             OkCommand = new RelayCommand(Ok);
         }
 
-        public ICommand DialogResultCommand { get; set; }
+        public ICommand HelpCommand { get; private set; }
 
         /// <summary>
         /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
         /// </summary>
         public ICommand OkCommand { get; private set; }
+
+        public virtual Visibility HelpVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
+        public virtual Visibility CloseVisibility
+        {
+            get { return Visibility.Visible; }
+        }
+
+        public WindowState State
+        {
+            get { return Get<WindowState>(); }
+            set { Set(value); }
+        }
+
+        protected virtual void ShowHelp()
+        {
+        }
 
         protected virtual bool OnOk()
         {

@@ -52,6 +52,8 @@ namespace Common.Help
         NetworkShareSelectionControl,
         VideoQualitySettings,
         RemoveCameraDialog,
-        UserAccountDialog
+        UserAccountDialog,
+        SignIn,
+        SolmeBexAccount
     }
 }
