@@ -22,14 +22,14 @@ namespace CameraCompanion
                 .Where(type => IsComponent(type) && !IsSingleInstance(type))
                 .AsImplementedInterfaces()
                 .AsSelf()
-                .OnActivated(args => SetSettingsService(args.Context, args.Instance));
+                .OnActivating(args => SetSettingsService(args.Context, args.Instance));
 
             builder.RegisterAssemblyTypes(assemblies)
                 .Where(type => IsComponent(type) && IsSingleInstance(type))
                 .AsImplementedInterfaces()
                 .AsSelf()
                 .SingleInstance()
-                .OnActivated(args => SetSettingsService(args.Context, args.Instance));
+                .OnActivating(args => SetSettingsService(args.Context, args.Instance));
         }
 
         private static bool IsComponent(Type type)

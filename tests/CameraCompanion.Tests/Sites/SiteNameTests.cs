@@ -1,0 +1,49 @@
+using CameraCompanion.Sites;
+using CameraCompanion.Sites.Name.Private;
+using CameraCompanion.Tests.Workspace;
+using Xunit;
+using Resources = CameraCompanion.Properties.Resources;
+
+namespace CameraCompanion.Tests.Sites
+{
+    /// <summary>
+    /// The rule a new name of the current site must pass before the site is renamed.
+    /// </summary>
+    public class SiteNameTests
+    {
+        [Theory]
+        [InlineData("", nameof(Resources.CreateSite_EmptySiteName))]
+        [InlineData("   ", nameof(Resources.CreateSite_EmptySiteName))]
+        [InlineData("North;South", nameof(Resources.CreateSite_SemicolonInSiteName))]
+        [InlineData(" Warehouse ", nameof(Resources.CreateSite_UniqueSiteName))]
+        public void NameIsRefusedWithItsReason(string name, string reason)
+        {
+            using (var program = new TestProgram())
+            {
+                var rule = RuleForCurrentSite(program);
+
+                Assert.False(rule.Validate(name));
+                Assert.Equal(Resources.ResourceManager.GetString(reason), rule.ErrorMessage);
+            }
+        }
+
+        [Theory]
+        [InlineData("Office")]
+        [InlineData("Head office")]
+        public void CurrentNameOrANameNoOtherSiteHasIsAccepted(string name)
+        {
+            using (var program = new TestProgram())
+            {
+                Assert.True(RuleForCurrentSite(program).Validate(name));
+            }
+        }
+
+        private static SiteNameValidationRule RuleForCurrentSite(TestProgram program)
+        {
+            var sites = program.Resolve<ISiteService>();
+            sites.AddNewCurrentSite("Office");
+            sites.AddNewSite("Warehouse");
+            return program.Resolve<SiteNameValidationRule>();
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using Autofac;
+using Common.Settings;
+
+namespace CameraCompanion.Tests.Workspace
+{
+    /// <summary>
+    /// The program's container as the program builds it, with its application and user data in a folder of the test.
+    /// </summary>
+    internal sealed class TestProgram : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "cc-workspace-" + Guid.NewGuid().ToString("N"));
+        private readonly IContainer container;
+
+        public TestProgram()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new CameraCompanionModule());
+            builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
+            container = builder.Build();
+        }
+
+        public T Resolve<T>()
+        {
+            return container.Resolve<T>();
+        }
+
+        public void Dispose()
+        {
+            container.Dispose();
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        private class TestPath : ProductSetting<string>, IApplicationDataPath, ICurrentUserApplicationDataPath
+        {
+            public TestPath(string value) : base(value)
+            {
+            }
+        }
+    }
+}
