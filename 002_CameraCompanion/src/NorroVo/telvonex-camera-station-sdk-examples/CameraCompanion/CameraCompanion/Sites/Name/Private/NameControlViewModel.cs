@@ -3,10 +3,11 @@ using System.Windows;
 using System.Windows.Input;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
+using CameraCompanion.Components.Configuration.Sites.Name;
 
 namespace CameraCompanion.Sites.Name.Private
 {
-    class NameControlViewModel : ViewModelBase
+    class NameControlViewModel : ViewModelBase, INameControlViewModel
     {
         private readonly ISiteService siteService;
         private readonly SiteNameValidationRule siteNameValidationRule;
