@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Name.Private;
 using CameraCompanion.Tests.Workspace;
@@ -7,10 +9,28 @@ using Resources = CameraCompanion.Properties.Resources;
 namespace CameraCompanion.Tests.Sites
 {
     /// <summary>
-    /// The rule a new name of the current site must pass before the site is renamed.
+    /// The current site renamed, and the rule a new name must pass before the site is renamed.
     /// </summary>
     public class SiteNameTests
     {
+        [Fact]
+        public async Task RenamedSiteHasItsNewNameWhenTheProgramStartsAgain()
+        {
+            using (var program = new TestProgram())
+            {
+                Assert.True(RuleForCurrentSite(program).Validate("Head office"));
+
+                await program.Resolve<ISiteService>().RenameSiteAsync("Head office");
+
+                using (var restarted = program.Restart())
+                {
+                    var sites = restarted.Resolve<ISiteService>();
+                    Assert.Equal("Head office", sites.CurrentSite.Name);
+                    Assert.Equal(new[] { "Head office", "Warehouse" }, sites.Sites.Select(site => site.Name).OrderBy(name => name));
+                }
+            }
+        }
+
         [Theory]
         [InlineData("", nameof(Resources.CreateSite_EmptySiteName))]
         [InlineData("   ", nameof(Resources.CreateSite_EmptySiteName))]

@@ -10,11 +10,19 @@ namespace CameraCompanion.Tests.Workspace
     /// </summary>
     internal sealed class TestProgram : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "cc-workspace-" + Guid.NewGuid().ToString("N"));
+        private readonly string folder;
+        private readonly bool ownsFolder;
         private readonly IContainer container;
 
         public TestProgram()
+            : this(Path.Combine(Path.GetTempPath(), "cc-workspace-" + Guid.NewGuid().ToString("N")), true)
         {
+        }
+
+        private TestProgram(string folder, bool ownsFolder)
+        {
+            this.folder = folder;
+            this.ownsFolder = ownsFolder;
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
@@ -26,10 +34,19 @@ namespace CameraCompanion.Tests.Workspace
             return container.Resolve<T>();
         }
 
+        /// <summary>
+        /// Ends this program and starts it again on the same data.
+        /// </summary>
+        public TestProgram Restart()
+        {
+            container.Dispose();
+            return new TestProgram(folder, false);
+        }
+
         public void Dispose()
         {
             container.Dispose();
-            if (Directory.Exists(folder))
+            if (ownsFolder && Directory.Exists(folder))
             {
                 Directory.Delete(folder, true);
             }
