@@ -55,7 +55,12 @@ namespace Telvonex.UI.Mvvm
 
         public virtual Task OnLoadedAsync()
         {
+            OnLoaded();
             return Task.CompletedTask;
+        }
+
+        public virtual void OnLoaded()
+        {
         }
 
         public virtual void OnUnloaded()
@@ -95,6 +100,11 @@ namespace Telvonex.UI.Mvvm
         protected void NotifyAllPropertiesChanged()
         {
             RaisePropertyChanged(string.Empty);
+        }
+
+        protected void OnPropertiesChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged(PropertyName(property.Body));
         }
 
         /// <summary>The first error of the property's rules, or null.</summary>
@@ -225,9 +235,15 @@ namespace Telvonex.UI.Mvvm
         protected ExtendedDialogViewModelBase()
         {
             HelpCommand = new RelayCommand(ShowHelp);
+            OkCommand = new RelayCommand(Ok);
         }
 
         public ICommand HelpCommand { get; private set; }
+
+        /// <summary>
+        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
+        /// </summary>
+        public ICommand OkCommand { get; private set; }
 
         public virtual Visibility HelpVisibility
         {
@@ -247,6 +263,19 @@ namespace Telvonex.UI.Mvvm
 
         protected virtual void ShowHelp()
         {
+        }
+
+        protected virtual bool OnOk()
+        {
+            return true;
+        }
+
+        private void Ok()
+        {
+            if (OnOk() && DialogResultCommand != null)
+            {
+                DialogResultCommand.Execute(true);
+            }
         }
     }
 }
