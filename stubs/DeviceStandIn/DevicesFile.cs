@@ -12,7 +12,8 @@ namespace DeviceStandIn
     /// <summary>
     /// Reads devices.json: { "devices": [ { "kind", "serialNumber", "manufacturer", "model", "friendlyName", "firmware",
     /// "address", "snapshotColor", "users": [ { "name", "password", "group", "ptz", "comment" } ], "parameters": { name: value },
-    /// "templates": { template: { name: default } }, "shares": [ name ] } ] }.
+    /// "templates": { template: { name: default } }, "shares": [ name ],
+    /// "applications": [ { "name", "niceName", "version", "architecture", "running" } ] } ] }.
     /// </summary>
     internal static class DevicesFile
     {
@@ -62,9 +63,14 @@ namespace DeviceStandIn
             }
 
             var shares = Items(device, "shares").Select(share => share.GetString()).ToList();
+            var applications = Items(device, "applications")
+                .Select(application => new StandInApplication(Text(application, "name"), Text(application, "niceName"), Text(application, "version"),
+                    Text(application, "architecture") ?? parameters.Where(p => p.Key == "Properties.System.Architecture").Select(p => p.Value).FirstOrDefault(),
+                    application.TryGetProperty("running", out var running) && running.GetBoolean()))
+                .ToList();
 
             return new StandInDevice(kind, serialNumber, manufacturer, model, friendlyName, firmware, address, users, parameters,
-                templates, shares, Color(Text(device, "snapshotColor") ?? "#808080"));
+                templates, shares, Color(Text(device, "snapshotColor") ?? "#808080"), applications);
         }
 
         private static string Text(JsonElement element, string name)

@@ -7,7 +7,8 @@ using System.Threading;
 namespace DeviceStandIn
 {
     /// <summary>
-    /// dotnet run --project stubs/DeviceStandIn [-- [devices.json] [--ssdp-port N]]: plays the devices until Ctrl+C.
+    /// dotnet run --project stubs/DeviceStandIn [-- [devices.json] [--ssdp-port N] [--web-services FOLDER]]: plays the devices
+    /// until Ctrl+C; the cameras' Remote Access ACAPs report their version to the web services' folder given.
     /// </summary>
     internal static class Program
     {
@@ -15,11 +16,16 @@ namespace DeviceStandIn
         {
             string devicesFile = null;
             var ssdpPort = 0;
+            string webServicesFolder = null;
             for (var i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--ssdp-port" && i + 1 < args.Length)
                 {
                     ssdpPort = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                }
+                else if (args[i] == "--web-services" && i + 1 < args.Length)
+                {
+                    webServicesFolder = args[++i];
                 }
                 else
                 {
@@ -31,6 +37,7 @@ namespace DeviceStandIn
             var stopped = new ManualResetEventSlim();
             using (var network = StandInNetwork.Start(devicesFile, ssdpPort))
             {
+                network.RemoteAccessFolder = webServicesFolder;
                 Console.WriteLine("SSDP searches: udp://{0}", network.SsdpEndPoint);
                 foreach (var device in network.Devices)
                 {

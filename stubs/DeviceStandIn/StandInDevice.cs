@@ -23,12 +23,15 @@ namespace DeviceStandIn
 
         private readonly object sync = new object();
         private readonly List<StandInUser> users;
+        private readonly List<StandInApplication> applications;
+        private string remoteAccessFolder;
         private readonly OrderedDictionary<string, string> parameters = new OrderedDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, IList<KeyValuePair<string, string>>> templates;
 
         internal StandInDevice(string kind, string serialNumber, string manufacturer, string model, string friendlyName, string firmware,
             IPAddress address, IList<StandInUser> users, IEnumerable<KeyValuePair<string, string>> parameters,
-            Dictionary<string, IList<KeyValuePair<string, string>>> templates, IList<string> shares, byte[] snapshotColor)
+            Dictionary<string, IList<KeyValuePair<string, string>>> templates, IList<string> shares, byte[] snapshotColor,
+            IList<StandInApplication> applications)
         {
             Kind = kind;
             SerialNumber = serialNumber;
@@ -38,6 +41,7 @@ namespace DeviceStandIn
             Firmware = firmware;
             IPAddress = address;
             this.users = users.ToList();
+            this.applications = applications.ToList();
             Shares = shares.ToList();
             SnapshotColor = snapshotColor;
             this.templates = new Dictionary<string, IList<KeyValuePair<string, string>>>(templates, StringComparer.OrdinalIgnoreCase);
@@ -81,6 +85,34 @@ namespace DeviceStandIn
                 lock (sync)
                 {
                     return users.ToList();
+                }
+            }
+        }
+
+        /// <summary>The camera's installed applications (ACAPs) now (a copy: requests upload, start, stop and remove them).</summary>
+        public IReadOnlyList<StandInApplication> Applications
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return applications.ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The web services' folder that the camera's Remote Access ACAP reports its version to when it runs (see
+        /// <see cref="RemoteAccessReport"/>); null: it reports nowhere.
+        /// </summary>
+        internal string RemoteAccessFolder
+        {
+            set
+            {
+                lock (sync)
+                {
+                    remoteAccessFolder = value;
+                    RemoteAccessReport.Write(value, SerialNumber, applications.FirstOrDefault(a => a.Name == RemoteAccessReport.ApplicationName));
                 }
             }
         }
@@ -259,6 +291,69 @@ namespace DeviceStandIn
                 }
 
                 return missing;
+            }
+        }
+
+        /// <summary>
+        /// Installs an application in the camera's own state, as one installed earlier by other means would be: replaces one
+        /// of the same name; a running Remote Access ACAP reports its version.
+        /// </summary>
+        public void SetApplication(string name, string version, string architecture, bool running)
+        {
+            InstallApplication(new StandInApplication(name, null, version, architecture, running));
+        }
+
+        /// <summary>Installs an uploaded application, in place of one of the same name.</summary>
+        internal void InstallApplication(StandInApplication application)
+        {
+            lock (sync)
+            {
+                applications.RemoveAll(installed => installed.Name == application.Name);
+                applications.Add(application);
+                RemoteAccessReport.Write(remoteAccessFolder, SerialNumber, application);
+            }
+        }
+
+        /// <summary>
+        /// Starts, stops or removes an application; returns null, or the camera's error code: 4 no such application, 6 already
+        /// running, 7 not running, 10 an unknown action.
+        /// </summary>
+        internal string ControlApplication(string action, string name)
+        {
+            lock (sync)
+            {
+                var index = applications.FindIndex(application => application.Name == name);
+                if (index < 0)
+                {
+                    return "4";
+                }
+
+                var application = applications[index];
+                switch (action)
+                {
+                    case "start":
+                        if (application.IsRunning)
+                        {
+                            return "6";
+                        }
+
+                        applications[index] = application.WithRunning(true);
+                        RemoteAccessReport.Write(remoteAccessFolder, SerialNumber, applications[index]);
+                        return null;
+                    case "stop":
+                        if (!application.IsRunning)
+                        {
+                            return "7";
+                        }
+
+                        applications[index] = application.WithRunning(false);
+                        return null;
+                    case "remove":
+                        applications.RemoveAt(index);
+                        return null;
+                    default:
+                        return "10";
+                }
             }
         }
 

@@ -63,6 +63,21 @@ namespace DeviceStandIn
             return new StandInNetwork(DevicesFile.Read(devicesFile ?? DefaultDevicesFile), ssdpPort);
         }
 
+        /// <summary>
+        /// The folder that plays the maker's web services (the program's web-service host setting names it): the cameras'
+        /// running Remote Access ACAPs report their version there, now and whenever one starts. Null (at start): nowhere.
+        /// </summary>
+        public string RemoteAccessFolder
+        {
+            set
+            {
+                foreach (var camera in Cameras)
+                {
+                    camera.RemoteAccessFolder = value;
+                }
+            }
+        }
+
         /// <summary>The device with this serial number, or null.</summary>
         public StandInDevice Device(string serialNumber)
         {

@@ -1,4 +1,4 @@
-// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi) as the camera's web server answers them.
+// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi, applications/*.cgi) as the camera's web server answers them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,8 +32,10 @@ namespace DeviceStandIn
                     return Authorized(device, request, "admin", () => Users(device, request, action));
                 case "jpg/image.cgi":
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
+                case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):
+                    return Authorized(device, request, "admin", () => ApplicationsCgi.Handle(device, request, cgi.Substring(ApplicationsCgi.Path.Length)));
 
-                // Disks, shares, action rules, applications, date, recordings and the video stream come with their areas.
+                // Disks, shares, action rules, date, recordings and the video stream come with their areas.
                 default:
                     return HttpResponse.NotFound();
             }

@@ -26,7 +26,21 @@ namespace Telvonex.Vapix
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
         private static readonly Regex RealmSerialNumber = new Regex("realm=\"[^\"_]*_([0-9A-Za-z]+)\"", RegexOptions.IgnoreCase);
 
-        public static async Task<VapixResponse> GetAsync(VapixDevice device, string path, IEnumerable<KeyValuePair<string, string>> query, CancellationToken ct)
+        public static Task<VapixResponse> GetAsync(VapixDevice device, string path, IEnumerable<KeyValuePair<string, string>> query, CancellationToken ct)
+        {
+            return SendAsync(device, path, query, null, null, ct);
+        }
+
+        /// <summary>Posts <paramref name="content"/> (of <paramref name="contentType"/>) to the device.</summary>
+        public static Task<VapixResponse> PostAsync(VapixDevice device, string path, IEnumerable<KeyValuePair<string, string>> query,
+            byte[] content, string contentType, CancellationToken ct)
+        {
+            Parameter.RequiresNotNull(content, nameof(content));
+            return SendAsync(device, path, query, content, contentType, ct);
+        }
+
+        private static async Task<VapixResponse> SendAsync(VapixDevice device, string path, IEnumerable<KeyValuePair<string, string>> query,
+            byte[] content, string contentType, CancellationToken ct)
         {
             Parameter.RequiresNotNull(device, nameof(device));
             ct.ThrowIfCancellationRequested();
@@ -49,6 +63,16 @@ namespace Telvonex.Vapix
                 timeout.CancelAfter(Timeout);
                 try
                 {
+                    if (content != null)
+                    {
+                        request.Method = "POST";
+                        request.ContentType = contentType;
+                        using (var body = await request.GetRequestStreamAsync().ConfigureAwait(false))
+                        {
+                            await body.WriteAsync(content, 0, content.Length, timeout.Token).ConfigureAwait(false);
+                        }
+                    }
+
                     using (var response = (HttpWebResponse)await request.GetResponseAsync().ConfigureAwait(false))
                     using (var stream = response.GetResponseStream())
                     {

@@ -79,6 +79,18 @@ namespace Telvonex.Core.Logging
             }
         }
 
+        /// <summary>
+        /// Runs asynchronous work that gives a result in a logging context of its own, as <see cref="Context(Func{Task})"/>.
+        /// </summary>
+        public static Task<T> Context<T>(Func<Task<T>> work)
+        {
+            var contextId = Interlocked.Increment(ref lastContextId);
+            using (LogicalThreadContext.Stacks["NDC"].Push(contextId.ToString(CultureInfo.InvariantCulture)))
+            {
+                return work();
+            }
+        }
+
         internal static string Format(string format, object[] args)
         {
             if (args == null || args.Length == 0)

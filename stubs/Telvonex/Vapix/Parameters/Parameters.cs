@@ -100,6 +100,12 @@ namespace Telvonex.Vapix.Parameters
         }
     }
 
+    /// <summary>The parameters of the Remote Access ACAP, which it adds to the camera's.</summary>
+    public static class RemoteAccess
+    {
+        public const string OneTimeSetup = "RemoteAccess.OneTimeSetup";
+    }
+
     public static class PIRSensor
     {
         public const string Sensitivity = "PIRSensor.Sensitivity";

@@ -6,6 +6,7 @@ namespace Telvonex.Vapix.Parameters.Properties
     public static class System
     {
         public const string SerialNumber = "Properties.System.SerialNumber";
+        public const string Architecture = "Properties.System.Architecture";
     }
 
     public static class Firmware
