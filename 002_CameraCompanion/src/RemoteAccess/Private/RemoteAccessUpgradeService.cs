@@ -78,7 +78,7 @@ namespace CameraCompanion.RemoteAccess.Private
                     }
 
                     if (upgradeStatus.All(x => x == AcapUpgradeStatus.UpgradedSuccessfully ||
-                                               x == AcapUpgradeStatus.NoUpgradeNeeded ||
+                                               x == AcapUpgradeStatus.NoNeedToUpgrade ||
                                                x == AcapUpgradeStatus.UnknownAcapCompatibility))
                     {
                         Log.Info("ACAPs are up to date");

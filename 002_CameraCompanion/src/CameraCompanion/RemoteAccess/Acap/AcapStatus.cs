@@ -10,6 +10,7 @@ namespace CameraCompanion.RemoteAccess.Acap
         Configuring,
         Disabling,
         Running,
+        Started,
         Stopped,
         NotInstalled,
         WaitingToBeConfigured,

@@ -101,7 +101,7 @@ namespace CameraCompanion.RemoteAccess.Acap.Private
             {
                 ApplicationControlResult result = await this.applicationClient.RemoveApplicationAsync(device, "RemoteAccess", ct);
 
-                return result == ApplicationControlResult.Success ? AcapStatus.Success : AcapStatus.Warning;
+                return result == ApplicationControlResult.Success ? AcapStatus.Ok : AcapStatus.Error;
             }
             catch (NoContactException exception)
             {

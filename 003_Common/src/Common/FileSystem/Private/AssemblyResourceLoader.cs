@@ -17,14 +17,14 @@ namespace Common.FileSystem.Private
         {
             Parameter.RequiresNotNull(resourceName);
 
-            var manifestResourceName = Assembly.GetEntryAssembly().GetManifestResourceNames()
+            var manifestResourceName = Assembly.GetExecutingAssembly().GetManifestResourceNames()
                 .FirstOrDefault(resource => resource.EndsWith(resourceName, global::System.StringComparison.OrdinalIgnoreCase));
             if (manifestResourceName == null)
             {
                 return null;
             }
 
-            return Assembly.GetEntryAssembly().GetManifestResourceStream(manifestResourceName);
+            return Assembly.GetExecutingAssembly().GetManifestResourceStream(manifestResourceName);
         }
     }
 }

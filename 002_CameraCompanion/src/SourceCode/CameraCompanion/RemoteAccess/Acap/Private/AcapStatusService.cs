@@ -110,7 +110,7 @@ namespace CameraCompanion.RemoteAccess.Acap.Private
             {
                 case ApplicationStatus.Running:
                     bool appIsWaitingToBeConfigured = await onetimeSetupStatusService.IsAcapWaitingToBeConfiguredAsync(camera, ct);
-                    return appIsWaitingToBeConfigured ? AcapStatus.WaitingForConfiguration : AcapStatus.Running;
+                    return appIsWaitingToBeConfigured ? AcapStatus.WaitingToBeConfigured : AcapStatus.Running;
                 case ApplicationStatus.NotInstalled:
                     return AcapStatus.NotInstalled;
                 case ApplicationStatus.Licensed:
