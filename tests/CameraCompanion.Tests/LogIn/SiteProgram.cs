@@ -37,6 +37,9 @@ namespace CameraCompanion.Tests.LogIn
 
         public string Folder => folder;
 
+        /// <summary>The container of the program as started last.</summary>
+        public IComponentContext Container => container;
+
         public SiteProgram Start()
         {
             container?.Dispose();

@@ -82,17 +82,25 @@ namespace CameraCompanion.Tests.SignIn
         /// page, which goes on to the callback address with the verifier, the verifier read from that address and exchanged
         /// for token credentials, which are stored.
         /// </summary>
-        public async Task SignInAsync(string email, string password)
+        public Task SignInAsync(string email, string password)
         {
-            var endpoints = Resolve<Telvonex.Web.OAuth.ITelvonexOAuthEndpointsService>();
-            var oAuth = Resolve<IOAuthService>();
-            var client = Resolve<IClientCredentialsService>().GetClientCredentials();
+            return SignInAsync(container, email, password);
+        }
+
+        /// <summary>
+        /// Signs in, as <see cref="SignInAsync(string, string)"/>, the program of another container.
+        /// </summary>
+        public static async Task SignInAsync(IComponentContext program, string email, string password)
+        {
+            var endpoints = program.Resolve<Telvonex.Web.OAuth.ITelvonexOAuthEndpointsService>();
+            var oAuth = program.Resolve<IOAuthService>();
+            var client = program.Resolve<IClientCredentialsService>().GetClientCredentials();
             var temporary = await oAuth.AcquireTemporaryCredentialsAsync(await endpoints.GetTemporaryCredentialsEndpointAsync(), client, Callback);
 
-            var verification = Resolve<IVerifierParser>().Parse(CallbackFromSignInPage(temporary, email, password));
+            var verification = program.Resolve<IVerifierParser>().Parse(CallbackFromSignInPage(temporary, email, password));
 
             var token = await oAuth.AcquireTokenCredentialsAsync(await endpoints.GetTokenCredentialsEndpointAsync(), client, temporary, verification.Verifier);
-            Resolve<ITokenCredentialsService>().StoreCredentials(token);
+            program.Resolve<ITokenCredentialsService>().StoreCredentials(token);
         }
 
         public void Dispose()
