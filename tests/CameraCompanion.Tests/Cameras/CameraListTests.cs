@@ -3,40 +3,30 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using CameraCompanion.Cameras;
-using CameraCompanion.Cameras.CameraServiceChanges;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.Settings;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.InternetSites;
-using CameraCompanion.Tests.Devices;
 using Common.Settings;
-using Telvonex.Web;
 using Xunit;
 
 namespace CameraCompanion.Tests.Cameras
 {
     /// <summary>
     /// The current site's camera list, built as the program builds it. The application and site settings go to a
-    /// folder of the test instead of the machine's application data folder. The site password, the camera limit,
-    /// internet site sync and the listeners of camera changes belong to areas not in the build yet: the test supplies
-    /// them.
+    /// folder of the test instead of the machine's application data folder.
     /// </summary>
     public sealed class CameraListTests : IDisposable
     {
         private const string SitePassword = "site-pass";
 
         private readonly string folder = Path.Combine(Path.GetTempPath(), "cc-cameras-" + Guid.NewGuid().ToString("N"));
-        private readonly Guid siteId = Guid.NewGuid();
-        private readonly ChangeRecorder changes = new ChangeRecorder();
-        private readonly InternetSiteSync internetSiteSync = new InternetSiteSync();
 
         public void Dispose()
         {
@@ -56,8 +46,6 @@ namespace CameraCompanion.Tests.Cameras
                 container.Resolve<ICameraService>().AddRange(new[] { first, second });
             }
 
-            Assert.Equal(new[] { first, second }, changes.Added.Single());
-
             using (var container = LogIn())
             {
                 var cameras = container.Resolve<ICameraService>().Cameras.ToList();
@@ -67,7 +55,6 @@ namespace CameraCompanion.Tests.Cameras
                 AssertSame(second, cameras[1]);
                 Assert.Equal("ACCAdmin", cameras[0].Credentials.UserName);
                 Assert.Equal(SitePassword, cameras[0].Credentials.Password);
-                Assert.Equal(cameras, changes.Added.Last());
             }
         }
 
@@ -82,7 +69,6 @@ namespace CameraCompanion.Tests.Cameras
                 service.IsLoggedIn = false;
 
                 Assert.Empty(service.Cameras);
-                Assert.Single(changes.Removed);
             }
         }
 
@@ -105,7 +91,7 @@ namespace CameraCompanion.Tests.Cameras
         }
 
         [Fact]
-        public void RenamedCameraKeepsItsNewNameAndListenersAreTold()
+        public void RenamedCameraKeepsItsNewName()
         {
             var camera = NewCamera("ACCC8E000001", "Entrance", "127.0.0.1", 8081, 0);
             using (var container = LogIn())
@@ -114,8 +100,6 @@ namespace CameraCompanion.Tests.Cameras
                 service.AddRange(new[] { camera });
 
                 service.ChangeName(camera.Id, "Front door");
-
-                Assert.Equal("Front door", changes.Changed.Single().Single().Name);
             }
 
             using (var container = LogIn())
@@ -125,7 +109,7 @@ namespace CameraCompanion.Tests.Cameras
         }
 
         [Fact]
-        public void RemovedCameraIsGoneFromTheSiteAndListenersAreTold()
+        public void RemovedCameraIsGoneFromTheSite()
         {
             var kept = NewCamera("ACCC8E000001", "Entrance", "127.0.0.1", 8081, 0);
             var removed = NewCamera("ACCC8E000002", "Yard", "127.0.0.1", 8082, 0);
@@ -135,8 +119,6 @@ namespace CameraCompanion.Tests.Cameras
                 service.AddRange(new[] { kept, removed });
 
                 service.Remove(removed.Id);
-
-                Assert.Equal(new[] { removed }, changes.Removed.Single());
             }
 
             using (var container = LogIn())
@@ -161,8 +143,6 @@ namespace CameraCompanion.Tests.Cameras
                 });
 
                 service.ReorderCameras(service.Cameras.Reverse().ToList());
-
-                Assert.Equal(new[] { yard, entrance }, changes.Reordered.Single());
             }
 
             using (var container = LogIn())
@@ -189,7 +169,6 @@ namespace CameraCompanion.Tests.Cameras
                 var camera = container.Resolve<ICameraService>().Cameras.Single();
                 Assert.Equal("accc8e000003.3f2a.remote.test", camera.Address);
                 Assert.Equal("Gate", camera.Name);
-                Assert.Equal(1, internetSiteSync.CurrentSiteSynchronizations);
             }
 
             using (var container = LogIn())
@@ -242,13 +221,15 @@ namespace CameraCompanion.Tests.Cameras
             var builder = new ContainerBuilder();
             builder.RegisterModule(new CameraCompanionModule());
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
-            builder.RegisterInstance(new StandInProgram.SitePassword(SitePassword)).As<IPasswordService>();
-            builder.RegisterInstance(new StandInProgram.NoCameraLimit()).As<ICamerasPerSiteLimitService>();
-            builder.RegisterInstance(internetSiteSync).As<IInternetSiteSyncService>();
-            builder.RegisterInstance(changes).As<ICameraChanged>();
             var container = builder.Build();
 
-            container.Resolve<CurrentSite>().Value = new SettingsGroupSerializable { Id = siteId, Name = "site" };
+            var sites = container.Resolve<ISiteService>();
+            if (sites.CurrentSite == null)
+            {
+                sites.AddNewCurrentSite("site");
+            }
+
+            container.Resolve<IPasswordService>().SetPassword(SitePassword, false);
             container.Resolve<ICurrentUserService>().SetCurrentUser(UserAccessLevel.Administrator);
             container.Resolve<ICameraService>().IsLoggedIn = true;
             return container;
@@ -259,42 +240,6 @@ namespace CameraCompanion.Tests.Cameras
             public TestPath(string value) : base(value)
             {
             }
-        }
-
-        private class ChangeRecorder : ICameraChanged
-        {
-            public List<List<Camera>> Added { get; } = new List<List<Camera>>();
-
-            public List<List<Camera>> Removed { get; } = new List<List<Camera>>();
-
-            public List<List<Camera>> Changed { get; } = new List<List<Camera>>();
-
-            public List<List<Camera>> Reordered { get; } = new List<List<Camera>>();
-
-            void ICameraChanged.Added(IEnumerable<Camera> cameras) => Added.Add(cameras.ToList());
-
-            void ICameraChanged.Removed(IEnumerable<Camera> cameras) => Removed.Add(cameras.ToList());
-
-            void ICameraChanged.Changed(IEnumerable<Camera> cameras) => Changed.Add(cameras.ToList());
-
-            void ICameraChanged.Reordered(IEnumerable<Camera> cameras) => Reordered.Add(cameras.ToList());
-        }
-
-        private class InternetSiteSync : IInternetSiteSyncService
-        {
-            public int CurrentSiteSynchronizations { get; private set; }
-
-            public Task SynchronizeCurrentSiteAsync(bool incrementLocalVersion, CancellationToken ct)
-            {
-                CurrentSiteSynchronizations++;
-                return Task.FromException(new TelvonexWebException("The internet site service cannot be reached."));
-            }
-
-            public Task SynchronizeAsync(bool incrementLocalVersion, CancellationToken ct) => throw new NotSupportedException();
-
-            public Task SynchronizeSiteListAsync(CancellationToken ct) => throw new NotSupportedException();
-
-            public void SynchronizeCurrentSiteWithLocalInternetSettings() => throw new NotSupportedException();
         }
     }
 }

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Components.Configuration.Sites.UserAccess;
 using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
@@ -18,7 +19,7 @@ using Xunit;
 namespace CameraCompanion.Tests.Sites.UserAccess
 {
     /// <summary>
-    /// The operator and viewer accounts on the cameras of the site, through the program's user access service and the
+    /// The operator, viewer and administrator accounts on the cameras of the site, through the program's user access and change password services and the
     /// Vapix users client, against the stand-in cameras. The dialogs that ask for the passwords (UserAccountManager) show
     /// WPF windows and are left out; their view model's rules are checked here.
     /// </summary>
@@ -213,6 +214,53 @@ namespace CameraCompanion.Tests.Sites.UserAccess
             Assert.False(rule.Validate("wrong-password"));
             Assert.False(string.IsNullOrEmpty(rule.ErrorMessage));
             Assert.False(rule.Validate(string.Empty));
+        }
+
+        [Fact]
+        public async Task AdminPasswordChangedOnEveryCameraBecomesTheSitePassword()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                AddAllCameras(program, network);
+                var changePassword = program.Resolve<IChangePasswordService>();
+                PasswordChangedEventArgs changed = null;
+                changePassword.PasswordChanged += (sender, e) => changed = e;
+
+                var results = await changePassword.ChangePasswordAsync("admin-secret");
+
+                Assert.All(results, result => Assert.Equal(ChangePasswordResultType.Ok, result.ResultType));
+                Assert.Equal(network.Cameras.Count, results.Count);
+                var admin = network.Cameras[0].AdminCredentials.UserName;
+                Assert.All(network.Cameras, camera => Assert.Equal("admin-secret", camera.Users.Single(user => user.Name == admin).Password));
+                Assert.Equal("admin-secret", program.Resolve<IPasswordService>().Password);
+                Assert.All(program.Resolve<ICameraService>().Cameras, camera => Assert.Equal("admin-secret", camera.Credentials.Password));
+                Assert.True(changePassword.IsPasswordProtected);
+                Assert.False(changed.IsPasswordRemoved);
+            }
+        }
+
+        [Fact]
+        public async Task AdminPasswordIsKeptWhenNoCameraTakesTheNewOneAndAnUnreachableCameraIsReported()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                program.Resolve<ICameraService>().AddRange(new[]
+                {
+                    new Camera(new CameraId(Guid.NewGuid()), "M1065-LW", "127.0.0.1", ClosedPort(), "5CF2A01000FF", new NetworkCredential(), 0)
+                });
+                var oldPassword = program.Resolve<IPasswordService>().Password;
+                var changePassword = program.Resolve<IChangePasswordService>();
+                var raised = false;
+                changePassword.PasswordChanged += (sender, e) => raised = true;
+
+                var results = await changePassword.ChangePasswordAsync("admin-secret");
+
+                Assert.Equal(ChangePasswordResultType.NoContact, results.Single().ResultType);
+                Assert.Equal(oldPassword, program.Resolve<IPasswordService>().Password);
+                Assert.False(raised);
+            }
         }
 
         private static Camera[] AddAllCameras(StandInProgram program, StandInNetwork network)
