@@ -1,4 +1,4 @@
-using CameraCompanion.Components.Help;
+using Common.Help;
 
 namespace CameraCompanion.Components.Configuration
 {

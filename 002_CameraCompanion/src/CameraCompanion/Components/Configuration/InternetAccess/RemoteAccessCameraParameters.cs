@@ -1,7 +1,7 @@
 using System;
 using Telvonex.Core.Contracts;
-using Services.Components.Cameras;
-using Services.Components.RemoteAccess.Acap;
+using CameraCompanion.Cameras;
+using CameraCompanion.RemoteAccess.Acap;
 
 namespace CameraCompanion.Components.Configuration.InternetAccess
 {

@@ -3,6 +3,7 @@ namespace CameraCompanion.RemoteAccess.Acap.Private.Net
     internal enum ResponseCode
     {
         Success,
-        Error
+        Error,
+        ConfigurationReceived = Success
     }
 }
