@@ -40,6 +40,14 @@ namespace Telvonex.Core.Logging
             }
         }
 
+        public static void Debug(Exception exception)
+        {
+            if (Logger.IsDebugEnabled)
+            {
+                Logger.Debug(exception);
+            }
+        }
+
         public static void Info(string message, params object[] args)
         {
             if (Logger.IsInfoEnabled)

@@ -20,6 +20,12 @@ public static class TaskOutcomeExtensions
         return next();
     }
 
+    /// <summary>Passes the task's value to <paramref name="next"/> when it has succeeded and ends with its answer; a fault or cancellation is passed on.</summary>
+    public static async Task<TResult> Then<T, TResult>(this Task<T> task, Func<T, TResult> next)
+    {
+        return next(await task.ConfigureAwait(false));
+    }
+
     /// <summary>Runs <paramref name="canceled"/> when the task is canceled; the returned task ends as the task ends otherwise.</summary>
     public static Task Canceled(this Task task, Action canceled)
     {

@@ -9,6 +9,8 @@ namespace Telvonex.UI.UIDispatcher
     {
         void DispatchOnUIThread(Action action);
 
+        T DispatchOnUIThread<T>(Func<T> function);
+
         void BeginDispatchOnUIThread(Action action);
 
         Task DispatchOnUIThreadAsync(Action action);
@@ -27,6 +29,12 @@ namespace Telvonex.UI.UIDispatcher
             {
                 dispatcher.Invoke(action);
             }
+        }
+
+        public T DispatchOnUIThread<T>(Func<T> function)
+        {
+            var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
+            return dispatcher == null || dispatcher.CheckAccess() ? function() : dispatcher.Invoke(function);
         }
 
         public void BeginDispatchOnUIThread(Action action)

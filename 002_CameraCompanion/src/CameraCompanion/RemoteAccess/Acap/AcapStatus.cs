@@ -18,6 +18,9 @@ namespace CameraCompanion.RemoteAccess.Acap
         CheckingConnectivity,
         NoConnectivity,
         NoInternetConnection,
-        UpnpConnected
+        UpnpConnected,
+        ConfiguringRemote,
+        Deconfiguring,
+        TurningOn
     }
 }

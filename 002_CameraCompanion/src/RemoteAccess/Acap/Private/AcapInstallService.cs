@@ -6,7 +6,7 @@ using Telvonex.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.RemoteAccess.Acap.Private.Characteristics;
 using CameraCompanion.SignIn.OAuth;
-using CameraCompanion.Sites.Access;
+using Password = CameraCompanion.Sites.Access.Password;
 
 namespace CameraCompanion.RemoteAccess.Acap.Private
 {

@@ -18,7 +18,8 @@ namespace CameraCompanion.RemoteAccess.Configuration.Private
     using CameraCompanion.RemoteAccess.Certificates;
     using CameraCompanion.Properties;
 
-    using Common.Help;
+    using global::Common.Help;
+    using CameraCompanion.Components.Configuration.InternetAccess;
 
     using Visibility = System.Windows.Visibility;
 

@@ -8,19 +8,20 @@ namespace CameraCompanion.Components.Configuration.InternetAccess
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
     using CameraCompanion.Components.Configuration;
-    using CameraCompanion.Components.Configuration.Sites.UserAccess;
-    using CameraCompanion.Components.Help;
-    using CameraCompanion.Components.OAuth;
+    using CameraCompanion.Sites.Access.User.Private;
+    using global::Common.Help;
+    using CameraCompanion.SignIn;
     using CameraCompanion.Properties;
-    using Services.Components.Cameras;
-    using Services.Components.InternetAccess;
-    using Services.Components.InternetAccess.OAuth;
-    using Services.Components.Password;
-    using Services.Components.RemoteAccess.Acap;
-    using Services.Components.Sites;
+    using CameraCompanion.Cameras;
+    using CameraCompanion.Sites.InternetSites;
+    using CameraCompanion.SignIn.OAuth;
+    using CameraCompanion.Sites.Access.Password;
+    using CameraCompanion.RemoteAccess.Acap;
+    using CameraCompanion.Sites;
+    using CameraCompanion.RemoteAccess.Configuration.Private;
     using System.Threading.Tasks;
 
-    public class InternetAccessControlViewModel : ViewModelBase, IInternetAccessControlViewModel
+    internal class InternetAccessControlViewModel : ViewModelBase, IInternetAccessControlViewModel
     {
         #region Fields
         private readonly ICameraService cameraService;

@@ -1,8 +1,10 @@
+using System;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using CameraCompanion.Properties;
+using CameraCompanion.RemoteAccess.Configuration.Private;
 
 namespace CameraCompanion.Components.Configuration.InternetAccess
 {

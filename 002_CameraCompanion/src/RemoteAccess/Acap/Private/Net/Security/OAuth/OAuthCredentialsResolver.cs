@@ -10,6 +10,7 @@ using Telvonex.Web.OAuth;
 using Telvonex.Web.Unil;
 using CameraCompanion.RemoteAccess.Private;
 using CameraCompanion.SignIn.OAuth;
+using OAuthCredentials = Telvonex.Web.OAuth.OAuthCredentials;
 
 namespace CameraCompanion.RemoteAccess.Acap.Private.Net.Security.OAuth
 {

@@ -1,0 +1,17 @@
+// Stand-in for the maker's library Telvonex.Vapix (Telvonex.Vapix.Parameters.Network): the names of a camera's network
+// parameters that remote access reads and sets (UPnP NAT traversal, the maker's dynamic DNS service).
+namespace Telvonex.Vapix.Parameters.Network
+{
+    public static class UPnP
+    {
+        public static class NATTraversal
+        {
+            public const string Enabled = "Network.UPnP.NATTraversal.Enabled";
+        }
+    }
+
+    public static class TelvonexNS
+    {
+        public const string Enabled = "Network.TelvonexNS.Enabled";
+    }
+}
