@@ -13,7 +13,7 @@ namespace DeviceStandIn
     /// read-only parameters (<see cref="ReadOnlyGroups"/>); a test that needs another value sets it with
     /// <see cref="SetParameter"/>.
     /// </summary>
-    public sealed class StandInDevice
+    public sealed partial class StandInDevice
     {
         public const string CameraKind = "camera";
         public const string NasKind = "nas";
@@ -49,6 +49,8 @@ namespace DeviceStandIn
             {
                 this.parameters[parameter.Key] = parameter.Value;
             }
+
+            InitializeRemoteAccess();
         }
 
         /// <summary>"camera" or "nas".</summary>
@@ -311,6 +313,7 @@ namespace DeviceStandIn
                 applications.RemoveAll(installed => installed.Name == application.Name);
                 applications.Add(application);
                 RemoteAccessReport.Write(remoteAccessFolder, SerialNumber, application);
+                RemoteAccessApplicationChanged();
             }
         }
 
@@ -339,6 +342,7 @@ namespace DeviceStandIn
 
                         applications[index] = application.WithRunning(true);
                         RemoteAccessReport.Write(remoteAccessFolder, SerialNumber, applications[index]);
+                        RemoteAccessApplicationChanged();
                         return null;
                     case "stop":
                         if (!application.IsRunning)
@@ -347,9 +351,11 @@ namespace DeviceStandIn
                         }
 
                         applications[index] = application.WithRunning(false);
+                        RemoteAccessApplicationChanged();
                         return null;
                     case "remove":
                         applications.RemoveAt(index);
+                        RemoteAccessApplicationChanged();
                         return null;
                     default:
                         return "10";

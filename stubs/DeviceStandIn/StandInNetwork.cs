@@ -91,6 +91,11 @@ namespace DeviceStandIn
             {
                 server.Dispose();
             }
+
+            foreach (var device in Devices ?? new StandInDevice[0])
+            {
+                device.StopRemoteAccess();
+            }
         }
 
         internal static void Trace(string message)
