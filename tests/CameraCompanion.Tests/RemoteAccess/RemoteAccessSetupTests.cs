@@ -11,6 +11,9 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.RemoteAccess;
 using CameraCompanion.RemoteAccess.Acap;
+using CameraCompanion.RemoteAccess.Acap.Private;
+using CameraCompanion.RemoteAccess.Acap.Private.Net;
+using CameraCompanion.RemoteAccess.Acap.Private.Net.Security;
 using CameraCompanion.RemoteAccess.Certificates;
 using CameraCompanion.RemoteAccess.Private;
 using CameraCompanion.LogIn;
@@ -182,6 +185,38 @@ namespace CameraCompanion.Tests.RemoteAccess
             Assert.Equal(RemoteAccessInstallationResult.Failed, result);
             Assert.Equal("0", standIn.GetParameter(OneTimeSetup));
             Assert.Null(standIn.RemoteAccessSetup);
+        }
+
+        [Fact]
+        public async Task ASetupMessageIsItsOperationItsLengthAndItsTextAndAnAnswerMustBeWholeAndKnown()
+        {
+            var wrap = program.Resolve<Func<Stream, IStreamWrapper>>();
+            var written = new MemoryStream();
+            await program.Resolve<IMessageWriter>().WriteAsync(new SetupRequest(AcapRequestType.SetSalt, "så"), wrap(written), CancellationToken.None);
+            Assert.Equal(new byte[] { 0, 0, 0, 5, 0, 0, 0, 3, (byte)'s', 0xC3, 0xA5 }, written.ToArray());
+
+            var reader = program.Resolve<IMessageReader>();
+            var answer = await reader.ReadAsync(wrap(new MemoryStream(new byte[] { 0, 0, 0, 1, 0, 0, 0, 2, 7, 9 })), CancellationToken.None);
+            Assert.Equal(ResponseCode.ConfigurationReceived, answer.ResponseCode);
+            Assert.Equal(new byte[] { 7, 9 }, answer.RawMessage);
+            Assert.Equal(ResponseCode.Error, (await reader.ReadAsync(wrap(new MemoryStream(new byte[] { 0, 0, 0, 2, 0, 0, 0, 0 })), CancellationToken.None)).ResponseCode);
+
+            await Assert.ThrowsAsync<RemoteAccessSetupException>(() => reader.ReadAsync(wrap(new MemoryStream(new byte[] { 0, 0, 0, 9, 0, 0, 0, 0 })), CancellationToken.None));
+            await Assert.ThrowsAsync<RemoteAccessSetupException>(() => reader.ReadAsync(wrap(new MemoryStream(new byte[] { 0, 0, 0, 1, 0, 0, 0, 4, 1 })), CancellationToken.None));
+            await Assert.ThrowsAsync<RemoteAccessSetupException>(() => reader.ReadAsync(wrap(new MemoryStream(new byte[] { 0, 0, 0, 1, 0xFF, 0xFF, 0xFF, 0xFF })), CancellationToken.None));
+        }
+
+        [Fact]
+        public void EachSetupGetsANewPasswordAndSalt()
+        {
+            var generator = program.Resolve<IPasswordGenerator>();
+
+            var first = generator.GeneratePassword();
+            var second = generator.GeneratePassword();
+
+            Assert.NotEqual(first.Password, second.Password);
+            Assert.NotEqual(first.Salt, second.Salt);
+            Assert.Equal("Password=" + first.Password + "&Salt=" + first.Salt, first.ToString());
         }
 
         private async Task<Camera> LogInSignedInAsync(StandInDevice standIn)
