@@ -1,5 +1,6 @@
-// Stand-in for the Remote Access ACAP's own setup server on a camera: while the ACAP runs and waits for its one-time setup,
-// it answers the program's setup protocol over TLS on the camera's address, port 2902 (the port the program connects to).
+// Stand-in for the Remote Access ACAP's own servers on a camera: while the ACAP runs and waits for its one-time setup, it
+// answers the program's setup protocol over TLS on the camera's address, port 2902 (the port the program connects to); once
+// set up, its service server answers backup requests there on port 2905.
 using System;
 using System.Linq;
 using System.Net;
@@ -23,7 +24,7 @@ namespace DeviceStandIn
     /// the ACAP's signature of it (RSA, SHA-256, by its certificate's key), 4 the device credentials ("token&amp;secret", only
     /// after a password): the setup is done, the ACAP's <c>RemoteAccess.OneTimeSetup</c> becomes 1 and the server closes.
     /// </summary>
-    internal sealed class AcapSetupServer : IDisposable
+    internal sealed class AcapSetupServer : AcapTlsServer
     {
         public const int Port = 2902;
 
@@ -34,99 +35,38 @@ namespace DeviceStandIn
         private const int SetDeviceCredentials = 4;
         private const int SetSalt = 5;
 
-        private readonly StandInDevice device;
-        private readonly TcpListener listener;
-        private readonly X509Certificate2 certificate;
-        private readonly CancellationTokenSource stop = new CancellationTokenSource();
-
         private AcapSetupServer(StandInDevice device, TcpListener listener)
+            : base(device, listener)
         {
-            this.device = device;
-            this.listener = listener;
-            certificate = CreateCertificate(device.SerialNumber);
-            AcceptAsync().ContinueWith(t => StandInNetwork.Trace(device.SerialNumber + ": setup server stopped"), TaskScheduler.Default);
         }
 
         /// <summary>Starts listening on the camera's address; null (logged) when the port is taken there.</summary>
         public static AcapSetupServer TryStart(StandInDevice device)
         {
-            var listener = new TcpListener(device.IPAddress, Port);
-            try
-            {
-                listener.Start();
-            }
-            catch (SocketException e)
-            {
-                StandInNetwork.Trace(device.SerialNumber + ": the Remote Access ACAP's setup server cannot listen on " + device.Address + ":" + Port + " (" + e.SocketErrorCode + ")");
-                return null;
-            }
-
-            StandInNetwork.Trace(device.SerialNumber + ": the Remote Access ACAP waits for its setup on " + device.Address + ":" + Port);
-            return new AcapSetupServer(device, listener);
+            var listener = Listen(device, Port, "setup server");
+            return listener == null ? null : new AcapSetupServer(device, listener);
         }
 
-        public void Dispose()
+        protected override async Task ServeAsync(SslStream tls, string applicationCertificate)
         {
-            stop.Cancel();
-            listener.Stop();
-        }
-
-        private async Task AcceptAsync()
-        {
-            while (!stop.IsCancellationRequested)
+            var session = new AcapSetupSession(applicationCertificate);
+            while (!Stopping)
             {
-                TcpClient client;
-                try
-                {
-                    client = await listener.AcceptTcpClientAsync(stop.Token);
-                }
-                catch (Exception e) when (e is OperationCanceledException || e is SocketException || e is ObjectDisposedException)
+                var operation = await ReadInt32Async(tls);
+                if (operation == null)
                 {
                     return;
                 }
 
-                _ = ServeAsync(client);
-            }
-        }
-
-        private async Task ServeAsync(TcpClient client)
-        {
-            using (client)
-            using (var tls = new SslStream(client.GetStream(), false))
-            {
-                try
+                var length = await ReadInt32Async(tls) ?? 0;
+                var text = Encoding.UTF8.GetString(await ReadAsync(tls, length) ?? new byte[0]);
+                byte[] answer;
+                var code = Handle(session, operation.Value, text, out answer);
+                await WriteAsync(tls, code, answer);
+                if (session.IsDone)
                 {
-                    await tls.AuthenticateAsServerAsync(new SslServerAuthenticationOptions
-                    {
-                        ServerCertificate = certificate,
-                        ClientCertificateRequired = true,
-                        RemoteCertificateValidationCallback = (sender, clientCertificate, chain, errors) => clientCertificate != null
-                    }, stop.Token);
-
-                    var session = new AcapSetupSession(new X509Certificate2(tls.RemoteCertificate).Thumbprint);
-                    while (!stop.IsCancellationRequested)
-                    {
-                        var operation = await ReadInt32Async(tls);
-                        if (operation == null)
-                        {
-                            return;
-                        }
-
-                        var length = await ReadInt32Async(tls) ?? 0;
-                        var text = Encoding.UTF8.GetString(await ReadAsync(tls, length) ?? new byte[0]);
-                        byte[] answer;
-                        var code = Handle(session, operation.Value, text, out answer);
-                        await WriteAsync(tls, code, answer);
-                        if (session.IsDone)
-                        {
-                            device.CompleteRemoteAccessSetup(session);
-                            return;
-                        }
-                    }
-                }
-                catch (Exception e) when (e is System.IO.IOException || e is System.Security.Authentication.AuthenticationException || e is OperationCanceledException)
-                {
-                    StandInNetwork.Trace(device.SerialNumber + ": setup connection ended: " + e.Message);
+                    Device.CompleteRemoteAccessSetup(session);
+                    return;
                 }
             }
         }
@@ -134,7 +74,7 @@ namespace DeviceStandIn
         private int Handle(AcapSetupSession session, int operation, string text, out byte[] answer)
         {
             answer = new byte[0];
-            StandInNetwork.Trace(device.SerialNumber + ": setup request " + operation);
+            StandInNetwork.Trace(Device.SerialNumber + ": setup request " + operation);
             switch (operation)
             {
                 case SetSalt:
@@ -154,7 +94,7 @@ namespace DeviceStandIn
 
                     session.Password = password;
                     session.PasswordSalt = values.TryGetValue("Salt", out var salt) ? salt : null;
-                    using (var key = certificate.GetRSAPrivateKey())
+                    using (var key = Device.AcapCertificate.GetRSAPrivateKey())
                     {
                         answer = key.SignData(Encoding.UTF8.GetBytes(text), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
                     }
@@ -174,8 +114,97 @@ namespace DeviceStandIn
                     return Error;
             }
         }
+    }
 
-        private static X509Certificate2 CreateCertificate(string serialNumber)
+    /// <summary>
+    /// A TLS server of the Remote Access ACAP on the camera's address: it shows the ACAP's certificate (issued to the camera's
+    /// serial number) and asks for the application's.
+    /// </summary>
+    internal abstract class AcapTlsServer : IDisposable
+    {
+        private readonly TcpListener listener;
+        private readonly CancellationTokenSource stop = new CancellationTokenSource();
+
+        protected AcapTlsServer(StandInDevice device, TcpListener listener)
+        {
+            Device = device;
+            this.listener = listener;
+            AcceptAsync().ContinueWith(t => StandInNetwork.Trace(device.SerialNumber + ": " + GetType().Name + " stopped"), TaskScheduler.Default);
+        }
+
+        protected StandInDevice Device { get; }
+
+        protected bool Stopping => stop.IsCancellationRequested;
+
+        public void Dispose()
+        {
+            stop.Cancel();
+            listener.Stop();
+        }
+
+        /// <summary>A listener on the camera's address and the port; null (logged) when the port is taken there.</summary>
+        protected static TcpListener Listen(StandInDevice device, int port, string what)
+        {
+            var listener = new TcpListener(device.IPAddress, port);
+            try
+            {
+                listener.Start();
+            }
+            catch (SocketException e)
+            {
+                StandInNetwork.Trace(device.SerialNumber + ": the Remote Access ACAP's " + what + " cannot listen on " + device.Address + ":" + port + " (" + e.SocketErrorCode + ")");
+                return null;
+            }
+
+            StandInNetwork.Trace(device.SerialNumber + ": the Remote Access ACAP's " + what + " listens on " + device.Address + ":" + port);
+            return listener;
+        }
+
+        /// <summary>Serves one connection, once TLS is on, from the application with that certificate (thumbprint).</summary>
+        protected abstract Task ServeAsync(SslStream tls, string applicationCertificate);
+
+        private async Task AcceptAsync()
+        {
+            while (!stop.IsCancellationRequested)
+            {
+                TcpClient client;
+                try
+                {
+                    client = await listener.AcceptTcpClientAsync(stop.Token);
+                }
+                catch (Exception e) when (e is OperationCanceledException || e is SocketException || e is ObjectDisposedException)
+                {
+                    return;
+                }
+
+                _ = ServeClientAsync(client);
+            }
+        }
+
+        private async Task ServeClientAsync(TcpClient client)
+        {
+            using (client)
+            using (var tls = new SslStream(client.GetStream(), false))
+            {
+                try
+                {
+                    await tls.AuthenticateAsServerAsync(new SslServerAuthenticationOptions
+                    {
+                        ServerCertificate = Device.AcapCertificate,
+                        ClientCertificateRequired = true,
+                        RemoteCertificateValidationCallback = (sender, clientCertificate, chain, errors) => clientCertificate != null
+                    }, stop.Token);
+
+                    await ServeAsync(tls, new X509Certificate2(tls.RemoteCertificate).Thumbprint);
+                }
+                catch (Exception e) when (e is System.IO.IOException || e is System.Security.Authentication.AuthenticationException || e is OperationCanceledException)
+                {
+                    StandInNetwork.Trace(Device.SerialNumber + ": connection to the Remote Access ACAP ended: " + e.Message);
+                }
+            }
+        }
+
+        internal static X509Certificate2 CreateCertificate(string serialNumber)
         {
             using (var key = RSA.Create(2048))
             {
@@ -190,13 +219,13 @@ namespace DeviceStandIn
             }
         }
 
-        private static async Task<int?> ReadInt32Async(SslStream stream)
+        protected static async Task<int?> ReadInt32Async(SslStream stream)
         {
             var bytes = await ReadAsync(stream, 4);
             return bytes == null ? (int?)null : IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bytes, 0));
         }
 
-        private static async Task<byte[]> ReadAsync(SslStream stream, int length)
+        protected static async Task<byte[]> ReadAsync(SslStream stream, int length)
         {
             var buffer = new byte[length];
             var read = 0;
@@ -214,13 +243,48 @@ namespace DeviceStandIn
             return buffer;
         }
 
-        private static async Task WriteAsync(SslStream stream, int code, byte[] data)
+        protected static async Task WriteAsync(SslStream stream, int code, byte[] data)
         {
             var message = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(code))
                 .Concat(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(data.Length)))
                 .Concat(data).ToArray();
             await stream.WriteAsync(message, 0, message.Length);
             await stream.FlushAsync();
+        }
+    }
+
+    /// <summary>
+    /// The Remote Access ACAP's service server, while it runs and is set up: on the camera's address, port 2905, over TLS. A
+    /// backup request (bytes 0 7 and an empty length, 0 0) makes the ACAP back up its configuration: answered 0 8 (done);
+    /// anything else 0 9 (failed).
+    /// </summary>
+    internal sealed class AcapServiceServer : AcapTlsServer
+    {
+        public const int Port = 2905;
+
+        private AcapServiceServer(StandInDevice device, TcpListener listener)
+            : base(device, listener)
+        {
+        }
+
+        public static AcapServiceServer TryStart(StandInDevice device)
+        {
+            var listener = Listen(device, Port, "service server");
+            return listener == null ? null : new AcapServiceServer(device, listener);
+        }
+
+        protected override async Task ServeAsync(SslStream tls, string applicationCertificate)
+        {
+            var request = await ReadAsync(tls, 4);
+            var isBackup = request != null && request[0] == 0 && request[1] == 7 && request[2] == 0 && request[3] == 0;
+            if (isBackup)
+            {
+                Device.RecordRemoteAccessBackup();
+            }
+
+            var answer = new byte[] { 0, (byte)(isBackup ? 8 : 9) };
+            await tls.WriteAsync(answer, 0, answer.Length);
+            await tls.FlushAsync();
         }
     }
 

@@ -1,6 +1,8 @@
 // Stand-in for the Remote Access ACAP on an IP camera, as the camera keeps it: its parameter RemoteAccess.OneTimeSetup
-// (0 while it waits for its one-time setup, 1 once set up), its setup server while it runs and waits, and what the setup gave it.
+// (0 while it waits for its one-time setup, 1 once set up), its setup server while it runs and waits, its service server while it
+// runs set up, what the setup gave it and the backups it made.
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 
 namespace DeviceStandIn
 {
@@ -9,7 +11,34 @@ namespace DeviceStandIn
         private const string OneTimeSetupParameter = "RemoteAccess.OneTimeSetup";
 
         private AcapSetupServer acapSetupServer;
+        private AcapServiceServer acapServiceServer;
         private StandInRemoteAccessSetup remoteAccessSetup;
+        private X509Certificate2 acapCertificate;
+        private int remoteAccessBackups;
+
+        /// <summary>How many backups the Remote Access ACAP has made on request.</summary>
+        public int RemoteAccessBackups
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return remoteAccessBackups;
+                }
+            }
+        }
+
+        /// <summary>The Remote Access ACAP's certificate (with its key), issued to the camera's serial number.</summary>
+        internal X509Certificate2 AcapCertificate
+        {
+            get
+            {
+                lock (sync)
+                {
+                    return acapCertificate ?? (acapCertificate = AcapTlsServer.CreateCertificate(SerialNumber));
+                }
+            }
+        }
 
         /// <summary>What the one-time setup of the Remote Access ACAP gave it (null: not set up through the protocol).</summary>
         public StandInRemoteAccessSetup RemoteAccessSetup
@@ -64,6 +93,27 @@ namespace DeviceStandIn
                 acapSetupServer.Dispose();
                 acapSetupServer = null;
             }
+
+            var serves = acap != null && acap.IsRunning && parameters[OneTimeSetupParameter] == "1";
+            if (serves && acapServiceServer == null)
+            {
+                acapServiceServer = AcapServiceServer.TryStart(this);
+            }
+            else if (!serves && acapServiceServer != null)
+            {
+                acapServiceServer.Dispose();
+                acapServiceServer = null;
+            }
+        }
+
+        /// <summary>The ACAP made a backup of its configuration.</summary>
+        internal void RecordRemoteAccessBackup()
+        {
+            lock (sync)
+            {
+                remoteAccessBackups++;
+                StandInNetwork.Trace(SerialNumber + ": Remote Access ACAP backup made");
+            }
         }
 
         /// <summary>The setup protocol is done: the ACAP keeps what it was given and no longer waits.</summary>
@@ -86,6 +136,8 @@ namespace DeviceStandIn
             {
                 acapSetupServer?.Dispose();
                 acapSetupServer = null;
+                acapServiceServer?.Dispose();
+                acapServiceServer = null;
             }
         }
 

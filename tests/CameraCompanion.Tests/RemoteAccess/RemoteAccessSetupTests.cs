@@ -60,7 +60,7 @@ namespace CameraCompanion.Tests.RemoteAccess
         }
 
         [Fact]
-        public async Task TheAcapIsInstalledStartedAndSetUpOnACameraAndThenStopped()
+        public async Task TheAcapIsInstalledStartedAndSetUpOnACameraBacksUpAndIsStopped()
         {
             var standIn = network.Cameras[1];
             Assert.DoesNotContain(standIn.Applications, a => a.Name == RemoteAccess);
@@ -91,11 +91,17 @@ namespace CameraCompanion.Tests.RemoteAccess
                 (await program.Resolve<IApplicationCertificateService>().GetApplicationCertificateAsync(CancellationToken.None)).Thumbprint);
             Assert.Equal(AcapStatus.Running, await program.Resolve<IAcapStatusService>().GetStatusAsync(camera, CancellationToken.None));
 
+            // Set up and running, the ACAP makes a backup when asked.
+            Assert.Equal(AcapBackupRequestResult.Ok, await program.Resolve<IAcapBackupService>().RequestBackupAsync(camera, CancellationToken.None));
+            Assert.Equal(1, standIn.RemoteAccessBackups);
+
             var stop = await program.Resolve<IAcapStartStopService>().StopAsync(camera.ToVapixDevice(), CancellationToken.None);
 
             Assert.Equal(AcapStatus.Started, stop);
             Assert.False(Acap(standIn).IsRunning);
             Assert.Equal(AcapStatus.Stopped, await program.Resolve<IAcapStatusService>().GetStatusAsync(camera, CancellationToken.None));
+            Assert.Equal(AcapBackupRequestResult.Failed, await program.Resolve<IAcapBackupService>().RequestBackupAsync(camera, CancellationToken.None));
+            Assert.Equal(1, standIn.RemoteAccessBackups);
 
             // Set up once: started again, it is not set up a second time.
             Assert.Equal(AcapStatus.Started, await program.Resolve<IAcapStartStopService>().StartAsync(camera.ToVapixDevice(), CancellationToken.None));
@@ -183,6 +189,8 @@ namespace CameraCompanion.Tests.RemoteAccess
 
             // The camera took the salt, addresses and password, but no credentials: it still waits for its setup.
             Assert.Equal(RemoteAccessInstallationResult.Failed, result);
+            Assert.True(File.Exists(Path.Combine(webServices.Folder, "Cryptography", "Salt.json")));
+            Assert.False(Directory.Exists(Path.Combine(webServices.Folder, "Unil")));
             Assert.Equal("0", standIn.GetParameter(OneTimeSetup));
             Assert.Null(standIn.RemoteAccessSetup);
         }
