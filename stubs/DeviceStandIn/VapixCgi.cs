@@ -1,4 +1,4 @@
-// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi, applications/*.cgi) as the camera's web server answers them.
+// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi, applications/*.cgi, serverreport.cgi) as the camera's web server answers them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -32,6 +32,10 @@ namespace DeviceStandIn
                     return Authorized(device, request, "admin", () => Users(device, request, action));
                 case "jpg/image.cgi":
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
+                case ApplicationConfigCgi.Path:
+                    return Authorized(device, request, "viewer", () => ApplicationConfigCgi.Handle(device, request, Authentication.Authenticate(request, device)));
+                case ServerReportCgi.Path:
+                    return Authorized(device, request, "admin", () => ServerReportCgi.Handle(device));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):
                     return Authorized(device, request, "admin", () => ApplicationsCgi.Handle(device, request, cgi.Substring(ApplicationsCgi.Path.Length)));
 

@@ -156,7 +156,7 @@ namespace Telvonex.Vapix
 
             if (timedOut)
             {
-                return new NoContactException("No answer from " + device + " within " + Timeout.TotalSeconds + " s.", e);
+                return new HttpTimeoutException("No answer from " + device + " within " + Timeout.TotalSeconds + " s.", e);
             }
 
             switch (e.Status)

@@ -13,7 +13,7 @@ using Telvonex.Core.Contracts;
 
 namespace Telvonex.Vapix.Applications
 {
-    public interface IApplicationClient
+    public partial interface IApplicationClient
     {
         Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct);
 
@@ -31,7 +31,7 @@ namespace Telvonex.Vapix.Applications
     /// upload.cgi (a multipart/form-data post of the package) and control.cgi (action=start|stop|remove&amp;package=NAME) with
     /// "OK" or "Error: N"; control.cgi's error 6 means that the application already runs.
     /// </summary>
-    public class ApplicationClient : IApplicationClient
+    public partial class ApplicationClient : IApplicationClient
     {
         private const string Root = VapixHttp.CgiRoot + "applications/";
         private const string AlreadyRunningError = "6";

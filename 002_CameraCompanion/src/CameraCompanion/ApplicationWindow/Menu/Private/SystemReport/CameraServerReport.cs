@@ -18,7 +18,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.SystemReport
     using CameraCompanion.Devices.Parameters;
     using CameraCompanion.Recordings.MotionDetection.Vmd3;
 
-    using Common.FileSystem;
+    using global::Common.FileSystem;
 
 	internal class CameraServerReport : ICameraServerReport
     {
@@ -110,7 +110,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.SystemReport
         private async Task<string> GetModelNameAsync(VapixDevice device)
         {
             var listedParams = new List<string> { Brand.ProdShortName };
-            var modelParam = await this.paramClient.GetParametersAsync(device, listedParams);
+            var modelParam = await this.paramClient.GetParametersAsync(device, listedParams, CancellationToken.None);
             var model = modelParam[Brand.ProdShortName];
             if (model == null)
             {

@@ -10,7 +10,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private.SystemReport
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
 
-    using Common.FileSystem;
+    using global::Common.FileSystem;
 
     internal class DxDiagReport : IDxDiagReport
     {
