@@ -9,7 +9,7 @@ namespace CameraCompanion.ApplicationStartup
     public static class LoggingConfigurator
     {
         private const string Log4NetConfigurationFileName = "log4net.config";
-        private const string DebugLogsFolderName = "DebugLogs";
+        internal const string DebugLogsFolderName = "DebugLogs";
 
         private static string ProductName
         {
