@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 
 namespace Common.Settings
@@ -8,13 +9,14 @@ namespace Common.Settings
         {
             CompanyName = fileVersionInfo.CompanyName;
             ProductName = fileVersionInfo.ProductName;
-            ProductVersion = fileVersionInfo.ProductVersion;
+            ProductVersion = new Version(fileVersionInfo.ProductMajorPart, fileVersionInfo.ProductMinorPart,
+                fileVersionInfo.ProductBuildPart, fileVersionInfo.ProductPrivatePart);
         }
 
         public string CompanyName { get; private set; }
 
         public string ProductName { get; private set; }
 
-        public string ProductVersion { get; private set; }
+        public Version ProductVersion { get; private set; }
     }
 }
