@@ -1,4 +1,5 @@
 using Telvonex.Core.Contracts;
+using CameraCompanion.ApplicationWindow.Menu.Private.Feedback;
 
 namespace CameraCompanion.Components.Feedback.Private
 {

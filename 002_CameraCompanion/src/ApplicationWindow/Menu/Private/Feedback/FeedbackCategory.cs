@@ -1,0 +1,11 @@
+namespace CameraCompanion.ApplicationWindow.Menu.Private.Feedback
+{
+    /// <summary>
+    /// The kind of feedback given.
+    /// </summary>
+    enum FeedbackCategory
+    {
+        Information,
+        Error
+    }
+}
