@@ -12,9 +12,10 @@ using System.Windows.Media.Imaging;
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Controls;
-using Core.Components.Settings;
-using Services.Components.ContactInformation;
+using Common.Help;
+using Common.Settings;
+using CameraCompanion.Configuration.ContactInformation;
+using Help = Common.Help;
 
 namespace CameraCompanion.Components.ContactInformation
 {

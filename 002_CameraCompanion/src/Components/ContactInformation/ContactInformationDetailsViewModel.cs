@@ -10,7 +10,8 @@ using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Services.Components.OS;
+using Common.OS;
+using CameraCompanion.Configuration.ContactInformation;
 
 namespace CameraCompanion.Components.ContactInformation
 {

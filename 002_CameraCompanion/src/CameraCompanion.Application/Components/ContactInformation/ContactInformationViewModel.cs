@@ -1,6 +1,7 @@
 namespace CameraCompanion.Components.ContactInformation
 {
     using System;
+    using CameraCompanion.Configuration.ContactInformation;
     using System.Windows;
     using Telvonex.UI.Mvvm;
 

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.Feedback.Private.Dialog;
+using CameraCompanion.ApplicationWindow.Menu.Private.Feedback;
 using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
 
@@ -16,14 +16,14 @@ namespace CameraCompanion.Components.Feedback.Private
         private readonly IViewService viewService;
         private readonly IProgressService progressService;
         private readonly Func<IFeedbackDialogViewModel> feedbackDialogViewModelProvider;
-        private readonly Core.Components.Settings.IProductVersion productVersion;
+        private readonly global::Common.Settings.IProductVersion productVersion;
 
         public FeedbackService(
             IFeedbackSender feedbackSender,
             IViewService viewService,
             IProgressService progressService,
             Func<IFeedbackDialogViewModel> feedbackDialogViewModelProvider,
-            Core.Components.Settings.IProductVersion productVersion)
+            global::Common.Settings.IProductVersion productVersion)
         {
             this.feedbackSender = feedbackSender;
             this.viewService = viewService;

@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Controls;
+using CameraCompanion.ApplicationWindow.Menu.Private.Feedback;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Components.Feedback.Private
