@@ -9,6 +9,7 @@ namespace Common.Settings
             CompanyName = fileVersionInfo.CompanyName;
             ProductName = fileVersionInfo.ProductName;
             ProductVersion = fileVersionInfo.ProductVersion;
+            LegalCopyright = fileVersionInfo.LegalCopyright;
         }
 
         public string CompanyName { get; private set; }
@@ -16,5 +17,7 @@ namespace Common.Settings
         public string ProductName { get; private set; }
 
         public string ProductVersion { get; private set; }
+
+        public string LegalCopyright { get; private set; }
     }
 }
