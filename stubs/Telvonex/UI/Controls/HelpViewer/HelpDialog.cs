@@ -1,6 +1,9 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.Controls.HelpViewer): the help viewer window, its parameters and view model contract.
 using System;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using Telvonex.UI.Themes;
 using Telvonex.UI.Mvvm;
 
 namespace Telvonex.UI.Controls.HelpViewer
@@ -35,7 +38,24 @@ namespace Telvonex.UI.Controls.HelpViewer
         void Load(HelpDialogParameters parameters);
     }
 
+    /// <summary>
+    /// The help viewer window: its title and the page of its view model's source, in the help viewer's theme.
+    /// </summary>
     public class HelpDialog : Window
     {
+        public HelpDialog()
+        {
+            Width = 800;
+            Height = 600;
+            if (HelpViewerResourcesExtension.Theme != null)
+            {
+                Resources.MergedDictionaries.Add(new ResourceDictionary { Source = HelpViewerResourcesExtension.Theme });
+            }
+
+            var browser = new Frame { NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden };
+            browser.SetBinding(Frame.SourceProperty, new Binding("Source"));
+            SetBinding(TitleProperty, new Binding("Title"));
+            Content = browser;
+        }
     }
 }

@@ -54,6 +54,27 @@ namespace Common.Help
         RemoveCameraDialog,
         UserAccountDialog,
         SignIn,
-        SolmeBexAccount
+        SolmeBexAccount,
+        None,
+        Overview,
+        Recordings,
+        Storage,
+        SitesConfiguration,
+        CreateSiteWizard,
+        AddCameraTroubleShooting,
+        CameraSettingsDialog,
+        GeneralSettings,
+        ContinuousProfileSetting,
+        MotionProfileSetting,
+        AddEditScheduleDialog,
+        JumpToTime,
+        NetworkShare_AddUsers,
+        ChangingNetworkAttachedStorageHelpUri,
+        RecordingsSdCard,
+        RecordingsTroubleshooting,
+        VMDCapable,
+        VMD2Capable,
+        VMD3Capable,
+        configuration_error_dialog
     }
 }
