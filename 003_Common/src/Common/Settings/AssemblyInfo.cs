@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 
 namespace Common.Settings
@@ -8,7 +9,8 @@ namespace Common.Settings
         {
             CompanyName = fileVersionInfo.CompanyName;
             ProductName = fileVersionInfo.ProductName;
-            ProductVersion = fileVersionInfo.ProductVersion;
+            ProductVersion = new Version(fileVersionInfo.ProductMajorPart, fileVersionInfo.ProductMinorPart,
+                fileVersionInfo.ProductBuildPart, fileVersionInfo.ProductPrivatePart);
             LegalCopyright = fileVersionInfo.LegalCopyright;
         }
 
@@ -16,7 +18,7 @@ namespace Common.Settings
 
         public string ProductName { get; private set; }
 
-        public string ProductVersion { get; private set; }
+        public Version ProductVersion { get; private set; }
 
         public string LegalCopyright { get; private set; }
     }
