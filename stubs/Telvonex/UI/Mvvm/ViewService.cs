@@ -13,6 +13,9 @@ namespace Telvonex.UI.Mvvm
 
         Task ShowAsync<TWindow>(IViewModelBase owner, IWindowViewModelBase viewModel) where TWindow : Window, new();
 
+        /// <summary>A message box with an OK button and no icon.</summary>
+        MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption);
+
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon);
 
         MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult);
@@ -24,6 +27,11 @@ namespace Telvonex.UI.Mvvm
 
     public class ViewService : IViewService
     {
+        public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption)
+        {
+            return ShowMessageBox(owner, text, caption, MessageBoxButton.OK, MessageBoxImage.None);
+        }
+
         static ViewService()
         {
             EventManager.RegisterClassHandler(typeof(FrameworkElement), FrameworkElement.LoadedEvent, new RoutedEventHandler(OnViewLoaded));

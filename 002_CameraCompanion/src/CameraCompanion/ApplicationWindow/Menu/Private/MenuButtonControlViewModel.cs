@@ -14,8 +14,9 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     using Telvonex.UI.Mvvm;
     using global::Common.FileSystem;
     using global::Common.Help;
-    using Common.UI.Progress;
+    using Components.Progress;
     using Configuration.ContactInformation;
+    using Components.ContactInformation;
     using Menu.ProductUpdates;
     using Menu.Private.Feedback;
     using LogIn;
@@ -29,6 +30,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
     using Sites.SwitchToSite;
     using Cameras;
     using About;
+    using Components.ApplicationWindow;
     using SystemReport;
 
     sealed class MenuButtonControlViewModel : ViewModelBase, IMenuButtonControlViewModel
@@ -245,7 +247,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
                 Properties.Resources.SystemReport.FormatUI(),
                 Properties.Resources.SystemReport_ResultText_Failed,
                 r => r,
-                cancelCallback: cancellationTokenSource.Cancel);
+                cancelAction: cancellationTokenSource.Cancel);
 
             if (successful)
             {
@@ -361,7 +363,7 @@ namespace CameraCompanion.ApplicationWindow.Menu.Private
                            productUpdatesService.CheckForUpdateAsync(true, cts.Token),
                            Properties.Resources.CheckForUpdate_Progress_Title,
                            Properties.Resources.CheckForUpdate_Progress,
-                           cancelCallback: cts.Cancel);
+                           cancelAction: cts.Cancel);
             }
         }
 
