@@ -16,6 +16,5 @@ namespace CameraCompanion.Tests.Menu
             Assert.Equal("recordings_workspace.html", HelpIdFileNames.HelpListFiles[HelpId.Recordings]);
             Assert.Equal("site_configuration.html", HelpIdFileNames.HelpListFiles[HelpId.SitesConfiguration]);
         }
-
     }
 }
