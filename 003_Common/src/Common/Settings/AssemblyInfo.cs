@@ -11,6 +11,7 @@ namespace Common.Settings
             ProductName = fileVersionInfo.ProductName;
             ProductVersion = new Version(fileVersionInfo.ProductMajorPart, fileVersionInfo.ProductMinorPart,
                 fileVersionInfo.ProductBuildPart, fileVersionInfo.ProductPrivatePart);
+            LegalCopyright = fileVersionInfo.LegalCopyright;
         }
 
         public string CompanyName { get; private set; }
@@ -18,5 +19,7 @@ namespace Common.Settings
         public string ProductName { get; private set; }
 
         public Version ProductVersion { get; private set; }
+
+        public string LegalCopyright { get; private set; }
     }
 }
