@@ -22,6 +22,9 @@ namespace Telvonex.UI.Mvvm
         IView View { get; set; }
 
         event EventHandler Unloaded;
+
+        /// <summary>Whether every property keeps the rules registered for it.</summary>
+        bool Validate();
     }
 
     public interface IWindowViewModelBase : IViewModelBase
@@ -95,6 +98,24 @@ namespace Telvonex.UI.Mvvm
             }
 
             RaisePropertyChanged(propertyName);
+        }
+
+        /// <summary>The value kept for the property given as () => Property.</summary>
+        protected T Property<T>(Expression<Func<T>> property)
+        {
+            return Get<T>(PropertyName(property.Body));
+        }
+
+        /// <summary>Keeps the value of the property given as () => Property and tells of its change.</summary>
+        protected void Property<T>(Expression<Func<T>> property, T value)
+        {
+            Set(value, PropertyName(property.Body));
+        }
+
+        /// <summary>Whether every property keeps the rules registered for it.</summary>
+        public bool Validate()
+        {
+            return validators.Select(validator => validator.PropertyName).Distinct().All(name => ErrorOf(name) == null);
         }
 
         protected void NotifyAllPropertiesChanged()

@@ -1,5 +1,5 @@
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.Help;
+using Common.Help;
 
 namespace CameraCompanion.Components.SetupWizard
 {

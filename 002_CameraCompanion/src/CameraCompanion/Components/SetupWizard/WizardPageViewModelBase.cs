@@ -2,7 +2,7 @@ namespace CameraCompanion.Components.SetupWizard
 {
     using System;
     using Telvonex.UI.Mvvm;
-    using CameraCompanion.Components.Help;
+    using global::Common.Help;
 
     /// <summary>
     /// Defines the <see cref="WizardPageViewModelBase" />.
