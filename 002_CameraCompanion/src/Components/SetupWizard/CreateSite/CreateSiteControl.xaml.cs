@@ -18,5 +18,15 @@ namespace CameraCompanion.Components.SetupWizard.CreateSite
             Keyboard.Focus(SiteNameTextBox);
             SiteNameTextBox.SelectAll();
         }
+
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ICreateSiteControlViewModel)DataContext).Password = PasswordBox.Password;
+        }
+
+        private void OnConfirmPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((ICreateSiteControlViewModel)DataContext).ConfirmPassword = ConfirmPasswordBox.Password;
+        }
     }
 }
