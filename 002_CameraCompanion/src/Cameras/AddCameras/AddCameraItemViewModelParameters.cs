@@ -1,14 +1,14 @@
 using Telvonex.Core.Contracts;
-using CameraCompanion.Cameras.AddCameras.OtherSites;
+using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
 using CameraCompanion.Devices.DeviceConnection;
 using System;
 
-namespace CameraCompanion.Cameras.AddCameras
+namespace CameraCompanion.Components.SetupWizard.AddCameras
 {
     /// <summary>
     /// Enscapsulates the arguments needed to add a camera to list of cameras in add camera dialog.
     /// </summary>
-    internal class AddCameraItemViewModelParameters
+    public class AddCameraItemViewModelParameters
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="AddCameraItemViewModelParameters"/> class.

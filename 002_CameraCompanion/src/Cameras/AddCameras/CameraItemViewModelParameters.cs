@@ -1,13 +1,13 @@
 using Telvonex.Core.Contracts;
-using CameraCompanion.Cameras.AddCameras.OtherSites;
+using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
 using System.Net;
 
-namespace CameraCompanion.Cameras.AddCameras
+namespace CameraCompanion.Components.SetupWizard.AddCameras
 {
     /// <summary>
     /// Enscapsulates the arguments needed to add a camera to list of cameras in add camera dialog.
     /// </summary>
-    internal class CameraItemViewModelParameters
+    public class CameraItemViewModelParameters
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="CameraItemViewModelParameters"/> class.

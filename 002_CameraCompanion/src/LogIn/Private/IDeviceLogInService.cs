@@ -4,7 +4,7 @@ using CameraCompanion.Devices.DeviceConnection;
 
 namespace CameraCompanion.LogIn.Private
 {
-    internal interface IDeviceLogInService
+    public interface IDeviceLogInService
     {
         Task<DeviceLogInResult> TryLogInAsync(DeviceConnectionInfo connectionInfo, string password, CancellationToken ct);
 

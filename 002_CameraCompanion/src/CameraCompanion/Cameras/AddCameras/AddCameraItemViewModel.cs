@@ -16,11 +16,11 @@ using Telvonex.UI;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using Telvonex.Vapix;
-using CameraCompanion.Cameras.AddCameras.OtherSites;
+using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
 using CameraCompanion.Cameras.AddCameras.Private;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.KeyboardControls;
+using CameraCompanion.Components.SetupWizard.AddCameras;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.InternetSites;
 
@@ -76,7 +76,7 @@ namespace CameraCompanion.Cameras.AddCameras
         public ICommand ClearAddressCommand { get; private set; }
         public ICommand DownArrowCommand { get; private set; }
 
-        public ObservableCollection<IInternetCameraViewModel> FilteredInternetCameras
+        public ConcurrentObservableCollection<IInternetCameraViewModel> FilteredInternetCameras
         {
             get { return Get<ObservableCollection<IInternetCameraViewModel>>(); }
             private set { Set(value); }
@@ -322,7 +322,7 @@ namespace CameraCompanion.Cameras.AddCameras
             ClearAddressCommand = new RelayCommand(ClearAddress);
             suggestedCredentials = new List<NetworkCredential>();
             discoveredCameras = new CameraCollection();
-            FilteredInternetCameras = new ObservableCollection<IInternetCameraViewModel>();
+            FilteredInternetCameras = new ConcurrentObservableCollection<IInternetCameraViewModel>();
 
             // Parameters
             appendCameraItem = parameters.AppendCameraItem;

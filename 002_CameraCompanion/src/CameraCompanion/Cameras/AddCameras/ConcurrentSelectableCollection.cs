@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace CameraCompanion.Cameras.AddCameras
 {
-    internal class ConcurrentSelectableCollection<T> :
+    public class ConcurrentSelectableCollection<T> :
     ConcurrentObservableCollection<T> where T : class, ISelectable
     {
         public ConcurrentSelectableCollection()

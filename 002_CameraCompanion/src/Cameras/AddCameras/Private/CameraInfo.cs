@@ -4,7 +4,7 @@ namespace CameraCompanion.Cameras.AddCameras.Private
 
 	using Telvonex.Core.Contracts;
 
-	internal class CameraInfo
+	public class CameraInfo
 	{
 		public CameraInfo(string address, int port, string serialNumber, int videoSourceCount, string firmwareVersion, string modelName, bool hasPirSupport, bool hasLocalStorage, bool isMultipleViewDevice, IEnumerable<string> viewAreaNames, IEnumerable<bool> viewAreaEnabledParameters, bool isAddedFromOtherSite = false)
 		{

@@ -13,8 +13,8 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
     using Properties;
     using Telvonex.UI.Mvvm;
-    using Services.Components.OS;
-    using Services.Components.SetupParameters;
+    using global::Common.OS;
+    using CameraCompanion.Cameras.AddCameras.Private;
 
     /// <summary>
     /// A view model for an invalid item.

@@ -1,7 +1,7 @@
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {
     using Telvonex.Core.Contracts;
-    using Services.Components.SetupParameters;
+    using CameraCompanion.Cameras.AddCameras.Private;
 
     /// <summary>
     /// Stores the required data for invalid item view model.

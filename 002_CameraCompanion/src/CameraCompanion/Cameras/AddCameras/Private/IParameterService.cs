@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace CameraCompanion.Cameras.AddCameras.Private
 {
-    internal interface IParameterService
+    public interface IParameterService
     {
         /// <summary>
         /// What a camera tells of itself; null when it leaves out a parameter that a camera has.

@@ -12,19 +12,19 @@ using Telvonex.Core.Extensions;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.Web;
-using CameraCompanion.Components.Help;
-using CameraCompanion.Components.KeyboardManagement;
-using CameraCompanion.Components.Reactive;
+using Common.Help;
+using Common.KeyboardManagement;
+using System.Reactive;
 using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
-using CameraCompanion.Components.SetupWizard.DiscoveredCamerasList;
+using CameraCompanion.SetupWizard;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
-using Services.Components.CameraDiscovery;
-using Services.Components.CameraDiscovery.InternetCameras;
-using Services.Components.Configuration;
-using Services.Components.DeviceConnection;
-using Services.Components.InternetAccess;
-using Services.Components.SetupParameters;
+using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Discovery;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.Sites;
+using CameraCompanion.Devices.DeviceConnection;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.Cameras.AddCameras;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {
@@ -46,7 +46,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
         private readonly IHelpService helpService;
         private readonly IDeviceDiscoveryService deviceDiscoveryService;
         private readonly IInternetCameraDownloadService internetCameraDownloadService;
-        private readonly ICameraLimitService cameraLimitService;
+        private readonly ICamerasPerSiteLimitService cameraLimitService;
         private readonly IGlobalKeyboardService globalKeyboardService;
         private readonly IInternetSiteSyncService internetSiteSyncService;
         private bool notSearching = true;
@@ -65,7 +65,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
             IViewService viewService,
             IHelpService helpService,
             IInternetCameraDownloadService internetCameraDownloadService,
-            ICameraLimitService cameraLimitService,
+            ICamerasPerSiteLimitService cameraLimitService,
             IGlobalKeyboardService globalKeyboardService,
             IInternetSiteSyncService internetSiteSyncService)
         {

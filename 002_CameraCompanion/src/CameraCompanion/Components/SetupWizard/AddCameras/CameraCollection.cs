@@ -5,7 +5,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using System.Linq;
     using Telvonex.UI.Mvvm;
     using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
-    using Services.Components.Cameras;
+    using CameraCompanion.Cameras.AddCameras;
 
     public class CameraCollection : ConcurrentSelectableCollection<IItemViewModel>, ICameraCollection
     {

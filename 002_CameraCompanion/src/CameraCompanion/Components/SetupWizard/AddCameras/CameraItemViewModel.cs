@@ -16,9 +16,9 @@ using Telvonex.UI.Mvvm.Validation;
 using Telvonex.Vapix;
 using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
 using CameraCompanion.Properties;
-using Services.Components.RemoteAccess;
-using Services.Components.Snapshot;
-using Services.Components.StreamProfiles;
+using CameraCompanion.RemoteAccess;
+using CameraCompanion.Cameras.Snapshot;
+using CameraCompanion.Cameras.AddCameras;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {

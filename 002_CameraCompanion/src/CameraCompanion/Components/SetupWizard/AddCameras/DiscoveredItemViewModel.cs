@@ -8,23 +8,23 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using System.Threading.Tasks;
     using System.Windows;
     using Telvonex.Core.Logging;
-    using Core.Components.Settings;
-    using CameraInfo = Services.Components.SetupParameters.CameraInfo;
-    using ConnectionInfo = Services.Components.Cameras.ConnectionInfo;
+    using CameraCompanion.Cameras.AddCameras;
+    using CameraInfo = CameraCompanion.Cameras.AddCameras.Private.CameraInfo;
+    using ConnectionInfo = CameraCompanion.Devices.DeviceConnection.ConnectionInfo;
 
     public class DiscoveredItemViewModel : Telvonex.UI.Mvvm.ViewModelBase, IDiscoveredItemViewModel
     {
         private const int DefaultPort = 80;
         private const char PortSeparator = ':';
-        private readonly Services.Components.Credentials.ICredentialsVerifier credentialsVerifier;
-        private readonly Services.Components.SetupParameters.IParameterService parameterService;
+        private readonly CameraCompanion.Devices.Credentials.ICredentialsVerifier credentialsVerifier;
+        private readonly CameraCompanion.Cameras.AddCameras.Private.IParameterService parameterService;
         private readonly ICredentialsProposer credentialsProposer;
-        private readonly Services.Components.LogInLogOut.IDeviceLogInService deviceLogInService;
+        private readonly CameraCompanion.LogIn.Private.IDeviceLogInService deviceLogInService;
         private readonly Func<CameraItemViewModelParameters, bool> appendCameraItem;
         private readonly Func<PasswordItemViewModelParameters, bool> appendPasswordItem;
         private readonly Func<InvalidItemViewModelParameters, bool> appendInvalidItem;
         private readonly IAdminUserNameSetting adminUserName;
-        private readonly Services.Components.DeviceConnection.IConnectionInfoConverter connectionInfoConverter;
+        private readonly CameraCompanion.Devices.DeviceConnection.IConnectionInfoConverter connectionInfoConverter;
         private readonly IDeviceConnectionInfoFactory deviceConnectionInfoFactory;
         private readonly INetworkCredentialFactory networkCredentialFactory;
         private string oldPassword;
@@ -34,12 +34,12 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
 
         public DiscoveredItemViewModel(
             DiscoveredItemViewModelParameters parameters,
-            Services.Components.Credentials.ICredentialsVerifier credentialsVerifier,
-            Services.Components.SetupParameters.IParameterService parameterService,
+            CameraCompanion.Devices.Credentials.ICredentialsVerifier credentialsVerifier,
+            CameraCompanion.Cameras.AddCameras.Private.IParameterService parameterService,
             ICredentialsProposer credentialsProposer,
-            Services.Components.LogInLogOut.IDeviceLogInService deviceLogInService,
+            CameraCompanion.LogIn.Private.IDeviceLogInService deviceLogInService,
             IAdminUserNameSetting adminUserName,
-            Services.Components.DeviceConnection.IConnectionInfoConverter connectionInfoConverter,
+            CameraCompanion.Devices.DeviceConnection.IConnectionInfoConverter connectionInfoConverter,
             IDeviceConnectionInfoFactory deviceConnectionInfoFactory,
             INetworkCredentialFactory networkCredentialFactory)
         {
@@ -245,7 +245,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
 
             Version cameraFirmware;
             var versionParsed = Version.TryParse(cameraInfo.FirmwareVersion, out cameraFirmware);
-            if (versionParsed && cameraFirmware < Services.Components.Cameras.FirmwareVersion.MinimumSupportedVersion)
+            if (versionParsed && cameraFirmware < CameraCompanion.Cameras.FirmwareVersion.MinimumSupportedVersion)
             {
                 return this.CreateInvalidItem(CameraItemStatus.InvalidFirmware, cameraInfo);
             }
@@ -297,7 +297,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
             return CameraItemStatus.Ok;
         }
 
-        private async Task<CameraItemStatus> AddCameraItemsAsync(Services.Components.DeviceConnection.DeviceConnectionInfo deviceConnectionInfo, CancellationToken ct)
+        private async Task<CameraItemStatus> AddCameraItemsAsync(CameraCompanion.Devices.DeviceConnection.DeviceConnectionInfo deviceConnectionInfo, CancellationToken ct)
         {
             var networkCredential = this.networkCredentialFactory.CreateNetworkCredential(this.adminUserName.Value, this.password);
 
@@ -458,19 +458,19 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
                     this.Port);
 
                 var logInResult = await this.deviceLogInService.TryRemoteLogInAsync(deviceConnectionInfo, this.password, ct);
-                if (logInResult.LogInResult == Services.Components.LogInLogOut.LogInResultForDevice.InvalidCredentials &&
+                if (logInResult.LogInResult == CameraCompanion.LogIn.LogInResultForDevice.InvalidCredentials &&
                     this.password != this.oldPassword)
                 {
                     var connectResult = await this.ConnectAsync();
                     return connectResult;
                 }
 
-                if (logInResult.LogInResult == Services.Components.LogInLogOut.LogInResultForDevice.AlreadyLoggedIn)
+                if (logInResult.LogInResult == CameraCompanion.LogIn.LogInResultForDevice.AlreadyLoggedIn)
                 {
                     return this.CreatePasswordItem(this.SerialNumber);
                 }
 
-                if (logInResult.LogInResult != Services.Components.LogInLogOut.LogInResultForDevice.Ok)
+                if (logInResult.LogInResult != CameraCompanion.LogIn.LogInResultForDevice.Ok)
                 {
                     return CameraItemStatus.Error;
                 }
@@ -478,12 +478,12 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
                 var createCameraItemResult = await this.AddCameraItemsAsync(deviceConnectionInfo, ct);
                 return createCameraItemResult;
             }
-            catch (Services.Components.LogInLogOut.WrongDeviceException ex)
+            catch (CameraCompanion.LogIn.WrongDeviceException ex)
             {
                 Log.Warn("Error when adding remote access item: {0}", ex);
                 return CameraItemStatus.Error;
             }
-            catch (Services.Components.LogInLogOut.UnknownDeviceException ex)
+            catch (CameraCompanion.LogIn.UnknownDeviceException ex)
             {
                 Log.Info("Error when adding remote access item: {0}", ex);
                 var unknownDeviceItems = this.CreatePasswordItem(this.SerialNumber);

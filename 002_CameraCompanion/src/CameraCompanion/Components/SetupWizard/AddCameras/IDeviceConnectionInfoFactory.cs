@@ -1,4 +1,4 @@
-using Services.Components.DeviceConnection;
+using CameraCompanion.Devices.DeviceConnection;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {

@@ -1,6 +1,6 @@
 using Telvonex.Core;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.Status.Control;
+using CameraCompanion.Cameras.AddCameras;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {

@@ -2,8 +2,8 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Telvonex.Core;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.Status.Control;
-using Services.Components.DeviceConnection;
+using CameraCompanion.Cameras.AddCameras;
+using CameraCompanion.Devices.DeviceConnection;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras
 {

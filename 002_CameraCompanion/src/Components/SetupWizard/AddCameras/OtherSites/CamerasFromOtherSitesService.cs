@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Telvonex.Core.Contracts;
-using CameraCompanion.Services.Components.Cameras;
-using CameraCompanion.Services.Components.InternetAccess;
-using CameraCompanion.Services.Components.Settings;
-using CameraCompanion.Services.Components.Sites;
+using CameraCompanion.Cameras;
+using CameraCompanion.Sites.InternetSites;
+using CameraCompanion.Settings;
+using CameraCompanion.Sites;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {

@@ -1,4 +1,4 @@
-using Services.Components.InternetAccess;
+using CameraCompanion.Sites.InternetSites;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {

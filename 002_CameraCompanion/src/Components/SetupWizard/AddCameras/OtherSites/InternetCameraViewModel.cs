@@ -2,7 +2,7 @@ using System;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
-using CameraCompanion.Services.Components.InternetAccess;
+using CameraCompanion.Sites.InternetSites;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {

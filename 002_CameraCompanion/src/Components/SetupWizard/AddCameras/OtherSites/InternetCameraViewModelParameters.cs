@@ -1,6 +1,6 @@
 using System;
 using Telvonex.Core.Contracts;
-using CameraCompanion.Services.Components.InternetAccess;
+using CameraCompanion.Sites.InternetSites;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {

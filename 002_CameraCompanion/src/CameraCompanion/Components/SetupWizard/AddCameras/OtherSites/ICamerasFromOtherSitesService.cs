@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Services.Components.InternetAccess;
+using CameraCompanion.Sites.InternetSites;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {

@@ -3,7 +3,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using System.Collections.Generic;
     using System.Net;
     using Telvonex.Core.Contracts;
-    using Services.Components.Cameras;
+    using CameraCompanion.Cameras.AddCameras;
 
     public class CredentialsProposer : ICredentialsProposer
     {
