@@ -78,7 +78,7 @@ namespace CameraCompanion.Cameras.AddCameras
 
         public ConcurrentObservableCollection<IInternetCameraViewModel> FilteredInternetCameras
         {
-            get { return Get<ObservableCollection<IInternetCameraViewModel>>(); }
+            get { return Get<ConcurrentObservableCollection<IInternetCameraViewModel>>(); }
             private set { Set(value); }
         }
 
@@ -683,7 +683,7 @@ namespace CameraCompanion.Cameras.AddCameras
                         firmwareVersion: cameraInfo.FirmwareVersion,
                         modelName: cameraInfo.ModelName,
                         isMultipleViewDevice: cameraInfo.IsMultipleViewDevice,
-                        viewAreaName: cameraInfo.ViewAreaNames.ElementAtOrDefault(i));
+                        viewAreaName: cameraInfo.ViewAreaNames.ElementAtOrDefault(i), internetCameraInfo: null, localAddressInOriginalSite: string.Empty, isManuallyAdded: true);
 
                     anyAdded |= this.appendCameraItem(parameters);
                 }
@@ -701,7 +701,7 @@ namespace CameraCompanion.Cameras.AddCameras
 
         private void CreatePasswordItem(string serialNumber)
         {
-            var parameters = new PasswordItemViewModelParameters(Address, Port, serialNumber, appendCameraItem, appendInvalidItem);
+            var parameters = new PasswordItemViewModelParameters(Address, Port, serialNumber, appendCameraItem, appendInvalidItem, null, true);
             if (this.appendPasswordItem(parameters))
             {
                 SearchString = string.Empty;
@@ -714,7 +714,7 @@ namespace CameraCompanion.Cameras.AddCameras
 
         private void CreateInvalidItem(CameraItemStatus status, CameraInfo cameraInfo = null)
         {
-            var parameters = new InvalidItemViewModelParameters(Address, Port, cameraInfo, status);
+            var parameters = new InvalidItemViewModelParameters(Address, Port, cameraInfo, status, null, true);
             if (appendInvalidItem(parameters))
             {
                 SearchString = string.Empty;

@@ -4,6 +4,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using System.Net;
     using Telvonex.Core.Contracts;
     using CameraCompanion.Cameras.AddCameras;
+    using CameraCompanion.Sites.Access.Password;
 
     public class CredentialsProposer : ICredentialsProposer
     {
