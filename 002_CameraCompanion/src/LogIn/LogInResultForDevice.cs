@@ -8,6 +8,7 @@ namespace CameraCompanion.LogIn
         Ok,
         InvalidCredentials,
         NoContact,
-        Canceled
+        Canceled,
+        AlreadyLoggedIn
     }
 }

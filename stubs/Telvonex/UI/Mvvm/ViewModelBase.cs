@@ -23,6 +23,8 @@ namespace Telvonex.UI.Mvvm
 
         event EventHandler Unloaded;
 
+        void OnUnloaded();
+
         /// <summary>Whether every property keeps the rules registered for it.</summary>
         bool Validate();
     }
@@ -84,20 +86,20 @@ namespace Telvonex.UI.Mvvm
             }
         }
 
-        protected void Set<T>(T value, [CallerMemberName] string propertyName = null)
+        protected void Set<T>(T value, [CallerMemberName] string fieldName = null)
         {
             lock (values)
             {
                 object old;
-                if (values.TryGetValue(propertyName, out old) && Equals(old, value))
+                if (values.TryGetValue(fieldName, out old) && Equals(old, value))
                 {
                     return;
                 }
 
-                values[propertyName] = value;
+                values[fieldName] = value;
             }
 
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged(fieldName);
         }
 
         /// <summary>The value kept for the property given as () => Property.</summary>

@@ -3,7 +3,8 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
     using System.Collections.Generic;
     using System.Net;
     using Telvonex.Core.Contracts;
-    using Services.Components.Cameras;
+    using CameraCompanion.Cameras.AddCameras;
+    using CameraCompanion.Sites.Access.Password;
 
     public class CredentialsProposer : ICredentialsProposer
     {
