@@ -25,6 +25,7 @@ namespace DeviceStandIn
         private readonly List<StandInUser> users;
         private readonly List<StandInApplication> applications;
         private string remoteAccessFolder;
+        private readonly string firmware;
         private readonly OrderedDictionary<string, string> parameters = new OrderedDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, IList<KeyValuePair<string, string>>> templates;
 
@@ -38,7 +39,7 @@ namespace DeviceStandIn
             Manufacturer = manufacturer;
             Model = model;
             FriendlyName = friendlyName;
-            Firmware = firmware;
+            this.firmware = firmware;
             IPAddress = address;
             this.users = users.ToList();
             this.applications = applications.ToList();
@@ -66,7 +67,8 @@ namespace DeviceStandIn
 
         public string FriendlyName { get; }
 
-        public string Firmware { get; }
+        /// <summary>The firmware version it runs (Properties.Firmware.Version: firmwareupgrade.cgi changes it).</summary>
+        public string Firmware => GetParameter("Properties.Firmware.Version") ?? firmware;
 
         /// <summary>The address the device answers on (127.0.0.1 unless devices.json gives another loopback address).</summary>
         public string Address => IPAddress.ToString();

@@ -34,6 +34,10 @@ namespace DeviceStandIn
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
                 case ApplicationConfigCgi.Path:
                     return Authorized(device, request, "viewer", () => ApplicationConfigCgi.Handle(device, request, Authentication.Authenticate(request, device)));
+                case DateCgi.Path:
+                    return Authorized(device, request, "admin", () => DateCgi.Handle(device, request));
+                case FirmwareUpgradeCgi.Path:
+                    return Authorized(device, request, "admin", () => FirmwareUpgradeCgi.Handle(device, request));
                 case ServerReportCgi.Path:
                     return Authorized(device, request, "admin", () => ServerReportCgi.Handle(device));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):

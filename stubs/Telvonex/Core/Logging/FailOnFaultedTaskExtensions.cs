@@ -70,4 +70,21 @@ public class TaskCatcher
             },
             TaskScheduler.Default);
     }
+
+    /// <summary>
+    /// Runs <paramref name="handler"/> when the task fails with <typeparamref name="TException"/>, then passes the failure
+    /// on (unless the handler throws one of its own); success, other failures and cancellation are passed on as they are.
+    /// </summary>
+    public async Task ExceptionAndThrow<TException>(Action<TException> handler) where TException : Exception
+    {
+        try
+        {
+            await task.ConfigureAwait(false);
+        }
+        catch (TException exception)
+        {
+            handler(exception);
+            throw;
+        }
+    }
 }

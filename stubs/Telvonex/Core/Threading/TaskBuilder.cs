@@ -17,6 +17,11 @@ namespace Telvonex.Core.Threading
             return Task.FromResult(result);
         }
 
+        public static Task FromIsCompleted()
+        {
+            return Task.CompletedTask;
+        }
+
         public static Task FromIsCanceled()
         {
             return Task.FromCanceled(new CancellationToken(true));

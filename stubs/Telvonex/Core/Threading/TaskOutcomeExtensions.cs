@@ -26,6 +26,19 @@ public static class TaskOutcomeExtensions
         return next(await task.ConfigureAwait(false));
     }
 
+    /// <summary>Starts <paramref name="next"/> when the task has succeeded and ends as it ends; a fault or cancellation is passed on.</summary>
+    public static async Task Then(this Task task, Func<Task> next)
+    {
+        await task.ConfigureAwait(false);
+        await next().ConfigureAwait(false);
+    }
+
+    /// <summary>Passes the task's value to <paramref name="next"/> when it has succeeded and ends as the task it starts ends; a fault or cancellation is passed on.</summary>
+    public static async Task Then<T>(this Task<T> task, Func<T, Task> next)
+    {
+        await next(await task.ConfigureAwait(false)).ConfigureAwait(false);
+    }
+
     /// <summary>Runs <paramref name="canceled"/> when the task is canceled; the returned task ends as the task ends otherwise.</summary>
     public static Task Canceled(this Task task, Action canceled)
     {

@@ -14,4 +14,12 @@ namespace Telvonex.Vapix.Parameters.Network
     {
         public const string Enabled = "Network.TelvonexNS.Enabled";
     }
+
+    /// <summary>The camera's name servers: from DHCP, or the addresses set.</summary>
+    public static class Resolver
+    {
+        public const string ObtainFromDHCP = "Network.Resolver.ObtainFromDHCP";
+        public const string NameServer1 = "Network.Resolver.NameServer1";
+        public const string NameServer2 = "Network.Resolver.NameServer2";
+    }
 }

@@ -49,6 +49,12 @@ namespace Telvonex.Vapix.Parameters
             {
                 get { return name + ".AspectRatio"; }
             }
+
+            /// <summary>The power-line frequency the sensor captures at, in Hz ("50" or "60").</summary>
+            public string CaptureFrequency
+            {
+                get { return name + ".CaptureFrequency"; }
+            }
         }
     }
 
@@ -168,5 +174,37 @@ namespace Telvonex.Vapix.Parameters
         {
             public const string Enabled = "Time.DST.Enabled";
         }
+    }
+
+    public static class AudioSource
+    {
+        public const string NbrOfSources = "AudioSource.NbrOfSources";
+
+        public static Group A(int index)
+        {
+            return new Group("AudioSource.A" + index);
+        }
+
+        public sealed class Group
+        {
+            private readonly string name;
+
+            internal Group(string name)
+            {
+                this.name = name;
+            }
+
+            public string AudioEncoding
+            {
+                get { return name + ".AudioEncoding"; }
+            }
+        }
+    }
+
+    /// <summary>The camera's web interface.</summary>
+    public static class Layout
+    {
+        /// <summary>"yes": the web interface opens with its initial setup (password, date and time) at the first visit.</summary>
+        public const string InitialSetup = "Layout.InitialSetup";
     }
 }

@@ -74,4 +74,10 @@ namespace Telvonex.Vapix.Parameters.Properties
         {
         }
     }
+
+    public static class Audio
+    {
+        /// <summary>The audio encoders the device offers, separated by commas (g711,g726,aac).</summary>
+        public const string Format = "Properties.Audio.Format";
+    }
 }

@@ -11,8 +11,8 @@ namespace CameraCompanion.Devices.Parameters
     {
         Task<NameValueCollection> GetParametersAsync(VapixDevice device, UserGroup userGroup, IList<string> parameters, CancellationToken ct);
 
-        Task<NameValueCollection> GetParametersAsync(VapixDevice device, IList<string> parameters, CancellationToken ct);
+        Task<NameValueCollection> GetParametersAsync(VapixDevice device, IList<string> parameters, CancellationToken ct = default);
 
-        Task SetParametersAsync(VapixDevice device, NameValueCollection parameters, CancellationToken ct);
+        Task SetParametersAsync(VapixDevice device, NameValueCollection parameters, CancellationToken ct = default);
     }
 }

@@ -1,6 +1,8 @@
+using System;
 using System.Globalization;
 using System.Net;
 using Telvonex.Vapix;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.SetupWizard.InstallCameras
 {
@@ -40,6 +42,12 @@ namespace CameraCompanion.SetupWizard.InstallCameras
         public VapixCamera ToVapixCamera()
         {
             return new VapixCamera(address, port, credentials, videoSourceIndex, isMultiplePortDevice, isMultipleViewDevice);
+        }
+
+        /// <summary>The camera as the program's services take it; it has no place in a site yet (an empty id).</summary>
+        public Camera ToCamera()
+        {
+            return new Camera(new CameraId(Guid.Empty), ModelName, address, port, SerialNumber, credentials, videoSourceIndex);
         }
 
         public override string ToString()

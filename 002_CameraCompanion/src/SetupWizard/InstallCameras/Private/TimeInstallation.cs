@@ -4,15 +4,16 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
     using System.Collections.Specialized;
     using System.Threading.Tasks;
 
-    using Common.OS;
-    using Common.Settings;
-    using Common.System;
+    using global::Common.OS;
+    using global::Common.Settings;
+    using global::Common.System;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
     using Telvonex.Core.Threading;
     using Telvonex.Vapix;
     using Telvonex.Vapix.DateAndTime;
+    using Parameters = Telvonex.Vapix.Parameters;
 
     using CameraCompanion.Cameras;
     using CameraCompanion.Devices.Parameters;

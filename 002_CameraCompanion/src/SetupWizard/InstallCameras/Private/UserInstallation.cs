@@ -5,7 +5,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
     using System.Net;
     using System.Threading.Tasks;
 
-    using Common.Settings;
+    using global::Common.Settings;
 
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;

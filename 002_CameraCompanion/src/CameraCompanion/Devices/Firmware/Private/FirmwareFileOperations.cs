@@ -1,4 +1,4 @@
-using Telvonex.Common.FileSystem;
+using Common.FileSystem;
 using Telvonex.Core.Logging;
 using Telvonex.Web.Firmware;
 using System;

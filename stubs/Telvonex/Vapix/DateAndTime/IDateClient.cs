@@ -1,0 +1,12 @@
+// Stand-in for the maker's library Telvonex.Vapix: a device's clock.
+using System;
+using System.Threading.Tasks;
+
+namespace Telvonex.Vapix.DateAndTime
+{
+    public interface IDateClient
+    {
+        /// <summary>Sets the device's clock to <paramref name="utcTime"/> (UTC).</summary>
+        Task SetDateAndTimeAsync(VapixDevice device, DateTime utcTime);
+    }
+}
