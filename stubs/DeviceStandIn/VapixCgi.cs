@@ -36,6 +36,8 @@ namespace DeviceStandIn
                     return Authorized(device, request, "viewer", () => ApplicationConfigCgi.Handle(device, request, Authentication.Authenticate(request, device)));
                 case ServerReportCgi.Path:
                     return Authorized(device, request, "admin", () => ServerReportCgi.Handle(device));
+                case ActionRulesCgi.Path:
+                    return Authorized(device, request, ActionRulesCgi.RightsFor(action), () => ActionRulesCgi.Handle(device, request, action));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):
                     return Authorized(device, request, "admin", () => ApplicationsCgi.Handle(device, request, cgi.Substring(ApplicationsCgi.Path.Length)));
 
