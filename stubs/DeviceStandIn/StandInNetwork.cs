@@ -26,6 +26,7 @@ namespace DeviceStandIn
                     var server = new HttpServer(device.IPAddress, request => DeviceRoutes.Handle(device, request));
                     servers.Add(server);
                     device.Port = server.Port;
+                    device.Neighbours = devices.ToList();
                 }
 
                 ssdp = new SsdpResponder(IPAddress.Loopback, ssdpPort, devices);

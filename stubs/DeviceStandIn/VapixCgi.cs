@@ -36,6 +36,10 @@ namespace DeviceStandIn
                     return Authorized(device, request, "viewer", () => ApplicationConfigCgi.Handle(device, request, Authentication.Authenticate(request, device)));
                 case ServerReportCgi.Path:
                     return Authorized(device, request, "admin", () => ServerReportCgi.Handle(device));
+                case StorageCgi.DisksPath:
+                    return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Disks(device, request, action));
+                case StorageCgi.SharesPath:
+                    return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Shares(device, request, action));
                 case ActionRulesCgi.Path:
                     return Authorized(device, request, ActionRulesCgi.RightsFor(action), () => ActionRulesCgi.Handle(device, request, action));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):

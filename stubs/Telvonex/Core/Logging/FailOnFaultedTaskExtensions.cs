@@ -70,4 +70,18 @@ public class TaskCatcher
             },
             TaskScheduler.Default);
     }
+
+    /// <summary>When the task faults with a <typeparamref name="TException"/>, runs the handler and faults with the exception (or with the handler's own).</summary>
+    public async Task ExceptionAndThrow<TException>(Action<TException> handler) where TException : Exception
+    {
+        try
+        {
+            await task.ConfigureAwait(false);
+        }
+        catch (TException e) when (!(e is OperationCanceledException) || typeof(OperationCanceledException).IsAssignableFrom(typeof(TException)))
+        {
+            handler(e);
+            throw;
+        }
+    }
 }
