@@ -40,6 +40,12 @@ namespace DeviceStandIn
                     return Authorized(device, request, "admin", () => FirmwareUpgradeCgi.Handle(device, request));
                 case ServerReportCgi.Path:
                     return Authorized(device, request, "admin", () => ServerReportCgi.Handle(device));
+                case StorageCgi.DisksPath:
+                    return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Disks(device, request, action));
+                case StorageCgi.SharesPath:
+                    return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Shares(device, request, action));
+                case ActionRulesCgi.Path:
+                    return Authorized(device, request, ActionRulesCgi.RightsFor(action), () => ActionRulesCgi.Handle(device, request, action));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):
                     return Authorized(device, request, "admin", () => ApplicationsCgi.Handle(device, request, cgi.Substring(ApplicationsCgi.Path.Length)));
 

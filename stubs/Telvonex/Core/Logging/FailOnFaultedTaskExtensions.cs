@@ -71,19 +71,16 @@ public class TaskCatcher
             TaskScheduler.Default);
     }
 
-    /// <summary>
-    /// Runs <paramref name="handler"/> when the task fails with <typeparamref name="TException"/>, then passes the failure
-    /// on (unless the handler throws one of its own); success, other failures and cancellation are passed on as they are.
-    /// </summary>
+    /// <summary>When the task faults with a <typeparamref name="TException"/>, runs the handler and faults with the exception (or with the handler's own).</summary>
     public async Task ExceptionAndThrow<TException>(Action<TException> handler) where TException : Exception
     {
         try
         {
             await task.ConfigureAwait(false);
         }
-        catch (TException exception)
+        catch (TException e) when (!(e is OperationCanceledException) || typeof(OperationCanceledException).IsAssignableFrom(typeof(TException)))
         {
-            handler(exception);
+            handler(e);
             throw;
         }
     }
