@@ -1,5 +1,5 @@
-using Services.Components.Cameras;
-using Services.Components.SetupParameters;
+using CameraCompanion.Cameras;
+using CameraCompanion.SetupWizard;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -8,7 +8,7 @@ namespace CameraCompanion.Components.SetupWizard.Finish
         ICommand SkipDownloadCommand { get; }
         string ProgressText { get; }
         ProgressStepStatus Status { get; set; }
-        Services.Components.InstallCameras.InstallationStatus InstallationStatus { get; }
+        CameraCompanion.SetupWizard.InstallCameras.InstallationStatus InstallationStatus { get; }
         double TotalMegabytes { get; set; }
         Visibility FirmwareDownloadVisibility { get; }
         double DownloadedMegabytes { get; set; }

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using Services.Components.InstallCameras;
+using CameraCompanion.SetupWizard.InstallCameras;
 using Telvonex.UI.Mvvm;
 
 namespace CameraCompanion.Components.SetupWizard.Finish
