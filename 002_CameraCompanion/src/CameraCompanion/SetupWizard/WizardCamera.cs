@@ -65,6 +65,9 @@ namespace CameraCompanion.SetupWizard
 
         public bool IsAddedFromOtherSite { get; private set; }
 
+        /// <summary>The tilt orientation chosen for a fisheye camera that has none (NotApplicable otherwise).</summary>
+        public Telvonex.Dewarp.TiltOrientation TiltOrientation { get; set; }
+
         public bool IsAlreadyInstalled { get; set; }
 
         public bool CameraNeedsStorage { get; set; }

@@ -1,5 +1,5 @@
-using Services.Components.CameraCapabilities;
-using Services.Components.SetupParameters;
+using Telvonex.Dewarp;
+using CameraCompanion.SetupWizard;
 using System.Threading.Tasks;
 
 namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection

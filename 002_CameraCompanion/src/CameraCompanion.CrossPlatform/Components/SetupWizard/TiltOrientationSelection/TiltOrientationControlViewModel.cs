@@ -6,8 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Telvonex.Core.Logging;
-using CameraCompanion.Components.Help;
-using Services.Components.SetupParameters;
+using Common.Help;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.SetupWizard.TiltOrientationSelection.Private;
 
 namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection
 {
@@ -133,6 +134,6 @@ namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection
             return base.OnNavigatingToPrevious();
         }
 
-        public override bool CanNavigateToNext => hasAppliedConfiguration && Devices.All(d => d.TiltOrientation != Services.Components.CameraCapabilities.TiltOrientation.None);
+        public override bool CanNavigateToNext => hasAppliedConfiguration && Devices.All(d => d.TiltOrientation != Telvonex.Dewarp.TiltOrientation.NotApplicable);
     }
 }

@@ -7,11 +7,11 @@ namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection
     using System.Windows.Media.Imaging;
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
-    using CameraCompanion.Components.Storage;
-    using Services.Components.CameraCapabilities;
-    using Services.Components.SetupParameters;
-    using Services.Components.Snapshot;
-    using Services.Components.StreamProfiles;
+    using CameraCompanion.Cameras.Snapshot;
+    using Telvonex.Dewarp;
+    using CameraCompanion.SetupWizard;
+    using CameraCompanion.SetupWizard.TiltOrientationSelection.Private;
+    using CameraCompanion.Media.StreamProfiles.Resolutions;
     using Telvonex.Vapix;
     using System.IO;
     using System.Threading;
@@ -146,6 +146,6 @@ namespace CameraCompanion.Components.SetupWizard.TiltOrientationSelection
         /// <summary>
         /// Gets the TiltOrientation
         /// </summary>
-        public TiltOrientation TiltOrientation => this.IsCeilingSelected ? TiltOrientation.Ceiling : this.IsWallSelected ? TiltOrientation.Wall : this.IsDeskSelected ? TiltOrientation.Desk : TiltOrientation.None;
+        public TiltOrientation TiltOrientation => this.IsCeilingSelected ? TiltOrientation.Ceiling : this.IsWallSelected ? TiltOrientation.Wall : this.IsDeskSelected ? TiltOrientation.Desk : TiltOrientation.NotApplicable;
     }
 }
