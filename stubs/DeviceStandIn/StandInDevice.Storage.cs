@@ -31,7 +31,7 @@ namespace DeviceStandIn
                             parameters["Storage." + group + ".DiskID"],
                             group,
                             Value("Storage." + group + ".Status") ?? "unmounted",
-                            Value("Storage." + group + ".FileSystem") ?? "vfat",
+                            Value("Storage." + group + ".FileSystem") ?? "fat32",
                             long.TryParse(Value("Storage." + group + ".Size"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var size) ? size : 0))
                         .ToList();
                 }
@@ -234,7 +234,7 @@ namespace DeviceStandIn
     /// <summary>A disk of a camera as it is now.</summary>
     public sealed class StandInDisk
     {
-        internal static readonly string[] SDCardFileSystems = { "ext4", "vfat", "exfat" };
+        internal static readonly string[] SDCardFileSystems = { "ext4", "fat32", "vfat", "exfat" };
 
         internal StandInDisk(string id, string group, string status, string fileSystem, long size)
         {

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Net;
 using Telvonex.Vapix;
+using Telvonex.Vapix.Disks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.SetupWizard
 {
@@ -72,6 +75,27 @@ namespace CameraCompanion.SetupWizard
         public bool CameraNeedsNas { get; set; }
 
         public string NetworkSharePath { get; set; }
+
+        /// <summary>Whether the camera can record to a network share (it has local storage: Properties.LocalStorage.LocalStorage).</summary>
+        public bool IsNetworkShareCapable { get; set; }
+
+        /// <summary>The disks the camera offers for recordings (empty when it is installed already).</summary>
+        public IList<Disk> Disks { get; } = new List<Disk>();
+
+        /// <summary>The disk the camera is to record to: an SD card or its network share; null for a live view camera.</summary>
+        public Disk StorageToUse { get; set; }
+
+        /// <summary>The network share the camera is to record to, chosen in the network share wizard; null when none.</summary>
+        public NetworkShareInfo ShareToInstall { get; set; }
+
+        public bool IsStorageToUseSDCard => StorageToUse != null && StorageToUse.IsSDCard;
+
+        public bool IsStorageToUseNetworkShare => StorageToUse != null && StorageToUse.IsNetworkShare;
+
+        public bool HasShareToInstall => ShareToInstall != null;
+
+        /// <summary>The size of the disk to use, in kilobytes (0 when none).</summary>
+        public long TotalStorageSize => StorageToUse != null ? StorageToUse.TotalSize : 0;
 
         public VapixDevice ToVapixDevice()
         {

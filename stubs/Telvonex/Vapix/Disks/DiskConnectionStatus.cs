@@ -8,6 +8,7 @@ namespace Telvonex.Vapix.Disks
         Connected,
         Mounted,
         Unmounted,
+        NotMounted,
         Registered,
         Exported,
         Failed,

@@ -1,5 +1,6 @@
 using Telvonex.Core.Contracts;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using Common.Settings;
 using System;
 

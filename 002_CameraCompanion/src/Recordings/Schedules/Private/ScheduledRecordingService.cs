@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Vapix.ActionRules.Events;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.MotionDetection;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;

@@ -1,4 +1,5 @@
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;
 
 namespace CameraCompanion.Recordings.Schedules {

@@ -2,6 +2,7 @@ namespace CameraCompanion.Recordings.Schedules
 {
     using Telvonex.Vapix.ActionRules;
     using CameraCompanion.Cameras;
+    using Telvonex.Vapix;
     using CameraCompanion.Recordings.MotionDetection.Vmd1;
     using System.Collections.Generic;
     using System.Threading.Tasks;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Telvonex.Vapix.ActionRules;
 using Telvonex.Vapix.ActionRules.Events;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.Schedules;
 
 namespace CameraCompanion.Recordings.ActionRules

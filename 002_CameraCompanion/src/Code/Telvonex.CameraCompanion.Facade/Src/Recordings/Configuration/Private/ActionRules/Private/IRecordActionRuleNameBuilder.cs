@@ -1,4 +1,5 @@
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 
 namespace CameraCompanion.Recordings.ActionRules
 {

@@ -1,0 +1,45 @@
+using Telvonex.Vapix.Disks;
+
+namespace CameraCompanion.Devices.Storage
+{
+    /// <summary>
+    /// Where a camera records: one of its SD cards, or a network share.
+    /// </summary>
+    public class StorageConfiguration
+    {
+        private readonly bool supportsAutoStorageAssignment;
+
+        public StorageConfiguration(Disk disk)
+        {
+            Disk = disk;
+        }
+
+        public StorageConfiguration(NetworkShareInfo networkShareInfo, bool supportsAutoStorageAssignment)
+        {
+            NetworkShareInfo = networkShareInfo;
+            this.supportsAutoStorageAssignment = supportsAutoStorageAssignment;
+        }
+
+        public Disk Disk { get; private set; }
+
+        public NetworkShareInfo NetworkShareInfo { get; private set; }
+
+        public bool IsSDCard => Disk != null && Disk.IsSDCard;
+
+        public bool IsNetworkShare => NetworkShareInfo != null || Disk != null && Disk.IsNetworkShare;
+
+        /// <summary>
+        /// An SD card that the program can make ready itself (by formatting it to ext4 and mounting it), or a share on a
+        /// NAS that the program configures.
+        /// </summary>
+        public bool CanBeRepairedAutomatically()
+        {
+            if (IsSDCard)
+            {
+                return Disk.FileSystem != DiskFileSystem.Ext4 || Disk.Status == DiskConnectionStatus.Unmounted;
+            }
+
+            return IsNetworkShare && supportsAutoStorageAssignment;
+        }
+    }
+}
