@@ -16,11 +16,11 @@ using Telvonex.UI;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using Telvonex.Vapix;
-using CameraCompanion.Cameras.AddCameras.OtherSites;
+using CameraCompanion.Components.SetupWizard.AddCameras.OtherSites;
 using CameraCompanion.Cameras.AddCameras.Private;
 using CameraCompanion.Devices.Credentials;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.KeyboardControls;
+using CameraCompanion.Components.SetupWizard.AddCameras;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.InternetSites;
 
@@ -76,9 +76,9 @@ namespace CameraCompanion.Cameras.AddCameras
         public ICommand ClearAddressCommand { get; private set; }
         public ICommand DownArrowCommand { get; private set; }
 
-        public ObservableCollection<IInternetCameraViewModel> FilteredInternetCameras
+        public ConcurrentObservableCollection<IInternetCameraViewModel> FilteredInternetCameras
         {
-            get { return Get<ObservableCollection<IInternetCameraViewModel>>(); }
+            get { return Get<ConcurrentObservableCollection<IInternetCameraViewModel>>(); }
             private set { Set(value); }
         }
 
@@ -322,7 +322,7 @@ namespace CameraCompanion.Cameras.AddCameras
             ClearAddressCommand = new RelayCommand(ClearAddress);
             suggestedCredentials = new List<NetworkCredential>();
             discoveredCameras = new CameraCollection();
-            FilteredInternetCameras = new ObservableCollection<IInternetCameraViewModel>();
+            FilteredInternetCameras = new ConcurrentObservableCollection<IInternetCameraViewModel>();
 
             // Parameters
             appendCameraItem = parameters.AppendCameraItem;
@@ -683,7 +683,7 @@ namespace CameraCompanion.Cameras.AddCameras
                         firmwareVersion: cameraInfo.FirmwareVersion,
                         modelName: cameraInfo.ModelName,
                         isMultipleViewDevice: cameraInfo.IsMultipleViewDevice,
-                        viewAreaName: cameraInfo.ViewAreaNames.ElementAtOrDefault(i));
+                        viewAreaName: cameraInfo.ViewAreaNames.ElementAtOrDefault(i), internetCameraInfo: null, localAddressInOriginalSite: string.Empty, isManuallyAdded: true);
 
                     anyAdded |= this.appendCameraItem(parameters);
                 }
@@ -701,7 +701,7 @@ namespace CameraCompanion.Cameras.AddCameras
 
         private void CreatePasswordItem(string serialNumber)
         {
-            var parameters = new PasswordItemViewModelParameters(Address, Port, serialNumber, appendCameraItem, appendInvalidItem);
+            var parameters = new PasswordItemViewModelParameters(Address, Port, serialNumber, appendCameraItem, appendInvalidItem, null, true);
             if (this.appendPasswordItem(parameters))
             {
                 SearchString = string.Empty;
@@ -714,7 +714,7 @@ namespace CameraCompanion.Cameras.AddCameras
 
         private void CreateInvalidItem(CameraItemStatus status, CameraInfo cameraInfo = null)
         {
-            var parameters = new InvalidItemViewModelParameters(Address, Port, cameraInfo, status);
+            var parameters = new InvalidItemViewModelParameters(Address, Port, cameraInfo, status, null, true);
             if (appendInvalidItem(parameters))
             {
                 SearchString = string.Empty;
