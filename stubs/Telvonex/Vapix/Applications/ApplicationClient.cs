@@ -35,6 +35,7 @@ namespace Telvonex.Vapix.Applications
     {
         private const string Root = VapixHttp.CgiRoot + "applications/";
         private const string AlreadyRunningError = "6";
+        private const string NotFoundError = "4";
 
         public async Task<IEnumerable<CameraApplicationV2>> ListInstalledApplicationsV2Async(VapixDevice device, CancellationToken ct)
         {
@@ -105,7 +106,8 @@ namespace Telvonex.Vapix.Applications
                 return ApplicationControlResult.Success;
             }
 
-            return error == AlreadyRunningError ? ApplicationControlResult.ApplicationAlreadyRunning : ApplicationControlResult.Failed;
+            return error == AlreadyRunningError ? ApplicationControlResult.ApplicationAlreadyRunning
+                : error == NotFoundError ? ApplicationControlResult.NotFound : ApplicationControlResult.Failed;
         }
 
         /// <summary>Null for "OK", the error code of "Error: N".</summary>
@@ -163,13 +165,23 @@ namespace Telvonex.Vapix.Applications
     public enum ApplicationUploadResult
     {
         Success,
-        Failed
+        Failed,
+
+        /// <summary>The name the older callers give <see cref="Success"/>.</summary>
+        Ok = Success
     }
 
     public enum ApplicationControlResult
     {
         Success,
         ApplicationAlreadyRunning,
-        Failed
+        Failed,
+
+        /// <summary>The device has no application of that name (error 4).</summary>
+        NotFound,
+
+        /// <summary>The names the older callers give <see cref="Success"/> and <see cref="ApplicationAlreadyRunning"/>.</summary>
+        Ok = Success,
+        AlreadyStarted = ApplicationAlreadyRunning
     }
 }

@@ -107,6 +107,9 @@ namespace Telvonex.Vapix.Applications
     {
         None,
         NotAdministratorUser,
+
+        /// <summary>The application refused the password it was given (the older callers then try the default user).</summary>
+        InvalidPassword,
         Other
     }
 }

@@ -207,4 +207,10 @@ namespace Telvonex.Vapix.Parameters
         /// <summary>"yes": the web interface opens with its initial setup (password, date and time) at the first visit.</summary>
         public const string InitialSetup = "Layout.InitialSetup";
     }
+
+    public static class StreamProfile
+    {
+        /// <summary>How many stream profiles the camera can hold.</summary>
+        public const string MaxGroups = "StreamProfile.MaxGroups";
+    }
 }

@@ -14,5 +14,10 @@ namespace CameraCompanion.Devices.Parameters
         Task<NameValueCollection> GetParametersAsync(VapixDevice device, IList<string> parameters, CancellationToken ct = default);
 
         Task SetParametersAsync(VapixDevice device, NameValueCollection parameters, CancellationToken ct = default);
+
+        /// <summary>Adds a group from the template (param.cgi action=add); the name of the new group (S3).</summary>
+        Task<string> AddParametersAsync(VapixDevice device, string parentGroup, string parameterTemplate, NameValueCollection parameters, CancellationToken ct);
+
+        Task RemoveParametersAsync(VapixDevice device, IList<string> parameters, CancellationToken ct);
     }
 }

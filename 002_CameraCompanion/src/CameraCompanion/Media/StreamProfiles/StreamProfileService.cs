@@ -20,6 +20,7 @@ namespace CameraCompanion.Media.StreamProfiles
     using CameraCompanion.Media.StreamProfiles.Private;
     using CameraCompanion.Media.StreamProfiles.Resolutions;
     using CameraCompanion.Sites.Access;
+    using Password = CameraCompanion.Sites.Access.Password;
 
     using Telvonex.Vapix.Parameters;
 

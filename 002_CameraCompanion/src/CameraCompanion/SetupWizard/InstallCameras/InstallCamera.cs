@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Net;
 using Telvonex.Vapix;
+using Telvonex.Vapix.Disks;
 using CameraCompanion.Cameras;
 
 namespace CameraCompanion.SetupWizard.InstallCameras
@@ -33,6 +34,19 @@ namespace CameraCompanion.SetupWizard.InstallCameras
         public string SerialNumber { get; private set; }
 
         public string ModelName { get; private set; }
+
+        /// <summary>The disk (SD card, or the network share's disk) the camera records to; null: it does not record.</summary>
+        public Disk StorageToUse { get; set; }
+
+        public bool IsStorageToUseSDCard
+        {
+            get { return StorageToUse != null && StorageToUse.IsSDCard; }
+        }
+
+        public bool IsStorageToUseNetworkShare
+        {
+            get { return StorageToUse != null && StorageToUse.IsNetworkShare; }
+        }
 
         public VapixDevice ToVapixDevice()
         {

@@ -1,5 +1,6 @@
 using System.Collections.Specialized;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 namespace CameraCompanion.Media.StreamProfiles
 {

@@ -9,6 +9,7 @@ using static Telvonex.Vapix.Parameters.PIRSensor;
 using static Telvonex.Vapix.Parameters.Properties.EmbeddedDevelopment;
 using static Telvonex.Vapix.Parameters.Properties.EmbeddedDevelopment.RuleEngine;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Recordings.ActionRules;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.ActionRules;
 
 namespace CameraCompanion.Recordings.MotionDetection;

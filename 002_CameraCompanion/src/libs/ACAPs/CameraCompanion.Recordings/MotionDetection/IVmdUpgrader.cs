@@ -2,6 +2,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 
 namespace CameraCompanion.Recordings.MotionDetection;
 
