@@ -22,6 +22,11 @@ namespace Telvonex.UI.Mvvm
         IView View { get; set; }
 
         event EventHandler Unloaded;
+
+        void OnUnloaded();
+
+        /// <summary>Whether every property keeps the rules registered for it.</summary>
+        bool Validate();
     }
 
     public interface IWindowViewModelBase : IViewModelBase
@@ -81,20 +86,38 @@ namespace Telvonex.UI.Mvvm
             }
         }
 
-        protected void Set<T>(T value, [CallerMemberName] string propertyName = null)
+        protected void Set<T>(T value, [CallerMemberName] string fieldName = null)
         {
             lock (values)
             {
                 object old;
-                if (values.TryGetValue(propertyName, out old) && Equals(old, value))
+                if (values.TryGetValue(fieldName, out old) && Equals(old, value))
                 {
                     return;
                 }
 
-                values[propertyName] = value;
+                values[fieldName] = value;
             }
 
-            RaisePropertyChanged(propertyName);
+            RaisePropertyChanged(fieldName);
+        }
+
+        /// <summary>The value kept for the property given as () => Property.</summary>
+        protected T Property<T>(Expression<Func<T>> property)
+        {
+            return Get<T>(PropertyName(property.Body));
+        }
+
+        /// <summary>Keeps the value of the property given as () => Property and tells of its change.</summary>
+        protected void Property<T>(Expression<Func<T>> property, T value)
+        {
+            Set(value, PropertyName(property.Body));
+        }
+
+        /// <summary>Whether every property keeps the rules registered for it.</summary>
+        public bool Validate()
+        {
+            return validators.Select(validator => validator.PropertyName).Distinct().All(name => ErrorOf(name) == null);
         }
 
         protected void NotifyAllPropertiesChanged()

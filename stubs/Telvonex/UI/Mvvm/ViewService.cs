@@ -23,10 +23,23 @@ namespace Telvonex.UI.Mvvm
         bool? ShowOpenFileDialog(IViewModelBase owner, OpenFileDialogSettings settings);
 
         bool? ShowSaveFileDialog(IViewModelBase owner, SaveFileDialogSettings settings);
+
+        /// <summary>Gives the keyboard focus to the element of that name in the owner's view.</summary>
+        void SetFocus(IViewModelBase owner, string elementName);
     }
 
     public class ViewService : IViewService
     {
+        public void SetFocus(IViewModelBase owner, string elementName)
+        {
+            var view = owner.View == null ? null : owner.View.Element as FrameworkElement;
+            var element = view == null ? null : view.FindName(elementName) as UIElement;
+            if (element != null)
+            {
+                element.Focus();
+            }
+        }
+
         public MessageBoxResult ShowMessageBox(IViewModelBase owner, string text, string caption)
         {
             return ShowMessageBox(owner, text, caption, MessageBoxButton.OK, MessageBoxImage.None);
