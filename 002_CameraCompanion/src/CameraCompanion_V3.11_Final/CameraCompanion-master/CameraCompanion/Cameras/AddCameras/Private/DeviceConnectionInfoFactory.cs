@@ -1,3 +1,4 @@
+using CameraCompanion.Components.SetupWizard.AddCameras;
 using CameraCompanion.Devices.DeviceConnection;
 
 namespace CameraCompanion.Cameras.AddCameras.Private

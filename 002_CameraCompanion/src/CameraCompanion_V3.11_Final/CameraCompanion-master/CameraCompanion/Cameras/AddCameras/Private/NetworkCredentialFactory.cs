@@ -1,4 +1,5 @@
 using System.Net;
+using CameraCompanion.Components.SetupWizard.AddCameras;
 
 namespace CameraCompanion.Cameras.AddCameras.Private
 {
