@@ -37,7 +37,8 @@ namespace Telvonex.UI.Mvvm
         }
 
         /// <summary>
-        /// Inserts the item after the last item whose selected value is not greater than the item's, keeping the list ordered by it.
+        /// Inserts the item among the items after the first one (the lists that use it keep a fixed item first), after the
+        /// last whose selected value is not greater than the item's, keeping them ordered by it.
         /// </summary>
         public virtual void AddAfter<TValue>(T item, Func<T, TValue> selector)
         {
@@ -46,7 +47,7 @@ namespace Telvonex.UI.Mvvm
                 var comparer = Comparer<TValue>.Default;
                 var value = selector(item);
                 var index = Count;
-                for (var i = 0; i < Count; i++)
+                for (var i = 1; i < Count; i++)
                 {
                     if (comparer.Compare(selector(this[i]), value) > 0)
                     {
