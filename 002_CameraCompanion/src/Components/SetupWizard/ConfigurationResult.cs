@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Telvonex.Vapix.Disks;
 using CameraCompanion.SetupWizard;
 
 namespace CameraCompanion.Components.SetupWizard
@@ -25,6 +26,18 @@ namespace CameraCompanion.Components.SetupWizard
         public bool HasCameras
         {
             get { return AddedCameras.Any(); }
+        }
+
+        /// <summary>Whether a camera is to record to a network share chosen in the network share wizard.</summary>
+        public bool HasAnyCameraWithShare
+        {
+            get { return AddedCameras.Any(camera => camera.HasShareToInstall); }
+        }
+
+        /// <summary>Whether a camera is to record to a disk in the given state.</summary>
+        public bool HasAnyCameraWithDiskStatus(DiskConnectionStatus status)
+        {
+            return AddedCameras.Any(camera => camera.StorageToUse != null && camera.StorageToUse.Status == status);
         }
     }
 }

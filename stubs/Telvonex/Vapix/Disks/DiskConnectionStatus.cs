@@ -14,6 +14,8 @@ namespace Telvonex.Vapix.Disks
         Failed,
         NoSdCard,
         NotFormatted,
-        BadFilesystem
+        BadFilesystem,
+        Removed,
+        Change
     }
 }

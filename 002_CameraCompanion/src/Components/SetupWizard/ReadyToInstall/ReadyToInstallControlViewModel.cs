@@ -5,8 +5,8 @@ using System.Windows;
 using System.Windows.Input;
 using Telvonex.UI.Mvvm;
 using Telvonex.Vapix.Disks;
-using CameraCompanion.Components.Help;
-using Services.Components.SetupParameters;
+using Common.Help;
+using CameraCompanion.SetupWizard;
 
 namespace CameraCompanion.Components.SetupWizard.ReadyToInstall
 {

@@ -8,8 +8,8 @@ namespace CameraCompanion.Components.SetupWizard.ReadyToInstall
 
     using CameraCompanion.Properties;
 
-    using Services.Components.SetupParameters;
-    using Services.Components.Storage;
+    using CameraCompanion.SetupWizard;
+    using CameraCompanion.Devices.Storage;
 
     public class CameraViewModel : ViewModelBase
     {
