@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.Vapix;
@@ -17,6 +18,9 @@ namespace CameraCompanion.Devices.Storage
 
         /// <summary>The camera tries the share.</summary>
         Task<NetworkShareTestResult> TestNetworkShareAsync(VapixDevice device, NetworkShareInfo networkShare, CancellationToken cancellationToken);
+
+        /// <summary>The camera at that address tries the share.</summary>
+        Task<NetworkShareTestResult> TestNetworkShareAsync(string address, int port, NetworkCredential credentials, NetworkShareInfo networkShare, CancellationToken cancellationToken);
 
         Task MountDiskAsync(VapixDevice device, string diskId, CancellationToken ct);
 

@@ -31,6 +31,8 @@ namespace Telvonex.UI.Mvvm
         public SelectionAction Action { get; private set; }
 
         public ISelectable Item { get; private set; }
+
+        public ISelectable SelectableItem => Item;
     }
 
     public interface ISelectable

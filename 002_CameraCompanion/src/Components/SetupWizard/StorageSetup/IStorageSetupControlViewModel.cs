@@ -1,5 +1,5 @@
 using Telvonex.UI.Mvvm;
-using Services.Components.Storage;
+using CameraCompanion.Devices.Storage;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
@@ -25,7 +25,7 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup
 
     public interface IWizardStorageCameraViewModel : Telvonex.UI.Mvvm.IViewModelBase, Telvonex.UI.Mvvm.ISelectable
     {
-        Services.Components.SetupParameters.WizardCamera Camera { get; }
+        CameraCompanion.SetupWizard.WizardCamera Camera { get; }
         string CameraName { get; }
         string NetworkSharePath { get; }
         string UserName { get; }

@@ -10,9 +10,9 @@ using System.Windows.Resources;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
-using Services.Components.SetupParameters;
-using Services.Components.Snapshot;
-using Services.Components.Storage;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.Cameras.Snapshot;
+using CameraCompanion.Devices.Storage;
 
 #endregion
 

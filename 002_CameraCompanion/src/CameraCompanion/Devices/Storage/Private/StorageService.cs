@@ -59,6 +59,10 @@ namespace CameraCompanion.Devices.Storage.Private {
             return shareClient.TestNetworkStorageAsync(device, networkShare.NiceName, networkShare.Address, networkShare.ShareName, networkShare.UserName, networkShare.Password, cancellationToken);
         }
 
+        public Task<NetworkShareTestResult> TestNetworkShareAsync(string address, int port, NetworkCredential credentials, NetworkShareInfo networkShare, CancellationToken cancellationToken) {
+            return TestNetworkShareAsync(new VapixDevice(address, port, credentials), networkShare, cancellationToken);
+        }
+
         public Task MountDiskAsync(VapixDevice device, string diskId, CancellationToken ct) {
             Parameter.RequiresNotNull(device);
             Parameter.RequiresNotNullOrWhiteSpace(diskId);

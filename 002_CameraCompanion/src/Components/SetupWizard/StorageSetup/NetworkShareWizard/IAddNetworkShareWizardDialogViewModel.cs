@@ -1,6 +1,6 @@
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddUsers;
-using Services.Components.Storage;
+using CameraCompanion.Devices.Storage;
 using System.Collections.Generic;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard

@@ -1,5 +1,5 @@
-using Services.Components.SetupParameters;
-using Services.Components.Storage;
+using CameraCompanion.SetupWizard;
+using CameraCompanion.Devices.Storage;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
 {
-    public interface INetworkShareWizardPage : Telvonex.UI.Mvvm.IViewModelBase, CameraCompanion.Components.Help.IHelpSource
+    public interface INetworkShareWizardPage : Telvonex.UI.Mvvm.IViewModelBase, global::Common.Help.IHelpSource
     {
         bool CanNavigateToPrevious { get; }
 

@@ -5,7 +5,7 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Shares;
-using Services.Components.Storage;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
 {
@@ -20,7 +20,7 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
 
         public async Task<NetworkShareStatus> TestShareAsync(
             NetworkShareInfo networkShareInfo,
-            Services.Components.SetupParameters.WizardCamera cameraToTest,
+            CameraCompanion.SetupWizard.WizardCamera cameraToTest,
             CancellationToken cancellationToken = default(CancellationToken))
         {
             Parameter.RequiresNotNull(networkShareInfo, "networkShareInfo");

@@ -3,10 +3,10 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
     using System.Collections.Generic;
     using System.Linq;
     using AddUsers;
-    using CameraCompanion.Components.Storage;
+    using CameraCompanion.Components.SetupWizard.StorageSetup;
     using Discovery;
-    using Services.Components.NetworkAttachedStorage;
-    using Services.Components.Storage;
+    using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
+    using CameraCompanion.Devices.Storage;
 
     public class NetworkShareWizardConfiguration
     {

@@ -1,5 +1,5 @@
 using Telvonex.UI.Mvvm;
-using Services.Components.Storage;
+using CameraCompanion.Devices.Storage;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
