@@ -4,6 +4,7 @@ using System.Net;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Disks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.SetupWizard.InstallCameras
 {
@@ -43,9 +44,12 @@ namespace CameraCompanion.SetupWizard.InstallCameras
             get { return StorageToUse != null && StorageToUse.IsSDCard; }
         }
 
+        /// <summary>A network share the camera is to record to that it does not have yet (the install adds it).</summary>
+        public NetworkShareInfo ShareToInstall { get; set; }
+
         public bool IsStorageToUseNetworkShare
         {
-            get { return StorageToUse != null && StorageToUse.IsNetworkShare; }
+            get { return StorageToUse != null ? StorageToUse.IsNetworkShare : ShareToInstall != null; }
         }
 
         public VapixDevice ToVapixDevice()

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Telvonex.Core.Contracts;
+using Telvonex.Vapix.Disks;
 
 namespace CameraCompanion.SetupWizard.InstallCameras.Private
 {
@@ -11,7 +12,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             Parameter.RequiresNotNull(camerasSameSerial, nameof(camerasSameSerial));
             return camerasSameSerial
                 .Where(camera => camera.IsStorageToUseSDCard || camera.IsStorageToUseNetworkShare)
-                .GroupBy(camera => camera.StorageToUse.Id)
+                .GroupBy(camera => camera.StorageToUse != null ? camera.StorageToUse.Id : Disk.NetworkShareId)
                 .Select(sameDisk => sameDisk.First())
                 .ToList();
         }

@@ -108,7 +108,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             
             try
             {
-                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, scheduledRecConfig);
+                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, scheduledRecConfig, null, true);
             }
             catch (VapixException ex)
             {
@@ -137,7 +137,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
 
             try
             {
-                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, scheduledRecConfig);
+                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, scheduledRecConfig, null, true);
             }
             catch (VapixException ex)
             {
@@ -227,7 +227,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             await CreateDefaultContinuousConfigurationAsync(camera, storageId, lowStreamProfileName);
 
             var sourceResolutions = await this.resolutionsService.GetResolutionsAsync(camera, CancellationToken.None);
-            var supportsMultistreaming = this.actionRuleService.IsMultistreamingSupported(camera, sourceResolutions);
+            var supportsMultistreaming = this.actionRuleService.IsMultistreamingSupported(camera, sourceResolutions, true);
             if (supportsMultistreaming)
             {
                 await this.actionRuleService.UpdateLowActionRuleSwitchAsync(camera, true, CancellationToken.None);
@@ -239,7 +239,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             ScheduledRecordConfiguration migratedScheduledRec = new ScheduledRecordConfiguration(scheduledRec.RecordingType, storageId, scheduledRec.IsEnabled, scheduledRec.StreamProfileName, scheduledRec.ActiveScheduleIds, scheduledRec.PreBuffer, scheduledRec.PostBuffer);
             try
             {
-                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(vapixDevice, migratedScheduledRec);
+                await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(vapixDevice, migratedScheduledRec, null, true);
             }
             catch (VapixException ex)
             {
