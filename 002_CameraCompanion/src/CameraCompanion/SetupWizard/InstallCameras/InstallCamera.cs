@@ -2,7 +2,9 @@ using System;
 using System.Globalization;
 using System.Net;
 using Telvonex.Vapix;
+using Telvonex.Vapix.Disks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.SetupWizard.InstallCameras
 {
@@ -33,6 +35,22 @@ namespace CameraCompanion.SetupWizard.InstallCameras
         public string SerialNumber { get; private set; }
 
         public string ModelName { get; private set; }
+
+        /// <summary>The disk (SD card, or the network share's disk) the camera records to; null: it does not record.</summary>
+        public Disk StorageToUse { get; set; }
+
+        public bool IsStorageToUseSDCard
+        {
+            get { return StorageToUse != null && StorageToUse.IsSDCard; }
+        }
+
+        /// <summary>A network share the camera is to record to that it does not have yet (the install adds it).</summary>
+        public NetworkShareInfo ShareToInstall { get; set; }
+
+        public bool IsStorageToUseNetworkShare
+        {
+            get { return StorageToUse != null ? StorageToUse.IsNetworkShare : ShareToInstall != null; }
+        }
 
         public VapixDevice ToVapixDevice()
         {
