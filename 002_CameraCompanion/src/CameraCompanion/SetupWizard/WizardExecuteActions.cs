@@ -3,7 +3,7 @@ using Telvonex.Core.Contracts;
 
 namespace CameraCompanion.SetupWizard
 {
-    internal class WizardExecuteActions
+    public class WizardExecuteActions
     {
         public WizardExecuteActions(Action showSignInPage, Action showMainWindow)
         {
@@ -16,5 +16,11 @@ namespace CameraCompanion.SetupWizard
         public Action ShowSignInPageAction { get; private set; }
 
         public Action ShowMainWindowAction { get; private set; }
+
+        /// <summary>The first action, as the "Add cameras" dialog names it: the wizard is cancelled.</summary>
+        public Action CancelWizardAction => ShowSignInPageAction;
+
+        /// <summary>The second action, as the "Add cameras" dialog names it: the wizard is complete.</summary>
+        public Action CompleteWizardAction => ShowMainWindowAction;
     }
 }

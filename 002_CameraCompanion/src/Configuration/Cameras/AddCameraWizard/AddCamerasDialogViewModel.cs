@@ -4,8 +4,9 @@ namespace CameraCompanion.Components.Configuration.Cameras.AddCameraWizard
     using Telvonex.Core.Contracts;
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
-    using CameraCompanion.Components.Help;
+    using global::Common.Help;
     using CameraCompanion.Components.SetupWizard;
+    using CameraCompanion.SetupWizard;
     using CameraCompanion.Controls;
 
     public class AddCamerasDialogViewModel : HelpEnabledDialogViewModelBase, IAddCamerasDialogViewModel

@@ -13,11 +13,11 @@ namespace CameraCompanion.Components.Configuration.Cameras.AddCameraWizard
     using CameraCompanion.Components.SetupWizard.StorageSetup;
     using CameraCompanion.Components.SetupWizard.TiltOrientationSelection;    
     using CameraCompanion.Properties;
-    using Core.Components.Settings;
-    using Help;
-    using Services.Components.SetupParameters;
-    using Services.Components.Password;
-    using Services.Components.Cameras;
+    using CameraCompanion.SetupWizard.InstallCameras.Private;
+    using global::Common.Help;
+    using CameraCompanion.SetupWizard;
+    using CameraCompanion.Sites.Access.Password;
+    using CameraCompanion.Cameras;
 
     public class AddCamerasWizardControlViewModel : WizardViewModelBase, IAddCamerasWizardControlViewModel
     {
