@@ -12,7 +12,7 @@ using Telvonex.Vapix.Parameters;
 using Telvonex.Vapix.Parameters.Properties;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
-using CameraCompanion.Recordings.Common.Private;
+using CameraCompanion.Recordings.MotionDetection;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;
 using DeviceVapix = Telvonex.Vapix.VapixDevice;
 
