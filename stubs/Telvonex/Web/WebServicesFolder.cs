@@ -12,7 +12,7 @@ namespace Telvonex.Web
     /// <summary>
     /// The folder that plays the maker's web services: Accounts/ (one file per account: e-mail, password, name), OAuth/
     /// (temporary and token credentials handed out), Sites/ (each account's sites and their cameras) and Data/ (each account's
-    /// remote storage).
+    /// remote storage); Firmware/ holds the firmware files the firmware service offers (Firmware/&lt;model&gt;/&lt;version&gt;.bin).
     /// </summary>
     public class WebServicesFolder
     {
