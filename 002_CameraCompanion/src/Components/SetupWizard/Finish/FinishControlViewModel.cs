@@ -15,7 +15,7 @@ using CameraCompanion.SetupWizard.InstallCameras;
 namespace CameraCompanion.Components.SetupWizard.Finish
 {
     /// <summary>
-    /// The last page of a wizard: installs the cameras chosen (firmware, then the install sequence of each camera) and
+    /// The last page of a wizard: installs the cameras chosen (with the storage chosen for them) (firmware, then the install sequence of each camera) and
     /// shows how far each step has come and which cameras failed. It cannot go back; Close ends the wizard once the
     /// install is over, and with no camera to install the wizard ends at once.
     /// </summary>
@@ -191,7 +191,11 @@ namespace CameraCompanion.Components.SetupWizard.Finish
         private static InstallCamera ToInstallCamera(WizardCamera camera)
         {
             return new InstallCamera(camera.Address, camera.Port, camera.SerialNumber, camera.Credentials, camera.VideoSourceIndex,
-                camera.ModelName, camera.IsMultiplePortDevice, camera.IsMultipleViewDevice);
+                camera.ModelName, camera.IsMultiplePortDevice, camera.IsMultipleViewDevice)
+            {
+                StorageToUse = camera.StorageToUse,
+                ShareToInstall = camera.ShareToInstall
+            };
         }
     }
 }
