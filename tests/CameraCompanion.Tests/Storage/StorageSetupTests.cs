@@ -85,7 +85,6 @@ namespace CameraCompanion.Tests.Storage
             {
                 var camera = network.Device("5CF2A0100001");
                 var wizardCamera = WizardCamera(camera, camera.AdminCredentials);
-                wizardCamera.IsNetworkShareCapable = true;
 
                 var chosen = (await program.Resolve<IStorageSetupService>().RetrieveAndDetermineStorageSetupAsync(new[] { wizardCamera }, CancellationToken.None)).Single();
 

@@ -76,8 +76,11 @@ namespace CameraCompanion.SetupWizard
 
         public string NetworkSharePath { get; set; }
 
-        /// <summary>Whether the camera can record to a network share (it has local storage: Properties.LocalStorage.LocalStorage).</summary>
-        public bool IsNetworkShareCapable { get; set; }
+        /// <summary>
+        /// Whether the camera can record to a network share: every camera the wizard adds can, as it has local storage (the
+        /// add-cameras page refuses a camera without).
+        /// </summary>
+        public bool IsNetworkShareCapable => true;
 
         /// <summary>The disks the camera offers for recordings (empty when it is installed already).</summary>
         public IList<Disk> Disks { get; } = new List<Disk>();
