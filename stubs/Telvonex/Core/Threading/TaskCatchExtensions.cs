@@ -22,6 +22,12 @@ public sealed class TaskCatch<T>
         this.task = task;
     }
 
+    /// <summary>When the task faults with a <typeparamref name="TException"/>, runs the handler and ends well (without the value; unless the handler throws).</summary>
+    public Task Exception<TException>(Action<TException> handler) where TException : Exception
+    {
+        return ((Task)task).Catch().Exception(handler);
+    }
+
     /// <summary>When the task faults with a <typeparamref name="TException"/>, ends as the handler's task ends.</summary>
     public async Task<T> Exception<TException>(Func<TException, Task<T>> handler) where TException : Exception
     {
