@@ -42,6 +42,28 @@ namespace Telvonex.Core.Contracts
                 throw new ArgumentException("Value is empty", parameterName);
             }
         }
+
+        /// <summary>The check of a value named by an expression (() =&gt; value), which gives the name.</summary>
+        public static void RequiresNotNull<T>(T value, System.Linq.Expressions.Expression<Func<T>> name)
+        {
+            RequiresNotNull(value, NameOf(name));
+        }
+
+        public static void RequiresNotNullOrWhiteSpace(string value, System.Linq.Expressions.Expression<Func<string>> name)
+        {
+            RequiresNotNullOrWhiteSpace(value, NameOf(name));
+        }
+
+        public static void Requires<T>(bool condition, System.Linq.Expressions.Expression<Func<T>> name)
+        {
+            Requires(condition, "Precondition on " + NameOf(name) + " failed");
+        }
+
+        private static string NameOf<T>(System.Linq.Expressions.Expression<Func<T>> name)
+        {
+            var member = name.Body as System.Linq.Expressions.MemberExpression;
+            return member != null ? member.Member.Name : name.Body.ToString();
+        }
     }
 }
 

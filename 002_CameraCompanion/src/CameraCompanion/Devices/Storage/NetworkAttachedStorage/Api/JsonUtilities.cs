@@ -68,8 +68,8 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
 
         public static string BuildJsonMethodPostData(
             NasCredential adminCredential,
-            string methodName,
-            IEnumerable<JsonParamItem> parameters)
+            string method,
+            IEnumerable<JsonParamItem> methodParams)
         {
             var stringBuilder = new StringBuilder();
 
@@ -83,9 +83,9 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
                 using (var stringWriter = new StringWriter(stringBuilder, CultureInfo.InvariantCulture))
                 using (JsonWriter writer = new JsonTextWriter(stringWriter))
                 {
-                    StartJsonBuffaloCommand(adminCredential, methodName, writer);
+                    StartJsonBuffaloCommand(adminCredential, method, writer);
                     
-                    foreach (JsonParamItem param in parameters)
+                    foreach (JsonParamItem param in methodParams)
                     {
                         WriteParamValues(param, writer);
                     }

@@ -3,7 +3,7 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
     using System.Collections.Generic;
 
     using Telvonex.Core.Contracts;
-    using Telvonex.Core.Contracts.Private;
+    using Telvonex.Core.Contracts;
 
     public class NewNasUser
     {
