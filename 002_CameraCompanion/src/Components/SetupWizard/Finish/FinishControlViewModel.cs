@@ -81,7 +81,7 @@ namespace CameraCompanion.Components.SetupWizard.Finish
 
         public override HelpId HelpId
         {
-            get { return HelpId.ReadyToInstallPage; }
+            get { return HelpId.FinishPage; }
         }
 
         /// <summary>
