@@ -58,6 +58,7 @@ namespace CameraCompanion.Tests.SetupWizard
                 CompleteAsTheWizardDoes(program, result);
 
                 Assert.Equal(SitePassword, program.Resolve<IPasswordService>().Password);
+                Assert.Equal(CameraWithSdCard, Assert.Single(program.Resolve<ICameraService>().Cameras).SerialNumber);
                 program.Start();
                 Assert.Equal("Shop", program.Resolve<ISiteService>().CurrentSite.Name);
                 var stored = Assert.Single(program.Resolve<ICameraListSettingService>().Cameras);
