@@ -21,6 +21,12 @@ namespace DeviceStandIn
         private static readonly ConditionalWeakTable<StandInDevice, ConcurrentDictionary<string, string>> Configurations =
             new ConditionalWeakTable<StandInDevice, ConcurrentDictionary<string, string>>();
 
+        /// <summary>An installed package's own configuration (its DEFAULTCONFIGURATION), the one the application starts with.</summary>
+        public static void Install(StandInDevice device, string name, string configuration)
+        {
+            Configurations.GetOrCreateValue(device)[name] = XDocument.Parse(configuration).ToString();
+        }
+
         public static HttpResponse Handle(StandInDevice device, HttpRequest request, StandInUser user)
         {
             var name = request.QueryValue("name");

@@ -13,9 +13,10 @@ namespace DeviceStandIn
     /// NiceName= Version= Status="Running|Stopped"/&gt;...). upload.cgi: a multipart/form-data post whose file is a package,
     /// installed (a package of an installed application replaces it, stopped). control.cgi?action=start|stop|remove&amp;package=NAME.
     /// Each answers "OK" or "Error: N": 1 the package cannot be read, 4 no such application, 5 the package is built for
-    /// another architecture than the camera's (Properties.System.Architecture), 6 already running, 7 not running.
+    /// another architecture than the camera's (Properties.System.Architecture; APPTYPE "all" fits every camera), 6 already running, 7 not running.
     /// A package is read as its package.conf: lines KEY="value" with APPNAME, PACKAGENAME, APPMAJORVERSION, APPMINORVERSION,
-    /// APPMICROVERSION and APPTYPE (the architecture); the program's embedded packages are such placeholders.
+    /// APPMICROVERSION and APPTYPE (the architecture), and DEFAULTCONFIGURATION (the configuration document the application
+    /// starts with; config.cgi's otherwise); the program's embedded packages are such placeholders.
     /// </summary>
     internal static class ApplicationsCgi
     {
@@ -62,6 +63,12 @@ namespace DeviceStandIn
                 return Answer("1");
             }
 
+            // A package built for every architecture (APPTYPE="all", such as the motion detection applications) installs on any camera.
+            if (string.Equals(architecture, "all", StringComparison.OrdinalIgnoreCase))
+            {
+                architecture = device.GetParameter("Properties.System.Architecture");
+            }
+
             if (!string.Equals(architecture, device.GetParameter("Properties.System.Architecture"), StringComparison.OrdinalIgnoreCase))
             {
                 return Answer("5");
@@ -71,6 +78,12 @@ namespace DeviceStandIn
             conf.TryGetValue("PACKAGENAME", out niceName);
             var version = major + "." + minor + (conf.TryGetValue("APPMICROVERSION", out micro) ? "." + micro : string.Empty);
             device.InstallApplication(new StandInApplication(name, niceName, version, architecture, false));
+            string configuration;
+            if (conf.TryGetValue("DEFAULTCONFIGURATION", out configuration))
+            {
+                ApplicationConfigCgi.Install(device, name, configuration);
+            }
+
             return Answer(null);
         }
 
