@@ -91,6 +91,38 @@ namespace CameraCompanion.Tests.SetupWizard.Install
             Assert.Contains(new KeyValuePair<InstallationStatus, string>(InstallationStatus.Done, refusing.SerialNumber), statuses);
         }
 
+        [Fact]
+        public async Task TheSourcesOfOneDeviceRecordToTheNewShareThroughOneDiskAndOneLedRule()
+        {
+            var camera = network.Cameras[2];
+            var share = new NetworkShareInfo("Recordings", network.Nas.Address, "Recordings", "camera", "camerapass");
+            var sources = Enumerable.Range(0, 2).Select(index => new InstallCamera(camera.Address, camera.Port, camera.SerialNumber,
+                camera.AdminCredentials, index, camera.Model, true, false) { ShareToInstall = share }).ToArray();
+
+            var result = await InstallAsync(sources);
+
+            Assert.Empty(result.FailedCameras);
+            Assert.True(camera.CameraShares.Single().IsBound);
+            var rules = await RulesAsync(camera);
+            Assert.Equal("ACC_LED_NetworkShare", rules.Single(rule => rule.Name.StartsWith("ACC_LED", StringComparison.Ordinal)).Name);
+            var motion = rules.Where(rule => rule.Name.StartsWith("ACC_Motion", StringComparison.Ordinal)).ToList();
+            Assert.Equal(2, motion.Count);
+            Assert.All(rules.Where(rule => rule.Action is RecordingAction), rule => Assert.Equal("NetworkShare", ((RecordingAction)rule.Action).StorageId));
+        }
+
+        [Fact]
+        public async Task ACameraWhoseShareRefusesItIsReportedFailed()
+        {
+            var camera = network.Cameras[0];
+            var installCamera = InstallStepsTests.ToInstallCamera(camera);
+            installCamera.ShareToInstall = new NetworkShareInfo("Recordings", network.Nas.Address, "Recordings", "camera", "wrong");
+
+            var result = await InstallAsync(installCamera);
+
+            Assert.Equal(camera.SerialNumber, result.FailedCameras.Single().SerialNumber);
+            Assert.DoesNotContain(await RulesAsync(camera), rule => rule.Action is RecordingAction);
+        }
+
         private async Task<InstallResult> InstallAsync(params InstallCamera[] cameras)
         {
             return await program.Resolve<IInstallService>().InstallCamerasAsync(cameras, SitePassword, Enumerable.Empty<Product>(),
@@ -123,7 +155,7 @@ namespace CameraCompanion.Tests.SetupWizard.Install
 
         private async Task<IList<ActionRule>> RulesAsync(StandInDevice camera)
         {
-            var device = new VapixDevice(camera.Address, camera.Port, new NetworkCredential("root", SitePassword));
+            var device = new VapixDevice(camera.Address, camera.Port, camera.AdminCredentials);
             return await program.Resolve<IActionRuleClient>().ListActionRulesAsync(device, CancellationToken.None);
         }
     }
