@@ -18,10 +18,10 @@ namespace DeviceStandIn
         private readonly Func<HttpRequest, HttpResponse> handler;
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
 
-        public HttpServer(IPAddress address, Func<HttpRequest, HttpResponse> handler)
+        public HttpServer(IPAddress address, Func<HttpRequest, HttpResponse> handler, int port = 0)
         {
             this.handler = handler;
-            listener = new TcpListener(address, 0);
+            listener = new TcpListener(address, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Task.Run(AcceptAsync);

@@ -27,6 +27,10 @@ namespace DeviceStandIn
                     servers.Add(server);
                     device.Port = server.Port;
                     device.Neighbours = devices.ToList();
+                    if (device.Kind == StandInDevice.NasKind && NasWebApi.TryStart(device) is HttpServer nasWebApi)
+                    {
+                        servers.Add(nasWebApi);
+                    }
                 }
 
                 ssdp = new SsdpResponder(IPAddress.Loopback, ssdpPort, devices);

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
+using CameraCompanion.Tests.Devices;
+using DeviceStandIn;
+using Telvonex.Vapix;
+using Telvonex.Vapix.Shares;
+using Xunit;
+
+namespace CameraCompanion.Tests.Storage
+{
+    /// <summary>
+    /// The automatic configuration of a NAS for the cameras through the program's NAS service and QNAP interface, on the
+    /// stand-in NAS (at a loopback address of its own, as its web interface has a fixed port).
+    /// </summary>
+    public class NasConfigurationTests
+    {
+        private static readonly NetworkCredential NasAdmin = new NetworkCredential("admin", "nasadmin");
+
+        [Fact]
+        public async Task TheNasIsConfiguredAndTheCameraRecordsWithItsOwnUser()
+        {
+            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var program = new StandInProgram(network))
+            {
+                var camera = network.Device("5CF2A0100002");
+                var nasService = program.Resolve<INasService>();
+
+                Assert.True(await nasService.IsAutoConfigurableNasAsync(network.Nas.Address, CancellationToken.None));
+                var configuration = await nasService.BuildNasConfigurationAsync(network.Nas.Address, NasAdmin, "Recordings",
+                    new[] { new CameraNasInfo(camera.SerialNumber, true) }, CancellationToken.None);
+                var result = await nasService.ConfigureNasAsync(configuration, CancellationToken.None);
+
+                Assert.Equal(NasCommunicationResult.Success, result.NasCommunicationResult);
+                var user = result.CameraNasUsers.Single();
+                Assert.Equal(camera.SerialNumber, user.CameraSerialNumber);
+                Assert.Equal(3500000, network.Nas.NasQuotaMB(user.UserName));
+                var share = new NetworkShareInfo("Recordings", network.Nas.Address, "Recordings", user.UserName, user.Password);
+                Assert.Equal(NetworkShareTestResult.Ok, await program.Resolve<IStorageService>().TestNetworkShareAsync(
+                    new VapixDevice(camera.Address, camera.Port, camera.AdminCredentials), share, CancellationToken.None));
+            }
+        }
+
+        [Fact]
+        public async Task TheNasRefusesAWrongAdministratorPassword()
+        {
+            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var program = new StandInProgram(network))
+            {
+                var configuration = await program.Resolve<INasService>().BuildNasConfigurationAsync(network.Nas.Address,
+                    new NetworkCredential("admin", "wrong"), "Recordings", new[] { new CameraNasInfo("5CF2A0100002", true) }, CancellationToken.None);
+
+                Assert.Equal(NasCommunicationResult.InvalidCredentialsError, configuration.NasCommunicationResult);
+                Assert.Equal(NasCommunicationResult.InvalidCredentialsError, (await program.Resolve<INasService>().ConfigureNasAsync(configuration, CancellationToken.None)).NasCommunicationResult);
+            }
+        }
+
+        [Fact]
+        public async Task AVolumeWithoutRoomForTheCamerasIsNotConfigured()
+        {
+            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var program = new StandInProgram(network))
+            {
+                network.Nas.SetParameter("Volume.TotalSizeMB", "2000");
+                network.Nas.SetParameter("Volume.FreeSizeMB", "1500");
+                var configuration = await program.Resolve<INasService>().BuildNasConfigurationAsync(network.Nas.Address, NasAdmin, "Recordings",
+                    new[] { new CameraNasInfo("5CF2A0100001", true), new CameraNasInfo("5CF2A0100002", true) }, CancellationToken.None);
+
+                Assert.Equal(NasCommunicationResult.NotEnoughRoomError, configuration.NasCommunicationResult);
+                Assert.Empty(configuration.UsersToAddOrModify);
+            }
+        }
+
+        [Fact]
+        public async Task AHostWithoutANasInterfaceIsNotAutoConfigurable()
+        {
+            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var program = new StandInProgram(network))
+            {
+                var camera = network.Device("5CF2A0100002");
+
+                Assert.False(await program.Resolve<INasService>().IsAutoConfigurableNasAsync(camera.Address, CancellationToken.None));
+            }
+        }
+
+        /// <summary>A copy of devices.json whose devices stand at loopback addresses of their own (127.x.y.z, at random).</summary>
+        private static string NasOfItsOwn()
+        {
+            var devices = JsonNode.Parse(File.ReadAllText(StandInNetwork.DefaultDevicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
+            var bytes = RandomNumberGenerator.GetBytes(2);
+            var i = 1;
+            foreach (var device in devices["devices"].AsArray())
+            {
+                device["address"] = "127." + (1 + bytes[0] % 250) + "." + bytes[1] + "." + i++;
+            }
+
+            var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(file, devices.ToJsonString());
+            return file;
+        }
+    }
+}
