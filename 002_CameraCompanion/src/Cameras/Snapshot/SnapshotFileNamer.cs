@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Telvonex.Core.Contracts;
 using Common.FileSystem;
+using CameraCompanion.Components.Snapshot;
 
 namespace CameraCompanion.Cameras.Snapshot
 {

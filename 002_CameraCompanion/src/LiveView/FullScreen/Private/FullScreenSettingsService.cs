@@ -10,8 +10,8 @@ namespace CameraCompanion.LiveView.FullScreen.Private
     {
         private const int MaxSplitSize = 5;
         private readonly ICameraService cameraService;
-        private readonly Split.IFullScreenSplitSetting fullScreenSplitSetting;
-        private readonly Split.IDefaultFullScreenSplitSizeSetting splitSizeSetting;
+        private readonly IFullScreenSplitSetting fullScreenSplitSetting;
+        private readonly IDefaultFullScreenSplitSizeSetting splitSizeSetting;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FullScreenSettingsService"/> class.
@@ -21,8 +21,8 @@ namespace CameraCompanion.LiveView.FullScreen.Private
         /// <param name="splitSizeSetting">The split size setting.</param>
         public FullScreenSettingsService(
             ICameraService cameraService,
-            Split.IFullScreenSplitSetting fullScreenSplitSetting,
-            Split.IDefaultFullScreenSplitSizeSetting splitSizeSetting)
+            IFullScreenSplitSetting fullScreenSplitSetting,
+            IDefaultFullScreenSplitSizeSetting splitSizeSetting)
         {
             Parameter.RequiresNotNull(cameraService, "cameraService");
             Parameter.RequiresNotNull(fullScreenSplitSetting, "fullScreenSplitSetting");
