@@ -4,6 +4,7 @@ using System.Threading;
 using Autofac;
 using CameraCompanion.LiveView.FullScreen.Sequence;
 using CameraCompanion.LiveView.FullScreen.Sequence.Private;
+using CameraCompanion.Sites;
 using Common.Settings;
 using Telvonex.UI.UIDispatcher;
 using Xunit;
@@ -26,6 +27,7 @@ namespace CameraCompanion.Tests.LiveView
             builder.RegisterInstance(new TestPath(folder)).As<IApplicationDataPath>().As<ICurrentUserApplicationDataPath>();
             builder.RegisterType<ImmediateDispatcher>().As<IDispatcherService>();
             container = builder.Build();
+            container.Resolve<ISiteService>().AddNewCurrentSite("site");
         }
 
         public void Dispose()
