@@ -28,5 +28,21 @@ namespace Telvonex.Core.Logging
                 this.logger.Info(Log.Format(format, args));
             }
         }
+
+        public void Trace(object message)
+        {
+            if (this.logger.Logger.IsEnabledFor(log4net.Core.Level.Trace))
+            {
+                this.logger.Logger.Log(typeof(ClassLog), log4net.Core.Level.Trace, message, null);
+            }
+        }
+
+        public void Trace(System.Func<string> message)
+        {
+            if (this.logger.Logger.IsEnabledFor(log4net.Core.Level.Trace))
+            {
+                this.logger.Logger.Log(typeof(ClassLog), log4net.Core.Level.Trace, message(), null);
+            }
+        }
     }
 }

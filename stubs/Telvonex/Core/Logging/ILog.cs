@@ -6,5 +6,10 @@ namespace Telvonex.Core.Logging
         void Debug(string format, params object[] args);
 
         void Info(string format, params object[] args);
+
+        void Trace(object message);
+
+        // The message is made only when tracing is on.
+        void Trace(System.Func<string> message);
     }
 }

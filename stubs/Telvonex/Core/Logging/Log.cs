@@ -78,6 +78,18 @@ namespace Telvonex.Core.Logging
         /// Runs asynchronous work in a logging context of its own: a number pushed on log4net's logical thread
         /// context stack (NDC), which flows with the work across awaits and threads.
         /// </summary>
+        public static void Context(Action work)
+        {
+            var contextId = Interlocked.Increment(ref lastContextId);
+            using (LogicalThreadContext.Stacks["NDC"].Push(contextId.ToString(CultureInfo.InvariantCulture)))
+            {
+                work();
+            }
+        }
+
+        /// <summary>
+        /// Runs asynchronous work in a logging context of its own, as <see cref="Context(Action)"/>.
+        /// </summary>
         public static Task Context(Func<Task> work)
         {
             var contextId = Interlocked.Increment(ref lastContextId);

@@ -149,7 +149,7 @@ namespace CameraCompanion.Media.StreamingSessions.Private
 				StreamingRequest streamingRequest;
 				try
 				{
-					streamingRequest = await streamingRequestParser.ParseAsync(tcpDataChannel, ct);
+					streamingRequest = await streamingRequestParser.ParseAsync(tcpDataChannel.ReadAsync, ct);
 				}
 				catch (StreamingRequestException e)
 				{
