@@ -44,6 +44,10 @@ namespace DeviceStandIn
                     return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Disks(device, request, action));
                 case StorageCgi.SharesPath:
                     return Authorized(device, request, StorageCgi.RightsFor(action), () => StorageCgi.Shares(device, request, action));
+                case PtzCgi.Path:
+                    return PtzCgi.Handle(device, request);
+                case LightControlCgi.Path:
+                    return LightControlCgi.Handle(device, request);
                 case ActionRulesCgi.Path:
                     return Authorized(device, request, ActionRulesCgi.RightsFor(action), () => ActionRulesCgi.Handle(device, request, action));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):

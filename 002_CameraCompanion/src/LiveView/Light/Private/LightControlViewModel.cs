@@ -48,7 +48,7 @@ namespace CameraCompanion.LiveView.Light.Private
         {
             get
             {
-                return this.Get();
+                return this.Get<bool>();
             }
 
             private set

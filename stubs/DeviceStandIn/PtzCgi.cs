@@ -1,0 +1,98 @@
+// Stand-in for a PTZ camera's PTZ CGI (VAPIX com/ptz.cgi) as the camera's web server answers it.
+using System.Globalization;
+using System.Linq;
+using System.Text;
+
+namespace DeviceStandIn
+{
+    /// <summary>
+    /// com/ptz.cgi?camera=N (the video source, 1 by default): continuouspantiltmove=pan,tilt and continuouszoommove=zoom
+    /// (speeds -100..100, 0 stops), gotoserverpresetname=NAME, query=presetposall (lines presetposnoN=NAME) and
+    /// query=position (pan=..\r\ntilt=..\r\nzoom=..). Needs an operator with the PTZ right (else 401); a camera without PTZ
+    /// answers 404, an unknown preset or request 400.
+    /// </summary>
+    internal static class PtzCgi
+    {
+        public const string Path = "com/ptz.cgi";
+
+        public static HttpResponse Handle(StandInDevice device, HttpRequest request)
+        {
+            var user = Authentication.Authenticate(request, device);
+            if (user == null || !user.HasRightsOf("operator") || !user.HasPtz)
+            {
+                return Authentication.Challenge(device);
+            }
+
+            if (!device.HasPtz)
+            {
+                return HttpResponse.NotFound();
+            }
+
+            int camera = 1;
+            var cameraText = request.QueryValue("camera");
+            if (cameraText != null && (!int.TryParse(cameraText, NumberStyles.None, CultureInfo.InvariantCulture, out camera) || camera < 1))
+            {
+                return HttpResponse.BadRequest("Error: invalid camera '" + cameraText + "'");
+            }
+
+            var source = camera - 1;
+            var panTilt = request.QueryValue("continuouspantiltmove");
+            var zoom = request.QueryValue("continuouszoommove");
+            var preset = request.QueryValue("gotoserverpresetname");
+            switch (request.QueryValue("query"))
+            {
+                case "presetposall":
+                    var text = new StringBuilder();
+                    var presets = device.PtzPresets(source);
+                    for (var i = 0; i < presets.Count; i++)
+                    {
+                        text.Append("presetposno").Append(i + 1).Append('=').Append(presets[i].Key).Append("\r\n");
+                    }
+
+                    return HttpResponse.Text(text.ToString());
+                case "position":
+                    var position = device.PtzPosition(source);
+                    return HttpResponse.Text(string.Format(CultureInfo.InvariantCulture, "pan={0:0.##}\r\ntilt={1:0.##}\r\nzoom={2:0.##}\r\n", position.Pan, position.Tilt, position.Zoom));
+                case null:
+                    break;
+                default:
+                    return HttpResponse.BadRequest("Error: unknown query");
+            }
+
+            if (panTilt != null)
+            {
+                var speeds = panTilt.Split(',');
+                int pan, tilt;
+                if (speeds.Length != 2 || !TryParseSpeed(speeds[0], out pan) || !TryParseSpeed(speeds[1], out tilt))
+                {
+                    return HttpResponse.BadRequest("Error: invalid continuouspantiltmove '" + panTilt + "'");
+                }
+
+                device.ContinuousPanTiltMove(source, pan, tilt);
+            }
+
+            if (zoom != null)
+            {
+                int zoomSpeed;
+                if (!TryParseSpeed(zoom, out zoomSpeed))
+                {
+                    return HttpResponse.BadRequest("Error: invalid continuouszoommove '" + zoom + "'");
+                }
+
+                device.ContinuousZoomMove(source, zoomSpeed);
+            }
+
+            if (preset != null && !device.GotoPtzPreset(source, preset))
+            {
+                return HttpResponse.BadRequest("Error: no preset '" + preset + "'");
+            }
+
+            return panTilt == null && zoom == null && preset == null ? HttpResponse.BadRequest("Error: no PTZ request") : HttpResponse.Text(string.Empty, 204, "No Content");
+        }
+
+        private static bool TryParseSpeed(string text, out int speed)
+        {
+            return int.TryParse(text.Trim(), NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out speed) && speed >= -100 && speed <= 100;
+        }
+    }
+}
