@@ -1,4 +1,5 @@
-// Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Threading): tasks that have already ended.
+// Stand-in for the maker's library Telvonex.Core (Telvonex.Core.Threading): tasks that have already ended, and tasks that end
+// after a delay.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -7,6 +8,16 @@ namespace Telvonex.Core.Threading
 {
     public static class TaskBuilder
     {
+        public static Task Delay(TimeSpan delay)
+        {
+            return Task.Delay(delay);
+        }
+
+        public static Task Delay(TimeSpan delay, CancellationToken cancellationToken)
+        {
+            return Task.Delay(delay, cancellationToken);
+        }
+
         public static Task<T> FromException<T>(Exception exception)
         {
             return Task.FromException<T>(exception);

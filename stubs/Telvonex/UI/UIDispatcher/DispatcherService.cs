@@ -1,5 +1,7 @@
 // Stand-in for the maker's library Telvonex.UI (Telvonex.UI.UIDispatcher): runs work on the UI thread through the WPF dispatcher.
 using System;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -38,6 +40,19 @@ namespace Telvonex.UI.UIDispatcher
         }
 
         public void BeginDispatchOnUIThread(Action action)
+        {
+            // A process that has not loaded WPF (a test host) has no UI thread: the work posted to one is not run there
+            // (the view models it makes hold WPF types).
+            if (!AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework"))
+            {
+                return;
+            }
+
+            BeginDispatchOnWpfThread(action);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void BeginDispatchOnWpfThread(Action action)
         {
             var dispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
             if (dispatcher == null)

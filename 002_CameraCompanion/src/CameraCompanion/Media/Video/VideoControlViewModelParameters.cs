@@ -18,6 +18,13 @@ namespace CameraCompanion.Media.Video
             IsInSequence = isInSequence;
         }
 
+        // The callers' named options of the video (full screen, playback, sound, quality mode, scaling, engine): the live
+        // view's video and its thumbnails name them; the video control reads only the camera, quality and full screen.
+        public VideoControlViewModelParameters(Camera camera, StreamProfileQuality quality, bool hasPtzSupport = false, bool isFullScreen = false, bool isPlayback = false, bool isAudioSupportedOverride = false, bool playSound = true, bool hasHighQualityMode = true, bool isOutputScaled = true, bool usePlaybackEngine = false)
+            : this(camera, quality, hasPtzSupport, isInSplit: false, isInFullScreen: isFullScreen, isInSequence: false)
+        {
+        }
+
         public Camera Camera { get; }
         public StreamProfileQuality Quality { get; }
         public bool HasPtzSupport { get; }

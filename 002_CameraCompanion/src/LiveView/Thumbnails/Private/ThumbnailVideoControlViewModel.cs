@@ -69,7 +69,7 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
         {
             get
             {
-                return this.Get();
+                return this.Get<bool>();
             }
 
             set
