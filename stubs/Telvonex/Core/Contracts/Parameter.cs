@@ -59,6 +59,22 @@ namespace Telvonex.Core.Contracts
             Requires(condition, "Precondition on " + NameOf(name) + " failed");
         }
 
+        /// <summary>The check of a value named by a lambda of one ignored argument (_ =&gt; value), which gives the name.</summary>
+        public static void RequiresNotNull<T>(T value, System.Linq.Expressions.Expression<Func<object, T>> name)
+        {
+            var member = name.Body as System.Linq.Expressions.MemberExpression;
+            RequiresNotNull(value, member != null ? member.Member.Name : name.Body.ToString());
+        }
+
+        /// <summary>The check of a condition whose message a lambda of one ignored argument (_ =&gt; "message") gives.</summary>
+        public static void Requires(bool condition, Func<object, string> message)
+        {
+            if (!condition)
+            {
+                Requires(false, message(null));
+            }
+        }
+
         private static string NameOf<T>(System.Linq.Expressions.Expression<Func<T>> name)
         {
             var member = name.Body as System.Linq.Expressions.MemberExpression;

@@ -7,7 +7,11 @@ namespace Telvonex.UI.Mvvm
     public enum SelectionAction
     {
         Select,
-        Deselect
+        Deselect,
+
+        // The same actions by the names other callers use.
+        Selected = Select,
+        Deselected = Deselect
     }
 
     public class SelectedStateChangedEventArgs : EventArgs

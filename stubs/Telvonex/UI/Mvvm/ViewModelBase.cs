@@ -14,7 +14,7 @@ namespace Telvonex.UI.Mvvm
 {
     public interface IView
     {
-        DependencyObject Element { get; }
+        UIElement Element { get; }
     }
 
     public interface IViewModelBase : INotifyPropertyChanged
@@ -247,7 +247,30 @@ namespace Telvonex.UI.Mvvm
 
     public abstract class DialogViewModelBase : WindowViewModelBase, IDialogViewModelBase
     {
+        protected DialogViewModelBase()
+        {
+            OkCommand = new RelayCommand(Ok);
+        }
+
         public ICommand DialogResultCommand { get; set; }
+
+        /// <summary>
+        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
+        /// </summary>
+        public ICommand OkCommand { get; private set; }
+
+        protected virtual bool OnOk()
+        {
+            return true;
+        }
+
+        private void Ok()
+        {
+            if (OnOk() && DialogResultCommand != null)
+            {
+                DialogResultCommand.Execute(true);
+            }
+        }
     }
 
     /// <summary>
@@ -258,15 +281,9 @@ namespace Telvonex.UI.Mvvm
         protected ExtendedDialogViewModelBase()
         {
             HelpCommand = new RelayCommand(ShowHelp);
-            OkCommand = new RelayCommand(Ok);
         }
 
         public ICommand HelpCommand { get; private set; }
-
-        /// <summary>
-        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
-        /// </summary>
-        public ICommand OkCommand { get; private set; }
 
         public virtual Visibility HelpVisibility
         {
@@ -286,19 +303,6 @@ namespace Telvonex.UI.Mvvm
 
         protected virtual void ShowHelp()
         {
-        }
-
-        protected virtual bool OnOk()
-        {
-            return true;
-        }
-
-        private void Ok()
-        {
-            if (OnOk() && DialogResultCommand != null)
-            {
-                DialogResultCommand.Execute(true);
-            }
         }
     }
 }

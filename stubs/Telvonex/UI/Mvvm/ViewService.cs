@@ -174,7 +174,7 @@ namespace Telvonex.UI.Mvvm
                 Element = element;
             }
 
-            public DependencyObject Element { get; private set; }
+            public UIElement Element { get; private set; }
         }
     }
 }

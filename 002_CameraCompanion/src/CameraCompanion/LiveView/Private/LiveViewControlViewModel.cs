@@ -13,6 +13,7 @@ namespace CameraCompanion.LiveView.Private
     using CameraCompanion.ApplicationStartup.AutoStart;
     using CameraCompanion.Cameras;
     using CameraCompanion.Cameras.Snapshot;
+    using CameraCompanion.Components.Snapshot;
     using CameraCompanion.LiveView.FullScreen;
     using CameraCompanion.LiveView.FullScreen.Split;
     using CameraCompanion.LiveView.Joystick;
@@ -24,9 +25,9 @@ namespace CameraCompanion.LiveView.Private
     using CameraCompanion.Media.StreamProfiles;
     using CameraCompanion.Media.Video;
     using CameraCompanion.Recordings.Playback;
-    using Common.Help;
-    using Common.KeyboardManagement;
-    using Common.Settings;
+    using global::Common.Help;
+    using global::Common.KeyboardManagement;
+    using global::Common.Settings;
 
     [SingleInstance]
     internal class LiveViewControlViewModel : ViewModelBase, ILiveViewControlViewModel

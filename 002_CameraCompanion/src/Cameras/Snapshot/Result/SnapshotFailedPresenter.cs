@@ -1,6 +1,7 @@
 using System.Windows;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
+using CameraCompanion.Components.Snapshot.Result;
 
 namespace CameraCompanion.Cameras.Snapshot.Result
 {

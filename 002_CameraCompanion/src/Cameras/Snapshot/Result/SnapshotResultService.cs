@@ -1,6 +1,7 @@
 using System;
 using Telvonex.UI.Mvvm;
 using Common.Settings;
+using CameraCompanion.Components.Snapshot.Result;
 
 namespace CameraCompanion.Cameras.Snapshot.Result
 {

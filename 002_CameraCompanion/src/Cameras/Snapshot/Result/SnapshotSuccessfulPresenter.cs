@@ -1,3 +1,5 @@
+using CameraCompanion.Components.Snapshot.Result;
+
 namespace CameraCompanion.Cameras.Snapshot.Result
 {
     class SnapshotSuccessfulPresenter : ISnapshotResultPresenter
