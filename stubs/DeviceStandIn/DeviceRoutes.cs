@@ -18,6 +18,8 @@ namespace DeviceStandIn
                 return DeviceDescription.PresentationPage(device);
             }
 
+            if (device.IsCamera && request.Path == MediaStream.Path) return MediaStream.Handle(device, request);
+
             if (device.IsCamera && request.Path.StartsWith(VapixCgi.Root, StringComparison.Ordinal))
             {
                 return VapixCgi.Handle(device, request);

@@ -172,6 +172,9 @@ namespace DeviceStandIn
 
         public IList<KeyValuePair<string, string>> Headers { get; } = new List<KeyValuePair<string, string>>();
 
+        /// <summary>A body written as it comes (a video stream) until it ends or the client leaves; then the connection closes.</summary>
+        public Func<Stream, CancellationToken, Task> StreamedBody { get; set; }
+
         public static HttpResponse Text(string text, int status = 200, string reason = "OK", string contentType = "text/plain")
         {
             return new HttpResponse(status, reason, contentType + "; charset=utf-8", Encoding.UTF8.GetBytes(text));
@@ -193,8 +196,12 @@ namespace DeviceStandIn
             head.Append("HTTP/1.1 ").Append(Status).Append(' ').Append(Reason).Append("\r\n");
             head.Append("Server: Telvonex device stand-in\r\n");
             head.Append("Content-Type: ").Append(ContentType).Append("\r\n");
-            head.Append("Content-Length: ").Append(Body.Length).Append("\r\n");
-            head.Append("Connection: ").Append(keepAlive ? "keep-alive" : "close").Append("\r\n");
+            if (StreamedBody == null)
+            {
+                head.Append("Content-Length: ").Append(Body.Length).Append("\r\n");
+            }
+
+            head.Append("Connection: ").Append(keepAlive && StreamedBody == null ? "keep-alive" : "close").Append("\r\n");
             foreach (var header in Headers)
             {
                 head.Append(header.Key).Append(": ").Append(header.Value).Append("\r\n");
@@ -204,6 +211,10 @@ namespace DeviceStandIn
             var headBytes = Encoding.ASCII.GetBytes(head.ToString());
             await stream.WriteAsync(headBytes, 0, headBytes.Length, ct);
             await stream.WriteAsync(Body, 0, Body.Length, ct);
+            if (StreamedBody != null)
+            {
+                await StreamedBody(stream, ct);
+            }
         }
     }
 }

@@ -82,7 +82,7 @@ namespace DeviceStandIn
 
                         StandInNetwork.Trace(request.Method + " " + client.Client.LocalEndPoint + request.Target + " -> " + response.Status);
                         await response.WriteAsync(stream, request.KeepAlive, stop.Token);
-                        if (!request.KeepAlive)
+                        if (!request.KeepAlive || response.StreamedBody != null)
                         {
                             return;
                         }

@@ -14,7 +14,7 @@ using Telvonex.MediaStreaming.Protocols.Http;
 namespace CameraCompanion.Media.StreamingSessions.Private
 {
 	[SingleInstance]
-	internal class StreamingSessionService : IStreamingSessionService
+	internal class StreamingSessionService : IStreamingSessionService, IDisposable
 	{
 		private readonly IStreamingRequestParser streamingRequestParser;
 		private readonly ITcpDataChannelProvider tcpDataChannelProvider;
