@@ -5,5 +5,11 @@ namespace LantaRia
     {
         // Null in the stand-in: it renders no frames.
         public BackBuffer* pBackBuffer;
+
+        // What the renderer was given: its graph state, position (ticks), rate and volume.
+        public int state;
+        public long position;
+        public double rate;
+        public int volume;
     }
 }

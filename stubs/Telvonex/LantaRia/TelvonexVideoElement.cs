@@ -1,10 +1,15 @@
 // Stand-in for the maker's library LantaRia (DirectShow video element): the WPF element that plays a video source.
-// A renderer that renders nothing: it opens its source, keeps its state and the values set, and raises its events
-// from the graph events its state changes make. Reading the stream (and with it the natural size, audio, buffering
-// and the end of a recording) comes with the Telvonex.MediaStreaming stand-in.
+// A renderer that renders nothing: it opens its source (the program's streaming-session URL), reads the stream of
+// frames there (the wire form of the Telvonex.MediaStreaming stand-in) and reports what it reads: the natural size and
+// audio of the stream's media type, buffering until the first video frame, the position of the frames shown, the end
+// of the stream and a broken stream; it keeps its state and the values set and raises its events on its dispatcher.
 using System;
+using System.IO;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
+using Telvonex.MediaStreaming;
 
 namespace LantaRia
 {
@@ -12,6 +17,14 @@ namespace LantaRia
     {
         // E_INVALIDARG: the source is not a URL.
         private const int InvalidSource = unchecked((int)0x80070057);
+
+        // HRESULT_FROM_WIN32(ERROR_CONNECTION_REFUSED): the source did not open.
+        private const int ConnectionRefused = unchecked((int)0x800704C9);
+
+        // VFW_E_NOT_FOUND: the source answered with no stream.
+        private const int NoStream = unchecked((int)0x80040216);
+
+        private CancellationTokenSource reading;
 
         private Uri source;
         private VideoPlayerState state = VideoPlayerState.Closed;
@@ -67,7 +80,8 @@ namespace LantaRia
             return IntPtr.Zero;
         }
 
-        // Opens the source in place of the one open; the callback runs on the element's dispatcher.
+        // Opens the source in place of the one open: connects and reads the answer's head; the callback runs on the
+        // element's dispatcher, and EndOpen throws when the source did not open. The stream is read from then on.
         public IAsyncResult BeginOpen(string source, AsyncCallback callback, object userState)
         {
             Uri url;
@@ -77,10 +91,12 @@ namespace LantaRia
             }
 
             int open = ++this.openCount;
+            this.reading?.Cancel();
+            var cancellation = this.reading = new CancellationTokenSource();
             this.source = url;
             this.Position = TimeSpan.Zero;
 
-            // No stream is read, so no frame size and no audio are known.
+            // Nothing is known of the stream until its media type is read.
             this.HasAudio = false;
             this.NaturalWidth = 0;
             this.NaturalHeight = 0;
@@ -89,16 +105,34 @@ namespace LantaRia
             this.SetState(VideoPlayerState.Stopped);
 
             var result = new TaskCompletionSource<object>(userState);
-            this.Dispatcher.BeginInvoke(new Action(() =>
+            Task.Run(async () =>
             {
-                if (open == this.openCount)
+                Stream stream = null;
+                Exception error = null;
+                try
                 {
-                    this.SetBuffering(false);
+                    stream = await OpenStreamAsync(url, cancellation.Token);
+                }
+                catch (Exception e)
+                {
+                    error = e;
                 }
 
-                result.SetResult(null);
-                callback?.Invoke(result.Task);
-            }));
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (error != null)
+                    {
+                        result.SetException(error);
+                    }
+                    else
+                    {
+                        result.SetResult(null);
+                        Task.Run(() => this.ReadAsync(stream, open, cancellation.Token));
+                    }
+
+                    callback?.Invoke(result.Task);
+                }));
+            });
 
             return result.Task;
         }
@@ -106,6 +140,104 @@ namespace LantaRia
         public void EndOpen(IAsyncResult asyncResult)
         {
             ((Task)asyncResult).GetAwaiter().GetResult();
+        }
+
+        private static async Task<Stream> OpenStreamAsync(Uri url, CancellationToken ct)
+        {
+            var client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+            HttpResponseMessage response;
+            try
+            {
+                response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, ct);
+            }
+            catch (HttpRequestException e)
+            {
+                client.Dispose();
+                throw new TelvonexVideoException("The video source did not open: " + e.Message, ConnectionRefused);
+            }
+
+            if (!response.IsSuccessStatusCode)
+            {
+                response.Dispose();
+                client.Dispose();
+                throw new TelvonexVideoException("The video source has no stream: " + (int)response.StatusCode + " " + response.ReasonPhrase, NoStream);
+            }
+
+            return await response.Content.ReadAsStreamAsync(ct);
+        }
+
+        // Reads the stream's frames until it ends, breaks or another source is opened.
+        private async Task ReadAsync(Stream stream, int open, CancellationToken ct)
+        {
+            DateTime? firstVideoTime = null;
+            try
+            {
+                using (stream)
+                {
+                    while (true)
+                    {
+                        var frame = await MediaFrameFormat.ReadAsync(stream, ct);
+                        if (frame == null || frame.MajorFormat == MajorFormat.EndOfStream)
+                        {
+                            this.OnDispatcher(open, () => this.OnGraphEvent(GraphEventCode.Complete, 0));
+                            return;
+                        }
+
+                        var mediaTypes = (frame as MediaTypeFrame)?.MediaTypes;
+                        if (mediaTypes != null)
+                        {
+                            this.OnDispatcher(open, () =>
+                            {
+                                this.NaturalWidth = mediaTypes.VideoMediaType?.Width ?? 0;
+                                this.NaturalHeight = mediaTypes.VideoMediaType?.Height ?? 0;
+                                this.HasAudio = mediaTypes.AudioMediaType != null;
+                                this.InvalidateMeasure();
+                            });
+                        }
+                        else if (frame.MajorFormat == MajorFormat.Video && !frame.IsPreroll)
+                        {
+                            firstVideoTime = firstVideoTime ?? frame.StartTime;
+                            var position = frame.StartTime - firstVideoTime.Value;
+                            this.OnDispatcher(open, () =>
+                            {
+                                this.SetBuffering(false);
+                                if (this.state == VideoPlayerState.Playing)
+                                {
+                                    this.Position = position;
+                                }
+                            });
+                        }
+                    }
+                }
+            }
+            catch (OperationCanceledException) when (ct.IsCancellationRequested)
+            {
+            }
+            catch (Exception e) when (e is IOException || e is HttpRequestException || e is MediaException)
+            {
+                this.OnDispatcher(open, () =>
+                {
+                    this.OnGraphEvent(GraphEventCode.StreamError, e.HResult);
+                    this.OnGraphEvent(GraphEventCode.Complete, 0);
+                });
+            }
+        }
+
+        // Runs on the element's dispatcher while the source that was read is still the one open.
+        private void OnDispatcher(int open, Action action)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (open == this.openCount)
+                {
+                    action();
+                }
+            }));
+        }
+
+        protected override Size MeasureOverride(Size availableSize)
+        {
+            return new Size(this.NaturalWidth, this.NaturalHeight);
         }
 
         public void Play()
@@ -131,6 +263,8 @@ namespace LantaRia
         public void Close()
         {
             this.openCount++;
+            this.reading?.Cancel();
+            this.reading = null;
             this.source = null;
             this.SetBuffering(false);
             this.SetState(VideoPlayerState.Closed);
