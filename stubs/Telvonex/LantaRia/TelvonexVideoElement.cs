@@ -105,34 +105,28 @@ namespace LantaRia
             this.SetState(VideoPlayerState.Stopped);
 
             var result = new TaskCompletionSource<object>(userState);
-            Task.Run(async () =>
+            // No async lambda here: its state machine would be a class the container's scan takes.
+            OpenStreamAsync(url, cancellation.Token).ContinueWith(opened =>
             {
-                Stream stream = null;
-                Exception error = null;
-                try
-                {
-                    stream = await OpenStreamAsync(url, cancellation.Token);
-                }
-                catch (Exception e)
-                {
-                    error = e;
-                }
-
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    if (error != null)
+                    if (opened.IsFaulted)
                     {
-                        result.SetException(error);
+                        result.SetException(opened.Exception.InnerException);
+                    }
+                    else if (opened.IsCanceled)
+                    {
+                        result.SetCanceled();
                     }
                     else
                     {
                         result.SetResult(null);
-                        Task.Run(() => this.ReadAsync(stream, open, cancellation.Token));
+                        Task.Run(() => this.ReadAsync(opened.Result, open, cancellation.Token));
                     }
 
                     callback?.Invoke(result.Task);
                 }));
-            });
+            }, TaskScheduler.Default);
 
             return result.Task;
         }
