@@ -163,13 +163,21 @@ namespace DeviceStandIn
 
                 var jpeg = codec == "jpeg" ? JpegEncoder.Encode(width, height, device.SnapshotColor) : null;
                 var interval = TimeSpan.FromSeconds(1.0 / fps);
-                for (long frame = 0; ; frame++)
+                device.LiveStreamStarted();
+                try
                 {
-                    var isSyncPoint = jpeg != null || frame % fps == 0;
-                    var data = jpeg ?? Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0} {1} camera {2} profile {3} frame {4}",
-                        codec, device.SerialNumber, camera, profile, frame));
-                    await WriteFrameAsync(stream, 1, isSyncPoint, device.UtcTime, data, ct);
-                    await Task.Delay(interval, ct);
+                    for (long frame = 0; ; frame++)
+                    {
+                        var isSyncPoint = jpeg != null || frame % fps == 0;
+                        var data = jpeg ?? Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0} {1} camera {2} profile {3} frame {4}",
+                            codec, device.SerialNumber, camera, profile, frame));
+                        await WriteFrameAsync(stream, 1, isSyncPoint, device.UtcTime, data, ct);
+                        await Task.Delay(interval, ct);
+                    }
+                }
+                finally
+                {
+                    device.LiveStreamEnded();
                 }
             }
 

@@ -90,6 +90,27 @@ namespace CameraCompanion.Tests.Media
         }
 
         [Fact]
+        public async Task ClientThatLeavesEndsTheCameraStream()
+        {
+            var point = Register(camera.AdminCredentials, ProfileName, info => { });
+            using (var client = new HttpClient())
+            using (var response = await client.GetAsync(program.Resolve<IUrlBuilder>().CreateLiveUrl(point.Identifier), HttpCompletionOption.ResponseHeadersRead))
+            using (var stream = await response.Content.ReadAsStreamAsync())
+            {
+                await ReadFramesAsync(stream, 3);
+                Assert.Equal(1, camera.LiveStreamCount);
+            }
+
+            var deadline = DateTime.UtcNow + Wait;
+            while (camera.LiveStreamCount > 0 && DateTime.UtcNow < deadline)
+            {
+                await Task.Delay(50);
+            }
+
+            Assert.Equal(0, camera.LiveStreamCount);
+        }
+
+        [Fact]
         public async Task WrongCameraPasswordEndsTheSessionAsUnauthorized()
         {
             var point = Register(new NetworkCredential(camera.AdminCredentials.UserName, "wrong"), ProfileName, info => { });
