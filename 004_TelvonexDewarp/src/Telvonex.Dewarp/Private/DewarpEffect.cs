@@ -14,7 +14,7 @@ namespace Telvonex.Dewarp.Private
         private const double AnimationAccelerationRatio = 0.1;
         private const double AnimationDecelerationRatio = 0.9; 
 
-        private static readonly Uri DewarpEffectPackUri = new Uri("pack://application:,,,/Telvonex.Dewarp;component/ShaderEffect/DewarpEffect.ps");
+        private static readonly Uri DewarpEffectPackUri = new Uri("pack://application:,,,/CameraCompanion;component/ShaderEffect/DewarpEffect.ps");
         private static readonly PixelShader Shader = new PixelShader() { UriSource = DewarpEffectPackUri };
 
         private static readonly DependencyProperty InputProperty = RegisterPixelShaderSamplerProperty("Input", typeof(DewarpEffect), 0, SamplingMode.Bilinear);
