@@ -7,8 +7,9 @@ namespace DeviceStandIn
 {
     /// <summary>
     /// com/ptz.cgi?camera=N (the video source, 1 by default): continuouspantiltmove=pan,tilt and continuouszoommove=zoom
-    /// (speeds -100..100, 0 stops), gotoserverpresetname=NAME, query=presetposall (lines presetposnoN=NAME) and
-    /// query=position (pan=..\r\ntilt=..\r\nzoom=..). Needs an operator with the PTZ right (else 401); a camera without PTZ
+    /// (speeds -100..100, 0 stops), gotoserverpresetname=NAME, move=up|down|left|right (a quarter of the view),
+    /// rzoom=steps, center=x,y with imagewidth and imageheight (points the head there), query=presetposall (lines
+    /// presetposnoN=NAME) and query=position (pan=..\r\ntilt=..\r\nzoom=..). Needs an operator with the PTZ right (else 401); a camera without PTZ
     /// answers 404, an unknown preset or request 400.
     /// </summary>
     internal static class PtzCgi
@@ -39,6 +40,9 @@ namespace DeviceStandIn
             var panTilt = request.QueryValue("continuouspantiltmove");
             var zoom = request.QueryValue("continuouszoommove");
             var preset = request.QueryValue("gotoserverpresetname");
+            var move = request.QueryValue("move");
+            var relativeZoom = request.QueryValue("rzoom");
+            var center = request.QueryValue("center");
             switch (request.QueryValue("query"))
             {
                 case "presetposall":
@@ -87,7 +91,46 @@ namespace DeviceStandIn
                 return HttpResponse.BadRequest("Error: no preset '" + preset + "'");
             }
 
-            return panTilt == null && zoom == null && preset == null ? HttpResponse.BadRequest("Error: no PTZ request") : HttpResponse.Text(string.Empty, 204, "No Content");
+            if (move != null)
+            {
+                var step = new[] { "up", "down", "left", "right" };
+                var index = System.Array.IndexOf(step, move);
+                if (index < 0)
+                {
+                    return HttpResponse.BadRequest("Error: invalid move '" + move + "'");
+                }
+
+                device.RelativePtzMove(source, index == 2 ? -0.25 : index == 3 ? 0.25 : 0, index == 0 ? 0.25 : index == 1 ? -0.25 : 0, 0, true);
+            }
+
+            if (relativeZoom != null)
+            {
+                int steps;
+                if (!int.TryParse(relativeZoom, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out steps))
+                {
+                    return HttpResponse.BadRequest("Error: invalid rzoom '" + relativeZoom + "'");
+                }
+
+                device.RelativePtzMove(source, 0, 0, steps, false);
+            }
+
+            if (center != null)
+            {
+                var point = center.Split(',');
+                int x, y, width, height;
+                if (point.Length != 2 || !int.TryParse(point[0], NumberStyles.None, CultureInfo.InvariantCulture, out x)
+                    || !int.TryParse(point[1], NumberStyles.None, CultureInfo.InvariantCulture, out y)
+                    || !int.TryParse(request.QueryValue("imagewidth"), NumberStyles.None, CultureInfo.InvariantCulture, out width)
+                    || !int.TryParse(request.QueryValue("imageheight"), NumberStyles.None, CultureInfo.InvariantCulture, out height)
+                    || width == 0 || height == 0 || x > width || y > height)
+                {
+                    return HttpResponse.BadRequest("Error: invalid center '" + center + "'");
+                }
+
+                device.RelativePtzMove(source, (double)x / width - 0.5, 0.5 - (double)y / height, 0, true);
+            }
+
+            return panTilt == null && zoom == null && preset == null && move == null && relativeZoom == null && center == null ? HttpResponse.BadRequest("Error: no PTZ request") : HttpResponse.Text(string.Empty, 204, "No Content");
         }
 
         private static bool TryParseSpeed(string text, out int speed)

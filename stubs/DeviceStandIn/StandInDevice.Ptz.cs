@@ -86,6 +86,28 @@ namespace DeviceStandIn
             }
         }
 
+        /// <summary>
+        /// Moves the head by these amounts: pan and tilt in degrees, or in fields of view when <paramref name="inFieldsOfView"/>
+        /// (the view is <see cref="FieldOfView"/> wide and 9/16 of that high), and zoom in steps.
+        /// </summary>
+        internal void RelativePtzMove(int videoSourceIndex, double pan, double tilt, double zoom, bool inFieldsOfView)
+        {
+            lock (sync)
+            {
+                var head = Head(videoSourceIndex);
+                var position = head.Position();
+                var width = inFieldsOfView ? FieldOfView(position.Zoom) : 1;
+                var height = inFieldsOfView ? FieldOfView(position.Zoom) * 9 / 16 : 1;
+                head.Set(new PtzPosition(position.Pan + pan * width, position.Tilt + tilt * height, position.Zoom + zoom));
+            }
+        }
+
+        /// <summary>How wide the view is, in degrees: 60 at zoom 1, narrowing to an 18th of that at zoom 9999.</summary>
+        public static double FieldOfView(double zoom)
+        {
+            return 60 / (1 + (zoom - 1) / 9998 * 17);
+        }
+
         /// <summary>Moves the video source to its preset of that name and stops it; false when it has none.</summary>
         internal bool GotoPtzPreset(int videoSourceIndex, string name)
         {

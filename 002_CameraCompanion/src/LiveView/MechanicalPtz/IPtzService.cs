@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Telvonex.Vapix.Ptz;
 
 namespace CameraCompanion.LiveView.MechanicalPtz
 {
@@ -16,5 +17,14 @@ namespace CameraCompanion.LiveView.MechanicalPtz
         Task<IList<string>> GetPresetNamesAsync(PtzDevice device);
 
         Task GotoPresetAsync(PtzDevice device, string presetName);
+
+        /// <summary>Moves one step (a part of the view) in the direction.</summary>
+        Task MoveAsync(PtzDevice device, PtzDirection direction);
+
+        /// <summary>Zooms by this many steps (negative: out).</summary>
+        Task RelativeZoomAsync(PtzDevice device, int steps);
+
+        /// <summary>Points the camera at a point of its video, given relative to the video's width and height (0..1).</summary>
+        Task CenterOnPointAsync(PtzDevice device, double relativeX, double relativeY);
     }
 }

@@ -19,5 +19,14 @@ namespace Telvonex.Vapix.Ptz
         Task<IList<string>> GetPresetNamesAsync(VapixVideoSource videoSource, CancellationToken ct);
 
         Task GotoPresetAsync(VapixVideoSource videoSource, string presetName, CancellationToken ct);
+
+        /// <summary>Moves one step in the direction.</summary>
+        Task MoveAsync(VapixVideoSource videoSource, PtzDirection direction, CancellationToken ct);
+
+        /// <summary>Zooms by this many steps (negative: out).</summary>
+        Task RelativeZoomAsync(VapixVideoSource videoSource, int steps, CancellationToken ct);
+
+        /// <summary>Points the video source at (x, y) of its image as shown at imageWidth x imageHeight.</summary>
+        Task CenterOnPointAsync(VapixVideoSource videoSource, int x, int y, int imageWidth, int imageHeight, CancellationToken ct);
     }
 }

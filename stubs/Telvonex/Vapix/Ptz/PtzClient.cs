@@ -73,14 +73,31 @@ namespace Telvonex.Vapix.Ptz
             return SendAsync(videoSource, "gotoserverpresetname", presetName, ct);
         }
 
-        private static Task<VapixResponse> SendAsync(VapixVideoSource videoSource, string name, string value, CancellationToken ct)
+        public Task MoveAsync(VapixVideoSource videoSource, PtzDirection direction, CancellationToken ct)
+        {
+            return SendAsync(videoSource, "move", direction.ToString().ToLowerInvariant(), ct);
+        }
+
+        public Task RelativeZoomAsync(VapixVideoSource videoSource, int steps, CancellationToken ct)
+        {
+            return SendAsync(videoSource, "rzoom", Number(steps), ct);
+        }
+
+        public Task CenterOnPointAsync(VapixVideoSource videoSource, int x, int y, int imageWidth, int imageHeight, CancellationToken ct)
+        {
+            return SendAsync(videoSource, "center", Number(x) + "," + Number(y), ct,
+                VapixHttp.Pair("imagewidth", Number(imageWidth)), VapixHttp.Pair("imageheight", Number(imageHeight)));
+        }
+
+        private static Task<VapixResponse> SendAsync(VapixVideoSource videoSource, string name, string value, CancellationToken ct,
+            params KeyValuePair<string, string>[] more)
         {
             Parameter.RequiresNotNull(videoSource, nameof(videoSource));
             var query = new[]
             {
                 VapixHttp.Pair("camera", Number(videoSource.VideoSourceIndex + 1)),
                 VapixHttp.Pair(name, value)
-            };
+            }.Concat(more);
             return VapixHttp.GetAsync(videoSource, PtzPath, query, ct);
         }
 

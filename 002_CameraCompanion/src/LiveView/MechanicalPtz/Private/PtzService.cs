@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,6 +11,8 @@ namespace CameraCompanion.LiveView.MechanicalPtz.Private
     /// </summary>
     internal class PtzService : IPtzService
     {
+        private const int PointScale = 10000;
+
         private readonly IPtzClient ptzClient;
 
         public PtzService(IPtzClient ptzClient)
@@ -35,6 +38,27 @@ namespace CameraCompanion.LiveView.MechanicalPtz.Private
         public Task GotoPresetAsync(PtzDevice device, string presetName)
         {
             return this.ptzClient.GotoPresetAsync(device.ToVapixVideoSource(), presetName, CancellationToken.None);
+        }
+
+        public Task MoveAsync(PtzDevice device, PtzDirection direction)
+        {
+            return this.ptzClient.MoveAsync(device.ToVapixVideoSource(), direction, CancellationToken.None);
+        }
+
+        public Task RelativeZoomAsync(PtzDevice device, int steps)
+        {
+            return this.ptzClient.RelativeZoomAsync(device.ToVapixVideoSource(), steps, CancellationToken.None);
+        }
+
+        public Task CenterOnPointAsync(PtzDevice device, double relativeX, double relativeY)
+        {
+            return this.ptzClient.CenterOnPointAsync(
+                device.ToVapixVideoSource(),
+                (int)Math.Round(relativeX * PointScale),
+                (int)Math.Round(relativeY * PointScale),
+                PointScale,
+                PointScale,
+                CancellationToken.None);
         }
     }
 }
