@@ -6,7 +6,7 @@ using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
 
-namespace CameraCompanion.Tests.LiveView
+namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The full screen's split layouts: the cameras chosen for each split size, kept in the split setting of the site, and

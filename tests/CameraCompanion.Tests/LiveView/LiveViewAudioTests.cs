@@ -5,7 +5,7 @@ using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
 
-namespace CameraCompanion.Tests.LiveView
+namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The live view's audio volume and mute, kept in the live view's settings; the mute button mutes and gives the volume

@@ -8,7 +8,7 @@ using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
 
-namespace CameraCompanion.Tests.LiveView
+namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The quality regulation of live video: a camera on the network streams the quality asked for; a camera reached

@@ -9,7 +9,7 @@ using Common.Settings;
 using Telvonex.UI.UIDispatcher;
 using Xunit;
 
-namespace CameraCompanion.Tests.LiveView
+namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The sequence of the full screen switches to its next camera each item duration of the sequence setting, on the UI

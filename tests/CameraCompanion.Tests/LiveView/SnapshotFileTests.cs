@@ -8,7 +8,7 @@ using Common.Settings;
 using DeviceStandIn;
 using Xunit;
 
-namespace CameraCompanion.Tests.LiveView
+namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The file a snapshot of the live video is saved to: in the snapshot folder of the settings, named after the camera and
