@@ -98,16 +98,21 @@ namespace CameraCompanion.Tests.Devices
         }
 
         [Fact]
-        public async Task CacheKnowsNothingOfACameraNotInTheSite()
+        public async Task CacheKnowsTheCamerasOfTheSiteFromTheirAdditionUntilTheirRemoval()
         {
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
             {
                 var cache = program.Resolve<IDeviceParametersCache>();
                 var id = new CameraId(Guid.NewGuid());
-
                 await Assert.ThrowsAsync<CameraRemovedException>(() => cache.GetRefreshedParametersAsync(id, CancellationToken.None));
                 await Assert.ThrowsAsync<CameraRemovedException>(() => cache.GetParametersAsync(id));
+
+                var camera = program.AddToSite(network.Device("5CF2A0100001"));
+                Assert.True((await cache.GetParametersAsync(camera.Id)).HasPtzSupport);
+
+                program.Resolve<ICameraService>().Remove(camera.Id);
+                await Assert.ThrowsAsync<CameraRemovedException>(() => cache.GetParametersAsync(camera.Id));
             }
         }
     }
