@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 
+using Telvonex.Vapix;
 using Telvonex.Vapix.ActionRules;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Storage;

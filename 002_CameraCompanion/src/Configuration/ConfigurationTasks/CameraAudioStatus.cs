@@ -1,0 +1,11 @@
+namespace CameraCompanion.Configuration.ConfigurationTasks
+{
+    public enum CameraAudioStatus
+    {
+        Unknown,
+        Enabled,
+        Disabled,
+        NotSupported,
+        OldFirmware
+    }
+}

@@ -1,0 +1,19 @@
+namespace CameraCompanion.Configuration.ConfigurationTasks
+{
+    /// <summary>
+    /// Where a camera records and whether that storage works.
+    /// </summary>
+    public enum StorageStatus
+    {
+        Unknown,
+        NoStorage,
+        SDCard,
+        SDCardError,
+        SDCardDatabaseWriteError,
+        SDCardCameraDatabaseError,
+        NetworkShare,
+        NetworkShareError,
+        NetworkShareDatabaseWriteError,
+        NetworkShareCameraDatabaseError
+    }
+}
