@@ -29,6 +29,11 @@ namespace CameraCompanion.Devices.Storage
         public bool IsNetworkShare => NetworkShareInfo != null || Disk != null && Disk.IsNetworkShare;
 
         /// <summary>
+        /// The age in days after which the camera removes recordings from this storage; null when it keeps them.
+        /// </summary>
+        public int? CleanUpMaxAgeForDisk { get; set; }
+
+        /// <summary>
         /// An SD card that the program can make ready itself (by formatting it to ext4 and mounting it), or a share on a
         /// NAS that the program configures.
         /// </summary>

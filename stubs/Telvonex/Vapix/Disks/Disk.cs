@@ -47,6 +47,9 @@ namespace Telvonex.Vapix.Disks
 
         public bool IsSDCard => Id != null && Id.StartsWith("SD_DISK", System.StringComparison.Ordinal);
 
+        /// <summary>What follows "SD_DISK" in the id of an SD card (empty for the first card, "2" for a second); null for other disks.</summary>
+        public string SDCardIdSuffix => IsSDCard ? Id.Substring("SD_DISK".Length) : null;
+
         public bool IsNetworkShare => Id == NetworkShareId;
 
         public override string ToString()

@@ -2,8 +2,8 @@ using CameraCompanion.Components.Configuration.Sites.ConfigurationSheet;
 using CameraCompanion.Components.Configuration.Sites.Export;
 using CameraCompanion.Components.Configuration.Sites.Name;
 using CameraCompanion.Components.Configuration.Sites.UserAccess;
-using CameraCompanion.Components.Configuration.Sites.WorkspaceAccess;
-using CameraCompanion.Components.Help;
+using CameraCompanion.Sites.Access.Workspace;
+using Common.Help;
 using Telvonex.UI.Mvvm;
 
 namespace CameraCompanion.Components.Configuration.Sites

@@ -2,7 +2,7 @@ using CameraCompanion.Components.Configuration.Sites.ConfigurationSheet;
 using CameraCompanion.Components.Configuration.Sites.Export;
 using CameraCompanion.Components.Configuration.Sites.Name;
 using CameraCompanion.Components.Configuration.Sites.UserAccess;
-using CameraCompanion.Components.Configuration.Sites.WorkspaceAccess;
+using CameraCompanion.Sites.Access.Workspace;
 
 namespace CameraCompanion.Components.Configuration.Sites
 {

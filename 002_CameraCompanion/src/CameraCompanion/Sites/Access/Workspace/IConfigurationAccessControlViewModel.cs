@@ -5,7 +5,7 @@ namespace CameraCompanion.Sites.Access.Workspace
 
     using Telvonex.UI.Mvvm;
 
-    internal interface IConfigurationAccessControlViewModel : IViewModelBase, INotifyPropertyChanged
+    public interface IConfigurationAccessControlViewModel : IViewModelBase, INotifyPropertyChanged
     {
         bool IsConfigurationProtected { get; set; }
         bool IsSitePasswordProtected { get; }

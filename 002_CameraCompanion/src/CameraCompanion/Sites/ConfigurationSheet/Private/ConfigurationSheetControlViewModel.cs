@@ -12,17 +12,18 @@ using System.Windows.Input;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Components.Progress;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Properties;
 using CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf;
+using CameraCompanion.Components.Configuration.Sites.ConfigurationSheet;
 
 using Common.OS;
 using Environment = System.Environment;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private
 {
-    internal class ConfigurationSheetControlViewModel : ViewModelBase
+    internal class ConfigurationSheetControlViewModel : ViewModelBase, IConfigurationSheetControlViewModel
     {
         private const string FilenameTemplate = "{0}.pdf";
 

@@ -10,6 +10,7 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
+using CameraCompanion.Components.Configuration.Sites.UserAccess;
 // using Common.UI.Wpf; (no such namespace in the tree; nothing of it is used here)
 // using Common.Utility; (no such namespace in the tree; nothing of it is used here)
 
@@ -18,7 +19,7 @@ namespace CameraCompanion.Sites.Access.User.Private
     /// <summary>
     /// View mode for the user access control.
     /// </summary>
-    internal class UserAccessControlViewModel : ViewModelBase
+    internal class UserAccessControlViewModel : ViewModelBase, IUserAccessControlViewModel
     {
         #region Fields
         private readonly IUserAccessService userAccessService;

@@ -1,8 +1,8 @@
 using System.Diagnostics.CodeAnalysis;
 using Telvonex.Core.Logging;
-using Telvonex.Core.Logging.Private;
-using Core.Components.Settings;
-using Services.Components.Network;
+// using Telvonex.Core.Logging.Private; (nothing of it is used here)
+// using Core.Components.Settings; (no such namespace in the tree; nothing of it is used here)
+// using Services.Components.Network; (no such namespace in the tree; nothing of it is used here)
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;

@@ -26,7 +26,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
             return LongRunningTask.Run(
                 () =>
                 {
-                    var renderer = new MigraDoc.Rendering.PdfDocumentRenderer(true)
+                    var renderer = new MigraDocCore.Rendering.PdfDocumentRenderer(true)
                     {
                         Document = document.ConvertToDocument()
                     };

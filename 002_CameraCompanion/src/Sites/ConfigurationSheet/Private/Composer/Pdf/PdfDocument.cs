@@ -3,9 +3,10 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
     using System;
     using System.Diagnostics.CodeAnalysis;
     using System.Globalization;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Tables;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Tables;
     using Font = System.Drawing.Font;
+    using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
     /// <summary>
     /// PdfDocument represents a PDF document
@@ -17,6 +18,12 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
 
         private readonly Document document;
         private readonly Font font;
+
+        // MigraDocCore reads the image files of a document through the image source that is set, here ImageSharp's.
+        static PdfDocument()
+        {
+            ImageSource.ImageSourceImpl = ImageSource.ImageSourceImpl ?? new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+        }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfDocument"/> class.
@@ -142,7 +149,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
 
             var paragraph = footer.AddParagraph();
             paragraph.Format.Alignment = ParagraphAlignment.Right;
-            paragraph.AddImage(imagePath).Width = Unit.FromMillimeter(LogoWidth);
+            paragraph.AddImage(ImageSource.FromFile(imagePath)).Width = Unit.FromMillimeter(LogoWidth);
         }
 
         /// <summary>

@@ -4,21 +4,22 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
     using System.Globalization;
     using System.Linq;
     using System.Text;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Tables;
-    using MigraDoc.DocumentObjectModel.Shapes;
-    using PdfSharp.Drawing;
-    using PdfSharp.Pdf;
-    using Color = MigraDoc.DocumentObjectModel.Color;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Tables;
+    using MigraDocCore.DocumentObjectModel.Shapes;
+    using PdfSharpCore.Drawing;
+    using PdfSharpCore.Pdf;
+    using Color = MigraDocCore.DocumentObjectModel.Color;
     using Font = System.Drawing.Font;
     using Image = System.Drawing.Image;
+    using ImageSource = MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource;
 
     /// <summary>
     /// PdfTable representes a table in a PDF
     /// </summary>
     internal class PdfTable
     {
-        private readonly MigraDoc.DocumentObjectModel.Tables.Table table;
+        private readonly MigraDocCore.DocumentObjectModel.Tables.Table table;
         private readonly Unit firstColumnWidth = Unit.FromCentimeter(3);
         private readonly Unit columnWidth;
         private readonly Font font;
@@ -147,7 +148,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
             { 
                 Height = Unit.FromCentimeter(SnapshotHeight),
                 HeightRule = RowHeightRule.Exactly, 
-                VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center,
+                VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center,
                 Format = { Alignment = ParagraphAlignment.Center } 
             };
 
@@ -160,10 +161,10 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
                 }
 
                 var cell = imagesFormatType.Cells[i + 1];
-                cell.VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                cell.VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                 cell.Format.Alignment = ParagraphAlignment.Center;
 
-                var image = cell.AddParagraph().AddImage(snapshotPath);
+                var image = cell.AddParagraph().AddImage(ImageSource.FromFile(snapshotPath));
                 image.LockAspectRatio = true;
 
                 if (imageList[i].Width / (float)this.columnWidth > imageList[i].Height / (float)imagesFormatType.Height)
@@ -193,7 +194,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
         /// Convert current table into a MigraDoc.DocumentObjectModel.Tables.Table
         /// </summary>
         /// <returns><see cref="MigraDoc.DocumentObjectModel.Tables.Table"/></returns>
-        internal MigraDoc.DocumentObjectModel.Tables.Table ConvertToTable()
+        internal MigraDocCore.DocumentObjectModel.Tables.Table ConvertToTable()
         {
             return this.table;
         }
@@ -205,7 +206,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
         /// <returns>The string corresponding to the given content</returns>
         private string InsertSpacesInLongWords(string content)
         {
-            using (var document = new PdfSharp.Pdf.PdfDocument())
+            using (var document = new PdfSharpCore.Pdf.PdfDocument())
             {
                 using (var graphics = XGraphics.FromPdfPage(document.AddPage()))
                 {

@@ -2,7 +2,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private.Composer.Pdf
 {
     using System.Threading.Tasks;
 
-    using MigraDoc.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel;
 
     internal interface IPdfCreatorService
     {

@@ -16,11 +16,12 @@ namespace CameraCompanion.Sites.Export.Private
 
     using CameraCompanion.Cameras;
     using CameraCompanion.Properties;
+    using CameraCompanion.Components.Configuration.Sites.Export;
 
     /// <summary>
     /// The view model for site export
     /// </summary>
-    internal class SiteExportViewModel : ViewModelBase
+    internal class SiteExportViewModel : ViewModelBase, ISiteExportViewModel
     {
         // Constants
         private const string FilenameTemplate = "{0}.accs";
