@@ -48,6 +48,8 @@ namespace DeviceStandIn
                     return PtzCgi.Handle(device, request);
                 case LightControlCgi.Path:
                     return LightControlCgi.Handle(device, request);
+                case RecordListCgi.Path:
+                    return Authorized(device, request, "viewer", () => RecordListCgi.Handle(device, request));
                 case ActionRulesCgi.Path:
                     return Authorized(device, request, ActionRulesCgi.RightsFor(action), () => ActionRulesCgi.Handle(device, request, action));
                 case var cgi when cgi.StartsWith(ApplicationsCgi.Path, StringComparison.Ordinal):

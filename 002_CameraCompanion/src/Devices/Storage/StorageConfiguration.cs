@@ -24,6 +24,8 @@ namespace CameraCompanion.Devices.Storage
 
         public NetworkShareInfo NetworkShareInfo { get; private set; }
 
+        public string DiskId => Disk?.Id;
+
         public bool IsSDCard => Disk != null && Disk.IsSDCard;
 
         public bool IsNetworkShare => NetworkShareInfo != null || Disk != null && Disk.IsNetworkShare;

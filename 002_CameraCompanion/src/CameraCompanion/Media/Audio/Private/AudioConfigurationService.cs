@@ -10,6 +10,7 @@ using Telvonex.Vapix;
 
 using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
+using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Utilities;
 
