@@ -8,6 +8,7 @@ using Telvonex.Core.Logging;
 using Telvonex.Vapix.ActionRules;
 using Telvonex.Vapix.ActionRules.Schedules;
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.ActionRules;
 
 namespace CameraCompanion.Recordings.Schedules.Private

@@ -13,6 +13,6 @@ namespace CameraCompanion.Recordings.Schedules
 
         Task RemoveRecordScheduleAsync(VapixDevice device, string scheduleId);
 
-        Task<IEnumerable<string>> GetOtherVideoSourcesActiveScheduleIdsAsync(Cameras.VapixCamera camera, CancellationToken ct);
+        Task<IEnumerable<string>> GetOtherVideoSourcesActiveScheduleIdsAsync(VapixCamera camera, CancellationToken ct);
     }
 }
