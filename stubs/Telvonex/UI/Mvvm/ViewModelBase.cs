@@ -117,6 +117,12 @@ namespace Telvonex.UI.Mvvm
         /// <summary>Whether every property keeps the rules registered for it.</summary>
         public bool Validate()
         {
+            return OnValidate();
+        }
+
+        /// <summary>Whether the view model is valid: by default, whether every property keeps its rules.</summary>
+        protected virtual bool OnValidate()
+        {
             return validators.Select(validator => validator.PropertyName).Distinct().All(name => ErrorOf(name) == null);
         }
 

@@ -5,7 +5,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
     using Telvonex.UI.Mvvm;
     using Telvonex.Vapix;
     using CameraCompanion.Cameras;
-    using CameraCompanion.Common.UI.Progress;
+    using CameraCompanion.Components.Progress;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
@@ -20,7 +20,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
         private readonly Camera camera;
         private readonly IRecordScheduleService scheduleService;
         private readonly IViewService viewService;
-        private readonly Common.UI.Progress.IProgressService progressService;
+        private readonly Components.Progress.IProgressService progressService;
 
         private readonly bool isMultipleViewDevice;
         private readonly bool isMultiplePortDevice;
@@ -31,7 +31,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
             ScheduleControlParameters parameters,
             IRecordScheduleService scheduleService,
             IViewService viewService,
-            Common.UI.Progress.IProgressService progressService,
+            Components.Progress.IProgressService progressService,
             Func<AddEditScheduleDialogParameters, IAddEditScheduleDialogViewModel> addEditDialogProvider)
         {
             parameters.RequiresNotNull(nameof(parameters));

@@ -13,7 +13,7 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Recordings.Schedules.Private
