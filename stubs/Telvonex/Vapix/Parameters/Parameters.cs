@@ -60,6 +60,10 @@ namespace Telvonex.Vapix.Parameters
 
     public static class Image
     {
+        public const string OwnDateFormat = "Image.OwnDateFormat";
+        public const string OwnDateFormatEnabled = "Image.OwnDateFormatEnabled";
+        public const string TimeFormat = "Image.TimeFormat";
+
         public static Group I(int index)
         {
             return new Group("Image.I" + index);
@@ -87,6 +91,47 @@ namespace Telvonex.Vapix.Parameters
             public AppearanceGroup Appearance
             {
                 get { return new AppearanceGroup(name + ".Appearance"); }
+            }
+
+            public TextGroup Text
+            {
+                get { return new TextGroup(name + ".Text"); }
+            }
+        }
+
+        /// <summary>The text and date/time shown over the video.</summary>
+        public sealed class TextGroup
+        {
+            private readonly string name;
+
+            internal TextGroup(string name)
+            {
+                this.name = name;
+            }
+
+            public string BGColor
+            {
+                get { return name + ".BGColor"; }
+            }
+
+            public string ClockEnabled
+            {
+                get { return name + ".ClockEnabled"; }
+            }
+
+            public string DateEnabled
+            {
+                get { return name + ".DateEnabled"; }
+            }
+
+            public string String
+            {
+                get { return name + ".String"; }
+            }
+
+            public string TextEnabled
+            {
+                get { return name + ".TextEnabled"; }
             }
         }
 
@@ -197,6 +242,40 @@ namespace Telvonex.Vapix.Parameters
             public string AudioEncoding
             {
                 get { return name + ".AudioEncoding"; }
+            }
+
+            public string AudioSupport
+            {
+                get { return name + ".AudioSupport"; }
+            }
+        }
+    }
+
+    /// <summary>The audio of each video source.</summary>
+    public static class Audio
+    {
+        public static Group A(int index)
+        {
+            return new Group("Audio.A" + index);
+        }
+
+        public sealed class Group
+        {
+            private readonly string name;
+
+            internal Group(string name)
+            {
+                this.name = name;
+            }
+
+            public string Enabled
+            {
+                get { return name + ".Enabled"; }
+            }
+
+            public string Source
+            {
+                get { return name + ".Source"; }
             }
         }
     }

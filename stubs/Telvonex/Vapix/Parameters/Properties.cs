@@ -19,6 +19,8 @@ namespace Telvonex.Vapix.Parameters.Properties
         public const string NbrOfViews = "Properties.Image.NbrOfViews";
         public const string Dewarp = "Properties.Image.Dewarp";
         public const string Resolution = "Properties.Image.Resolution";
+        /// <summary>The rotations the device offers, separated by commas (0,180).</summary>
+        public const string Rotation = "Properties.Image.Rotation";
 
         public static Group I(int index)
         {
@@ -75,7 +77,13 @@ namespace Telvonex.Vapix.Parameters.Properties
         }
     }
 
-    public static class Audio
+    public abstract class AudioGroup
+    {
+        /// <summary>Whether the device has audio (yes/no).</summary>
+        public const string Audio = "Properties.Audio.Audio";
+    }
+
+    public sealed class Audio : AudioGroup
     {
         /// <summary>The audio encoders the device offers, separated by commas (g711,g726,aac).</summary>
         public const string Format = "Properties.Audio.Format";

@@ -20,7 +20,7 @@ using CameraCompanion.Devices.Storage;
 using CameraCompanion.Media.Audio;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
-using CameraCompanion.Modules.Core;
+// using CameraCompanion.Modules.Core; (no such namespace in the tree; nothing here needs it)
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;
 using CameraCompanion.Recordings.Schedules;
@@ -507,7 +507,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
                 cameraRecordConfiguration.ActiveScheduleIds,
                 cameraRecordConfiguration.PreBuffer,
                 cameraRecordConfiguration.PostBuffer,
-                cameraRecordConfiguration.ConditionDescriptions);
+                cameraRecordConfiguration.ConditionDescriptions?.ToList());
         }
 
         private static ConfigurationStatus GetConfigurationStatus(VapixException e)

@@ -12,7 +12,7 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Cameras.Private;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Parameters;
-using CameraCompanion.Utilities;
+// using CameraCompanion.Utilities; (no such namespace in the tree; nothing here needs it)
 
 namespace CameraCompanion.Media.Audio.Private
 {

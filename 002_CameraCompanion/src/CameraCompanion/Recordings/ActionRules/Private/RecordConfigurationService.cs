@@ -100,7 +100,7 @@ namespace CameraCompanion.Recordings.ActionRules.Private
                                                                           cameraRecordConfiguration.ActiveScheduleIds,
                                                                           cameraRecordConfiguration.PreBuffer,
                                                                           cameraRecordConfiguration.PostBuffer,
-                                                                          cameraRecordConfiguration.ConditionDescriptions);
+                                                                          cameraRecordConfiguration.ConditionDescriptions?.ToList());
 
             await scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, 
                 recordingConfiguration, 

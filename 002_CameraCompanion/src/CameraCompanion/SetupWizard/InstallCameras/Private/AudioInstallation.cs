@@ -6,6 +6,7 @@ using Telvonex.Core.Logging;
 using Telvonex.Vapix;
 using Telvonex.Vapix.Parameters;
 using Telvonex.Vapix.Parameters.Properties;
+using Audio = Telvonex.Vapix.Parameters.Properties.Audio;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
 

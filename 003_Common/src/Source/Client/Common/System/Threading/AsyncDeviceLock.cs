@@ -10,7 +10,7 @@ namespace Common.Threading
         readonly Dictionary<string, List<global::System.Threading.Tasks.TaskCompletionSource<IDisposable>>> waiters =
             new Dictionary<string, List<global::System.Threading.Tasks.TaskCompletionSource<IDisposable>>>();
 
-        public global::System.Threading.Tasks.Task<IDisposable> LockAsync(string serialNumber, global::System.Threading.CancellationToken ct)
+        public global::System.Threading.Tasks.Task<IDisposable> LockAsync(string serialNumber, global::System.Threading.CancellationToken ct = default)
         {
             lock (syncRoot)
             {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using Telvonex.Vapix;
 using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Recordings.ActionRules
