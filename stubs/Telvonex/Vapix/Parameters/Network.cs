@@ -23,3 +23,12 @@ namespace Telvonex.Vapix.Parameters.Network
         public const string NameServer2 = "Network.Resolver.NameServer2";
     }
 }
+
+namespace Telvonex.Vapix.Parameters
+{
+    /// <summary>The camera's own network parameters that the configuration sheet reads: how it gets its address ("dhcp" or "none").</summary>
+    public static class NetworkInterface
+    {
+        public const string BootProto = "Network.BootProto";
+    }
+}

@@ -24,6 +24,9 @@ using CameraCompanion.Sites.Access.User;
 
 namespace CameraCompanion.Sites.ConfigurationSheet.Private
 {
+    using Network = Telvonex.Vapix.Parameters.NetworkInterface;
+    using Properties = Telvonex.Vapix.Parameters.Properties;
+
     internal class ConfigurationSheetSequence : IConfigurationSheetSequence
     {
         private const int DefaultViewCount = 1;
@@ -239,7 +242,7 @@ namespace CameraCompanion.Sites.ConfigurationSheet.Private
             {
                 if (configuration.Disk.Status == Telvonex.Vapix.Disks.DiskConnectionStatus.Connected && !configuration.Disk.IsDiskFull && !configuration.Disk.IsDiskLocked && !configuration.Disk.IsDiskReadOnly)
                 {
-                    status = configuration.IsNetworkShare ? StorageStatus.NetworkShareOk : StorageStatus.SDCardOk;
+                    status = configuration.IsNetworkShare ? StorageStatus.NetworkShare : StorageStatus.SDCard;
                 }
                 else if (configuration.IsSDCard)
                 {
