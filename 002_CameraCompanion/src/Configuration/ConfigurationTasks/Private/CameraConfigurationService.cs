@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Recordings.MotionDetection.Vmd1;
@@ -25,6 +26,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
         private readonly IStreamProfileActionRuleInstallation streamProfileActionRuleInstallation;
         private readonly IVmd3ApplicationService vmd3ApplicationService;
         private readonly ICameraService cameraService;
+        private readonly IStorageConfigurationService storageConfigurationService;
         private readonly object syncRoot = new object();
         private readonly Dictionary<Camera, CameraConfiguration> configurations = new Dictionary<Camera, CameraConfiguration>();
         private readonly Dictionary<Camera, List<ICameraConfigurationObserver>> observers = new Dictionary<Camera, List<ICameraConfigurationObserver>>();
@@ -35,7 +37,8 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
             IVideoStreamOverlayService videoStreamOverlayService,
             IStreamProfileActionRuleInstallation streamProfileActionRuleInstallation,
             IVmd3ApplicationService vmd3ApplicationService,
-            ICameraService cameraService)
+            ICameraService cameraService,
+            IStorageConfigurationService storageConfigurationService)
         {
             this.configurationTaskBuilder = configurationTaskBuilder;
             this.rotationService = rotationService;
@@ -43,6 +46,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
             this.streamProfileActionRuleInstallation = streamProfileActionRuleInstallation;
             this.vmd3ApplicationService = vmd3ApplicationService;
             this.cameraService = cameraService;
+            this.storageConfigurationService = storageConfigurationService;
         }
 
         public void RegisterConfigurationObserver(Camera camera, ICameraConfigurationObserver observer)
@@ -104,9 +108,9 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
         {
             var configuration = await GetConfigurationAsync(camera);
             Log.Info("Repairs the stream profiles and recording rules of {0}", camera);
-            var diskId = configuration.SelectedStorageConfiguration != null
-                ? configuration.SelectedStorageConfiguration.DiskId
-                : configuration.ContinuousRecordConfiguration?.StorageId;
+            var diskId = configuration.SelectedStorageConfiguration?.DiskId
+                ?? configuration.ContinuousRecordConfiguration?.StorageId
+                ?? await GetDefaultDiskIdAsync(camera);
             await streamProfileActionRuleInstallation.InstallAsync(
                 camera.ToVapixCamera(configuration.IsMultiplePortDevice, configuration.IsMultipleViewDevice),
                 diskId);
@@ -251,6 +255,21 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
         {
             var configuration = await GetConfigurationAsync(camera);
             Update(await configurationTaskBuilder.SetAudioAsync(enableAudio, configuration));
+        }
+
+        /// <summary>
+        /// The storage to record to when the camera's recording rules name none: its SD card, else its network share.
+        /// </summary>
+        private async Task<string> GetDefaultDiskIdAsync(Camera camera)
+        {
+            var storages = await storageConfigurationService.RetrieveStorageConfigurationsAsync(camera, CancellationToken.None);
+            var storage = storages.FirstOrDefault(s => s.IsSDCard) ?? storages.FirstOrDefault();
+            if (storage == null)
+            {
+                throw new StorageConfigurationException("The camera " + camera.SerialNumber + " has no storage to record to");
+            }
+
+            return storage.DiskId;
         }
 
         private static IEnumerable<CameraRecordConfiguration> EnabledRecordConfigurations(CameraConfiguration configuration)

@@ -1,0 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Tests.Devices;
+using DeviceStandIn;
+using Xunit;
+
+namespace CameraCompanion.Tests.Configuration
+{
+    /// <summary>
+    /// The configuration service under the configuration pages (whose view models take the view service and so cannot load
+    /// here): each camera's configuration read from the stand-in camera, changes made on it, and the observers told.
+    /// </summary>
+    public class CameraConfigurationServiceTests
+    {
+        [Fact]
+        public async Task AudioTurnedOnIsOnTheCameraAndReportedToTheObserver()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                await service.RefreshConfigurationAsync(camera);
+                service.RegisterConfigurationObserver(camera, observer);
+                Assert.Equal(CameraAudioStatus.Disabled, observer.Last.CameraAudioStatus);
+
+                await service.SetCameraAudioAsync(true, camera);
+
+                Assert.Equal("yes", device.GetParameter("Audio.A0.Enabled"));
+                Assert.Equal("yes", device.GetParameter("AudioSource.A0.AudioSupport"));
+                Assert.Equal("aac", device.GetParameter("AudioSource.A0.AudioEncoding"));
+                Assert.Equal(CameraAudioStatus.Enabled, observer.Last.CameraAudioStatus);
+                Assert.Same(camera, observer.Last.Camera);
+            }
+        }
+
+        [Fact]
+        public async Task ACameraWithoutRecordingRulesHasAConfigurationErrorThatRepairMends()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                await service.RefreshConfigurationAsync(camera);
+                service.RegisterConfigurationObserver(camera, observer);
+                Assert.Equal(ConfigurationStatus.ConfigurationError, observer.Last.Status);
+
+                await service.RepairConfigurationErrorAsync(camera);
+
+                Assert.Equal(ConfigurationStatus.Ok, observer.Last.Status);
+                Assert.NotNull(observer.Last.ContinuousRecordConfiguration);
+                Assert.NotNull(observer.Last.MotionRecordConfiguration);
+                Assert.NotEmpty(device.ActionRules);
+            }
+        }
+
+        private class Observer : ICameraConfigurationObserver
+        {
+            public List<CameraConfiguration> Told { get; } = new List<CameraConfiguration>();
+
+            public CameraConfiguration Last => Told.Last();
+
+            public void CameraConfigurationUpdated(CameraConfiguration cameraConfiguration)
+            {
+                Told.Add(cameraConfiguration);
+            }
+        }
+    }
+}
