@@ -32,16 +32,27 @@ namespace CameraCompanion.Tests.Sites
                 var dome = network.Device("5CF2A0100001");
                 var sdCamera = network.Device("5CF2A0100002");
                 program.AddToSite(dome);
-                program.AddToSite(sdCamera);
+                await RepairAsync(program, program.AddToSite(sdCamera));
                 sdCamera.SetParameter("Properties.Firmware.Version", "10.2.0");
+                sdCamera.SetDisk("SD_DISK", "connected", "ext4");
 
                 var data = (await program.Resolve<IConfigurationSheetService>().GetConfigurationDataAsync(CancellationToken.None)).ToList();
 
                 Assert.Equal(new[] { dome.Model, sdCamera.Model }, data.Select(d => d.Camera.Name));
-                Assert.All(data, d => Assert.Equal(ConfigurationStatus.Ok, d.Status));
-                Assert.All(data, d => Assert.NotNull(d.SnapshotStream));
-                Assert.Equal(new[] { dome.Firmware, "10.2.0" }, data.Select(d => d.GeneralData.FirmwareVersion));
-                Assert.Equal(data.Select(d => d.Camera.Name), data.Select(d => d.GeneralData.ModelName.Split(' ').Last()));
+                // The dome has not been given the program's stream profiles and recording rules: a configuration error.
+                Assert.Equal(new[] { ConfigurationStatus.ConfigurationError, ConfigurationStatus.Ok }, data.Select(d => d.Status));
+                Assert.Null(data[0].SnapshotStream);
+                Assert.NotNull(data[1].SnapshotStream);
+                Assert.Equal(new[] { string.Empty, "10.2.0" }, data.Select(d => d.GeneralData.FirmwareVersion));
+                Assert.EndsWith(" " + sdCamera.Model, data[1].GeneralData.ModelName);
+                Assert.NotNull(data[1].ContinuousConfiguration);
+                Assert.NotNull(data[1].MotionConfiguration);
+                Assert.Equal(StorageStatus.SDCard, data[1].StorageStatus);
+                Assert.Equal(1, data[1].NumberOfSdCardSlotsOnDevice);
+
+                sdCamera.SetDisk("SD_DISK", "unmounted", "ext4");
+                data = (await program.Resolve<IConfigurationSheetService>().GetConfigurationDataAsync(CancellationToken.None)).ToList();
+                Assert.Equal(StorageStatus.SDCardError, data[1].StorageStatus);
             }
         }
 
@@ -51,7 +62,7 @@ namespace CameraCompanion.Tests.Sites
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
             {
-                program.AddToSite(network.Device("5CF2A0100001"));
+                await RepairAsync(program, program.AddToSite(network.Device("5CF2A0100002")));
                 program.Resolve<ICameraService>().AddRange(new[]
                 {
                     new Camera(new CameraId(Guid.NewGuid()), "gone", "127.0.0.1", FreePort(), "5CF2A01000FF", new NetworkCredential(), 0)
@@ -76,13 +87,23 @@ namespace CameraCompanion.Tests.Sites
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
             {
-                program.AddToSite(network.Device("5CF2A0100001"));
+                await RepairAsync(program, program.AddToSite(network.Device("5CF2A0100002")));
                 program.Resolve<ICurrentUserService>().SetCurrentUser(UserAccessLevel.Operator);
 
                 var data = (await program.Resolve<IConfigurationSheetService>().GetConfigurationDataAsync(CancellationToken.None)).Single();
 
                 Assert.Equal(ConfigurationStatus.InvalidCredentials, data.Status);
             }
+        }
+
+        /// <summary>
+        /// Gives the camera the program's stream profiles and recording rules, as the configuration page's repair does.
+        /// </summary>
+        private static async Task RepairAsync(StandInProgram program, Camera camera)
+        {
+            var service = program.Resolve<ICameraConfigurationService>();
+            await service.RefreshConfigurationAsync(camera);
+            await service.RepairConfigurationErrorAsync(camera);
         }
 
         /// <summary>
