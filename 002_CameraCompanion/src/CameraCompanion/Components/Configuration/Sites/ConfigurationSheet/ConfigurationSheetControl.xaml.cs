@@ -1,6 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Telvonex.Core.Logging;
-// using Telvonex.Core.Logging.Private; (nothing of it is used here)
+// using Telvonex.Core.Logging.Private; (no such namespace in the tree or the stand-ins; nothing of it is used here)
 // using Core.Components.Settings; (no such namespace in the tree; nothing of it is used here)
 // using Services.Components.Network; (no such namespace in the tree; nothing of it is used here)
 using System.Windows;
