@@ -11,6 +11,7 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
+using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Telvonex.Vapix;
@@ -42,6 +43,25 @@ namespace CameraCompanion.Tests.Configuration
                 var cameras = program.Resolve<ICameraService>();
                 Assert.Null(cameras.TryGetCamera(camera.Id));
                 Assert.Equal(new[] { other.Id }, cameras.Cameras.Select(c => c.Id));
+            }
+        }
+
+        [Fact]
+        public async Task StoppingTheRecordingsTurnsOffTheCamerasRecordingRulesBeforeItIsRemoved()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Device("5CF2A0100002");
+                var camera = program.AddToSite(device);
+                await program.Resolve<IStreamProfileActionRuleInstallation>().InstallAsync(camera.ToVapixCamera(false, false), "SD_DISK");
+                Assert.Contains(device.ActionRules, rule => (string)rule.Attribute("Name") == "ACC_Motion" && (string)rule.Attribute("Enabled") == "true");
+
+                Assert.True(await program.Resolve<IRemoveCameraService>().RemoveCameraAsync(camera,
+                    new RemoveCameraOptions(true, false, new CameraNasInfo(camera.SerialNumber, false)), CancellationToken.None));
+
+                Assert.DoesNotContain(device.ActionRules, rule => (string)rule.Attribute("Enabled") == "true");
+                Assert.Null(program.Resolve<ICameraService>().TryGetCamera(camera.Id));
             }
         }
 
