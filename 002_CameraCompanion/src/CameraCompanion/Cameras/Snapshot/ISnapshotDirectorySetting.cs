@@ -2,7 +2,7 @@ using Common.Settings;
 
 namespace CameraCompanion.Cameras.Snapshot
 {
-    public interface ISnapshotDirectorySetting : IUserSetting<string>
+    public interface ISnapshotDirectorySetting : IUserSetting<string>, IReadWriteSetting<string>
     {
     }
 }

@@ -4,11 +4,12 @@ namespace CameraCompanion.Configuration.Private
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
     using CameraCompanion.ApplicationWindow.Workspace;
-    using CameraCompanion.Configuration.Private.Cameras;
-    using CameraCompanion.Configuration.Private.Customize;
-    using CameraCompanion.Configuration.Private.RemoteAccess;
-    using CameraCompanion.Configuration.Private.Sites;
-    using Common.Help;
+    using CameraCompanion.Components.Configuration;
+    using CameraCompanion.Components.Configuration.Cameras;
+    using CameraCompanion.Components.Configuration.Customize;
+    using CameraCompanion.Components.Configuration.InternetAccess;
+    using CameraCompanion.Components.Configuration.Sites;
+    using global::Common.Help;
 
     using System.Collections.ObjectModel;
 
@@ -19,7 +20,7 @@ namespace CameraCompanion.Configuration.Private
 
         public ConfigurationControlViewModel(ICameraSettingsControlViewModel cameraSettingsControlViewModel,
             ICustomizeControlViewModel customizeControlViewModel,
-            IRemoteAccessControlViewModel remoteAccessControlViewModel,
+            IInternetAccessControlViewModel remoteAccessControlViewModel,
             ISiteControlViewModel siteControlViewModel)
         {
             this.CurrentConfigurationItem = cameraSettingsControlViewModel;

@@ -5,9 +5,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
-using CameraCompanion.Components.Media;
+using CameraCompanion.Media.Video;
 using CameraCompanion.Properties;
-using Services.Components.GraphicsCards;
+using CameraCompanion.Media.Video.Configuration.Private.GraphicsCards;
 
 namespace CameraCompanion.Components.Configuration.Customize.Video.Private
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Services.Components.GraphicsCards;
+using CameraCompanion.Media.Video.Configuration.Private.GraphicsCards;
 
 namespace CameraCompanion.Components.Configuration.Customize.Video.Private
 {

@@ -1,5 +1,5 @@
 using Telvonex.Core.Contracts;
-using Services.Components.GraphicsCards;
+using CameraCompanion.Media.Video.Configuration.Private.GraphicsCards;
 using System;
 using System.Collections.Generic;
 

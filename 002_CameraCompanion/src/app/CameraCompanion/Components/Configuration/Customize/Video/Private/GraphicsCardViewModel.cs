@@ -1,7 +1,8 @@
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
-using Services.Components.GraphicsCards;
+using CameraCompanion.Media.Video.Configuration.Private.GraphicsCards;
+using System;
 using System.Windows.Input;
 
 namespace CameraCompanion.Components.Configuration.Customize.Video.Private {
