@@ -5,14 +5,14 @@ namespace CameraCompanion.Components.Configuration.Cameras
     using Telvonex.Core.Logging;
     using Telvonex.UI.Mvvm;
     using Telvonex.UI.UIDispatcher;
-    using Services.Components.Cameras;
-    using Services.Components.Configuration.Cameras;
+    using CameraCompanion.Cameras;
+    using CameraCompanion.Configuration.ConfigurationTasks;
     using VideoSettings;
 
     /// <summary>
     /// View model for a camera configuration.
     /// </summary>
-    public class CameraConfigurationViewModel : ViewModelBase, ICameraConfigurationViewModel, Services.Components.Configuration.Cameras.ICameraConfigurationObserver
+    public class CameraConfigurationViewModel : ViewModelBase, ICameraConfigurationViewModel, CameraCompanion.Configuration.ConfigurationTasks.ICameraConfigurationObserver
     {
         private readonly ICameraConfigurationService cameraConfigurationService;
         private readonly IDispatcherService dispatcherService;

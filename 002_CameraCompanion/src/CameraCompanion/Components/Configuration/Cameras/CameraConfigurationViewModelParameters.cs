@@ -4,7 +4,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
     using Telvonex.Core.Contracts;
 
-    using Services.Components.Cameras;
+    using CameraCompanion.Cameras;
 
     /// <summary>
     /// Parameters needed to create a camera view model.

@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Components.Configuration.Cameras.VideoSettings;
-using Services.Components.Cameras;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

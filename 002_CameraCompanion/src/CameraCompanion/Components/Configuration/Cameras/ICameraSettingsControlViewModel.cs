@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Input;
 using Telvonex.UI.Mvvm;
-using Services.Components.Cameras;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -1,5 +1,5 @@
 using System.Windows.Media;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Windows;
 using Telvonex.UI.Mvvm;
 using Telvonex.Vapix.Shares;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -1,5 +1,5 @@
 using Telvonex.UI.Mvvm;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings
 {
