@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Bcl.Async (System.Threading.Tasks.TaskEx), which the maker's Telvonex.Dewarp library was built against: TaskEx.Run is Task.Run.
+// Stand-in for Microsoft.Bcl.Async (System.Threading.Tasks.TaskEx), which the maker's Telvonex.Dewarp library was built against: TaskEx.Run is Task.Run, TaskEx.FromResult Task.FromResult.
 using System;
 
 namespace System.Threading.Tasks
@@ -8,6 +8,11 @@ namespace System.Threading.Tasks
         public static Task<TResult> Run<TResult>(Func<TResult> function)
         {
             return Task.Run(function);
+        }
+
+        public static Task<TResult> FromResult<TResult>(TResult result)
+        {
+            return Task.FromResult(result);
         }
     }
 }

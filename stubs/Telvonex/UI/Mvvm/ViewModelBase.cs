@@ -117,7 +117,13 @@ namespace Telvonex.UI.Mvvm
         /// <summary>Whether every property keeps the rules registered for it.</summary>
         public bool Validate()
         {
-            return validators.Select(validator => validator.PropertyName).Distinct().All(name => ErrorOf(name) == null);
+            return validators.Select(validator => validator.PropertyName).Distinct().All(name => ErrorOf(name) == null) && OnValidate();
+        }
+
+        /// <summary>A view model's own check beyond its properties' rules, asked by Validate.</summary>
+        protected virtual bool OnValidate()
+        {
+            return true;
         }
 
         protected void NotifyAllPropertiesChanged()

@@ -1,4 +1,4 @@
-using Services.Components.Storage;
+using CameraCompanion.Devices.Storage;
 using System.Windows;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddManually

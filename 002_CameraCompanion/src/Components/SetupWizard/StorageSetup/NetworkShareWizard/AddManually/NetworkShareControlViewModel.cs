@@ -4,8 +4,9 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Windows;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Components.Help;
-using Services.Components.Storage;
+using Common.Help;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddManually
 {

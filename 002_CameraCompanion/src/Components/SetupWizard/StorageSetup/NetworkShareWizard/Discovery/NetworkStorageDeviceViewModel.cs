@@ -1,8 +1,9 @@
 using System.ComponentModel;
 using System.Diagnostics;
 using Telvonex.UI.Mvvm;
+using CameraCompanion.Devices.Storage.NetworkShares;
 using Services.Components.NetworkShares;
-using Services.Components.OS;
+using Common.OS;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Discovery
 {

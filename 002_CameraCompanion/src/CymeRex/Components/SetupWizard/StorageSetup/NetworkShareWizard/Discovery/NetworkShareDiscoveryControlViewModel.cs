@@ -16,11 +16,12 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
     using Telvonex.UI.Mvvm;
     using Telvonex.UI.UIDispatcher;
 
-    using Components.Help;
-    using Core.Components.SsdpDiscovery;
+    using global::Common.Help;
+    using CameraCompanion.Devices.Discovery.SimpleServiceDiscovery;
 
+    using CameraCompanion.Devices.Storage.NetworkShares;
     using Services.Components.NetworkShares;
-    using Services.Components.OS;
+    using global::Common.OS;
 
     using Properties;
 

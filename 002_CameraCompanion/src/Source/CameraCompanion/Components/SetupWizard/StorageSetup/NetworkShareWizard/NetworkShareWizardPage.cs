@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using Telvonex.UI.Mvvm;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Discovery;
 using Core.Components.Shares;
 using Services.Components.NetworkShares;
