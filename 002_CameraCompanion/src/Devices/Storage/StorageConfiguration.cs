@@ -1,4 +1,5 @@
 using Telvonex.Vapix.Disks;
+using Telvonex.Vapix.Shares;
 
 namespace CameraCompanion.Devices.Storage
 {
@@ -14,6 +15,12 @@ namespace CameraCompanion.Devices.Storage
             Disk = disk;
         }
 
+        public StorageConfiguration(Disk disk, NetworkShare networkShare)
+        {
+            Disk = disk;
+            NetworkShare = networkShare;
+        }
+
         public StorageConfiguration(NetworkShareInfo networkShareInfo, bool supportsAutoStorageAssignment)
         {
             NetworkShareInfo = networkShareInfo;
@@ -23,6 +30,9 @@ namespace CameraCompanion.Devices.Storage
         public Disk Disk { get; private set; }
 
         public NetworkShareInfo NetworkShareInfo { get; private set; }
+
+        /// <summary>The camera's share behind a network share disk.</summary>
+        public NetworkShare NetworkShare { get; private set; }
 
         public bool IsSDCard => Disk != null && Disk.IsSDCard;
 

@@ -219,6 +219,15 @@ namespace Telvonex.UI.Mvvm
     public abstract class WindowViewModelBase : ViewModelBase, IWindowViewModelBase
     {
         public ICommand CloseCommand { get; set; }
+
+        /// <summary>Closes the window (a dialog may close with its result instead).</summary>
+        public virtual void Close()
+        {
+            if (CloseCommand != null)
+            {
+                CloseCommand.Execute(null);
+            }
+        }
     }
 
     public abstract class ExtendedWindowViewModelBase : WindowViewModelBase

@@ -22,5 +22,6 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
         GeneralError,
         Canceling,
         Canceled,
+        Untested,
     }
 }

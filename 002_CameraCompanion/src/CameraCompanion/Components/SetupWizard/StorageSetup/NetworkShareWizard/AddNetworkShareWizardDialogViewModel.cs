@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Input;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddManually;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddUsers;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Automatic;
@@ -21,8 +21,9 @@ using CameraCompanion.Controls;
 using CameraCompanion.Properties;
 using Telvonex.UI.Mvvm;
 using Services;
-using Services.Components.Cameras;
-using Services.Components.Storage;
+using CameraCompanion.Cameras;
+using CameraCompanion.Cameras.CameraServiceChanges;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
 {

@@ -10,12 +10,12 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.Mvvm.Validation;
 using Telvonex.Vapix.Shares;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
-using Services.Components.Configuration.Cameras;
-using Services.Components.NetworkAttachedStorage;
-using Services.Components.Storage;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
+using CameraCompanion.Devices.Storage;
 
 namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Automatic
 {
@@ -68,7 +68,7 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
             CameraNasInfoList = new List<CameraNasInfo>();
 
             // Register all cameras for watching
-            foreach (Services.Components.Cameras.Camera camera in cameraService.Cameras)
+            foreach (Camera camera in cameraService.Cameras)
             {
                 cameraConfigurationService.RegisterConfigurationObserver(camera, this);
             }

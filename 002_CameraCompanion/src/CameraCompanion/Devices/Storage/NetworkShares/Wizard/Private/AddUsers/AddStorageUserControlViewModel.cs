@@ -10,7 +10,9 @@ using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Properties;
 using Common.Help;
-using Common.Ui.Validation;
+using CameraCompanion.Components.SetupWizard.StorageSetup;
+using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard;
+using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddUsers;
 
 namespace CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private.AddUsers
 {
