@@ -11,14 +11,14 @@ using Telvonex.UI.Mvvm;
 using Telvonex.UI.Mvvm.Validation;
 using Telvonex.Vapix;
 using Telvonex.Web;
-using CameraCompanion.Components.Help;
+using global::Common.Help;
 using CameraCompanion.Components.Progress;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Automatic;
 using CameraCompanion.Controls;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
-using Services.Components.Cameras.Remove;
-using Services.Components.NetworkAttachedStorage;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras;
+using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {
@@ -202,8 +202,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
                 return cameraConfigurationViewModel != null &&
                     cameraConfigurationViewModel.StatusViewModel != null &&
-                    cameraConfigurationViewModel.StatusViewModel.Status != Services.Components.Configuration.Cameras.ConfigurationStatus.Failed &&
-                    cameraConfigurationViewModel.StatusViewModel.Status != Services.Components.Configuration.Cameras.ConfigurationStatus.InProgress;
+                    cameraConfigurationViewModel.StatusViewModel.Status != global::CameraCompanion.Configuration.ConfigurationTasks.ConfigurationStatus.Error &&
+                    cameraConfigurationViewModel.StatusViewModel.Status != global::CameraCompanion.Configuration.ConfigurationTasks.ConfigurationStatus.Loading;
             }
         }
 
@@ -254,10 +254,10 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
             switch (task.Result)
             {
-                case NasCommunicationResult.Succeeded:
+                case NasCommunicationResult.Success:
                     Status = NasAutomaticConfigurationStatus.Ok;
                     return true;
-                case NasCommunicationResult.AuthenticationError:
+                case NasCommunicationResult.InvalidCredentialsError:
                     Status = NasAutomaticConfigurationStatus.AuthenticationError;
                     return false;
                 case NasCommunicationResult.CommunicationError:
@@ -335,7 +335,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             }
 
             var nasConfiguration = await nasService.BuildNasConfigurationAsync(cameraToRemove.NetworkSharePath.ToHost(), GetNetworkCredential(), cameraToRemove.NetworkSharePath.ToShareName(), cameraNasInfos, ct);
-            if (nasConfiguration.NasCommunicationResult != NasCommunicationResult.Succeeded)
+            if (nasConfiguration.NasCommunicationResult != NasCommunicationResult.Success)
             {
                 return;
             }

@@ -11,7 +11,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
                                        isStoringToAutoConfigurableNas);
         }
 
-        public static string ToHost(string networkSharePath)
+        public static string ToHost(this string networkSharePath)
         {
             var path = networkSharePath;
             while (path.Length > 0 && path[0] == '\\')
@@ -28,7 +28,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             return path;
         }
 
-        public static string ToShareName(string networkSharePath)
+        public static string ToShareName(this string networkSharePath)
         {
             var path = networkSharePath;
             while (path.Length > 0 && path[0] == '\\')

@@ -1,4 +1,4 @@
-using Services.Components.Cameras;
+using CameraCompanion.Cameras;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

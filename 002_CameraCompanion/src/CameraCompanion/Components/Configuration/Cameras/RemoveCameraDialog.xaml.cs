@@ -16,5 +16,10 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             InitializeComponent();
         }
+
+        private void OnPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((IRemoveCameraDialogViewModel)DataContext).Password = PasswordBox.Password;
+        }
     }
 }

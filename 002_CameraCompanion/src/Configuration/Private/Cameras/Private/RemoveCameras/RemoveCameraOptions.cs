@@ -2,7 +2,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
 {
     using CameraCompanion.Devices.Storage.NetworkAttachedStorage;
 
-    internal class RemoveCameraOptions
+    public class RemoveCameraOptions
     {
         public RemoveCameraOptions(bool isStoppingRecordings, bool removePreviousRecordings, CameraNasInfo cameraNasInfo)
         {
