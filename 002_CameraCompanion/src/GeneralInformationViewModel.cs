@@ -13,11 +13,11 @@ using Telvonex.UI.Mvvm;
 using Telvonex.Web;
 using CameraCompanion.Components.Configuration.Cameras.GeneralSettings;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
-using Services.Components.Configuration.Cameras;
-using Services.Components.InternetAccess;
-using Services.Components.OS;
-using Services.Components.RemoteAccess;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Sites.InternetSites;
+using Common.OS;
+using CameraCompanion.RemoteAccess;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -8,11 +8,11 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.Mvvm.Validation;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Components.SetupWizard.AddCameras;
 using CameraCompanion.Controls;
 using CameraCompanion.Properties;
-using Services.Components.OS;
+using Common.OS;
 
 namespace CameraCompanion.Components.Configuration.Cameras.GeneralSettings
 {

@@ -13,6 +13,9 @@ namespace CameraCompanion.Configuration.ConfigurationTasks
         CameraUnsupported,
         ConfigurationError,
         ConfigurationNeedsUpdate,
-        Error
+        Error,
+        NotStarted,
+        Blocked,
+        Updating
     }
 }
