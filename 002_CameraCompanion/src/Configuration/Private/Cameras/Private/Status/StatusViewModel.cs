@@ -8,6 +8,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Status
     using Telvonex.UI.Mvvm;
 
     using CameraCompanion.Configuration.ConfigurationTasks;
+    using CameraCompanion.Components.Configuration.Cameras;
     using CameraCompanion.Properties;
 
     /// <summary>
@@ -33,7 +34,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Status
 
             this.commandManagerService = commandManagerService;
 
-            this.OpenStorageDialogCommand = parameters.SelectCameraAndOpenStorageDialogCommad;
+            this.OpenStorageDialogCommand = new RelayCommand(parameters.SelectCameraAndOpenStorageDialogAction);
             this.RepairConfigurationErrorCommand = new RelayCommand(parameters.RepairConfigurationErrorAction);
         }
 
