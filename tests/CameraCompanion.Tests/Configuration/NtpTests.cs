@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Common.UI.ValidationRules;
 using CameraCompanion.Configuration.Private.Cameras.Private.Commands.Private.Ntp;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;

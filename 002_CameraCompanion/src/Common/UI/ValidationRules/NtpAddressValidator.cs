@@ -1,6 +1,6 @@
 using System;
 
-namespace CameraCompanion.Configuration.Private.Cameras.Private.Commands.Private.Ntp
+namespace CameraCompanion.Common.UI.ValidationRules
 {
     /// <summary>
     /// An NTP server address: a host name or an IP address, not the unset 0.0.0.0.
