@@ -1,6 +1,6 @@
 using System.Globalization;
 using Telvonex.Core.Contracts;
-using CameraCompanion.Framework;
+// using CameraCompanion.Framework; (no such namespace in the tree; nothing here needs it)
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

@@ -61,6 +61,70 @@ namespace CameraCompanion.Tests.Configuration
             }
         }
 
+        [Fact]
+        public async Task TheVideoOverlaySetIsOnTheCameraAndReadBack()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                Assert.False((await service.GetOverlaySettingsAsync(camera)).ShowOverlayText);
+
+                await service.SetVideoStreamOverlay(camera, new OverlaySettings("Lobby", true, "YYYY-MM-DD", "24", true));
+
+                Assert.Equal("Lobby", device.GetParameter("Image.I0.Text.String"));
+                Assert.Equal("yes", device.GetParameter("Image.I0.Text.TextEnabled"));
+                var read = await service.GetOverlaySettingsAsync(camera);
+                Assert.Equal("Lobby", read.OverlayText);
+                Assert.True(read.ShowDateTime);
+                Assert.Equal("YYYY-MM-DD", read.DateFormat);
+                Assert.Equal("24", read.TimeFormat);
+            }
+        }
+
+        [Fact]
+        public async Task RotatingTurnsThePictureToTheNextRotationTheCameraOffers()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+
+                await service.RotateAsync(camera, RotateDirection.Clockwise);
+
+                Assert.Equal("180", device.GetParameter("Image.I0.Appearance.Rotation"));
+                Assert.True(observer.Last.IsRotationSupported);
+            }
+        }
+
+        [Fact]
+        public async Task ACameraThatCannotBeReachedIsReportedWithNoContact()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var camera = program.AddToSite(network.Cameras[1]);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                await service.RefreshConfigurationAsync(camera);
+                service.RegisterConfigurationObserver(camera, observer);
+                network.Dispose();
+
+                await service.RefreshConfigurationAsync(camera);
+
+                Assert.Equal(ConfigurationStatus.NoContact, observer.Last.Status);
+                service.UnregisterConfigurationObserver(camera, observer);
+                await service.RefreshConfigurationAsync(camera);
+                Assert.Equal(2, observer.Told.Count);
+            }
+        }
+
         private class Observer : ICameraConfigurationObserver
         {
             public List<CameraConfiguration> Told { get; } = new List<CameraConfiguration>();

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 using Telvonex.UI.Mvvm;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

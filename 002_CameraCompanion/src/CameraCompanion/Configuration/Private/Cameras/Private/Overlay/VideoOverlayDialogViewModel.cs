@@ -7,6 +7,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Overlay
     using CameraCompanion.Cameras;
     using global::Common.Help;
     using ConfigurationTasks;
+    using CameraCompanion.Components.Configuration.Cameras;
 
     internal class VideoOverlayDialogViewModel : HelpEnabledDialogViewModelBase, IVideoOverlayDialogViewModel
     {
