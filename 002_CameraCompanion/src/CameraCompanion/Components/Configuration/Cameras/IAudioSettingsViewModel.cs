@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using Telvonex.UI.Mvvm;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {

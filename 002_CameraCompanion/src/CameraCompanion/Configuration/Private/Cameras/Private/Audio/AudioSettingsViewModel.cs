@@ -9,6 +9,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Audio
     using Telvonex.UI.Mvvm;
 
     using CameraCompanion.Cameras;
+    using CameraCompanion.Components.Configuration.Cameras;
     using CameraCompanion.Configuration.ConfigurationTasks;
     using CameraCompanion.Media.Audio;
     using CameraCompanion.Properties;
