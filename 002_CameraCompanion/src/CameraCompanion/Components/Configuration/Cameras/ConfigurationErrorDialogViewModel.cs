@@ -1,4 +1,4 @@
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Controls;
 
 namespace CameraCompanion.Components.Configuration.Cameras
