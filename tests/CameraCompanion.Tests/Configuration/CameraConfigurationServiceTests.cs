@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Devices.Storage;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
@@ -122,6 +124,34 @@ namespace CameraCompanion.Tests.Configuration
                 service.UnregisterConfigurationObserver(camera, observer);
                 await service.RefreshConfigurationAsync(camera);
                 Assert.Equal(2, observer.Told.Count);
+            }
+        }
+
+        [Fact]
+        public async Task TheSDCardChosenForACameraIsMadeReadyAndRecordedTo()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                Assert.Equal(StorageStatus.SDCardError, observer.Last.StorageStatus);
+                var sdCard = observer.Last.StorageConfigurations.Single(storage => storage.IsSDCard);
+
+                await service.SetSDCardStorageConfigurationsAsync(new Dictionary<StorageConfiguration, IReadOnlyCollection<CameraId>>
+                {
+                    { sdCard, new[] { camera.Id } }
+                });
+
+                var disk = device.Disks.Single(d => d.Id == "SD_DISK");
+                Assert.Equal("ext4", disk.FileSystem);
+                Assert.Equal("mounted", disk.Status);
+                Assert.Equal("SD_DISK", observer.Last.SelectedStorageConfiguration.DiskId);
+                Assert.Equal("SD_DISK", observer.Last.ContinuousRecordConfiguration.StorageId);
             }
         }
 
