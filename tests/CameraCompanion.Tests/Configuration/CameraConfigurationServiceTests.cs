@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Storage;
+using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
@@ -153,6 +154,44 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.Equal("SD_DISK", observer.Last.SelectedStorageConfiguration.DiskId);
                 Assert.Equal("SD_DISK", observer.Last.ContinuousRecordConfiguration.StorageId);
             }
+        }
+
+        [Fact]
+        public async Task ContinuousRecordingTurnedOnEnablesItsRuleOnTheCameraAndDeactivatingTurnsItOff()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                var continuous = observer.Last.ContinuousRecordConfiguration;
+                Assert.False(continuous.IsEnabled);
+
+                await service.SetCameraRecordConfigurationAsync(Enabled(continuous, true), camera);
+
+                Assert.True(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+                Assert.Equal("true", ContinuousRule(device));
+
+                await service.DeactivateRecordConfigurationsAsync(camera);
+
+                Assert.False(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+                Assert.Equal("false", ContinuousRule(device));
+            }
+        }
+
+        private static string ContinuousRule(StandInDevice device)
+        {
+            return (string)device.ActionRules.Single(rule => (string)rule.Attribute("Name") == "ACC_Continuous").Attribute("Enabled");
+        }
+
+        private static CameraRecordConfiguration Enabled(CameraRecordConfiguration c, bool isEnabled)
+        {
+            return new CameraRecordConfiguration(c.RecordingType, c.StreamProfile, c.StorageId, isEnabled, c.Schedules, c.MotionDetectionWindow,
+                c.ActiveScheduleIds, c.PreBuffer, c.PostBuffer, c.ConditionDescriptions, c.EnabledActionRuleNames);
         }
 
         private class Observer : ICameraConfigurationObserver
