@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Storage;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
@@ -186,6 +187,37 @@ namespace CameraCompanion.Tests.Configuration
         private static string ContinuousRule(StandInDevice device)
         {
             return (string)device.ActionRules.Single(rule => (string)rule.Attribute("Name") == "ACC_Continuous").Attribute("Enabled");
+        }
+
+        [Fact]
+        public async Task AStreamProfileChangedIsOnTheCameraAndTheActiveRecordingRulesAreRestarted()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                await service.SetCameraRecordConfigurationAsync(Enabled(observer.Last.ContinuousRecordConfiguration, true), camera);
+                var high = observer.Last.StreamProfiles.Single(profile => profile.Name == "ACC_High");
+
+                await service.SetStreamProfilesAndRestartRecordingsAsync(new UpdateStreamProfileParameters
+                {
+                    Camera = camera,
+                    VapixCamera = camera.ToVapixCamera(false, false),
+                    StreamProfiles = new[] { high.WithQuality(new Resolution(1280, 720), 15) }
+                });
+
+                Assert.Equal(ConfigurationStatus.Ok, observer.Last.Status);
+                var group = Enumerable.Range(0, 30).Select(i => "StreamProfile.S" + i).First(g => device.GetParameter(g + ".Name") == "ACC_High");
+                Assert.Contains("resolution=1280x720", device.GetParameter(group + ".Parameters"));
+                Assert.Contains("fps=15", device.GetParameter(group + ".Parameters"));
+                Assert.Equal("true", ContinuousRule(device));
+                Assert.True(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+            }
         }
 
         private static CameraRecordConfiguration Enabled(CameraRecordConfiguration c, bool isEnabled)

@@ -200,7 +200,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
             Parameter.RequiresNotNull(cameras);
             foreach (var camera in cameras.ToList())
             {
-                await RestartRecordingRulesAsync(await GetConfigurationAsync(camera));
+                await RestartRecordingRulesAsync(camera);
             }
         }
 
@@ -248,7 +248,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
             }
 
             Update(configuration);
-            await RestartRecordingRulesAsync(configuration);
+            await RestartRecordingRulesAsync(parameters.Camera);
         }
 
         public async Task SetCameraAudioAsync(bool enableAudio, Camera camera)
@@ -280,10 +280,12 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
         }
 
         /// <summary>
-        /// Turns the camera's active recording rules off and on again, so that they start anew.
+        /// Turns the camera's active recording rules off and on again, so that they start anew. The rules are read from
+        /// the camera first, since setting a rule sets its stream profile as the rule has it.
         /// </summary>
-        private async Task RestartRecordingRulesAsync(CameraConfiguration configuration)
+        private async Task RestartRecordingRulesAsync(Camera camera)
         {
+            var configuration = await configurationTaskBuilder.GetCameraConfigurationAsync(camera);
             var enabled = EnabledRecordConfigurations(configuration);
             foreach (var recordConfiguration in enabled)
             {
