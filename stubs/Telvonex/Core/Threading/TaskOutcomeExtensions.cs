@@ -26,6 +26,12 @@ public static class TaskOutcomeExtensions
         return next(await task.ConfigureAwait(false));
     }
 
+    /// <summary>Passes the task's value to <paramref name="next"/> when it has succeeded; a fault or cancellation is passed on.</summary>
+    public static async Task Then<T>(this Task<T> task, Action<T> next)
+    {
+        next(await task.ConfigureAwait(false));
+    }
+
     /// <summary>Starts <paramref name="next"/> when the task has succeeded and ends as it ends; a fault or cancellation is passed on.</summary>
     public static async Task Then(this Task task, Func<Task> next)
     {

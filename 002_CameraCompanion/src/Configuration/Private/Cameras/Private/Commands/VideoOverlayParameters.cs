@@ -1,6 +1,7 @@
 using System;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
+using CameraCompanion.Components.Configuration.Cameras;
 
 namespace CameraCompanion.Configuration.Private.Cameras.Private.Commands
 {
