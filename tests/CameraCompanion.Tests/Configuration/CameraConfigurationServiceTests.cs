@@ -1,7 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Devices.Storage;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
@@ -123,6 +127,103 @@ namespace CameraCompanion.Tests.Configuration
                 await service.RefreshConfigurationAsync(camera);
                 Assert.Equal(2, observer.Told.Count);
             }
+        }
+
+        [Fact]
+        public async Task TheSDCardChosenForACameraIsMadeReadyAndRecordedTo()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                Assert.Equal(StorageStatus.SDCardError, observer.Last.StorageStatus);
+                var sdCard = observer.Last.StorageConfigurations.Single(storage => storage.IsSDCard);
+
+                await service.SetSDCardStorageConfigurationsAsync(new Dictionary<StorageConfiguration, IReadOnlyCollection<CameraId>>
+                {
+                    { sdCard, new[] { camera.Id } }
+                });
+
+                var disk = device.Disks.Single(d => d.Id == "SD_DISK");
+                Assert.Equal("ext4", disk.FileSystem);
+                Assert.Equal("mounted", disk.Status);
+                Assert.Equal("SD_DISK", observer.Last.SelectedStorageConfiguration.DiskId);
+                Assert.Equal("SD_DISK", observer.Last.ContinuousRecordConfiguration.StorageId);
+            }
+        }
+
+        [Fact]
+        public async Task ContinuousRecordingTurnedOnEnablesItsRuleOnTheCameraAndDeactivatingTurnsItOff()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                var continuous = observer.Last.ContinuousRecordConfiguration;
+                Assert.False(continuous.IsEnabled);
+
+                await service.SetCameraRecordConfigurationAsync(Enabled(continuous, true), camera);
+
+                Assert.True(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+                Assert.Equal("true", ContinuousRule(device));
+
+                await service.DeactivateRecordConfigurationsAsync(camera);
+
+                Assert.False(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+                Assert.Equal("false", ContinuousRule(device));
+            }
+        }
+
+        private static string ContinuousRule(StandInDevice device)
+        {
+            return (string)device.ActionRules.Single(rule => (string)rule.Attribute("Name") == "ACC_Continuous").Attribute("Enabled");
+        }
+
+        [Fact]
+        public async Task AStreamProfileChangedIsOnTheCameraAndTheActiveRecordingRulesAreRestarted()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                await service.SetCameraRecordConfigurationAsync(Enabled(observer.Last.ContinuousRecordConfiguration, true), camera);
+                var high = observer.Last.StreamProfiles.Single(profile => profile.Name == "ACC_High");
+
+                await service.SetStreamProfilesAndRestartRecordingsAsync(new UpdateStreamProfileParameters
+                {
+                    Camera = camera,
+                    VapixCamera = camera.ToVapixCamera(false, false),
+                    StreamProfiles = new[] { high.WithQuality(new Resolution(1280, 720), 15) }
+                });
+
+                Assert.Equal(ConfigurationStatus.Ok, observer.Last.Status);
+                var group = Enumerable.Range(0, 30).Select(i => "StreamProfile.S" + i).First(g => device.GetParameter(g + ".Name") == "ACC_High");
+                Assert.Contains("resolution=1280x720", device.GetParameter(group + ".Parameters"));
+                Assert.Contains("fps=15", device.GetParameter(group + ".Parameters"));
+                Assert.Equal("true", ContinuousRule(device));
+                Assert.True(observer.Last.ContinuousRecordConfiguration.IsEnabled);
+            }
+        }
+
+        private static CameraRecordConfiguration Enabled(CameraRecordConfiguration c, bool isEnabled)
+        {
+            return new CameraRecordConfiguration(c.RecordingType, c.StreamProfile, c.StorageId, isEnabled, c.Schedules, c.MotionDetectionWindow,
+                c.ActiveScheduleIds, c.PreBuffer, c.PostBuffer, c.ConditionDescriptions, c.EnabledActionRuleNames);
         }
 
         private class Observer : ICameraConfigurationObserver
