@@ -62,12 +62,15 @@ namespace DeviceStandIn
                 var text = Encoding.UTF8.GetString(await ReadAsync(tls, length) ?? new byte[0]);
                 byte[] answer;
                 var code = Handle(session, operation.Value, text, out answer);
-                await WriteAsync(tls, code, answer);
                 if (session.IsDone)
                 {
+                    // Set up before the last answer goes out: the program reads the camera's parameter once it has it.
                     Device.CompleteRemoteAccessSetup(session);
+                    await WriteAsync(tls, code, answer);
                     return;
                 }
+
+                await WriteAsync(tls, code, answer);
             }
         }
 

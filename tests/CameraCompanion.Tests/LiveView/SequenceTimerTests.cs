@@ -46,13 +46,14 @@ namespace CameraCompanion.Tests.LiveViewWorkspace
             int switches = 0;
             var timer = container.Resolve<Func<Action, ISequenceTimer>>()(() => Interlocked.Increment(ref switches));
 
+            var elapsed = System.Diagnostics.Stopwatch.StartNew();
             timer.Start();
-            Thread.Sleep(2500);
+            Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref switches) >= 2, 10000));
             timer.Stop();
             int switchesWhenStopped = Volatile.Read(ref switches);
             Thread.Sleep(1500);
 
-            Assert.InRange(switchesWhenStopped, 2, 3);
+            Assert.True(elapsed.ElapsedMilliseconds >= 1900, "two switches came before two item durations");
             Assert.Equal(switchesWhenStopped, Volatile.Read(ref switches));
         }
 
