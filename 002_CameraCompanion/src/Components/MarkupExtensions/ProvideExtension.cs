@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Markup;
-using CameraCompanion.Components.DependencyInjection;
+using Common.DependencyInjection;
 
 namespace CameraCompanion.Components.MarkupExtensions
 {
