@@ -165,7 +165,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
 
         protected virtual void OnScheduleTriggered(ScheduleTriggeredEventArgs e)
         {
-            if (e.Trigger == ScheduleTrigger.RecordingFound)
+            if (e.Trigger == ScheduleTrigger.StartPlayback)
             {
                 Log.Debug("ScheduleTriggered - Camera: {0}, Trigger: {1}, PlaybackStart: {2}, IsContinuation: {3}", e.CameraId, e.Trigger, e.PlaybackStart.ToString(DateTimeFormat, CultureInfo.InvariantCulture), e.IsContinuation);
             }
@@ -337,7 +337,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
                     }
                     else if(hasStopped)
                     {
-                        ScheduleTrigger trigger = position < schedule.CurrentScheduledStartTime ? ScheduleTrigger.PlaybackStarted : ScheduleTrigger.PlaybackStopped;
+                        ScheduleTrigger trigger = position < schedule.CurrentScheduledStartTime ? ScheduleTrigger.BeforePlayback : ScheduleTrigger.NoRecordingAvailable;
                         triggers.Add(new ScheduleTriggeredEventArgs(schedule.CameraId, true, trigger));
                     }
                 }
@@ -382,7 +382,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
                     }
                     else
                     {
-                        ScheduleTrigger trigger = position < schedule.CurrentScheduledStartTime ? ScheduleTrigger.PlaybackStarted : ScheduleTrigger.PlaybackStopped;
+                        ScheduleTrigger trigger = position < schedule.CurrentScheduledStartTime ? ScheduleTrigger.BeforePlayback : ScheduleTrigger.NoRecordingAvailable;
                         triggers.Add(new ScheduleTriggeredEventArgs(schedule.CameraId, false, trigger));
                     }
                 }
