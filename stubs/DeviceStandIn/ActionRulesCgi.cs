@@ -67,11 +67,11 @@ namespace DeviceStandIn
                     case "listschedules":
                         return Xml(new XElement("Schedules", engine.Schedules));
                     case "addrule":
-                        return Add(request, engine, engine.Rules, rule => CheckRule(device, engine, rule));
+                        return device.AfterRulesChanged(Add(request, engine, engine.Rules, rule => CheckRule(device, engine, rule)));
                     case "addschedule":
                         return Add(request, engine, engine.Schedules, schedule => schedule.Name == "Schedule" ? null : "not a <Schedule>");
                     case "removerule":
-                        return Remove(request, engine.Rules, "rule");
+                        return device.AfterRulesChanged(Remove(request, engine.Rules, "rule"));
                     case "removeschedule":
                         return Remove(request, engine.Schedules, "schedule");
                     default:

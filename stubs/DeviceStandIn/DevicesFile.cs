@@ -13,7 +13,8 @@ namespace DeviceStandIn
     /// Reads devices.json: { "devices": [ { "kind", "serialNumber", "manufacturer", "model", "friendlyName", "firmware",
     /// "address", "snapshotColor", "users": [ { "name", "password", "group", "ptz", "comment" } ], "parameters": { name: value },
     /// "templates": { template: { name: default } }, "shares": [ name ],
-    /// "applications": [ { "name", "niceName", "version", "architecture", "running" } ] } ] }.
+    /// "applications": [ { "name", "niceName", "version", "architecture", "running" } ],
+    /// "recordings": [ { "disk", "source", "start", "stop", "rule", "resolution", "fps", "locked" } ] } ] }.
     /// </summary>
     internal static class DevicesFile
     {
@@ -69,8 +70,29 @@ namespace DeviceStandIn
                     application.TryGetProperty("running", out var running) && running.GetBoolean()))
                 .ToList();
 
-            return new StandInDevice(kind, serialNumber, manufacturer, model, friendlyName, firmware, address, users, parameters,
+            var played = new StandInDevice(kind, serialNumber, manufacturer, model, friendlyName, firmware, address, users, parameters,
                 templates, shares, Color(Text(device, "snapshotColor") ?? "#808080"), applications);
+            played.SeedRecordings(Items(device, "recordings").Select(ReadRecording).ToList());
+            return played;
+        }
+
+        // A recording the camera has made: { "disk", "source", "start", "stop" (UTC, ISO 8601; no stop: still recording),
+        // "rule", "resolution", "fps", "locked" }.
+        private static StandInRecording ReadRecording(JsonElement recording)
+        {
+            var size = (Text(recording, "resolution") ?? "640x480").ToLowerInvariant().Split('x');
+            var stop = Text(recording, "stop");
+            return new StandInRecording(null, Text(recording, "disk"),
+                recording.TryGetProperty("source", out var source) ? source.GetInt32() : 1,
+                Time(Text(recording, "start")), stop != null ? Time(stop) : (DateTime?)null, Text(recording, "rule"),
+                int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture),
+                recording.TryGetProperty("fps", out var fps) ? fps.GetInt32() : MediaStream.DefaultFrameRate,
+                recording.TryGetProperty("locked", out var locked) && locked.GetBoolean(), null);
+        }
+
+        private static DateTime Time(string value)
+        {
+            return DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
         }
 
         private static string Text(JsonElement element, string name)

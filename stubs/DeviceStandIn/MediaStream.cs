@@ -7,6 +7,7 @@
 // information (an identity matrix), then one frame per 1/fps second stamped with the camera's clock: a JPEG of the
 // camera's colour at the stream's resolution when the codec is jpeg, otherwise a stand-in payload naming the source,
 // profile and frame (the stand-in encodes no H.264), with a sync point each second. It runs until the client leaves.
+// A recording (recordingid=) is played by RecordedStream.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,7 +25,7 @@ namespace DeviceStandIn
 
         public const string ContentType = "application/x-telvonex-media";
 
-        private const int DefaultFrameRate = 10;
+        internal const int DefaultFrameRate = 10;
 
         private static readonly string[] Codecs = { "h264", "jpeg", "mpeg4" };
 
@@ -36,11 +37,7 @@ namespace DeviceStandIn
                 return Authentication.Challenge(device);
             }
 
-            // The cameras' recordings are not played yet.
-            if (request.QueryValue("recordingid") != null)
-            {
-                return HttpResponse.NotFound();
-            }
+            if (request.QueryValue("recordingid") != null) return RecordedStream.Handle(device, request);
 
             int camera = 1;
             var cameraValue = request.QueryValue("camera");
@@ -78,9 +75,7 @@ namespace DeviceStandIn
                 return HttpResponse.BadRequest("# Error: video codec '" + codec + "' is not supported");
             }
 
-            var resolutions = (device.GetParameter("Properties.Image.I" + (camera - 1) + ".Resolution")
-                    ?? device.GetParameter("Properties.Image.Resolution") ?? string.Empty)
-                .Split(',', StringSplitOptions.RemoveEmptyEntries);
+            var resolutions = Resolutions(device, camera);
             var resolution = Value(parameters, "resolution") ?? resolutions.FirstOrDefault();
             if (resolution == null || !resolutions.Contains(resolution, StringComparer.OrdinalIgnoreCase))
             {
@@ -112,7 +107,7 @@ namespace DeviceStandIn
         }
 
         // The Parameters of the camera's stream profile of that name, or null.
-        private static string FindProfile(StandInDevice device, string name)
+        internal static string FindProfile(StandInDevice device, string name)
         {
             var profiles = device.ListParameters(new[] { "StreamProfile" }, new List<string>());
             var nameParameter = profiles.FirstOrDefault(parameter => parameter.Key.EndsWith(".Name", StringComparison.OrdinalIgnoreCase) && parameter.Value == name);
@@ -123,6 +118,14 @@ namespace DeviceStandIn
 
             var group = nameParameter.Key.Substring(0, nameParameter.Key.Length - ".Name".Length);
             return device.GetParameter(group + ".Parameters") ?? string.Empty;
+        }
+
+        // The resolutions of video source N (1, 2, ...).
+        internal static string[] Resolutions(StandInDevice device, int camera)
+        {
+            return (device.GetParameter("Properties.Image.I" + (camera - 1) + ".Resolution")
+                    ?? device.GetParameter("Properties.Image.Resolution") ?? string.Empty)
+                .Split(',', StringSplitOptions.RemoveEmptyEntries);
         }
 
         private static int SourceCount(StandInDevice device)

@@ -163,6 +163,8 @@ namespace DeviceStandIn
             {
                 parameters[StripRoot(name)] = value;
             }
+
+            AfterParameterSet(StripRoot(name));
         }
 
         /// <summary>

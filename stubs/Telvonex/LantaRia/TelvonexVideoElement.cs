@@ -3,6 +3,7 @@
 // frames there (the wire form of the Telvonex.MediaStreaming stand-in) and reports what it reads: the natural size and
 // audio of the stream's media type, buffering until the first video frame, the position of the frames shown, the end
 // of the stream and a broken stream; it keeps its state and the values set and raises its events on its dispatcher.
+// A recording's stream is read at the pace it would be shown (its frame times at the speed ratio, held while paused).
 using System;
 using System.IO;
 using System.Net.Http;
@@ -27,7 +28,7 @@ namespace LantaRia
         private CancellationTokenSource reading;
 
         private Uri source;
-        private VideoPlayerState state = VideoPlayerState.Closed;
+        private volatile VideoPlayerState state = VideoPlayerState.Closed;
         private bool isBuffering;
         private int openCount;
 
@@ -160,10 +161,15 @@ namespace LantaRia
             return await response.Content.ReadAsStreamAsync(ct);
         }
 
-        // Reads the stream's frames until it ends, breaks or another source is opened.
+        // Reads the stream's frames until it ends, breaks or another source is opened. A recording's stream (its stream
+        // information gives its start position) is played as a renderer would: each frame shown when its time has come at
+        // the speed ratio, none while paused, the position counted from the start position.
         private async Task ReadAsync(Stream stream, int open, CancellationToken ct)
         {
             DateTime? firstVideoTime = null;
+            TimeSpan? startPosition = null;
+            DateTime lastFrameTime = DateTime.MinValue;
+            DateTime lastShown = DateTime.MinValue;
             try
             {
                 using (stream)
@@ -188,10 +194,21 @@ namespace LantaRia
                                 this.InvalidateMeasure();
                             });
                         }
+                        else if (frame.MajorFormat == MajorFormat.StreamInfo)
+                        {
+                            startPosition = StartPosition(frame);
+                        }
                         else if (frame.MajorFormat == MajorFormat.Video && !frame.IsPreroll)
                         {
+                            if (startPosition.HasValue && firstVideoTime.HasValue)
+                            {
+                                await this.WaitUntilShownAsync(lastShown, frame.StartTime - lastFrameTime, ct);
+                            }
+
+                            lastFrameTime = frame.StartTime;
+                            lastShown = DateTime.UtcNow;
                             firstVideoTime = firstVideoTime ?? frame.StartTime;
-                            var position = frame.StartTime - firstVideoTime.Value;
+                            var position = (startPosition ?? TimeSpan.Zero) + (frame.StartTime - firstVideoTime.Value);
                             this.OnDispatcher(open, () =>
                             {
                                 this.SetBuffering(false);
@@ -214,6 +231,40 @@ namespace LantaRia
                     this.OnGraphEvent(GraphEventCode.StreamError, e.HResult);
                     this.OnGraphEvent(GraphEventCode.Complete, 0);
                 });
+            }
+        }
+
+        // The start position a recording's stream information gives ("...;position=<ticks>;..."); null for a live stream.
+        private static TimeSpan? StartPosition(MediaFrame frame)
+        {
+            foreach (var part in System.Text.Encoding.UTF8.GetString(frame.GetData()).Split(';'))
+            {
+                long ticks;
+                if (part.StartsWith("position=", StringComparison.Ordinal)
+                    && long.TryParse(part.Substring("position=".Length), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out ticks))
+                {
+                    return TimeSpan.FromTicks(ticks);
+                }
+            }
+
+            return null;
+        }
+
+        // Waits while paused, and until the frame's time after the last one shown has passed at the speed ratio.
+        private async Task WaitUntilShownAsync(DateTime lastShown, TimeSpan sinceLastFrame, CancellationToken ct)
+        {
+            while (this.state == VideoPlayerState.Paused)
+            {
+                await Task.Delay(20, ct);
+                lastShown = DateTime.UtcNow;
+            }
+
+            var speed = this.SpeedRatio > 0 ? this.SpeedRatio : 1.0;
+            var due = lastShown + TimeSpan.FromTicks((long)(Math.Max(0, sinceLastFrame.Ticks) / speed));
+            var wait = due - DateTime.UtcNow;
+            if (wait > TimeSpan.Zero)
+            {
+                await Task.Delay(wait, ct);
             }
         }
 

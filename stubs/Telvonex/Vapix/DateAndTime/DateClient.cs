@@ -1,4 +1,4 @@
-// Stand-in for the maker's library Telvonex.Vapix: sets a device's clock through an HTTP request to its date.cgi.
+// Stand-in for the maker's library Telvonex.Vapix: reads and sets a device's clock through an HTTP request to its date.cgi.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -33,6 +33,21 @@ namespace Telvonex.Vapix.DateAndTime
             {
                 throw new VapixException("The device " + device + " did not set its date: " + answer);
             }
+        }
+
+        /// <summary>
+        /// date.cgi?action=get answers the device's clock in UTC (yyyy-MM-ddTHH:mm:ssZ).
+        /// </summary>
+        public async Task<DateTime> GetDateAndTimeAsync(VapixDevice device, CancellationToken ct)
+        {
+            var answer = (await VapixHttp.GetTextAsync(device, Path, new[] { VapixHttp.Pair("action", "get") }, ct).ConfigureAwait(false)).Trim();
+            DateTime time;
+            if (!DateTime.TryParse(answer, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out time))
+            {
+                throw new VapixProtocolException("The device " + device + " sent an unreadable date: " + answer);
+            }
+
+            return time;
         }
     }
 }

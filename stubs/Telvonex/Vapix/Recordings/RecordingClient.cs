@@ -12,7 +12,9 @@ namespace Telvonex.Vapix.Recordings
 {
     /// <summary>
     /// record/list.cgi?diskid=&amp;maxnumberofresults=&amp;sortorder=ascending|descending[&amp;starttime=&amp;stoptime=&amp;recordingid=][&amp;source=]
-    /// answers &lt;Recordings&gt;&lt;Recording RecordingId DiskId StartTime StopTime/&gt;&lt;/Recordings&gt; (times in ISO 8601, UTC).
+    /// answers &lt;Recordings&gt;&lt;Recording RecordingId DiskId StartTime StopTime StartTimeLocal EventId RecordingStatus Locked&gt;
+    /// &lt;Video Width Height FrameRate/&gt;&lt;/Recording&gt;&lt;/Recordings&gt; (times in ISO 8601, UTC; no StopTime while recording;
+    /// RecordingStatus completed, recording, partialfault or fault; Locked yes or no).
     /// </summary>
     public class RecordingClient : IRecordingClient
     {
@@ -69,7 +71,43 @@ namespace Telvonex.Vapix.Recordings
                 (string)recording.Attribute("RecordingId"),
                 (string)recording.Attribute("DiskId"),
                 Time((string)recording.Attribute("StartTime")),
-                Time((string)recording.Attribute("StopTime")))).ToList();
+                Time((string)recording.Attribute("StopTime")),
+                LocalTime((string)recording.Attribute("StartTimeLocal")),
+                (string)recording.Attribute("EventId"),
+                Status((string)recording.Attribute("RecordingStatus")),
+                string.Equals((string)recording.Attribute("Locked"), "yes", StringComparison.OrdinalIgnoreCase),
+                Number((string)recording.Element("Video")?.Attribute("Width")),
+                Number((string)recording.Element("Video")?.Attribute("Height")),
+                Number((string)recording.Element("Video")?.Attribute("FrameRate")))).ToList();
+        }
+
+        private static DateTimeOffset? LocalTime(string value)
+        {
+            DateTimeOffset result;
+            return DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ? result : (DateTimeOffset?)null;
+        }
+
+        private static RecordingStatus Status(string value)
+        {
+            switch (value)
+            {
+                case "completed":
+                    return RecordingStatus.Ok;
+                case "recording":
+                    return RecordingStatus.Recording;
+                case "partialfault":
+                    return RecordingStatus.PartialFault;
+                case "fault":
+                    return RecordingStatus.Fault;
+                default:
+                    return RecordingStatus.Unknown;
+            }
+        }
+
+        private static int Number(string value)
+        {
+            int result;
+            return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out result) ? result : 0;
         }
 
         private static DateTime? Time(string value)
