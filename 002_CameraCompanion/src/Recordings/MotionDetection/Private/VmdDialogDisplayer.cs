@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
 using CameraCompanion.Recordings.ActionRules;
 using Telvonex.Vapix;

@@ -2,11 +2,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Telvonex.Vapix;
 using Telvonex.Vapix.ActionRules;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Recordings.ActionRules;
-using RuleConditionApi = CameraCompanion.Recordings.ActionRules.RuleConditionApi;
+using RuleConditionApi = Telvonex.Vapix.ActionRules.RuleConditionApi;
 using VapixApplications = Telvonex.Vapix.Applications;
 
 namespace CameraCompanion.Recordings.MotionDetection.Private
