@@ -25,6 +25,13 @@ namespace CameraCompanion.Media.Video
         {
         }
 
+        // The motion detection dialog's named options of its video (the CCTV profile, playing at once, the overlays): the
+        // video control reads only the camera and the quality.
+        public VideoControlViewModelParameters(Camera camera, StreamProfileQuality quality, bool showCctvProfile, bool isPlaying, bool isClickableOverlayEnabled, bool isOverlayEnabled, bool hasPtzSupport = false)
+            : this(camera, quality, hasPtzSupport, isInSplit: false, isInFullScreen: false, isInSequence: false)
+        {
+        }
+
         public Camera Camera { get; }
         public StreamProfileQuality Quality { get; }
         public bool HasPtzSupport { get; }

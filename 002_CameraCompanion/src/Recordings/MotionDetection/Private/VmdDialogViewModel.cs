@@ -1,4 +1,4 @@
-using Telvonex.UI.Commands;
+using Telvonex.UI;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.Video;

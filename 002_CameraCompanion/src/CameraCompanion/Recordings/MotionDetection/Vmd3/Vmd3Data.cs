@@ -1,4 +1,5 @@
 using CameraCompanion.Cameras;
+using Telvonex.Vapix;
 using CameraCompanion.Recordings.MotionDetection.Private.Vmd3;
 
 namespace CameraCompanion.Recordings.MotionDetection.Vmd3
