@@ -119,5 +119,26 @@ namespace CameraCompanion.Tests.MotionDetection
             Assert.Null(device.GetParameter("Motion.M1.Name"));
             Assert.Equal("ACC_Window", (await service.GetDefaultMotionDetectionWindowAsync(camera, CancellationToken.None)).Name);
         }
+
+        [Fact]
+        public async Task EachVideoSourceOfADualSensorCameraHasAWindowOfItsOwn()
+        {
+            var device = network.Cameras[2];
+            var first = program.AddToSite(device, 0);
+            var second = program.AddToSite(device, 1);
+            var service = program.Resolve<IMotionDetectionService>();
+
+            await service.SetVmdConfigurationAsync(second,
+                new Vmd1Configuration(new Rectangle(100, 100, 1000, 1000), Rectangle.Empty, MotionDetectionSensitivity.Low), CancellationToken.None);
+            await service.SetVmdConfigurationAsync(first,
+                new Vmd1Configuration(new Rectangle(200, 200, 3000, 3000), Rectangle.Empty, MotionDetectionSensitivity.High), CancellationToken.None);
+
+            Assert.Equal("ACC_Window2", device.GetParameter("Motion.M0.Name"));
+            Assert.Equal("1", device.GetParameter("Motion.M0.ImageSource"));
+            Assert.Equal("ACC_Window1", device.GetParameter("Motion.M1.Name"));
+            Assert.Equal("0", device.GetParameter("Motion.M1.ImageSource"));
+            Assert.Equal(new Rectangle(100, 100, 1000, 1000), (await service.GetVmdConfigurationAsync(second, CancellationToken.None)).IncludeWindow);
+            Assert.Equal(MotionDetectionSensitivity.High, (await service.GetVmdConfigurationAsync(first, CancellationToken.None)).Sensitivity);
+        }
     }
 }
