@@ -27,6 +27,18 @@ namespace Telvonex.UI.Mvvm
 
         public int CountSelected => this.Count(item => item.IsSelected);
 
+        /// <summary>
+        /// Adds the items at the end, in their order.
+        /// </summary>
+        public void AddRange(IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                Add(item);
+            }
+        }
+
+
         protected override void InsertItem(int index, T item)
         {
             item.IsSelectedChanged += OnIsSelectedChanged;

@@ -316,8 +316,27 @@ namespace Telvonex.UI.Mvvm
             set { Set(value); }
         }
 
+        /// <summary>
+        /// Gets or sets the window's top edge (NaN: placed by the window).
+        /// </summary>
+        public double Top
+        {
+            get { return Get<double>(); }
+            set { Set(value); }
+        }
+
+        /// <summary>
+        /// Gets or sets the window's left edge (NaN: placed by the window).
+        /// </summary>
+        public double Left
+        {
+            get { return Get<double>(); }
+            set { Set(value); }
+        }
+
         protected virtual void ShowHelp()
         {
         }
     }
 }
+

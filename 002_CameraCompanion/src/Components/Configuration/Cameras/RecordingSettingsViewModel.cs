@@ -16,22 +16,23 @@ namespace CameraCompanion.Components.Configuration.Cameras
     using Telvonex.Vapix;
     using Telvonex.Vapix.ActionRules;
     using Telvonex.Vapix.ActionRules.Events;
-    using Telvonex.Vapix.Models;
-    using Components.Configuration.Cameras.RecordingProfiles;
+    using CameraCompanion.Recordings.Schedules;
+    using CameraCompanion.Recordings.Profiles;
     using Components.Configuration.Cameras.VideoSettings;
-    using Core.Components;
-    using Core.Components.Settings;
-    using Services.Components;
-    using Services.Components.Cameras;
-    using Services.Components.Configuration;
-    using Services.Components.Configuration.Cameras;
-    using Services.Components.MotionDetection.Vmd;
-    using Services.Components.RecordConfiguration;
-    using Services.Components.RecordSchedule;
-    using Services.Components.StreamProfiles;
-    using Services.Components.Storage;
+    using CameraCompanion.Recordings.Profiles.Settings;
+    using CameraCompanion.Recordings.ActionRules;
+    using CameraCompanion.Cameras;
+    using CameraCompanion.Configuration.ConfigurationTasks;
+    using CameraCompanion.Devices.Storage;
+    using CameraCompanion.Media.StreamProfiles;
+    using CameraCompanion.Recordings.MotionDetection.Vmd1;
+    using CameraCompanion.Media.StreamProfiles.Resolutions;
+    // using Services.Components.RecordSchedule; (no such namespace in the tree; its types are in the lines above)
+    // using Services.Components.StreamProfiles; (no such namespace in the tree; its types are in the lines above)
+    // using Services.Components.Storage; (no such namespace in the tree; its types are in the lines above)
 
-    public class RecordingSettingsViewModel : ViewModelBase, IRecordingSettingsViewModel
+
+    internal class RecordingSettingsViewModel : ViewModelBase, IRecordingSettingsViewModel
     {
         private readonly string highProfileNamePrefix;
 
@@ -54,6 +55,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
         private CameraRecordConfiguration continuousRecordConfiguration;
 
         private bool hasApplicationSupport;
+
+        private bool hasVmd3Support;
 
         private bool hasPirSupport;
 
@@ -168,7 +171,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get
             {
-                if ((this.storageStatus == StorageStatus.Enough || this.storageStatus == StorageStatus.Warning) && this.configurationStatus == ConfigurationStatus.Success)
+                if ((this.storageStatus == StorageStatus.SDCard || this.storageStatus == StorageStatus.NetworkShare) && this.configurationStatus == ConfigurationStatus.Ok)
                 {
                     return true;
                 }
@@ -181,7 +184,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get
             {
-                if (this.configurationStatus != ConfigurationStatus.Success)
+                if (this.configurationStatus != ConfigurationStatus.Ok)
                 {
                     return this.IsContinuousTicked;
                 }
@@ -202,7 +205,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get
             {
-                if (this.configurationStatus != ConfigurationStatus.Success)
+                if (this.configurationStatus != ConfigurationStatus.Ok)
                 {
                     return this.IsMotionTicked;
                 }
@@ -281,7 +284,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get
             {
-                if ((this.storageStatus == StorageStatus.Enough || this.storageStatus == StorageStatus.Warning) && (this.configurationStatus == ConfigurationStatus.Success || this.configurationStatus == ConfigurationStatus.CameraUnsupported))
+                if ((this.storageStatus == StorageStatus.SDCard || this.storageStatus == StorageStatus.NetworkShare) && (this.configurationStatus == ConfigurationStatus.Ok || this.configurationStatus == ConfigurationStatus.CameraUnsupported))
                 {
                     return Visibility.Visible;
                 }
@@ -294,7 +297,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get
             {
-                if ((this.storageStatus == StorageStatus.Enough || this.storageStatus == StorageStatus.Warning) && (this.configurationStatus == ConfigurationStatus.Success))
+                if ((this.storageStatus == StorageStatus.SDCard || this.storageStatus == StorageStatus.NetworkShare) && (this.configurationStatus == ConfigurationStatus.Ok))
                 {
                     return Visibility.Visible;
                 }
@@ -317,11 +320,12 @@ namespace CameraCompanion.Components.Configuration.Cameras
             this.storageStatus = cameraConfiguration.StorageStatus;
             this.hasPirSupport = cameraConfiguration.HasPirSupport;
             this.hasApplicationSupport = cameraConfiguration.HasApplicationSupport;
+            this.hasVmd3Support = cameraConfiguration.HasVmd3Support;
             this.isMultiPortDevice = cameraConfiguration.IsMultiplePortDevice;
             this.isMultiViewDevice = cameraConfiguration.IsMultipleViewDevice;
             this.streamProfiles = cameraConfiguration.StreamProfiles;
             
-            if (this.configurationStatus == ConfigurationStatus.Success)
+            if (this.configurationStatus == ConfigurationStatus.Ok)
             {
                 if (this.continuousRecordConfiguration != null)
                 {
@@ -484,11 +488,11 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
         private async Task ChangeRecordingTypeAsync(IProfileDialogViewModel profileDialogViewModel, RecordingType oldRecordingType)
         {
-            if (profileDialogViewModel.RecordingType == RecordingType.EnhancedVideoMotion)
+            if (profileDialogViewModel.RecordingType == RecordingType.Vmd3)
             {
                 await this.cameraConfigurationService.InstallAndStartEnhancedVideoMotionAsync(this.camera, this.motionDetectionWindow).ConfigureAwait(false);
             }
-            else if (oldRecordingType == RecordingType.EnhancedVideoMotion)
+            else if (oldRecordingType == RecordingType.Vmd3)
             {
                 await this.cameraConfigurationService.StopEnhancedVideoMotionAsync(this.camera).ConfigureAwait(false);
                 await this.GetMotionDetectionWindowAsync(profileDialogViewModel).ConfigureAwait(false);
@@ -511,7 +515,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             IEnumerable<string> enabledActionRuleNames)
         {
             int preBufferSeconds = 0, postBufferSeconds = 0;
-            if (type == RecordingType.VideoMotion || type == RecordingType.Pir || type == RecordingType.Manual || type == RecordingType.EnhancedVideoMotion)
+            if (type.IsMotionOrCustomType())
             {
                 preBufferSeconds = this.defaultMotionBuffersSetting.Value.PreBuffer;
                 postBufferSeconds = this.defaultMotionBuffersSetting.Value.PostBuffer;
@@ -535,7 +539,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
         private async Task GetMotionDetectionWindowAsync(IProfileDialogViewModel profileDialogViewModel)
         {
-            if (profileDialogViewModel.IsVideoMotionSelected)
+            if (profileDialogViewModel.MotionSelectionControlViewModel.IsVideoMotionSelected)
             {
                 this.motionDetectionWindow = await this.cameraConfigurationService.GetOrAddMotionDetectionWindowAsync(this.camera).ConfigureAwait(false);
             }
@@ -579,7 +583,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
                 scheduleIds = indirectlyAffectedConfiguration.ActiveScheduleIds;
             }
 
-            var profileDialogViewModel = this.profileDialogViewModelProvider(new ProfileDialogParameters(this.camera, this.hasPirSupport, this.resolutions, recordConfiguration.ActiveScheduleIds, recordConfiguration.Schedules, recordingType, recordConfiguration.StreamProfile, this.streamProfiles, scheduleIds, isActive, this.hasApplicationSupport, this.isMultiViewDevice, this.isMultiPortDevice));
+            var profileDialogViewModel = this.profileDialogViewModelProvider(new ProfileDialogParameters(this.camera, this.hasPirSupport, this.resolutions, recordConfiguration.ActiveScheduleIds, recordConfiguration.Schedules, recordingType, recordConfiguration.StreamProfile, this.streamProfiles, scheduleIds, isActive, this.hasApplicationSupport, this.hasVmd3Support, this.isMultiViewDevice, this.isMultiPortDevice));
+
             var dialogResult = this.viewService.ShowDialog<ProfileDialog>(this, profileDialogViewModel);
 
             if (dialogResult == true)
@@ -654,7 +659,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
         private async Task<UpdateStreamProfileParameters> BuildStreamProfileParametersAsync(IProfileDialogViewModel profileDialog)
         {
             var videoSettings = profileDialog.ProfileSelectionControlViewModel.VideoSettingsDialogViewModel;
-            var vapixCamera = CameraConvert.ToVapixCamera(this.camera, this.isMultiPortDevice, this.isMultiViewDevice);
+            var vapixCamera = this.camera.ToVapixCamera(this.isMultiPortDevice, this.isMultiViewDevice);
+
 
             var updateStreamProfileParameters = new UpdateStreamProfileParameters
             {

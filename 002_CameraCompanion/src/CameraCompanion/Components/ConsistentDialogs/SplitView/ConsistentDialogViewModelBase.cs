@@ -4,11 +4,12 @@ using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using CameraCompanion.Components.ApplicationWindow;
 using CameraCompanion.Components.Recordings.FrameByFrame;
-using Core.Components.Settings;
+using global::Common.Settings;
+using CameraCompanion.Common.UI.ConsistentDialogs;
 
 namespace CameraCompanion.Components.ConsistentDialogs
 {
-  public abstract class ConsistentDialogViewModelBase : Controls.HelpEnabledDialogViewModelBase
+  public abstract class ConsistentDialogViewModelBase : global::Common.Help.HelpEnabledDialogViewModelBase
   {
     #region Constants
 
@@ -27,7 +28,8 @@ namespace CameraCompanion.Components.ConsistentDialogs
 
     #region Constructors
 
-    protected ConsistentDialogViewModelBase(IReadWriteSetting<WindowPropertiesSerializable> dialogSettings, IScreenParameters screenParameters, Help.IHelpService helpService, Help.HelpId helpId) :
+    protected ConsistentDialogViewModelBase(IReadWriteSetting<WindowPropertiesSerializable> dialogSettings, IScreenParameters screenParameters, global::Common.Help.IHelpService helpService, global::Common.Help.HelpId helpId) :
+
       base(helpId, helpService)
     {
       Parameter.RequiresNotNull(dialogSettings, "dialogSettings");

@@ -6,7 +6,9 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.Vapix;
 using CameraCompanion.Cameras;
-using CameraCompanion.Common.UI.Progress;
+using CameraCompanion.Components.Progress;
+using CameraCompanion.Components.Configuration.Cameras.VideoSettings;
+
 using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Properties;

@@ -11,6 +11,8 @@ namespace CameraCompanion.Recordings.Profiles.Settings
     using CameraCompanion.Recordings.Profiles.Settings.Private.Bitrate;
     using CameraCompanion.Recordings.Profiles.Settings.Private.FrameRate;
     using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
+    using CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private.SplitVideo;
+
 
     internal class ProfileSettingsControlViewModel : ViewModelBase, IProfileSettingsControlViewModel
     {

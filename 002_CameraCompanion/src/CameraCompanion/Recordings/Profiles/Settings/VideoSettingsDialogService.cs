@@ -7,6 +7,9 @@ namespace CameraCompanion.Recordings.Profiles.Settings
     using Media.StreamProfiles;
     using Media.StreamProfiles.Resolutions;
     using ActionRules;
+    using Telvonex.Vapix;
+    using CameraCompanion.Components.Configuration.Cameras.VideoSettings;
+
 
     internal class VideoSettingsDialogService : IVideoSettingsDialogService
     {

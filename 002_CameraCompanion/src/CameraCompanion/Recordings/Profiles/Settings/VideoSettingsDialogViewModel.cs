@@ -4,7 +4,10 @@ namespace CameraCompanion.Recordings.Profiles.Settings
     using System.Windows;
     using Telvonex.Core.Contracts;
     using CameraCompanion.Cameras;
-    using CameraCompanion.Common.UI.ConsistentDialogs;
+    using CameraCompanion.Components.ConsistentDialogs;
+    using CameraCompanion.Components.ApplicationWindow;
+    using CameraCompanion.Components.Configuration.Cameras.VideoSettings;
+
     using CameraCompanion.Media.StreamProfiles;
     using CameraCompanion.Properties;
     using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;

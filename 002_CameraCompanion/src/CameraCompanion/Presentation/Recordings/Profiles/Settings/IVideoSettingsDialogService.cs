@@ -5,6 +5,9 @@ namespace CameraCompanion.Recordings.Profiles.Settings
     using CameraCompanion.Media.StreamProfiles;
     using CameraCompanion.Media.StreamProfiles.Resolutions;
     using Cameras;
+    using Telvonex.Vapix;
+    using CameraCompanion.Components.Configuration.Cameras.VideoSettings;
+
 
     internal interface IVideoSettingsDialogService
     {

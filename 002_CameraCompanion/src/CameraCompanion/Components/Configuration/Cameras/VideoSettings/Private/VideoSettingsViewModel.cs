@@ -8,9 +8,10 @@ using Telvonex.Vapix;
 using CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private;
 using CameraCompanion.Components.Progress;
 using CameraCompanion.Properties;
-using Services.Components.Cameras;
-using Services.Components.Configuration.Cameras;
-using Services.Components.StreamProfiles;
+using CameraCompanion.Recordings.Profiles.Settings;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Media.StreamProfiles;
+
 
 namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
 {
@@ -115,19 +116,19 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
 
     private Task<VideoSettingsDialogParameters> RetrievesVideoSettingsParametersAsync()
     {
-      VapixCamera vapixCamera = CameraConvert.ToVapixCamera(currentCameraConfiguration.Camera, currentCameraConfiguration.IsMultiplePortDevice, currentCameraConfiguration.IsMultipleViewDevice);
+      VapixCamera vapixCamera = currentCameraConfiguration.Camera.ToVapixCamera(currentCameraConfiguration.IsMultiplePortDevice, currentCameraConfiguration.IsMultipleViewDevice);
 
       return videoSettingsDialogService.GetVideoSettingsDialogParametersAsync(
         currentCameraConfiguration.Camera, vapixCamera,
         GetHighStreamProfile(currentCameraConfiguration.StreamProfiles, vapixCamera),
         GetLowStreamProfile(currentCameraConfiguration.StreamProfiles, vapixCamera),
         currentCameraConfiguration.Resolutions,
-        currentCameraConfiguration.StorageStatus != StorageStatus.NotSupported);
+        currentCameraConfiguration.StorageStatus != StorageStatus.NoStorage);
     }
 
     private bool CanOpenVideoSettingsDialog()
     {
-      return currentCameraConfiguration != null && currentCameraConfiguration.Status == ConfigurationStatus.Success;
+      return currentCameraConfiguration != null && currentCameraConfiguration.Status == ConfigurationStatus.Ok;
     }
 
     private StreamProfile GetHighStreamProfile(System.Collections.Generic.IEnumerable<StreamProfile> availableProfiles, VapixCamera vapixCamera)

@@ -1,6 +1,9 @@
 using Telvonex.Core.Contracts;
-using Services.Components.Cameras;
-using Services.Components.StreamProfiles;
+using CameraCompanion.Cameras;
+using CameraCompanion.Media.StreamProfiles;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
+using Telvonex.Vapix;
+
 using System.Collections.Generic;
 
 namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings {

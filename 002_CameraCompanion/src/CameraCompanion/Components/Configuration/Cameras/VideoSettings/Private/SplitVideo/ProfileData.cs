@@ -2,7 +2,8 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
 {
   using Telvonex.Core.Contracts;
 
-  using Services.Components.StreamProfiles;
+  using CameraCompanion.Media.StreamProfiles.Resolutions;
+
 
   internal class ProfileData
   {

@@ -5,16 +5,18 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
 
   using Telvonex.Core.Contracts;
 
-  using CameraCompanion.Components.LiveView;
-  using CameraCompanion.Components.Media;
+  using CameraCompanion.Media.Video;
+  using CameraCompanion.Media.Status;
 
-  using Services.Components.CameraCapabilities;
-  using Services.Components.MediaStreaming;
-  using Services.Components.Playback;
-  using Services.Components.StreamingSessions;
-  using Services.Components.StreamProfiles;
+  using CameraCompanion.Devices.Parameters;
+  using CameraCompanion.Media.Streaming;
+  using CameraCompanion.Recordings.Playback;
+  using CameraCompanion.Media.StreamingSessions;
+  using CameraCompanion.Media.StreamProfiles;
+  using CameraCompanion.Media.StreamProfiles.Resolutions;
+  using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
 
-  internal class SplitCameraControlViewModel : CameraControlViewModelBase, ISplitCameraControlViewModel
+  internal class SplitCameraControlViewModel : VideoControlViewModelBase, IProfileVideoControlViewModel
   {
     private readonly IDataRateObserver dataRateObserver;
     private readonly IHardwareDecodingSetting hardwareDecodingSetting;
@@ -26,11 +28,11 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
     private readonly VideoId videoId = VideoId.NewId();
     private bool isUsingDefaultStreamProfile = true;
 
-    public SplitCameraControlViewModel(CameraControlViewModelParameters parameters, IStreamingSessionService streamingSessionService,
-      ICapabilitiesService capabilitiesService, ICameraStatusControlViewModel cameraStatusControlViewModel, IUrlBuilder urlBuilder, 
+    public SplitCameraControlViewModel(VideoControlViewModelParameters parameters, IStreamingSessionService streamingSessionService,
+      IDeviceParametersCache parametersCache, ICameraStatusControlViewModel cameraStatusControlViewModel, IUrlBuilder urlBuilder, 
       IStreamProfileSettingsService streamProfileSettingsService, IReconnectionTimer reconnectionTimer,
       IDataRateObserver dataRateObserver, IHardwareDecodingSetting hardwareDecodingSetting, IPreferHigherQualityVideoSetting preferHigherQualityVideoSetting)
-      : base(parameters, streamingSessionService, capabilitiesService, cameraStatusControlViewModel, urlBuilder, streamProfileSettingsService, reconnectionTimer)
+      : base(parameters, streamingSessionService, parametersCache, cameraStatusControlViewModel, urlBuilder, streamProfileSettingsService, reconnectionTimer)
     {
       this.dataRateObserver = dataRateObserver;
       this.hardwareDecodingSetting = hardwareDecodingSetting;
@@ -72,13 +74,16 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
       this.isUsingDefaultStreamProfile = false;
     }
 
-    protected override ILiveMediaConfiguration GetLiveViewConfig(int videoSourceIndex, Capabilities capabilities)
+    protected override ILiveMediaConfiguration GetLiveViewConfig(int videoSourceIndex, CachedParameters capabilities)
     {
       if (this.isUsingDefaultStreamProfile)
       {
         return base.GetLiveViewConfig(videoSourceIndex, capabilities);
+
       }
       return new CustomLiveMediaConfiguration(this.resolution, this.frameRate);
+
+
     }
 
     protected override void UpdateDataRate(DataRate dataRate)

@@ -6,18 +6,20 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
   using Telvonex.Core.Contracts;
   using Telvonex.UI.Mvvm;
 
-  using CameraCompanion.Components.LiveView;
+  using CameraCompanion.Media.Video;
 
-  using Services.Components.Cameras;
-  using Services.Components.StreamingSessions;
-  using Services.Components.StreamProfiles;
+  using CameraCompanion.Cameras;
+  using CameraCompanion.Media.StreamingSessions;
+  using CameraCompanion.Media.StreamProfiles;
+  using CameraCompanion.Media.Status;
+  using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
 
   internal class SplitVideoControlViewModel : ViewModelBase, ISplitVideoControlViewModel
   {
-    private readonly Func<CameraControlViewModelParameters, ISplitCameraControlViewModel> profileCameraProvider;
+    private readonly Func<VideoControlViewModelParameters, IProfileVideoControlViewModel> profileCameraProvider;
 
     public SplitVideoControlViewModel(Camera camera, IObservableProfileSettings observableProfileSettings, IProfileChangeDelay profileChangeDelay,
-      Func<CameraControlViewModelParameters, ISplitCameraControlViewModel> profileCameraProvider)
+      Func<VideoControlViewModelParameters, IProfileVideoControlViewModel> profileCameraProvider)
     {
       Parameter.RequiresNotNull(camera);
 
@@ -37,15 +39,15 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
         .Subscribe(profileData => this.LowProfileCameraViewModel.ChangeProfileAsync(profileData.Resolution, profileData.FrameRate).FailOnFaulted());
     }
 
-    public ISplitCameraControlViewModel HighProfileCameraViewModel
+    public IProfileVideoControlViewModel HighProfileCameraViewModel
     {
-      get { return Get<ISplitCameraControlViewModel>(); }
+      get { return Get<IProfileVideoControlViewModel>(); }
       private set { Set(value); }
     }
 
-    public ISplitCameraControlViewModel LowProfileCameraViewModel
+    public IProfileVideoControlViewModel LowProfileCameraViewModel
     {
-      get { return Get<ISplitCameraControlViewModel>(); }
+      get { return Get<IProfileVideoControlViewModel>(); }
       private set { Set(value); }
     }
 
@@ -71,17 +73,18 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
       return this.LowProfileCameraViewModel.VideoId;
     }
 
-    private ISplitCameraControlViewModel CreateHighProfileCamera(Camera camera)
+    private IProfileVideoControlViewModel CreateHighProfileCamera(Camera camera)
     {
-      ISplitCameraControlViewModel splitCameraControlViewModel = this.profileCameraProvider(new CameraControlViewModelParameters(camera, StreamProfileQuality.High));
+      IProfileVideoControlViewModel splitCameraControlViewModel = this.profileCameraProvider(new VideoControlViewModelParameters(camera, StreamProfileQuality.High, isInSplit: false));
       this.HighCameraStatusControlViewModel = splitCameraControlViewModel.CameraStatusControlViewModel;
 
       return splitCameraControlViewModel;
     }
 
-    private ISplitCameraControlViewModel CreateLowProfileCamera(Camera camera)
+    private IProfileVideoControlViewModel CreateLowProfileCamera(Camera camera)
     {
-      ISplitCameraControlViewModel splitCameraControlViewModel = this.profileCameraProvider(new CameraControlViewModelParameters(camera, StreamProfileQuality.Low));
+      IProfileVideoControlViewModel splitCameraControlViewModel = this.profileCameraProvider(new VideoControlViewModelParameters(camera, StreamProfileQuality.Low, isInSplit: false));
+
       this.LowCameraStatusControlViewModel = splitCameraControlViewModel.CameraStatusControlViewModel;
 
       return splitCameraControlViewModel;

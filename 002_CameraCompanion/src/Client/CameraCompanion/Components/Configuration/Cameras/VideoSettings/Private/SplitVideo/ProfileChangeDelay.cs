@@ -1,4 +1,6 @@
 using System;
+using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
+
 
 namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private.SplitVideo
 {

@@ -2,6 +2,8 @@ using System;
 using System.Reactive.Subjects;
 
 using Telvonex.Core.DependencyInjection;
+using CameraCompanion.Recordings.Profiles.Settings.Private.SplitVideo;
+
 
 namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private.SplitVideo
 {
