@@ -152,6 +152,7 @@ namespace CameraCompanion.Tests.Configuration
                 var disk = device.Disks.Single(d => d.Id == "SD_DISK");
                 Assert.Equal("ext4", disk.FileSystem);
                 Assert.Equal("mounted", disk.Status);
+                Assert.Equal(StorageStatus.SDCard, observer.Last.StorageStatus);
                 Assert.Equal("SD_DISK", observer.Last.SelectedStorageConfiguration.DiskId);
                 Assert.Equal("SD_DISK", observer.Last.ContinuousRecordConfiguration.StorageId);
             }

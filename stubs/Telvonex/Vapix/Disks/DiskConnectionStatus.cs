@@ -1,4 +1,6 @@
 // Stand-in for the maker's library Telvonex.Vapix: the state of a device's disk.
+// A mounted disk is the one the program records to: the storage preparation waits for Mounted and the camera configuration
+// counts a Connected disk as working, so the two names are one state (a camera reports "mounted").
 namespace Telvonex.Vapix.Disks
 {
     public enum DiskConnectionStatus
@@ -6,7 +8,7 @@ namespace Telvonex.Vapix.Disks
         Unknown,
         OK,
         Connected,
-        Mounted,
+        Mounted = Connected,
         Unmounted,
         NotMounted,
         Registered,
