@@ -92,7 +92,7 @@ namespace CameraCompanion.Tests.Storage
         }
 
         /// <summary>A copy of devices.json whose devices stand at loopback addresses of their own (127.x.y.z, at random).</summary>
-        private static string NasOfItsOwn()
+        internal static string NasOfItsOwn()
         {
             var devices = JsonNode.Parse(File.ReadAllText(StandInNetwork.DefaultDevicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
             var bytes = RandomNumberGenerator.GetBytes(2);

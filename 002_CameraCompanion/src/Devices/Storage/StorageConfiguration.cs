@@ -15,10 +15,11 @@ namespace CameraCompanion.Devices.Storage
             Disk = disk;
         }
 
-        public StorageConfiguration(Disk disk, NetworkShare networkShare)
+        public StorageConfiguration(Disk disk, NetworkShare networkShare, bool supportsAutoStorageAssignment = false)
         {
             Disk = disk;
             NetworkShare = networkShare;
+            this.supportsAutoStorageAssignment = supportsAutoStorageAssignment;
         }
 
         public StorageConfiguration(NetworkShareInfo networkShareInfo, bool supportsAutoStorageAssignment)
@@ -40,6 +41,12 @@ namespace CameraCompanion.Devices.Storage
 
         public bool IsNetworkShare => NetworkShareInfo != null || Disk != null && Disk.IsNetworkShare;
 
+        /// <summary>The network share's path (\\host\share); null for an SD card, or a share disk whose share the camera did not list.</summary>
+        public string Path => NetworkShareInfo != null ? NetworkShareInfo.Path : NetworkShare?.Path;
+
+        /// <summary>A network share on a NAS that the program configures (its users and quotas).</summary>
+        public bool IsAutoConfigurable => IsNetworkShare && supportsAutoStorageAssignment;
+
         /// <summary>
         /// The age in days after which the camera removes recordings from this storage; null when it keeps them.
         /// </summary>
@@ -56,7 +63,7 @@ namespace CameraCompanion.Devices.Storage
                 return Disk.FileSystem != DiskFileSystem.Ext4 || Disk.Status == DiskConnectionStatus.Unmounted;
             }
 
-            return IsNetworkShare && supportsAutoStorageAssignment;
+            return IsAutoConfigurable;
         }
     }
 }
