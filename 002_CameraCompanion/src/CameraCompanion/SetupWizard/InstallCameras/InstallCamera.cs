@@ -47,6 +47,9 @@ namespace CameraCompanion.SetupWizard.InstallCameras
         /// <summary>A network share the camera is to record to that it does not have yet (the install adds it).</summary>
         public NetworkShareInfo ShareToInstall { get; set; }
 
+        /// <summary>The tilt orientation chosen in the setup wizard for a fisheye camera that had none (NotApplicable otherwise).</summary>
+        public Telvonex.Dewarp.TiltOrientation TiltOrientation { get; set; }
+
         public bool IsStorageToUseNetworkShare
         {
             get { return StorageToUse != null ? StorageToUse.IsNetworkShare : ShareToInstall != null; }

@@ -194,7 +194,8 @@ namespace CameraCompanion.Components.SetupWizard.Finish
                 camera.ModelName, camera.IsMultiplePortDevice, camera.IsMultipleViewDevice)
             {
                 StorageToUse = camera.StorageToUse,
-                ShareToInstall = camera.ShareToInstall
+                ShareToInstall = camera.ShareToInstall,
+                TiltOrientation = camera.TiltOrientation
             };
         }
     }
