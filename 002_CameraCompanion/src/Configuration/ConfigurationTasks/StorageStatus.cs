@@ -6,6 +6,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks
     public enum StorageStatus
     {
         Unknown,
+        NotConfigured,
         NoStorage,
         SDCard,
         SDCardError,

@@ -18,7 +18,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
     /// Keeps the configuration of each camera as last read or changed, tells the camera's observers each time it
     /// changes, and carries out each change on the camera through the configuration tasks.
     /// </summary>
-    internal class CameraConfigurationService : ICameraConfigurationService
+    internal class CameraConfigurationService : ICameraConfigurationService, ICameraConfigurationAdapterService
     {
         private readonly IConfigurationTaskBuilder configurationTaskBuilder;
         private readonly IRotationService rotationService;
@@ -95,6 +95,14 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
                         observers.Remove(camera);
                     }
                 }
+            }
+        }
+
+        public IEnumerable<CameraConfiguration> GetCameraConfigurations(string serialNumber)
+        {
+            lock (syncRoot)
+            {
+                return configurations.Values.Where(configuration => configuration.Camera.SerialNumber == serialNumber).ToList();
             }
         }
 

@@ -14,7 +14,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         /// <summary>
         /// Gets a command to open the storage dialog.
         /// </summary>
-        RelayCommandAsync EditCommand { get; }
+        global::Common.Commands.IAsyncCommand EditCommand { get; }
 
         /// <summary>
         /// Gets whether to display the storage.

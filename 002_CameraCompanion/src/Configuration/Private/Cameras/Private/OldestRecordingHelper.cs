@@ -3,6 +3,7 @@ using System.Globalization;
 
 using Telvonex.Core;
 using Telvonex.Core.Logging;
+using CameraCompanion.Components.Configuration.Cameras;
 
 namespace CameraCompanion.Configuration.Private.Cameras.Private
 {

@@ -8,6 +8,8 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Storage
     using Telvonex.UI.Mvvm;
 
     using global::CameraCompanion.Cameras;
+    using global::CameraCompanion.Components.SetupWizard.StorageSetup;
+    using global::CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard;
     using global::CameraCompanion.Configuration.ConfigurationTasks;
     using global::CameraCompanion.Devices.Storage;
     using global::CameraCompanion.Devices.Storage.NetworkAttachedStorage;

@@ -6,7 +6,8 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Storage
     using global::Telvonex.UI.Mvvm;
 
     using global::CameraCompanion.Cameras;
-    using global::CameraCompanion.Common.UI.Progress;
+    using global::CameraCompanion.Components.Configuration.Cameras.Storage;
+    using global::CameraCompanion.Components.Progress;
     using global::CameraCompanion.Configuration.ConfigurationTasks;
     using global::CameraCompanion.Devices.Storage;
     using global::CameraCompanion.Properties;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Telvonex.Vapix;
 using Telvonex.Vapix.ActionRules.Actions.V1;
 using Telvonex.Vapix.ActionRules.Actions.V2;
 using CameraCompanion.Cameras;

@@ -4,6 +4,7 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.Vapix.Shares;
 using CameraCompanion.Cameras;
+using CameraCompanion.Components.Configuration.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Properties;

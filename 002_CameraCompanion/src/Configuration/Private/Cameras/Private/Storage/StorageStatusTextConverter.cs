@@ -1,3 +1,4 @@
+using System;
 using Telvonex.Core.Contracts;
 using Telvonex.Vapix.Disks;
 using CameraCompanion.Properties;
