@@ -10,7 +10,7 @@ namespace CameraCompanion.Recordings.Private {
     using Telvonex.UI.Mvvm;
     using ApplicationWindow.Workspace;
     using Cameras;
-    using Common.Help;
+    using global::Common.Help;
     using Export;
     using Investigation;
     using LogIn;

@@ -1,8 +1,8 @@
 using Telvonex.Core.Contracts;
 using Telvonex.Core.DependencyInjection;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Base.ViewModel;
-using Services.Components.Playback;
+using CameraCompanion.Recordings.Private;
+using CameraCompanion.Recordings.Playback;
 
 namespace CameraCompanion.Components.Recordings
 {

@@ -9,7 +9,7 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
     ///     A service for displaying video in thumbnails on the LiveView and Playback page.
     /// </summary>
     [SingleInstance]
-    internal class ThumbnailDisplayService : IThumbnailDisplayService
+    internal class ThumbnailDisplayService : IThumbnailDisplayService, Recordings.Thumbnails.IThumbnailDisplayService
     {
         private readonly IShowVideoInThumbnailsSetting showVideoInThumbnailsSetting;
 

@@ -12,7 +12,7 @@ using Telvonex.Core.Logging;
 using CameraCompanion.Recordings.Playback.Scheduling;
 using Telvonex.UI;
 using System.Windows.Threading;
-using CameraCompanion.Recordings.Plugins.RecordingPlugin.HighlightedMedia;
+using CameraCompanion.Recordings.Thumbnails;
 
 namespace CameraCompanion.Recordings.Thumbnails.Private
 {
@@ -28,7 +28,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
         private readonly IPlaybackService playbackService;
 
         public ItemPlaybackControlViewModel(IPlaybackService playbackService, IDispatcherService dispatcherService, IPlaybackStatusControlViewModel statusControlViewModel, Func<PlaybackVideoParameters, IPlaybackVideoControlViewModel> playbackVideoViewModelProvider, IThumbnailDisplayService thumbnailDisplayService, IClockService clockService, Camera camera)
-            : base(playbackService, dispatcherService, statusControlViewModel, playbackVideoViewModelProvider, thumbnailDisplayService, isPip: true)
+            : base(playbackService, dispatcherService, statusControlViewModel, playbackVideoViewModelProvider, thumbnailDisplayService, isThumbnail: true)
         {
             Parameter.RequiresNotNull(camera, nameof(camera));
             Parameter.RequiresNotNull(clockService, nameof(clockService));

@@ -79,7 +79,7 @@ namespace CameraCompanion.Recordings.Timeline.Private
             ZoomCommand = new RelayCommand(CalcZoomStep);
             GoToTimeCommand = new RelayCommand(OpenGoToTimeDialog);
             this.timelineItems = new ObservableCollection<ITimelineControlItemViewModel>();
-            this.DateTimeInterval = new DateTimeInterval(startTime: DateTime.Now.Date.AddDays(-1), endTime: DateTime.Now.Date);
+            this.DateTimeInterval = new DateTimeInterval(start: DateTime.Now.Date.AddDays(-1), end: DateTime.Now.Date);
 
             StepLeftCommand = new RelayCommand(playbackService.JumpBackward);
             StepRightCommand = new RelayCommand(playbackService.JumpForward);

@@ -1,8 +1,9 @@
 namespace CameraCompanion.Recordings.Thumbnails
 {
     using System;
+    using CameraCompanion.LiveView.Thumbnails.Private;
 
-    public interface IThumbnailDisplayService
+    internal interface IThumbnailDisplayService
     {
         event EventHandler<VideoInThumbnailsEventArgs> VideoInThumbnailsChanged;
 

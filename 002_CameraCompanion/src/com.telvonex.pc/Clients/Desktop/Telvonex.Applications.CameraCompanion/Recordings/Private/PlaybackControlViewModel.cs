@@ -9,6 +9,7 @@ using CameraCompanion.Media.Video;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
 using CameraCompanion.Recordings.Thumbnails;
+using VideoInThumbnailsEventArgs = CameraCompanion.LiveView.Thumbnails.Private.VideoInThumbnailsEventArgs;
 
 using Microsoft.Win32;
 
