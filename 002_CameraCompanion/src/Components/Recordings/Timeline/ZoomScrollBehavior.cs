@@ -6,7 +6,8 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Properties;
-using Services.Components.Recordings;
+using CameraCompanion.Recordings.Timeline;
+using CameraCompanion.Recordings.Timeline.Private;
 
 namespace CameraCompanion.Components.Recordings.Timeline
 {
