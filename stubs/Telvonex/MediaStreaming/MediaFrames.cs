@@ -17,6 +17,7 @@ namespace Telvonex.MediaStreaming
         VideoInfo = 5,
         StreamInfo = 6,
         EndOfStream = 7,
+        H264 = 8,
     }
 
     public class MediaFrame
