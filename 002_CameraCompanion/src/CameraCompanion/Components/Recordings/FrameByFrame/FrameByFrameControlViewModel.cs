@@ -18,11 +18,12 @@ using Telvonex.UI.UIDispatcher;
 using CameraCompanion.Components.Snapshot;
 using CameraCompanion.Components.Snapshot.Result;
 using CameraCompanion.Components.Startup;
-using Services.Components.CameraCapabilities;
-using Services.Components.Cameras;
-using Services.Components.Playback;
-using Services.Components.StreamTranscoding;
+using CameraCompanion.Devices.Parameters;
+using CameraCompanion.Cameras;
+using CameraCompanion.Recordings.Playback;
+using CameraCompanion.Recordings.Investigation.Private.StreamTranscoding;
 using Telvonex.Vapix;
+using Telvonex.MediaStreaming;
 
 namespace CameraCompanion.Components.Recordings.FrameByFrame
 {
@@ -30,7 +31,7 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
         Justification = "Not needed to dispose CancellationTokenSource")]
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling",
         Justification = "The maintainability is ok.")]
-    public class FrameByFrameControlViewModel : ViewModelBase, IFrameByFrameControlViewModel
+    internal class FrameByFrameControlViewModel : ViewModelBase, IFrameByFrameControlViewModel
     {
         private const int SmallStepFpsLimit = 12;
         private const int ThumbnailDecodeHeight = 120; // The height of one thumbnail
@@ -45,7 +46,7 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
         private readonly Func<Telvonex.Core.Threading.IProgress<double>> progressProvider;
         private readonly Func<FrameItemParameters, IFrameItemViewModel> frameItemProvider;
         private readonly ICommandManagerService commandManagerService;
-        private readonly ICapabilitiesService capabilitiesService;
+        private readonly IDeviceParametersCache capabilitiesService;
         private readonly IRenderCapabilityService renderCapabilityService;
         private readonly IDewarpSnapshotHelper dewarpSnapshotHelper;
         private readonly ISnapshotResultService snapshotResultService;
@@ -69,7 +70,7 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
             Func<Telvonex.Core.Threading.IProgress<double>> progressProvider,
             Func<FrameItemParameters, IFrameItemViewModel> frameItemProvider,
             ICommandManagerService commandManagerService,
-            ICapabilitiesService capabilitiesService,
+            IDeviceParametersCache capabilitiesService,
             IRenderCapabilityService renderCapabilityService,
             IDewarpSnapshotHelper dewarpSnapshotHelper,
             ISnapshotResultService snapshotResultService,
@@ -185,7 +186,7 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
 
         public bool IsDewarpEffectSupported
         {
-            get { return TiltOrientation != TiltOrientation.None && renderCapabilityService.IsWPFDewarpSupported; }
+            get { return TiltOrientation != TiltOrientation.NotApplicable && renderCapabilityService.IsWPFDewarpSupported; }
         }
 
         public bool IsUsingDigitalPtz 
@@ -261,7 +262,7 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
             var cameraId = playbackService.SelectedCamera.Id;
             try
             {
-                Capabilities capabilities = await capabilitiesService.GetCapabilitiesAsync(cameraId);
+                CachedParameters capabilities = await capabilitiesService.GetParametersAsync(cameraId);
                 TiltOrientation = ConvertTiltOrientation(capabilities.TiltOrientation);
             }
             catch (CameraRemovedException exception)
@@ -274,18 +275,18 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
             }
         }
 
-        private static TiltOrientation ConvertTiltOrientation(Services.Components.CameraCapabilities.TiltOrientation tiltOrientation)
+        private static TiltOrientation ConvertTiltOrientation(TiltOrientation tiltOrientation)
         {
             switch (tiltOrientation)
             {
-                case Services.Components.CameraCapabilities.TiltOrientation.Downward:
-                    return TiltOrientation.Downward;
-                case Services.Components.CameraCapabilities.TiltOrientation.Sideway:
-                    return TiltOrientation.Sideway;
-                case Services.Components.CameraCapabilities.TiltOrientation.Upward:
-                    return TiltOrientation.Upward;
+                case TiltOrientation.Ceiling:
+                    return TiltOrientation.Ceiling;
+                case TiltOrientation.Wall:
+                    return TiltOrientation.Wall;
+                case TiltOrientation.Desk:
+                    return TiltOrientation.Desk;
                 default:
-                    return TiltOrientation.None;
+                    return TiltOrientation.NotApplicable;
             }
         }
 

@@ -1,4 +1,4 @@
-using CameraCompanion.Components.Recordings.Timeline;
+using CameraCompanion.Recordings.Timeline;
 using CameraCompanion.Controls;
 
 namespace CameraCompanion.Components.Recordings.FrameByFrame

@@ -2,15 +2,15 @@ using System;
 using Telvonex.Core.Contracts;
 using Telvonex.Dewarp;
 using Telvonex.UI.Mvvm;
-using CameraCompanion.Base.ViewModel;
+using CameraCompanion.Recordings.Investigation.Private;
 using CameraCompanion.Components.ApplicationWindow;
 using CameraCompanion.Components.ConsistentDialogs;
-using CameraCompanion.Components.Help;
+using Common.Help;
 using CameraCompanion.Properties;
 
 namespace CameraCompanion.Components.Recordings.FrameByFrame
 {
-    public class FrameByFrameDialogViewModel : ConsistentDialogViewModelBase, IFrameByFrameDialogViewModel
+    public class FrameByFrameDialogViewModel : ConsistentDialogViewModelBase, IFrameByFrameDialogViewModel, CameraCompanion.Recordings.Investigation.IFrameByFrameDialogViewModel
     {
         public FrameByFrameDialogViewModel(IHelpService helpService, IFrameByFrameDialogSettings dialogSettings, IScreenParameters screenParameters,
                                            Func<Action, IFrameByFrameControlViewModel> frameByFrameViewModelProvider)
