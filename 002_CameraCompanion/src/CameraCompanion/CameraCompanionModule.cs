@@ -30,6 +30,12 @@ namespace CameraCompanion
                 .AsSelf()
                 .SingleInstance()
                 .OnActivating(args => SetSettingsService(args.Context, args.Instance));
+
+            // A generic class (Progress<T>, ItemWaiter<T>) serves each closed form of its generic interfaces.
+            builder.RegisterAssemblyOpenGenericTypes(assemblies)
+                .Where(IsGenericComponent)
+                .AsImplementedInterfaces()
+                .AsSelf();
         }
 
         private static bool IsComponent(Type type)
@@ -37,6 +43,15 @@ namespace CameraCompanion
             return type.IsClass && !type.IsAbstract && !type.IsGenericTypeDefinition
                 && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Attribute).IsAssignableFrom(type)
                 && !typeof(Exception).IsAssignableFrom(type) && !typeof(Module).IsAssignableFrom(type)
+                && !type.IsDefined(typeof(CompilerGeneratedAttribute), false)
+                && HasLoadableConstructors(type);
+        }
+
+        private static bool IsGenericComponent(Type type)
+        {
+            return type.IsClass && !type.IsAbstract && type.IsGenericTypeDefinition
+                && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Attribute).IsAssignableFrom(type)
+                && !typeof(Exception).IsAssignableFrom(type)
                 && !type.IsDefined(typeof(CompilerGeneratedAttribute), false)
                 && HasLoadableConstructors(type);
         }

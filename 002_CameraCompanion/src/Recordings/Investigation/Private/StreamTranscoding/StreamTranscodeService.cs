@@ -37,7 +37,8 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding
 
             Log.Info("Reading the frames of recording {0} of {1} from {2:o} to {3:o}", recordingId, camera.Id, startTime, stopTime);
             var serverInformation = new MediaServerInformation(camera.Address, camera.Port, camera.Credentials, camera.VideoSourceIndex);
-            var receiver = new MediaFrameReceiver(startTime, stopTime, progressProducer);
+            var progress = progressProducer ?? Telvonex.Core.Threading.Progress<double>.None;
+            var receiver = new MediaFrameReceiver(startTime, stopTime, progress.Report);
             var filterThread = filterThreadProvider.CreateRecordingOutputThread(serverInformation, recordingId, startTime, stopTime, receiver, ThreadType, discardAudio: true);
             try
             {
@@ -49,7 +50,7 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding
             }
 
             cancellationToken.ThrowIfCancellationRequested();
-            (progressProducer ?? Telvonex.Core.Threading.Progress<double>.None).Report(1d);
+            progress.Report(1d);
             return receiver.Frames.ToList();
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Telvonex.Core.Threading;
 using Telvonex.MediaStreaming;
 
 namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Private
@@ -15,14 +14,14 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Pri
     {
         private readonly DateTime startTime;
         private readonly DateTime stopTime;
-        private readonly IProgressProducer<double> progress;
+        private readonly Action<double> reportProgress;
         private readonly List<JpegFrame> frames = new List<JpegFrame>();
 
-        public MediaFrameReceiver(DateTime startTime, DateTime stopTime, IProgressProducer<double> progress)
+        public MediaFrameReceiver(DateTime startTime, DateTime stopTime, Action<double> reportProgress)
         {
             this.startTime = startTime;
             this.stopTime = stopTime;
-            this.progress = progress ?? Telvonex.Core.Threading.Progress<double>.None;
+            this.reportProgress = reportProgress;
         }
 
         public IList<JpegFrame> Frames => frames;
@@ -64,7 +63,7 @@ namespace CameraCompanion.Recordings.Investigation.Private.StreamTranscoding.Pri
             frames.Add(jpegFrame);
             if (stopTime > startTime)
             {
-                progress.Report(Math.Min(1d, (mediaFrame.StartTime - startTime).Ticks / (double)(stopTime - startTime).Ticks));
+                reportProgress?.Invoke(Math.Min(1d, (mediaFrame.StartTime - startTime).Ticks / (double)(stopTime - startTime).Ticks));
             }
         }
     }
