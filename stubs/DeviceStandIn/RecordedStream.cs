@@ -104,9 +104,9 @@ namespace DeviceStandIn
 
                 // From the sync point (each second of the recording) at or before the start.
                 var fromStart = start < recording.StartTime ? TimeSpan.Zero : start - recording.StartTime;
-                var frame = (long)(fromStart.Ticks / interval.Ticks) / fps * fps;
+                var frame = fromStart.Ticks / TimeSpan.TicksPerSecond * fps;
 
-                var firstTime = recording.StartTime + TimeSpan.FromTicks(frame * interval.Ticks);
+                var firstTime = FrameTime(frame, fps);
                 await WriteFrameAsync(stream, 4, true, firstTime, Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "video h264 {0} {1}", recording.Width, recording.Height)), ct);
                 var identity = new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
                 await WriteFrameAsync(stream, 5, true, firstTime, identity.SelectMany(BitConverter.GetBytes).ToArray(), ct);
@@ -114,7 +114,7 @@ namespace DeviceStandIn
                 var started = DateTime.UtcNow;
                 for (; ; frame++)
                 {
-                    var time = recording.StartTime + TimeSpan.FromTicks(frame * interval.Ticks);
+                    var time = FrameTime(frame, fps);
                     if (stop.HasValue && time > stop.Value)
                     {
                         return;
@@ -142,6 +142,12 @@ namespace DeviceStandIn
                         device.SerialNumber, recording.Id, frame));
                     await WriteFrameAsync(stream, 1, frame % fps == 0, time, data, ct);
                 }
+            }
+
+            // Frame N of the recording was recorded N/fps seconds after its start.
+            private DateTime FrameTime(long frame, int fps)
+            {
+                return recording.StartTime + TimeSpan.FromTicks(frame * TimeSpan.TicksPerSecond / fps);
             }
 
             // The recording as the camera has it now (one being made may have stopped).

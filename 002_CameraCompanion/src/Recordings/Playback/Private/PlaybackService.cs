@@ -207,13 +207,10 @@ namespace CameraCompanion.Recordings.Playback.Private
         {
             var jumpTime = playbackJumpTimeSetting.TimeSpanValue;
             var target = clockService.Position - jumpTime;
-            if (scheduleService.HasRecording(target))
+            clockService.MoveToPosition(target);
+            if (!scheduleService.HasRecording(target))
             {
-                clockService.MoveToPosition(target);
-            }
-            else
-            {
-                // Back into the end of the recording before.
+                // From a gap back into the end of the recording before.
                 scheduleService.MoveToPreviousRecordingEnd(jumpTime);
             }
         }
