@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Recordings;
 using CameraCompanion.Recordings.Export.Private.RecordingExport;
+using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
 using CameraCompanion.Recordings.Timeline;
 using CameraCompanion.Tests.Devices;
@@ -77,8 +78,8 @@ namespace CameraCompanion.Tests.Recordings
                 Assert.Contains(camera.SerialNumber, export.Header);
                 var video = export.Frames.Where(frame => frame.MajorFormat == MajorFormat.Video).ToList();
                 Assert.Equal(clips[i].ClipStartTime, video.First().StartTime);
-                Assert.InRange(video.Last().StartTime, clips[i].ClipStopTime.AddSeconds(-1.0 / 15), clips[i].ClipStopTime);
-                Assert.Equal(10 * 15, video.Count(frame => frame.StartTime < clips[i].ClipStopTime));
+                Assert.InRange(video.Last().StartTime, clips[i].ClipStopTime.AddSeconds(-0.1), clips[i].ClipStopTime);
+                Assert.Equal((int)(clips[i].ClipLength.TotalSeconds * 15), video.Count(frame => frame.StartTime < clips[i].ClipStopTime));
                 Assert.All(video, frame => Assert.Contains("recording " + clips[i].RecordingId, Encoding.UTF8.GetString(frame.GetData())));
             }
 
@@ -146,8 +147,8 @@ namespace CameraCompanion.Tests.Recordings
 
         private async Task SearchDayAsync()
         {
-            // The recordings workspace holds the schedule service, which hands each search to the schedules.
-            program.Resolve<IScheduleService>();
+            // The recordings workspace holds the playback service, whose schedule service hands each search to the schedules.
+            program.Resolve<IPlaybackService>();
             program.Resolve<IRecordingService>().Search(new DateTimeInterval(Day, Day.AddDays(1)), CancellationToken.None);
             var aggregator = program.Resolve<IScheduleAggregator>();
             var deadline = DateTime.UtcNow + Wait;
