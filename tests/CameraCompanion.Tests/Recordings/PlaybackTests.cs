@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Media.Status;
 using CameraCompanion.Media.StreamingSessions;
+using CameraCompanion.Media.Video;
 using CameraCompanion.Recordings;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
@@ -145,6 +146,55 @@ namespace CameraCompanion.Tests.Recordings
             playback.NextRecording();
             Assert.Equal(Day.AddHours(10).AddMinutes(41), clock.Position);
             Assert.Equal(ScheduleTrigger.NoRecordingAvailable, Triggers().Last(e => e.CameraId == camera.Id).Trigger);
+        }
+
+        [Fact]
+        public async Task ClockFollowsTheMainVideoOnlyOnceItsPlaybackStartedAndTellsWhenARecordingIsLeft()
+        {
+            playback.SetSelectedCamera(camera);
+            Search();
+            await TriggerAsync(e => e.RecordingClip != null);
+
+            clock.MoveToPosition(Day.AddHours(9).AddSeconds(-2));
+            clock.UpdateTick(Day.AddHours(9).AddSeconds(-1));
+            Assert.Equal(Day.AddHours(9).AddSeconds(-2), clock.Position);
+
+            clock.StartAcceptTickUpdates();
+            clock.UpdateTick(Day.AddHours(9).AddSeconds(1));
+
+            Assert.Equal(Day.AddHours(9).AddSeconds(1), clock.Position);
+            var left = Triggers().Last(e => e.CameraId == camera.Id);
+            Assert.True(left.IsContinuation);
+            Assert.Equal(ScheduleTrigger.BeforePlayback, left.Trigger);
+        }
+
+        [Fact]
+        public async Task PlaybackVideoFollowsPauseAndTellsItsPositionAndEnd()
+        {
+            playback.SetSelectedCamera(camera);
+            Search();
+            var clip = (await TriggerAsync(e => e.RecordingClip != null)).RecordingClip;
+            program.Resolve<IStreamingSessionService>().Start();
+            var video = program.Resolve<Func<PlaybackVideoParameters, IPlaybackVideoControlViewModel>>()(
+                new PlaybackVideoParameters(program.Resolve<IPlaybackStatusControlViewModel>(), camera, clip, false));
+            var positions = 0;
+            var ends = 0;
+            video.PositionChanged += (s, e) => positions++;
+            video.PlaybackEnded += (s, e) => ends++;
+            video.ChangePosition(TimeSpan.FromMinutes(1));
+            Assert.True(video.IsPlayingRecording(clip));
+
+            playback.Pause();
+            Assert.Equal(RequestedState.Pause, video.RequestedState);
+            playback.Play();
+            Assert.Equal(RequestedState.Play, video.RequestedState);
+
+            // The video reports where it is, then that its stream ended.
+            ((PlaybackVideoControlViewModel)video).Position = TimeSpan.FromMinutes(2);
+            Assert.Equal(1, positions);
+            Assert.Equal(clip.RecordingStartTime.AddMinutes(2), video.AbsolutePosition);
+            video.ActualState = ActualState.MediaEnded;
+            Assert.Equal(1, ends);
         }
 
         [Fact]
