@@ -224,6 +224,19 @@ namespace CameraCompanion.Tests.Recordings
             Assert.Equal(SchedulerResult.RecordingsFound, (await StatusAsync(e => e.CameraId == camera.Id && e.SearchStatus == SearchStatus.Completed)).SchedulerResult);
         }
 
+        [Fact]
+        public async Task SearchCanceledForAnotherDayIsReportedCanceled()
+        {
+            using (var canceled = new CancellationTokenSource())
+            {
+                canceled.Cancel();
+                program.Resolve<IRecordingService>().Search(new DateTimeInterval(Day, Day.AddDays(1)), canceled.Token);
+            }
+
+            var completed = await StatusAsync(e => e.CameraId == camera.Id && e.SearchStatus == SearchStatus.Completed);
+            Assert.Equal(SchedulerResult.Canceled, completed.SchedulerResult);
+        }
+
         private void Search()
         {
             program.Resolve<IRecordingService>().Search(new DateTimeInterval(Day, Day.AddDays(1)), CancellationToken.None);
