@@ -31,7 +31,6 @@ namespace CameraCompanion.Components.Configuration.Cameras
     // using Services.Components.StreamProfiles; (no such namespace in the tree; its types are in the lines above)
     // using Services.Components.Storage; (no such namespace in the tree; its types are in the lines above)
 
-
     internal class RecordingSettingsViewModel : ViewModelBase, IRecordingSettingsViewModel
     {
         private readonly string highProfileNamePrefix;
@@ -584,7 +583,6 @@ namespace CameraCompanion.Components.Configuration.Cameras
             }
 
             var profileDialogViewModel = this.profileDialogViewModelProvider(new ProfileDialogParameters(this.camera, this.hasPirSupport, this.resolutions, recordConfiguration.ActiveScheduleIds, recordConfiguration.Schedules, recordingType, recordConfiguration.StreamProfile, this.streamProfiles, scheduleIds, isActive, this.hasApplicationSupport, this.hasVmd3Support, this.isMultiViewDevice, this.isMultiPortDevice));
-
             var dialogResult = this.viewService.ShowDialog<ProfileDialog>(this, profileDialogViewModel);
 
             if (dialogResult == true)
