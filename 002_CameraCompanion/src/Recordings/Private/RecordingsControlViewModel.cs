@@ -13,6 +13,7 @@ namespace CameraCompanion.Recordings.Private {
     using global::Common.Help;
     using Export;
     using Investigation;
+    using FrameByFrameDialog = CameraCompanion.Components.Recordings.FrameByFrame.FrameByFrameDialog;
     using LogIn;
     using Media.Audio;
     using Thumbnails;
