@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Media.Status;
 using CameraCompanion.Media.StreamingSessions;
+using CameraCompanion.Media.Video;
 using CameraCompanion.Recordings;
 using CameraCompanion.Recordings.Playback;
 using CameraCompanion.Recordings.Playback.Scheduling;
@@ -148,6 +149,55 @@ namespace CameraCompanion.Tests.Recordings
         }
 
         [Fact]
+        public async Task ClockFollowsTheMainVideoOnlyOnceItsPlaybackStartedAndTellsWhenARecordingIsLeft()
+        {
+            playback.SetSelectedCamera(camera);
+            Search();
+            await TriggerAsync(e => e.RecordingClip != null);
+
+            clock.MoveToPosition(Day.AddHours(9).AddSeconds(-2));
+            clock.UpdateTick(Day.AddHours(9).AddSeconds(-1));
+            Assert.Equal(Day.AddHours(9).AddSeconds(-2), clock.Position);
+
+            clock.StartAcceptTickUpdates();
+            clock.UpdateTick(Day.AddHours(9).AddSeconds(1));
+
+            Assert.Equal(Day.AddHours(9).AddSeconds(1), clock.Position);
+            var left = Triggers().Last(e => e.CameraId == camera.Id);
+            Assert.True(left.IsContinuation);
+            Assert.Equal(ScheduleTrigger.BeforePlayback, left.Trigger);
+        }
+
+        [Fact]
+        public async Task PlaybackVideoFollowsPauseAndTellsItsPositionAndEnd()
+        {
+            playback.SetSelectedCamera(camera);
+            Search();
+            var clip = (await TriggerAsync(e => e.RecordingClip != null)).RecordingClip;
+            program.Resolve<IStreamingSessionService>().Start();
+            var video = program.Resolve<Func<PlaybackVideoParameters, IPlaybackVideoControlViewModel>>()(
+                new PlaybackVideoParameters(program.Resolve<IPlaybackStatusControlViewModel>(), camera, clip, false));
+            var positions = 0;
+            var ends = 0;
+            video.PositionChanged += (s, e) => positions++;
+            video.PlaybackEnded += (s, e) => ends++;
+            video.ChangePosition(TimeSpan.FromMinutes(1));
+            Assert.True(video.IsPlayingRecording(clip));
+
+            playback.Pause();
+            Assert.Equal(RequestedState.Pause, video.RequestedState);
+            playback.Play();
+            Assert.Equal(RequestedState.Play, video.RequestedState);
+
+            // The video reports where it is, then that its stream ended.
+            ((PlaybackVideoControlViewModel)video).Position = TimeSpan.FromMinutes(2);
+            Assert.Equal(1, positions);
+            Assert.Equal(clip.RecordingStartTime.AddMinutes(2), video.AbsolutePosition);
+            video.ActualState = ActualState.MediaEnded;
+            Assert.Equal(1, ends);
+        }
+
+        [Fact]
         public async Task CameraWithoutMountedDiskHasNoRecordingsToPlay()
         {
             device.SetDisk("SD_DISK", "unmounted", "fat32");
@@ -172,6 +222,19 @@ namespace CameraCompanion.Tests.Recordings
             Assert.Equal(SchedulerResult.InvalidCredentials, (await StatusAsync(e => e.CameraId == wrongPassword.Id && e.SearchStatus == SearchStatus.Completed)).SchedulerResult);
             Assert.Equal(SchedulerResult.NoContact, (await StatusAsync(e => e.CameraId == unreachable.Id && e.SearchStatus == SearchStatus.Completed)).SchedulerResult);
             Assert.Equal(SchedulerResult.RecordingsFound, (await StatusAsync(e => e.CameraId == camera.Id && e.SearchStatus == SearchStatus.Completed)).SchedulerResult);
+        }
+
+        [Fact]
+        public async Task SearchCanceledForAnotherDayIsReportedCanceled()
+        {
+            using (var canceled = new CancellationTokenSource())
+            {
+                canceled.Cancel();
+                program.Resolve<IRecordingService>().Search(new DateTimeInterval(Day, Day.AddDays(1)), canceled.Token);
+            }
+
+            var completed = await StatusAsync(e => e.CameraId == camera.Id && e.SearchStatus == SearchStatus.Completed);
+            Assert.Equal(SchedulerResult.Canceled, completed.SchedulerResult);
         }
 
         private void Search()
