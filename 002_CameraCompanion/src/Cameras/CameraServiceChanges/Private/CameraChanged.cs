@@ -5,6 +5,7 @@ using Telvonex.Core.Logging;
 using CameraCompanion.Devices.Parameters.Private;
 using CameraCompanion.LiveView.Thumbnails;
 using CameraCompanion.Recordings;
+using CameraCompanion.Components.Configuration.Cameras;
 using Common.DependencyInjection;
 using Telvonex.UI.UIDispatcher;
 
@@ -12,8 +13,9 @@ namespace CameraCompanion.Cameras.CameraServiceChanges.Private
 {
     /// <summary>
     /// Hands each change to the current site's camera list on to the camera lists of the workspaces (the live view's
-    /// camera list, and the recordings workspace's on the UI thread, where its view model is made and lives; it is taken
-    /// from the container there, as a process without a UI cannot make it) and to the cache of the cameras' parameters.
+    /// camera list, and the recordings workspace's and the camera settings page's on the UI thread, where their view
+    /// models are made and live; they are taken from the container there, as a process without a UI cannot make them)
+    /// and to the cache of the cameras' parameters.
     /// </summary>
     internal class CameraChanged : ICameraChanged
     {
@@ -35,7 +37,11 @@ namespace CameraCompanion.Cameras.CameraServiceChanges.Private
             parametersCache.Value.AddCameras(cameras);
             liveCamerasService.AddCameras(cameras.ToList());
             var added = cameras.ToList();
-            dispatcherService.BeginDispatchOnUIThread(() => Recordings.AddCameras(added));
+            dispatcherService.BeginDispatchOnUIThread(() =>
+            {
+                Recordings.AddCameras(added);
+                CameraSettings.AddCameras(added);
+            });
         }
 
         public void Removed(IEnumerable<Camera> cameras)
@@ -44,7 +50,11 @@ namespace CameraCompanion.Cameras.CameraServiceChanges.Private
             parametersCache.Value.RemoveCameras(cameras);
             liveCamerasService.RemoveCameras(cameras.ToList());
             var removed = cameras.ToList();
-            dispatcherService.BeginDispatchOnUIThread(() => Recordings.RemoveCameras(removed));
+            dispatcherService.BeginDispatchOnUIThread(() =>
+            {
+                Recordings.RemoveCameras(removed);
+                CameraSettings.RemoveCameras(removed);
+            });
         }
 
         public void Changed(IEnumerable<Camera> cameras)
@@ -54,7 +64,11 @@ namespace CameraCompanion.Cameras.CameraServiceChanges.Private
             parametersCache.Value.AddCameras(cameras);
             liveCamerasService.UpdateCameras(cameras.ToList());
             var changed = cameras.ToList();
-            dispatcherService.BeginDispatchOnUIThread(() => Recordings.UpdateCameras(changed));
+            dispatcherService.BeginDispatchOnUIThread(() =>
+            {
+                Recordings.UpdateCameras(changed);
+                CameraSettings.UpdateCameras(changed);
+            });
         }
 
         public void Reordered(IEnumerable<Camera> cameras)
@@ -62,12 +76,21 @@ namespace CameraCompanion.Cameras.CameraServiceChanges.Private
             Log.Info("Cameras reordered: {0}", cameras.Count());
             liveCamerasService.ReorderCameras(cameras.ToList());
             var reordered = cameras.ToList();
-            dispatcherService.BeginDispatchOnUIThread(() => Recordings.ReorderCameras(reordered));
+            dispatcherService.BeginDispatchOnUIThread(() =>
+            {
+                Recordings.ReorderCameras(reordered);
+                CameraSettings.ReorderCameras(reordered);
+            });
         }
 
         private static IRecordingsControlViewModel Recordings
         {
             get { return ServiceResolver.Resolve<IRecordingsControlViewModel>(); }
+        }
+
+        private static ICameraSettingsControlViewModel CameraSettings
+        {
+            get { return ServiceResolver.Resolve<ICameraSettingsControlViewModel>(); }
         }
     }
 }
