@@ -81,6 +81,9 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.Equal("7", device.GetParameter("Storage.S0.CleanupMaxAge"));
                 Assert.Equal(StorageStatus.SDCard, observer.Last.StorageStatus);
                 Assert.Equal(7, observer.Last.SelectedStorageConfiguration.CleanUpMaxAgeForDisk);
+                var known = program.Resolve<ICameraConfigurationAdapterService>().GetCameraConfigurations(device.SerialNumber);
+                Assert.Equal(StorageStatus.SDCard, known.Single().StorageStatus);
+                Assert.Empty(program.Resolve<ICameraConfigurationAdapterService>().GetCameraConfigurations(network.Cameras[0].SerialNumber));
             }
         }
 
