@@ -98,6 +98,26 @@ namespace CameraCompanion.Tests.Recordings
         }
 
         [Fact]
+        public void AChangedCameraIsPlayedAsChangedAndAChangeToAnotherKeepsTheSelection()
+        {
+            var selection = program.Resolve<ICameraSelectionControlViewModel>();
+            var playback = program.Resolve<IPlaybackService>();
+            var entrance = RecordingsProgram.CameraOf(network.Cameras[0], "Entrance");
+            var yard = RecordingsProgram.CameraOf(network.Cameras[1], "Yard");
+            selection.AddCameras(new[] { entrance, yard });
+            var movedEntrance = new global::CameraCompanion.Cameras.Camera(entrance.Id, "Front door", network.Cameras[2].Address, network.Cameras[2].Port, entrance.SerialNumber, entrance.Credentials, 0);
+
+            selection.UpdateCameras(new[] { movedEntrance });
+
+            Assert.Same(movedEntrance, playback.SelectedCamera);
+
+            selection.UpdateCameras(new[] { new global::CameraCompanion.Cameras.Camera(yard.Id, "Back yard", yard.Address, yard.Port, yard.SerialNumber, yard.Credentials, 0) });
+
+            Assert.Same(movedEntrance, playback.SelectedCamera);
+            Assert.Equal("Front door", selection.SelectedCameraName);
+        }
+
+        [Fact]
         public void EachSpeedStepDoublesThePlaybackSpeedAndTheRecordingsAreMutedWhileItIsNotNormal()
         {
             var toolBar = program.Resolve<IPlaybackToolBarViewModel>();

@@ -1,6 +1,6 @@
 using Telvonex.Core.Contracts;
-using Services.Components.Cameras;
-using Services.Components.StreamProfiles;
+using CameraCompanion.Cameras;
+using CameraCompanion.Media.StreamProfiles;
 
 namespace CameraCompanion.Components.LiveView
 {

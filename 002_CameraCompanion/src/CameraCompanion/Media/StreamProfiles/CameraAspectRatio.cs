@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using CameraCompanion.Cameras;
+using CameraCompanion.Media.StreamProfiles.Resolutions;
 
 namespace CameraCompanion.Media.StreamProfiles
 {

@@ -1,9 +1,10 @@
 using System;
 using System.Windows;
+using CameraCompanion.Recordings.Timeline.Private;
 
 namespace CameraCompanion.Components.Recordings.Timeline
 {
-    public class TimelineTick
+    internal class TimelineTick
     {
         public TimelineTick(DateTime utcTime, double offset, TimelineTickType timelineTickType)
         {

@@ -146,6 +146,7 @@ namespace CameraCompanion.Recordings.Thumbnails.Private
                 }
                 viewModelToUpdate.UpdateCamera(cameraToUpdate);
             }
+            playbackService.UpdateCameras(Cameras.Select(viewModel => viewModel.Camera).ToList());
         }
 
         public void ReorderCameras(IEnumerable<Camera> reorderedCameras)
