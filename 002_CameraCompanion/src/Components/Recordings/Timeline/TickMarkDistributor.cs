@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CameraCompanion.Recordings.Timeline.Private;
 
 namespace CameraCompanion.Components.Recordings.Timeline
 {
-    public static class TickMarkDistributor
+    internal static class TickMarkDistributor
     {
         private const double TextSpacingValue = 50;
         private const int PixelsPerTick = 100;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Services.Components.Recordings;
+using CameraCompanion.Recordings.Timeline;
 
 namespace CameraCompanion.Components.Recordings.Timeline
 {
