@@ -105,6 +105,30 @@ namespace CameraCompanion.Tests.Recordings
         }
 
         [Fact]
+        public async Task ExportReportsItsProgressEachTenSecondsOfVideoUpToTheWhole()
+        {
+            await SearchDayAsync();
+            var clips = program.Resolve<IRecordingClipService>()
+                .GetExportClipsWithinInterval(camera.Id, new DateTimeInterval(Day.AddHours(8), Day.AddHours(8).AddSeconds(30))).ToList();
+            var reported = new List<double>();
+            var progress = new Telvonex.Core.Threading.Progress<double>(value =>
+            {
+                lock (reported)
+                {
+                    reported.Add(value);
+                }
+            });
+
+            var recordings = new Dictionary<Camera, IList<RecordingClip>> { { camera, clips } };
+            await program.Resolve<IRecordingExportService>().ExportRecordingsToAsfAsync(recordings, folder, null, progress);
+
+            // The share of the whole duration exported: at 10 s, at 20 s, then the rest when the clip ends.
+            Assert.Equal(new[] { 10d / 30, 20d / 30 }, reported.Take(2), new RoundedComparer());
+            Assert.Equal(1d, reported.Last(), new RoundedComparer());
+            Assert.Equal(reported.OrderBy(value => value), reported);
+        }
+
+        [Fact]
         public async Task ExportOfAClipTheCameraCannotPlayFailsAndLeavesNoFile()
         {
             await SearchDayAsync();
@@ -163,6 +187,19 @@ namespace CameraCompanion.Tests.Recordings
         {
             var recordings = new Dictionary<Camera, IList<RecordingClip>> { { camera, clips } };
             return program.Resolve<IRecordingExportService>().ExportRecordingsToAsfAsync(recordings, folder, digitalSignature);
+        }
+
+        private sealed class RoundedComparer : IEqualityComparer<double>
+        {
+            public bool Equals(double x, double y)
+            {
+                return Math.Abs(x - y) < 0.001;
+            }
+
+            public int GetHashCode(double obj)
+            {
+                return 0;
+            }
         }
 
         // An exported file as the ASF writer stand-in writes it: a text header ending in an empty line, then the frames.
