@@ -31,10 +31,13 @@ namespace CameraCompanion
                 .SingleInstance()
                 .OnActivating(args => SetSettingsService(args.Context, args.Instance));
 
-            // A generic class (Progress<T>, ItemWaiter<T>) serves each closed form of its generic interfaces.
+            // A generic class the container can make (Progress<T>) serves each closed form of its generic interfaces of the
+            // program and the Telvonex libraries; a closed registration of the same service comes first.
             builder.RegisterAssemblyOpenGenericTypes(assemblies)
                 .Where(IsGenericComponent)
-                .AsImplementedInterfaces()
+                .As(type => type.GetInterfaces()
+                    .Where(service => service.IsGenericType && assemblies.Contains(service.Assembly))
+                    .Select(service => service.GetGenericTypeDefinition()))
                 .AsSelf();
         }
 
@@ -47,13 +50,18 @@ namespace CameraCompanion
                 && HasLoadableConstructors(type);
         }
 
+        /// <summary>
+        /// A generic component has a public constructor that takes only services (the settings' generic bases, which take
+        /// their value, are not components).
+        /// </summary>
         private static bool IsGenericComponent(Type type)
         {
             return type.IsClass && !type.IsAbstract && type.IsGenericTypeDefinition
                 && !typeof(Delegate).IsAssignableFrom(type) && !typeof(Attribute).IsAssignableFrom(type)
                 && !typeof(Exception).IsAssignableFrom(type)
                 && !type.IsDefined(typeof(CompilerGeneratedAttribute), false)
-                && HasLoadableConstructors(type);
+                && HasLoadableConstructors(type)
+                && type.GetConstructors().Any(constructor => constructor.GetParameters().All(parameter => parameter.ParameterType.IsInterface));
         }
 
         /// <summary>
