@@ -14,7 +14,7 @@ namespace DeviceStandIn
     /// "address", "snapshotColor", "users": [ { "name", "password", "group", "ptz", "comment" } ], "parameters": { name: value },
     /// "templates": { template: { name: default } }, "shares": [ name ],
     /// "applications": [ { "name", "niceName", "version", "architecture", "running" } ],
-    /// "recordings": [ { "disk", "source", "start", "stop", "rule", "resolution", "fps", "locked" } ] } ] }.
+    /// "recordings": [ { "disk", "source", "start", "stop", "rule", "resolution", "fps", "locked", "codec" } ] } ] }.
     /// </summary>
     internal static class DevicesFile
     {
@@ -77,7 +77,7 @@ namespace DeviceStandIn
         }
 
         // A recording the camera has made: { "disk", "source", "start", "stop" (UTC, ISO 8601; no stop: still recording),
-        // "rule", "resolution", "fps", "locked" }.
+        // "rule", "resolution", "fps", "locked", "codec" (h264 unless named) }.
         private static StandInRecording ReadRecording(JsonElement recording)
         {
             var size = (Text(recording, "resolution") ?? "640x480").ToLowerInvariant().Split('x');
@@ -87,7 +87,7 @@ namespace DeviceStandIn
                 Time(Text(recording, "start")), stop != null ? Time(stop) : (DateTime?)null, Text(recording, "rule"),
                 int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture),
                 recording.TryGetProperty("fps", out var fps) ? fps.GetInt32() : MediaStream.DefaultFrameRate,
-                recording.TryGetProperty("locked", out var locked) && locked.GetBoolean(), null);
+                recording.TryGetProperty("locked", out var locked) && locked.GetBoolean(), null, Text(recording, "codec") ?? StandInRecording.DefaultCodec);
         }
 
         private static DateTime Time(string value)

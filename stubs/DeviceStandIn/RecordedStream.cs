@@ -13,9 +13,10 @@ namespace DeviceStandIn
     /// <summary>
     /// media.amp?recordingid=ID[&amp;pull=1] with the RTSP Range header "clock=yyyyMMddTHHmmss.fffZ-[stop]" (UTC): the
     /// recording's video from the sync point at or before the range's start (the recording's start without a range) to its
-    /// stop or the recording's end. The stream starts with its media type ("video h264 width height") and video information,
-    /// then the recorded frames, one per 1/fps second of the recording stamped with the time they were recorded, a sync
-    /// point each second, a payload naming the recording and frame (the stand-in encodes no H.264). Without pull=1 it is
+    /// stop or the recording's end. The stream starts with its media type ("video codec width height", the recording's
+    /// encoding) and video information, then the recorded frames, one per 1/fps second of the recording stamped with the
+    /// time they were recorded: a JPEG of the camera's colour (each a sync point) when it was recorded in jpeg, otherwise a
+    /// sync point each second and a payload naming the recording and frame (the stand-in encodes no H.264). Without pull=1 it is
     /// sent in real time; with pull=1 as fast as the client reads it. A recording still being made is followed as it grows.
     /// A recording that is not on a mounted disk is not found (404); an unreadable range is refused (400).
     /// </summary>
@@ -107,7 +108,8 @@ namespace DeviceStandIn
                 var frame = fromStart.Ticks / TimeSpan.TicksPerSecond * fps;
 
                 var firstTime = FrameTime(frame, fps);
-                await WriteFrameAsync(stream, 4, true, firstTime, Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "video h264 {0} {1}", recording.Width, recording.Height)), ct);
+                await WriteFrameAsync(stream, 4, true, firstTime, Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "video {0} {1} {2}", recording.Codec, recording.Width, recording.Height)), ct);
+                var jpeg = recording.Codec == "jpeg" ? JpegEncoder.Encode(recording.Width, recording.Height, device.SnapshotColor) : null;
                 var identity = new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
                 await WriteFrameAsync(stream, 5, true, firstTime, identity.SelectMany(BitConverter.GetBytes).ToArray(), ct);
 
@@ -138,9 +140,9 @@ namespace DeviceStandIn
                         }
                     }
 
-                    var data = Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "h264 {0} recording {1} frame {2}",
-                        device.SerialNumber, recording.Id, frame));
-                    await WriteFrameAsync(stream, 1, frame % fps == 0, time, data, ct);
+                    var data = jpeg ?? Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0} {1} recording {2} frame {3}",
+                        recording.Codec, device.SerialNumber, recording.Id, frame));
+                    await WriteFrameAsync(stream, 1, jpeg != null || frame % fps == 0, time, data, ct);
                 }
             }
 

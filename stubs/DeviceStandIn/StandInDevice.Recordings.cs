@@ -42,12 +42,12 @@ namespace DeviceStandIn
         /// the camera would have made it.
         /// </summary>
         public StandInRecording AddRecording(string diskId, int source, DateTime startTime, DateTime? stopTime, string eventId,
-            int width, int height, int frameRate, bool locked = false)
+            int width, int height, int frameRate, bool locked = false, string codec = StandInRecording.DefaultCodec)
         {
             lock (recordingsSync)
             {
                 var recording = new StandInRecording(NewRecordingId(startTime), diskId, source, startTime.ToUniversalTime(),
-                    stopTime?.ToUniversalTime(), eventId, width, height, frameRate, locked, null);
+                    stopTime?.ToUniversalTime(), eventId, width, height, frameRate, locked, null, codec);
                 recordings.Add(recording);
                 return recording;
             }
@@ -113,10 +113,12 @@ namespace DeviceStandIn
                         frameRate = MediaStream.DefaultFrameRate;
                     }
 
+                    string codec;
+                    profile.TryGetValue("videocodec", out codec);
                     var size = resolution.ToLowerInvariant().Split('x');
                     recordings.Add(new StandInRecording(NewRecordingId(now), ActionParameter(action, "storage_id"), sourceNumber, now, null,
                         (string)rule.Attribute("Name"), int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture),
-                        frameRate, false, id));
+                        frameRate, false, id, codec ?? StandInRecording.DefaultCodec));
                 }
             }
         }
@@ -145,7 +147,7 @@ namespace DeviceStandIn
                 foreach (var recording in seeded)
                 {
                     recordings.Add(new StandInRecording(NewRecordingId(recording.StartTime), recording.DiskId, recording.Source, recording.StartTime,
-                        recording.StopTime, recording.EventId, recording.Width, recording.Height, recording.FrameRate, recording.Locked, null));
+                        recording.StopTime, recording.EventId, recording.Width, recording.Height, recording.FrameRate, recording.Locked, null, recording.Codec));
                 }
             }
         }
@@ -209,9 +211,13 @@ namespace DeviceStandIn
     /// <summary>One recording on a camera's disk.</summary>
     public sealed class StandInRecording
     {
+        /// <summary>The video encoding a recording has unless its stream profile names another.</summary>
+        public const string DefaultCodec = "h264";
+
         internal StandInRecording(string id, string diskId, int source, DateTime startTime, DateTime? stopTime, string eventId,
-            int width, int height, int frameRate, bool locked, string ruleId)
+            int width, int height, int frameRate, bool locked, string ruleId, string codec = DefaultCodec)
         {
+            Codec = codec;
             Id = id;
             DiskId = diskId;
             Source = source;
@@ -249,12 +255,15 @@ namespace DeviceStandIn
 
         public bool Locked { get; }
 
+        /// <summary>The video encoding (h264, jpeg, mpeg4): of the stream profile it was recorded with.</summary>
+        public string Codec { get; }
+
         /// <summary>The id of the camera's rule that is making it, while it does.</summary>
         internal string RuleId { get; }
 
         internal StandInRecording StoppedAt(DateTime stopTime)
         {
-            return new StandInRecording(Id, DiskId, Source, StartTime, stopTime, EventId, Width, Height, FrameRate, Locked, RuleId);
+            return new StandInRecording(Id, DiskId, Source, StartTime, stopTime, EventId, Width, Height, FrameRate, Locked, RuleId, Codec);
         }
     }
 }
