@@ -4,7 +4,7 @@ namespace CameraCompanion.Components.LiveView
 	using System.Windows;
 	using System.Windows.Data;
 
-	using Media;
+	using CameraCompanion.Media.Video;
 
 	public class ActualStateToBoolConverter : IValueConverter
 	{
@@ -24,7 +24,7 @@ namespace CameraCompanion.Components.LiveView
 			}
 
 			var actualState = (ActualState) value;
-			if (actualState == ActualState.NotStarted)
+			if (actualState == ActualState.None)
 			{
 				return false;
 			}

@@ -1,5 +1,5 @@
-using Services.Components.Cameras;
-using Services.Components.Configuration.Cameras;
+using CameraCompanion.Cameras;
+using CameraCompanion.Configuration.ConfigurationTasks;
 using System.Collections.Generic;
 
 namespace CameraCompanion.Components.Status

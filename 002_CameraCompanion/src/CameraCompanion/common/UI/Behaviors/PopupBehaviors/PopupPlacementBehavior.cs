@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using Telvonex.Core.Contracts;
 using Telvonex.UI.Mvvm;
+using CameraCompanion.UIResources.Behaviors.PopupBehaviors;
 
 namespace CameraCompanion.Common.UI.Behaviors.PopupBehaviors
 {
@@ -57,7 +58,7 @@ namespace CameraCompanion.Common.UI.Behaviors.PopupBehaviors
 
             return new[]
                        {
-                           new CustomPopupPlacement(popupOffset, PopupPrimaryTelvonex.Horizontal)
+                           new CustomPopupPlacement(popupOffset, PopupPrimaryAxis.Horizontal)
                        };
         }
 
