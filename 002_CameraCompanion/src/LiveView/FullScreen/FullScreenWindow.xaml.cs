@@ -11,5 +11,17 @@ namespace CameraCompanion.LiveView.FullScreen
         {
             this.InitializeComponent();
         }
+
+        /// <summary>
+        /// A mouse move shows the mouse cursor again, which the view model hides after a while without one.
+        /// </summary>
+        private void OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            var viewModel = DataContext as Private.IFullScreenWindowViewModel;
+            if (viewModel != null)
+            {
+                viewModel.MouseMoveCommand.Execute(e);
+            }
+        }
     }
 }
