@@ -101,7 +101,7 @@ namespace CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private.AddUsers
             set
             {
                 Set(value);
-                OnPropertiesChanged(() => WarningIconVisibility);
+                NotifyAllPropertiesChanged();
             }
         }
 
@@ -145,7 +145,7 @@ namespace CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private.AddUsers
 
         public Task FetchSnapshotAsync()
         {
-            OnPropertiesChanged(() => Snapshot);
+            NotifyAllPropertiesChanged();
             return TaskBuilder.FromIsCompleted();
         }
 
