@@ -11,7 +11,7 @@ namespace Services.Components.NetworkShares
     /// </summary>
     public interface INetworkShareDiscoveryService
     {
-        /// <summary>Searches the network (SSDP) and reports each storage device found, with the shares it lists to anyone.</summary>
+        /// <summary>Searches the network (SSDP) for a while and reports each storage device found, with the shares it lists to anyone.</summary>
         Task SearchAsync(Action<NetworkShareDevice> deviceDiscovered, CancellationToken ct);
 
         /// <summary>Lists the disk shares of the host with the user's credentials.</summary>

@@ -21,6 +21,9 @@ namespace Services.Components.NetworkShares.Private
     {
         private const string MakerManufacturer = "Telvonex";
 
+        // The SSDP search client listens until it is canceled; the discovery page waits for the search to end.
+        private static readonly TimeSpan SearchDuration = TimeSpan.FromSeconds(20);
+
         private readonly ISearchClient searchClient;
 
         public NetworkShareDiscoveryService(ISearchClient searchClient)
@@ -31,18 +34,27 @@ namespace Services.Components.NetworkShares.Private
         public async Task SearchAsync(Action<NetworkShareDevice> deviceDiscovered, CancellationToken ct)
         {
             var listings = new List<Task>();
-            await searchClient.SearchAsync(
-                device =>
-                {
-                    if (device.Manufacturer != null && device.Manufacturer.IndexOf(MakerManufacturer, StringComparison.OrdinalIgnoreCase) >= 0)
+            using (var searchTime = CancellationTokenSource.CreateLinkedTokenSource(ct))
+            {
+                searchTime.CancelAfter(SearchDuration);
+                await searchClient.SearchAsync(
+                    device =>
                     {
-                        return;
-                    }
+                        if (device.Manufacturer != null && device.Manufacturer.IndexOf(MakerManufacturer, StringComparison.OrdinalIgnoreCase) >= 0)
+                        {
+                            return;
+                        }
 
-                    listings.Add(ReportDeviceAsync(device, deviceDiscovered));
-                },
-                SearchOption.AllDevices,
-                ct);
+                        // The search client reports each device on a task of its own.
+                        lock (listings)
+                        {
+                            listings.Add(ReportDeviceAsync(device, deviceDiscovered));
+                        }
+                    },
+                    SearchOption.AllDevices,
+                    searchTime.Token);
+            }
+
             await Task.WhenAll(listings.ToArray());
         }
 
