@@ -23,7 +23,8 @@ namespace CameraCompanion.Tests.Storage
 {
     /// <summary>
     /// The network share wizard's pages and the services under them, built by the container, on the stand-in network. The
-    /// wizard's dialog takes the view service and shows message boxes (WPF types), so it is checked by the build.
+    /// wizard's dialog and the automatic configuration page take the view service and show message boxes (WPF types), so
+    /// they are checked by the build; the automatic page's service path is NasConfigurationTests'.
     /// </summary>
     public class NetworkShareWizardTests
     {
@@ -143,6 +144,33 @@ namespace CameraCompanion.Tests.Storage
                 row.RemoveUserCommand.Execute(null);
                 Assert.Equal(NetworkShareStatus.Untested, reports.Single().Item3);
                 Assert.Null(reports.Single().Item2.UserName);
+            }
+        }
+
+        [Fact]
+        public async Task TheAddUsersPageGoesOnOnceACameraHasAUserItCanUse()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var updates = 0;
+                var page = program.Resolve<Func<Action, IAddStorageUserControlViewModel>>()(() => updates++);
+                var configuration = Configuration(program, network, "camerapass");
+                configuration.CurrentNetworkShareInfo = new NetworkShareInfo("Recordings", network.Nas.Address, "Recordings");
+                await page.ApplyConfigurationResultAsync(configuration);
+                Assert.False(page.Validate());
+
+                var row = page.StorageCameras.Single();
+                row.UserName = "camera";
+                row.Password = "camerapass";
+                await row.SetUserCommand.ExecuteAsync(null);
+                page.AppendConfigurationResult(configuration);
+
+                Assert.Equal(NetworkShareStatus.Ok, row.ShareTestStatus);
+                Assert.Equal("camera", row.ShareDeviceInfo.UserName);
+                Assert.True(updates > 0);
+                Assert.True(page.Validate());
+                Assert.False(configuration.IsAnyUserMissing());
             }
         }
 
