@@ -110,6 +110,29 @@ namespace CameraCompanion.Tests.Configuration
         }
 
         [Fact]
+        public async Task AWorkingSDCardIsToldOkAndOneNotInExt4IsToldItsFileSystemIsWrong()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                device.SetDisk("SD_DISK", "mounted", "ext4");
+
+                var working = await SDCardOfTheDialog(program, camera);
+
+                Assert.Equal(Resources.StorageDialogViewModel_DiskStatusOk, working.StatusText);
+                Assert.False(working.ShowStatusAsLink);
+
+                device.SetDisk("SD_DISK", "mounted", "fat32");
+                var fat32 = await SDCardOfTheDialog(program, camera);
+
+                Assert.Equal(Resources.StorageDialogViewModel_StatusDiskWrongFileSystem, fat32.StatusText);
+                Assert.True(fat32.ShowStatusAsLink);
+            }
+        }
+
+        [Fact]
         public void CamerasOfADeviceSwapTheirSDCardsAndACameraPutInAnEmptySlotLeavesItsCard()
         {
             var associations = new CameraToDiskAssociationsManager();
@@ -150,6 +173,14 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.Equal(string.Format(CultureInfo.CurrentCulture, Resources.ResourceManager.GetString(text, Resources.Culture), count), told);
                 Assert.Equal(Resources.OldestRecordingHelper_NoAnswer, helper.GetOldestRecordingString(null));
             }
+        }
+
+        private static async Task<ISDCardControlViewModel> SDCardOfTheDialog(StandInProgram program, Camera camera)
+        {
+            var storages = await program.Resolve<IStorageConfigurationRetriever>().GetStorageConfigurationsAsync(camera);
+            var sdCard = storages.Single(storage => storage.Key.IsSDCard);
+            return program.Resolve<Func<SDCardViewModelParameters, ISDCardControlViewModel>>()(
+                new SDCardViewModelParameters(sdCard.Key, new[] { camera }, sdCard.Value, true, "SD card", new Telvonex.UI.Mvvm.RelayCommand(() => { })));
         }
 
         private class Observer : ICameraConfigurationObserver

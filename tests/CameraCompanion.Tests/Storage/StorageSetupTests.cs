@@ -95,6 +95,32 @@ namespace CameraCompanion.Tests.Storage
         }
 
         [Fact]
+        public async Task AMountedShareOfACameraWithoutAnSDCardIsUsedAndAnUnmountedOneIsNot()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var camera = network.Device("5CF2A0100001");
+                var wizardCamera = WizardCamera(camera, camera.AdminCredentials);
+                var share = new NetworkShareInfo("Recordings", network.Nas.Address, "Recordings", "camera", "camerapass");
+                await program.Resolve<IPrepareStorageService>().PrepareNewNetworkShareAsync(wizardCamera.ToVapixDevice(), share);
+                var setup = program.Resolve<IStorageSetupService>();
+
+                var chosen = (await setup.RetrieveAndDetermineStorageSetupAsync(new[] { wizardCamera }, CancellationToken.None)).Single();
+
+                Assert.True(chosen.IsStorageToUseNetworkShare);
+                Assert.False(chosen.CameraNeedsNas);
+                Assert.Equal(@"\\" + network.Nas.Address + @"\Recordings", chosen.NetworkSharePath);
+
+                camera.SetDisk("NetworkShare", "unmounted", "cifs");
+                chosen = (await setup.RetrieveAndDetermineStorageSetupAsync(new[] { WizardCamera(camera, camera.AdminCredentials) }, CancellationToken.None)).Single();
+
+                Assert.Null(chosen.StorageToUse);
+                Assert.True(chosen.CameraNeedsNas);
+            }
+        }
+
+        [Fact]
         public async Task ACameraThatRefusesTheCredentialsIsALiveViewCamera()
         {
             using (var network = StandInNetwork.Start())

@@ -189,7 +189,7 @@ namespace CameraCompanion.Devices.Storage.Private
                 camera.CameraNeedsStorage = true;
                 if (camera.IsNetworkShareCapable)
                 {
-                    networkShare = camera.Disks.FirstOrDefault(d => d.IsNetworkShare && d.Status == DiskConnectionStatus.OK);
+                    networkShare = camera.Disks.FirstOrDefault(d => d.IsNetworkShare && d.Status == DiskConnectionStatus.Mounted);
                     if (networkShare == null) camera.CameraNeedsNas = true;
                 }
                 camera.StorageToUse = networkShare;

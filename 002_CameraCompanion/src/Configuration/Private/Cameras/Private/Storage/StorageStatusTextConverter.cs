@@ -14,7 +14,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Storage
         {
             Parameter.RequiresNotNull(disk);
 
-            if (disk.Status != DiskConnectionStatus.Ok)
+            if (disk.Status != DiskConnectionStatus.Connected)
             {
                 return GetDiskStatusText(disk.Status);
             }
@@ -34,7 +34,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Storage
                 return Resources.StorageDialogViewModel_StatusDiskFull;
             }
 
-            if (disk.IsSDCard && disk.FileSystem != DiskFileSystem.Vfat)
+            if (disk.IsSDCard && disk.FileSystem != DiskFileSystem.Ext4)
             {
                 return Resources.StorageDialogViewModel_StatusDiskWrongFileSystem;
             }
