@@ -3,7 +3,7 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Collections.Specialized;
 using System.Diagnostics.CodeAnalysis;
-using CameraCompanion.UIResources.Extensions;
+// using CameraCompanion.UIResources.Extensions; (TryFindWindowOwner is System.Windows.VisualTreeHelperExtensions, 003_Common)
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -1,6 +1,6 @@
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
-using CameraCompanion.Components.TouchExtensions;
+using CameraCompanion.Configuration.Private.Cameras.Private;
 
 namespace CameraCompanion.Components.Configuration.Cameras
 {
