@@ -1,4 +1,4 @@
-using Core.Components.Settings;
+using Common.Settings;
 using Microsoft.Win32;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;

@@ -9,8 +9,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Telvonex.UI.Mvvm;
 using Telvonex.Core.Logging;
-using CameraCompanion.UIResources.Extensions;
-using Telvonex.Core.Diagnostics;
+// using CameraCompanion.UIResources.Extensions;
+// using Telvonex.Core.Diagnostics;
 using Window = System.Windows.Window;
 namespace CameraCompanion.Components.Configuration.Cameras
 {

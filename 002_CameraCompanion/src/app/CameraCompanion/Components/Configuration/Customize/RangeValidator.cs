@@ -1,4 +1,5 @@
 using CameraCompanion.Properties;
+using System;
 using System.Globalization;
 using System.Windows.Controls;
 

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Input;
-using CameraCompanion.UIResources.Extensions;
+using System.Windows; // was CameraCompanion.UIResources.Extensions: TryFindChild is System.Windows.VisualTreeHelperExtensions (003_Common)
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras.OtherSites
 {
