@@ -8,6 +8,7 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using CameraCompanion.Cameras;
+using CameraCompanion.Components.Configuration.Cameras.AddCameraWizard;
 using CameraCompanion.Properties;
 using global::Common.Help;
 
@@ -15,7 +16,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
 {
     /// <summary>
     /// The camera settings page of the configuration: a card per camera of the site, in the site's order, the selected
-    /// card, and rotation of the selected camera. The site's camera list changes reach it through the camera-list
+    /// card, rotation of the selected camera, and the "Add cameras" dialog (the cameras it adds are stored in the site). The site's camera list changes reach it through the camera-list
     /// observer (<see cref="CameraCompanion.Cameras.CameraServiceChanges.ICameraChanged"/>).
     /// </summary>
     [SingleInstance]
@@ -23,19 +24,26 @@ namespace CameraCompanion.Components.Configuration.Cameras
     {
         private readonly Func<CameraConfigurationViewModelParameters, ICameraConfigurationViewModel> cameraConfigurationViewModelProvider;
         private readonly IDispatcherService dispatcherService;
+        private readonly IViewService viewService;
+        private readonly Func<IAddCamerasDialogViewModel> addCamerasDialogProvider;
         private readonly RelayCommand rotateCameraClockwiseCommand;
         private readonly RelayCommand rotateCameraCounterclockwiseCommand;
 
         public CameraSettingsControlViewModel(
             Func<CameraConfigurationViewModelParameters, ICameraConfigurationViewModel> cameraConfigurationViewModelProvider,
-            IDispatcherService dispatcherService)
+            IDispatcherService dispatcherService,
+            IViewService viewService,
+            Func<IAddCamerasDialogViewModel> addCamerasDialogProvider)
         {
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
             this.dispatcherService = dispatcherService;
+            this.viewService = viewService;
+            this.addCamerasDialogProvider = addCamerasDialogProvider;
 
             Cameras = new ObservableCollection<ICameraConfigurationViewModel>();
             rotateCameraClockwiseCommand = new RelayCommand(() => SelectedCamera.RotateCameraClockwise(), CanRotate);
             rotateCameraCounterclockwiseCommand = new RelayCommand(() => SelectedCamera.RotateCameraCounterclockwise(), CanRotate);
+            AddCamerasCommand = new RelayCommand(() => viewService.ShowDialog<AddCamerasDialog>(this, addCamerasDialogProvider()));
         }
 
         public ObservableCollection<ICameraConfigurationViewModel> Cameras { get; private set; }
@@ -64,6 +72,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             get { return rotateCameraClockwiseCommand; }
         }
+
+        public ICommand AddCamerasCommand { get; private set; }
 
         public string Title
         {
