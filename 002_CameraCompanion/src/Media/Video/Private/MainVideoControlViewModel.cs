@@ -10,6 +10,7 @@ using CameraCompanion.Components.LiveView.Ptz;
 using CameraCompanion.Components.Snapshot;
 using CameraCompanion.Components.Snapshot.Result;
 using CameraCompanion.Devices.Parameters;
+using CameraCompanion.LiveView.Private;
 using CameraCompanion.Media.Status;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.StreamProfiles;
@@ -20,7 +21,8 @@ namespace CameraCompanion.Media.Video.Private
     /// The large video of the live view and of the full screen cells (the newer counterpart of the older
     /// MainCameraControlViewModel, on the newer video control): it streams whenever asked, is not stretched when its
     /// format is a corridor or a panorama, moves the camera's PTZ head from the video and, in the live view (not in a split
-    /// or sequence), from the arrow and plus/minus keys, and saves a snapshot of what it shows to the path it is given (the
+    /// or sequence), from the arrow and plus/minus keys, streams the quality the quality regulation allows (low for a
+    /// camera reached through remote access without peer-to-peer), and saves a snapshot of what it shows to the path it is given (the
     /// view renders it to the file and tells this view model when it is written).
     /// </summary>
     internal class MainVideoControlViewModel : VideoControlViewModelBase, IMainVideoControlViewModel, ISnapshotSubscriber, ISnapshotVisualizerViewModel
@@ -39,6 +41,7 @@ namespace CameraCompanion.Media.Video.Private
         private readonly ISnapshotResultService snapshotResultService;
         private readonly IGlobalKeyboardService keyboardService;
         private readonly IMechanicalPtzCommands mechanicalPtzCommands;
+        private readonly IStreamProfileQualityRegulationService qualityRegulationService;
         private readonly bool isInSequence;
 
         public MainVideoControlViewModel(VideoControlViewModelParameters parameters,
@@ -51,12 +54,14 @@ namespace CameraCompanion.Media.Video.Private
             IResolutionFormatLookup resolutionFormat,
             ISnapshotResultService snapshotResultService,
             IGlobalKeyboardService globalKeyboardService,
-            Func<Camera, IMechanicalPtzCommands> mechanicalPtzCommandsProvider)
+            Func<Camera, IMechanicalPtzCommands> mechanicalPtzCommandsProvider,
+            IStreamProfileQualityRegulationService qualityRegulationService)
             : base(parameters, streamingSessionService, parametersCache, cameraStatusControlViewModel, urlBuilder, streamProfileSettingsService, reconnectionTimer)
         {
             this.resolutionFormat = resolutionFormat;
             this.snapshotResultService = snapshotResultService;
             keyboardService = globalKeyboardService;
+            this.qualityRegulationService = qualityRegulationService;
             mechanicalPtzCommands = mechanicalPtzCommandsProvider(Camera);
 
             PtzCenterOnPointCommand = mechanicalPtzCommands.CenterOnPointCommand;
@@ -212,6 +217,11 @@ namespace CameraCompanion.Media.Video.Private
 
             PtzPanTiltCommand.Execute(direction);
             return true;
+        }
+
+        protected override string GetCameraStreamProfileName(StreamProfileQuality quality, int videoSourceIndex, CachedParameters cachedParameters)
+        {
+            return base.GetCameraStreamProfileName(qualityRegulationService.GetAllowedStreamProfileQuality(Camera, quality), videoSourceIndex, cachedParameters);
         }
     }
 }
