@@ -9,6 +9,8 @@ using Telvonex.UI.Mvvm;
 using Telvonex.UI.UIDispatcher;
 using CameraCompanion.Cameras;
 using CameraCompanion.Components.Configuration.Cameras.AddCameraWizard;
+using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Configuration.Private.Cameras.Private.Commands;
 using CameraCompanion.Properties;
 using global::Common.Help;
 
@@ -16,7 +18,9 @@ namespace CameraCompanion.Components.Configuration.Cameras
 {
     /// <summary>
     /// The camera settings page of the configuration: a card per camera of the site, in the site's order, the selected
-    /// card, rotation of the selected camera, and the "Add cameras" dialog (the cameras it adds are stored in the site). The site's camera list changes reach it through the camera-list
+    /// card, rotation of the selected camera, the "Add cameras" dialog (the cameras it adds are stored in the site), the
+    /// remove camera dialog for the selected camera, the time settings of the site's cameras and the selected camera's
+    /// video overlay. The site's camera list changes reach it through the camera-list
     /// observer (<see cref="CameraCompanion.Cameras.CameraServiceChanges.ICameraChanged"/>).
     /// </summary>
     [SingleInstance]
@@ -26,6 +30,9 @@ namespace CameraCompanion.Components.Configuration.Cameras
         private readonly IDispatcherService dispatcherService;
         private readonly IViewService viewService;
         private readonly Func<IAddCamerasDialogViewModel> addCamerasDialogProvider;
+        private readonly Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogProvider;
+        private readonly ICameraConfigurationAdapterService cameraConfigurationAdapterService;
+        private readonly RelayCommand removeCameraCommand;
         private readonly RelayCommand rotateCameraClockwiseCommand;
         private readonly RelayCommand rotateCameraCounterclockwiseCommand;
 
@@ -33,17 +40,26 @@ namespace CameraCompanion.Components.Configuration.Cameras
             Func<CameraConfigurationViewModelParameters, ICameraConfigurationViewModel> cameraConfigurationViewModelProvider,
             IDispatcherService dispatcherService,
             IViewService viewService,
-            Func<IAddCamerasDialogViewModel> addCamerasDialogProvider)
+            Func<IAddCamerasDialogViewModel> addCamerasDialogProvider,
+            Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogProvider,
+            ICameraConfigurationAdapterService cameraConfigurationAdapterService,
+            Func<SetTimeParameter, ITimeSettingsCommand> timeSettingsCommandProvider,
+            Func<VideoOverlayParameters, IVideoOverlayCommand> videoOverlayCommandProvider)
         {
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
             this.dispatcherService = dispatcherService;
             this.viewService = viewService;
             this.addCamerasDialogProvider = addCamerasDialogProvider;
+            this.removeCameraDialogProvider = removeCameraDialogProvider;
+            this.cameraConfigurationAdapterService = cameraConfigurationAdapterService;
 
             Cameras = new ObservableCollection<ICameraConfigurationViewModel>();
             rotateCameraClockwiseCommand = new RelayCommand(() => SelectedCamera.RotateCameraClockwise(), CanRotate);
             rotateCameraCounterclockwiseCommand = new RelayCommand(() => SelectedCamera.RotateCameraCounterclockwise(), CanRotate);
             AddCamerasCommand = new RelayCommand(() => viewService.ShowDialog<AddCamerasDialog>(this, addCamerasDialogProvider()));
+            removeCameraCommand = new RelayCommand(RemoveSelectedCamera, () => SelectedCamera != null);
+            TimeSettingsCommand = timeSettingsCommandProvider(new SetTimeParameter(this));
+            VideoOverlayCommand = videoOverlayCommandProvider(new VideoOverlayParameters(this, () => SelectedCamera));
         }
 
         public ObservableCollection<ICameraConfigurationViewModel> Cameras { get; private set; }
@@ -74,6 +90,15 @@ namespace CameraCompanion.Components.Configuration.Cameras
         }
 
         public ICommand AddCamerasCommand { get; private set; }
+
+        public ICommand RemoveCameraCommand
+        {
+            get { return removeCameraCommand; }
+        }
+
+        public ICommand TimeSettingsCommand { get; private set; }
+
+        public ICommand VideoOverlayCommand { get; private set; }
 
         public string Title
         {
@@ -190,6 +215,20 @@ namespace CameraCompanion.Components.Configuration.Cameras
                 Cameras.Count(card => card.HasActiveRecordings()), Cameras.Count);
         }
 
+        /// <summary>
+        /// Opens the remove camera dialog for the selected camera, with where it records and whether it records now.
+        /// </summary>
+        private void RemoveSelectedCamera()
+        {
+            var camera = SelectedCamera.Camera;
+            var storage = cameraConfigurationAdapterService.GetCameraConfigurations(camera.SerialNumber)
+                .Where(configuration => configuration.Camera.Id.Equals(camera.Id))
+                .Select(configuration => configuration.SelectedStorageConfiguration)
+                .FirstOrDefault();
+            var removableCamera = new RemovableCamera(camera, storage?.Path, SelectedCamera.HasActiveRecordings(), storage != null && storage.IsAutoConfigurable);
+            viewService.ShowDialog<RemoveCameraDialog>(this, removeCameraDialogProvider(removableCamera));
+        }
+
         private bool CanRotate()
         {
             return SelectedCamera != null && SelectedCamera.IsRotationSupported;
@@ -199,6 +238,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         {
             rotateCameraClockwiseCommand.RaiseCanExecuteChanged();
             rotateCameraCounterclockwiseCommand.RaiseCanExecuteChanged();
+            removeCameraCommand.RaiseCanExecuteChanged();
         }
     }
 }
