@@ -3,19 +3,22 @@ using Telvonex.Core.Logging;
 using Telvonex.UI.Controls.Browse;
 using Telvonex.UI.Mvvm;
 using CameraCompanion.Cameras.Snapshot;
+using CameraCompanion.Components.ContactInformation;
+using CameraCompanion.Configuration.ContactInformation;
 using CameraCompanion.Components.Configuration.Customize.Video.Private;
 using CameraCompanion.LiveView.FullScreen.Sequence;
 using CameraCompanion.Properties;
 using CameraCompanion.Recordings.Export.DigitalSignature;
 using CameraCompanion.Recordings.Export.Private;
 using CameraCompanion.Recordings.Playback;
+using global::Common.DependencyInjection;
 using global::Common.Help;
 
 namespace CameraCompanion.Components.Configuration.Customize
 {
     /// <summary>
     /// The customize page of the configuration: the snapshot and recordings folders, the digital signature options, the
-    /// playback jump and sequence speed, and hardware decoding.
+    /// playback jump and sequence speed, hardware decoding, and the contact information (added and edited in its dialog).
     /// </summary>
     internal class CustomizeControlViewModel : ViewModelBase, ICustomizeControlViewModel
     {
@@ -38,6 +41,10 @@ namespace CameraCompanion.Components.Configuration.Customize
             this.playbackJumpTimeSetting = playbackJumpTimeSetting;
             this.sequenceItemDurationSetting = sequenceItemDurationSetting;
             HardwareDecodingViewModel = hardwareDecodingViewModel;
+            // The view service and the dialog's view model are taken when the dialog opens: a process without WPF (the
+            // tests) cannot make them.
+            EditContactInformationCommand = new RelayCommand(() => ServiceResolver.Resolve<IViewService>()
+                .ShowDialog<AddEditContactInformationDialog>(this, ServiceResolver.Resolve<IAddEditContactInformationViewModel>()));
 
             SnapshotDirectoryViewModel = folderBrowserControlViewModelProvider();
             SnapshotDirectoryViewModel.Path = snapshotDirectorySetting.Value;
@@ -59,6 +66,8 @@ namespace CameraCompanion.Components.Configuration.Customize
                 recordingsDirectorySetting.Value = source.Path;
             });
         }
+
+        public System.Windows.Input.ICommand EditContactInformationCommand { get; private set; }
 
         public string Title
         {
