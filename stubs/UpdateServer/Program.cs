@@ -33,7 +33,7 @@ namespace UpdateServerStandIn
                 return 2;
             }
 
-            UpdateServer.Log = message => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + " " + message);
+            DeviceStandIn.StandInNetwork.Log = message => Console.WriteLine(DateTime.Now.ToString("HH:mm:ss.fff", CultureInfo.InvariantCulture) + " " + message);
             var stopped = new ManualResetEventSlim();
             using (var server = UpdateServer.Start(file, port))
             {
