@@ -5,6 +5,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.SignIn.OAuth;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.Tests.SignIn;
@@ -57,6 +58,25 @@ namespace CameraCompanion.Tests.Sites.InternetSites
                 await second.Resolve<IInternetSiteSyncService>().SynchronizeCurrentSiteAsync(true, CancellationToken.None);
 
                 Assert.Equal(Describe(cameras.Skip(1)), Describe(second.Resolve<ICameraListSettingService>().Cameras));
+            }
+        }
+
+        [Fact]
+        public async Task ASiteRemovedFromTheServiceIsNoLongerListed()
+        {
+            using (var program = await SignedInAsync())
+            {
+                AddOfficeWithCameras(program);
+                await program.Resolve<IInternetSiteSyncService>().SynchronizeAsync(false, CancellationToken.None);
+                var service = program.Resolve<IInternetSiteService>();
+                var credentials = program.Resolve<ITokenCredentialsService>().GetCredentials();
+                var office = program.Resolve<ISiteService>().CurrentSite;
+                Assert.Contains("Office", (await service.ListSitesAsync(credentials, CancellationToken.None)).Select(site => site.Name));
+
+                office.InternetVersion = (await service.GetSiteAsync(office, credentials, CancellationToken.None)).Version;
+                await service.RemoveSiteAsync(office, credentials, CancellationToken.None);
+
+                Assert.DoesNotContain("Office", (await service.ListSitesAsync(credentials, CancellationToken.None)).Select(site => site.Name));
             }
         }
 
