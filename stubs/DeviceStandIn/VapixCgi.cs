@@ -1,4 +1,4 @@
-// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, jpg/image.cgi, applications/*.cgi, serverreport.cgi) as the camera's web server answers them.
+// Stand-in for an IP camera's VAPIX CGIs (param.cgi, pwdgrp.cgi, telvonexns.cgi, jpg/image.cgi, applications/*.cgi, serverreport.cgi) as the camera's web server answers them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -30,6 +30,9 @@ namespace DeviceStandIn
                     return Authorized(device, request, "admin", () => ParamCgi.Handle(device, request, action));
                 case "pwdgrp.cgi":
                     return Authorized(device, request, "admin", () => Users(device, request, action));
+                case "telvonexns.cgi":
+                    // Registering with the maker's dynamic DNS service or leaving it (a server not rebuilt here): the camera answers OK.
+                    return Authorized(device, request, "admin", () => HttpResponse.Text("OK\r\n"));
                 case "jpg/image.cgi":
                     return Authorized(device, request, "viewer", () => Snapshot(device, request));
                 case ApplicationConfigCgi.Path:

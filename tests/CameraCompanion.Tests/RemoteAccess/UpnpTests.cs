@@ -9,8 +9,9 @@ using Xunit;
 namespace CameraCompanion.Tests.RemoteAccess
 {
     /// <summary>
-    /// UPnP on a stand-in camera: NAT traversal turned on and off through the camera's parameters, and UPnP seen as on
-    /// only while both NAT traversal and the maker's dynamic DNS service are on.
+    /// UPnP on a stand-in camera: NAT traversal turned on through the camera's parameters, UPnP seen as on only while both
+    /// NAT traversal and the maker's dynamic DNS service are on, and disabling UPnP (as the remote-access page does once
+    /// remote access is set up) leaves the dynamic DNS service and turns both off.
     /// </summary>
     public class UpnpTests
     {
@@ -18,13 +19,12 @@ namespace CameraCompanion.Tests.RemoteAccess
         private const string TelvonexNS = "Network.TelvonexNS.Enabled";
 
         [Fact]
-        public async Task NatTraversalTurnedOnAndOffIsReadBackAndMakesUpnpOnWhileTheDynamicDnsServiceIsOn()
+        public async Task NatTraversalTurnedOnMakesUpnpOnWhileTheDynamicDnsServiceIsOnAndDisablingUpnpTurnsBothOff()
         {
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
             {
                 var device = network.Cameras[0];
-                device.SetParameter(NatTraversal, "no");
                 device.SetParameter(TelvonexNS, "yes");
                 var camera = program.AddToSite(device);
                 var gateway = program.Resolve<IGatewayService>();
@@ -37,13 +37,13 @@ namespace CameraCompanion.Tests.RemoteAccess
                 Assert.True(await gateway.IsNATEnabledAsync(camera));
                 Assert.True(await upnp.IsUpnpEnabledAsync(camera, CancellationToken.None));
 
-                device.SetParameter(TelvonexNS, "no");
-                Assert.False(await upnp.IsUpnpEnabledAsync(camera, CancellationToken.None));
+                Assert.True(await upnp.DisableUpnpAsync(camera, CancellationToken.None));
 
-                await gateway.DisableNATTraversalAsync(camera);
-
+                Assert.Equal("no", device.GetParameter(TelvonexNS));
                 Assert.Equal("no", device.GetParameter(NatTraversal));
                 Assert.False(await gateway.IsNATEnabledAsync(camera));
+                device.SetParameter(NatTraversal, "yes");
+                Assert.False(await upnp.IsUpnpEnabledAsync(camera, CancellationToken.None));
             }
         }
     }
