@@ -25,7 +25,7 @@ namespace CameraCompanion.Tests.Recordings
 {
     /// <summary>
     /// A day's recordings of a stand-in camera searched and played through the program's playback: the recording search,
-    /// the schedules, the playback clock and service, and the playback video's stream from the camera. The second camera
+    /// the schedules, the playback clock and service, the timeline's preview, and the playback video's stream from the camera. The second camera
     /// of devices.json holds on its SD card a morning of continuous recording (08:00-09:00 on 2026-12-01, high and low
     /// quality) and two motion recordings (10:15-10:16:30, 10:40-10:41).
     /// </summary>
@@ -166,6 +166,39 @@ namespace CameraCompanion.Tests.Recordings
             var left = Triggers().Last(e => e.CameraId == camera.Id);
             Assert.True(left.IsContinuation);
             Assert.Equal(ScheduleTrigger.BeforePlayback, left.Trigger);
+        }
+
+        [Fact]
+        public async Task APositionChosenWhilePreviewingOnTheTimelineMovesTheClockWhenThePreviewEndsAndItsClipFollowsTheSchedule()
+        {
+            var timeline = program.Resolve<ITimelineService>();
+            var ticks = new List<DateTime>();
+            timeline.Tick += (s, e) =>
+            {
+                lock (ticks)
+                {
+                    ticks.Add(e.Position);
+                }
+            };
+            playback.SetSelectedCamera(camera);
+            Search();
+            await TriggerAsync(e => e.RecordingClip != null && e.RecordingClip == timeline.RecordingClip && e.PlaybackStart == Day.AddHours(8));
+
+            var chosen = Day.AddHours(10).AddMinutes(15).AddSeconds(30);
+            timeline.IsPreviewing = true;
+            timeline.Position = chosen;
+
+            Assert.Equal(Day.AddHours(8), clock.Position);
+            lock (ticks)
+            {
+                Assert.Equal(chosen, ticks.Last());
+            }
+
+            timeline.IsPreviewing = false;
+
+            Assert.Equal(chosen, clock.Position);
+            var moved = await TriggerAsync(e => e.PlaybackStart == chosen && e.RecordingClip != null && e.RecordingClip == timeline.RecordingClip);
+            Assert.Equal(Day.AddHours(10).AddMinutes(15), moved.RecordingClip.RecordingStartTime);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.Video;
 using CameraCompanion.Recordings;
 using CameraCompanion.Recordings.Playback;
+using CameraCompanion.Recordings.Playback.Scheduling;
 using CameraCompanion.Recordings.Private;
 using CameraCompanion.Recordings.Thumbnails;
 using CameraCompanion.Recordings.Timeline;
@@ -22,7 +23,8 @@ namespace CameraCompanion.Tests.Recordings
     /// <summary>
     /// A day's recordings of a stand-in camera of the site shown by the recordings workspace's view models: the camera
     /// chosen in the recordings' camera list is played in the main video from its first recording, its thumbnail plays
-    /// the low quality clip, and the tool bar's play, pause and speed reach the video. The second camera of devices.json
+    /// the low quality clip, the tool bar's play, pause and speed reach the video, and choosing low quality plays the main
+    /// video from the low quality clip. The second camera of devices.json
     /// holds on its SD card a morning of continuous recording (08:00-09:00 on 2026-12-01, high and low quality).
     /// </summary>
     public sealed class RecordingsPlaybackWorkspaceTests : IDisposable
@@ -97,6 +99,28 @@ namespace CameraCompanion.Tests.Recordings
 
             Assert.Equal(2.0, video.SpeedRatio);
             Assert.Equal("2x", ((PlaybackSpeedStatus)main.StatusControlViewModel.Status).PlaybackSpeedText);
+        }
+
+        [Fact]
+        public async Task LowQualityChosenPlaysTheMainVideoFromTheLowQualityClipAndIsKeptInItsSetting()
+        {
+            var camera = program.Resolve<ICameraService>().Cameras.Single();
+            var main = program.Resolve<IMainPlaybackControlViewModel>();
+            ((ViewModelBase)main).OnLoaded();
+            var playback = program.Resolve<IPlaybackService>();
+            ScheduleTriggeredEventArgs played = null;
+            playback.ScheduleTriggered += (s, e) => played = e.RecordingClip != null ? e : played;
+            playback.SetSelectedCamera(camera);
+            program.Resolve<IRecordingService>().Search(new DateTimeInterval(Day, Day.AddDays(1)), CancellationToken.None);
+            await WaitForAsync(() => main.PlaybackVideoControlViewModel != null && played != null);
+            Assert.True(main.IsHighQualitySelected);
+            Assert.True(main.PlaybackVideoControlViewModel.IsPlayingRecording(played.RecordingClip));
+
+            main.IsHighQualitySelected = false;
+
+            Assert.True(main.PlaybackVideoControlViewModel.IsPlayingRecording(played.LowQualityClip));
+            Assert.Equal(Day.AddHours(8), main.AbsolutePosition);
+            Assert.False(program.Resolve<IPreferHigherQualityVideoSetting>().Value);
         }
 
         private static async Task WaitForAsync(Func<bool> condition)
