@@ -24,8 +24,8 @@ namespace CameraCompanion.Tests.Recordings
     /// A day's recordings of a stand-in camera of the site shown by the recordings workspace's view models: the camera
     /// chosen in the recordings' camera list is played in the main video from its first recording, its thumbnail plays
     /// the low quality clip, the tool bar's play, pause and speed reach the video, and choosing low quality plays the main
-    /// video from the low quality clip. The second camera of devices.json
-    /// holds on its SD card a morning of continuous recording (08:00-09:00 on 2026-12-01, high and low quality).
+    /// video from the low quality clip. The second camera of devices.json holds on its SD card a morning of continuous
+    /// recording (08:00-09:00 on 2026-12-01, high and low quality).
     /// </summary>
     public sealed class RecordingsPlaybackWorkspaceTests : IDisposable
     {
