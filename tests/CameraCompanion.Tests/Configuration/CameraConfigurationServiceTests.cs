@@ -185,6 +185,37 @@ namespace CameraCompanion.Tests.Configuration
             }
         }
 
+        [Fact]
+        public async Task EnhancedMotionTurnedOnRunsVmd3OnTheCameraWithOneMotionWindowAndTurnedOffStopsIt()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+
+                var window = await service.GetOrAddMotionDetectionWindowAsync(camera);
+                Assert.Equal("ACC_Window", device.GetParameter(window.Group + ".Name"));
+                Assert.Equal("include", device.GetParameter(window.Group + ".WindowType"));
+                Assert.Equal(window.Group, (await service.GetOrAddMotionDetectionWindowAsync(camera)).Group);
+                Assert.Null(device.GetParameter("Motion.M1.Name"));
+
+                await service.InstallAndStartEnhancedVideoMotionAsync(camera, window);
+
+                Assert.True(device.Applications.Single(application => application.Name == "VMD3").IsRunning);
+                Assert.True(observer.Last.HasVmd3Support);
+
+                var told = observer.Told.Count;
+                await service.StopEnhancedVideoMotionAsync(camera);
+
+                Assert.False(device.Applications.Single(application => application.Name == "VMD3").IsRunning);
+                Assert.Equal(told + 1, observer.Told.Count);
+            }
+        }
+
         private static string ContinuousRule(StandInDevice device)
         {
             return (string)device.ActionRules.Single(rule => (string)rule.Attribute("Name") == "ACC_Continuous").Attribute("Enabled");

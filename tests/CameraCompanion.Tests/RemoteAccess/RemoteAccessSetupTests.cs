@@ -20,6 +20,8 @@ using CameraCompanion.LogIn;
 using CameraCompanion.Sites.LogIn;
 using CameraCompanion.RemoteAccess.Private.TelvonexWebHostAddresses;
 using CameraCompanion.Tests.LogIn;
+using CameraCompanion.Tests.SetupWizard.Install;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Tests.SignIn;
 using Common.Settings;
 using DeviceStandIn;
@@ -142,6 +144,26 @@ namespace CameraCompanion.Tests.RemoteAccess
             Assert.Equal(RemoteAccessInstallationResult.AlreadyInstalled, result);
             Assert.Equal("1.1.0", Acap(standIn).Version);
             Assert.Null(standIn.RemoteAccessSetup);
+        }
+
+        [Fact]
+        public async Task TheInstallsRemoteAccessStepPutsAFreshAcapOnTheCameraAndSetsItUpOnlyWhenSignedIn()
+        {
+            var standIn = network.Cameras[0];
+            var camera = InstallStepsTests.ToInstallCamera(standIn);
+            var installation = program.Resolve<IRemoteAccessInstallation>();
+
+            await installation.InstallRemoteAccessAsync(camera, "site-secret", CancellationToken.None);
+            Assert.Equal("1.1.0", Acap(standIn).Version);
+
+            await SignInAsync();
+            await installation.InstallRemoteAccessAsync(camera, "site-secret", CancellationToken.None);
+
+            Assert.Equal("1.3.0", Acap(standIn).Version);
+            Assert.True(Acap(standIn).IsRunning);
+            Assert.Equal("1", standIn.GetParameter(OneTimeSetup));
+            var user = Json(Path.Combine(webServices.Folder, "Unil", standIn.SerialNumber + ".json"));
+            Assert.Equal(standIn.RemoteAccessSetup.Password, user["Password"].GetValue<string>());
         }
 
         [Fact]

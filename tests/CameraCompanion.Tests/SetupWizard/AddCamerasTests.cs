@@ -17,6 +17,7 @@ using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.Tests.Devices;
+using CameraCompanion.Tests.SignIn;
 using DeviceStandIn;
 using Xunit;
 
@@ -159,6 +160,34 @@ namespace CameraCompanion.Tests.SetupWizard
                 var shown = Assert.Single(cameras);
                 Assert.Equal("SHOWN", shown.Serial);
                 Assert.Equal("other", shown.SiteName);
+            }
+        }
+
+        [Fact]
+        public async Task TheCamerasOfTheAccountsOtherSitesAreDownloadedForTheList()
+        {
+            using (var webServices = new WebServices())
+            using (var other = new WebServicesProgram(WebServicesProgram.HostOf(webServices)))
+            using (var program = new WebServicesProgram(WebServicesProgram.HostOf(webServices)))
+            {
+                await other.SignInAsync(WebServices.Email, WebServices.Password);
+                other.Resolve<ISiteService>().AddNewCurrentSite("Office");
+                other.Resolve<ICameraListSettingService>().AddRange(new List<StoredCamera>
+                {
+                    new StoredCamera(new Camera(new CameraId(Guid.NewGuid()), "Entrance", "127.0.0.1", 8090, "ACCC8E000001", new NetworkCredential(), 0))
+                });
+                await other.Resolve<IInternetSiteSyncService>().SynchronizeAsync(false, CancellationToken.None);
+                await program.SignInAsync(WebServices.Email, WebServices.Password);
+
+                await program.Resolve<IInternetCameraDownloadService>().UpdateAsync();
+
+                var store = program.Resolve<IInternetSiteStore>();
+                Assert.False(store.IsDownloading);
+                var cameras = program.Resolve<ICamerasFromOtherSitesService>().GenerateFilteredCameraList(store.GetSites(), new CameraCollection(), () => { });
+                var camera = Assert.Single(cameras);
+                Assert.Equal("ACCC8E000001", camera.Serial);
+                Assert.Equal("Office", camera.SiteName);
+                Assert.Equal("Entrance", camera.Name);
             }
         }
 

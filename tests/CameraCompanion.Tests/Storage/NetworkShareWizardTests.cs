@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Components.SetupWizard.StorageSetup;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard;
+using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddManually;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.AddUsers;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Discovery;
 using CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard.Information;
@@ -15,6 +16,7 @@ using CameraCompanion.Devices.Storage.NetworkShares;
 using CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private.AddUsers;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.Tests.Devices;
+using CameraCompanion.Tests.SetupWizard;
 using DeviceStandIn;
 using Services.Components.NetworkShares;
 using Xunit;
@@ -88,6 +90,60 @@ namespace CameraCompanion.Tests.Storage
                 Assert.Equal(NetworkShareStatus.MountError, page.ShareTestStatus);
                 Assert.NotEmpty(page.ShareTestStatusText);
                 Assert.True(page.CanSelect);
+            }
+        }
+
+        [Fact]
+        public async Task AShareEnteredByHandIsTestedByTheCameraAndHandedOnWithItsUser()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var page = (NetworkShareControlViewModel)program.Resolve<INetworkShareControlViewModel>();
+                var configuration = new NetworkShareWizardConfiguration { IsEnteringManually = true, WizardCameras = new[] { Row(program, network) } };
+                await page.ApplyConfigurationResultAsync(configuration);
+                Assert.False(page.IsSkipped);
+
+                page.NetworkSharePath = @"\\" + network.Nas.Address + @"\Recordings";
+                page.UserName = "camera";
+                page.Password = "wrong";
+                Assert.True(page.Validate());
+                Assert.False(await page.OnNavigatingToNextAsync());
+                Assert.Equal(NetworkShareStatus.MountError, page.ShareTestStatus);
+
+                page.Password = "camerapass";
+                Assert.True(await page.OnNavigatingToNextAsync());
+                page.AppendConfigurationResult(configuration);
+
+                var share = configuration.CurrentNetworkShareInfo;
+                Assert.Equal(network.Nas.Address, share.Address);
+                Assert.Equal("Recordings", share.ShareName);
+                Assert.Equal("camera", share.UserName);
+                Assert.Equal("camerapass", share.Password);
+                Assert.Equal("camera", configuration.DiscoveryUserName);
+                Assert.Equal("camerapass", configuration.DiscoveryPassword);
+                Assert.Equal("http://" + network.Nas.Address, configuration.CurrentNetworkShareAdminPageAddress);
+            }
+        }
+
+        [Fact]
+        public void ASharePathThatIsNoHostAndShareIsRefused()
+        {
+            using (var program = new WizardProgram())
+            {
+                var page = program.Resolve<INetworkShareControlViewModel>();
+                var validator = new NetworkSharePathValidator();
+
+                page.NetworkSharePath = @"\\nas-1.local\Recordings\Camera";
+
+                Assert.False(page.Validate());
+                Assert.Null(page.NetworkShareInfo);
+                Assert.True(validator.Validate(@"\\nas-1.local\Recordings"));
+                Assert.False(validator.Validate(@"\\nas-1.local\Recordings\"));
+                Assert.False(validator.Validate("http://nas-1.local/Recordings"));
+                Assert.False(validator.Validate(@"\\nas 1\Recordings"));
+                Assert.False(validator.Validate(@"\\nas-1.local\ Recordings"));
+                Assert.False(validator.Validate(string.Empty));
             }
         }
 

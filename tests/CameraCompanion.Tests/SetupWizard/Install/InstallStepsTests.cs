@@ -60,6 +60,24 @@ namespace CameraCompanion.Tests.SetupWizard.Install
         }
 
         [Fact]
+        public async Task ACameraWithNameServersFromDhcpOrOfItsOwnKeepsThemAndOneThatRefusesThePasswordFails()
+        {
+            var fromDhcp = network.Cameras[0];
+            var ownServer = network.Cameras[2];
+            var dns = program.Resolve<IDnsInstallation>();
+
+            await dns.InstallDnsAsync(ToInstallCamera(fromDhcp));
+            await dns.InstallDnsAsync(ToInstallCamera(ownServer));
+
+            Assert.Equal("yes", fromDhcp.GetParameter("Network.Resolver.ObtainFromDHCP"));
+            Assert.Equal(string.Empty, fromDhcp.GetParameter("Network.Resolver.NameServer1"));
+            Assert.Equal("192.168.0.1", ownServer.GetParameter("Network.Resolver.NameServer1"));
+            Assert.Equal(string.Empty, ownServer.GetParameter("Network.Resolver.NameServer2"));
+            await Assert.ThrowsAsync<CameraInstallException>(() =>
+                dns.InstallDnsAsync(ToInstallCamera(network.Cameras[1], new NetworkCredential("root", "wrong"))));
+        }
+
+        [Fact]
         public async Task TheProgramsAdminUserAndRootGetTheSitePasswordWhenTheAdminUserExists()
         {
             var camera = network.Cameras[1];
