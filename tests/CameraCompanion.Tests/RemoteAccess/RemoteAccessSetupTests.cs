@@ -19,9 +19,9 @@ using CameraCompanion.RemoteAccess.Private;
 using CameraCompanion.LogIn;
 using CameraCompanion.Sites.LogIn;
 using CameraCompanion.RemoteAccess.Private.TelvonexWebHostAddresses;
+using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Tests.LogIn;
 using CameraCompanion.Tests.SetupWizard.Install;
-using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Tests.SignIn;
 using Common.Settings;
 using DeviceStandIn;
@@ -147,7 +147,7 @@ namespace CameraCompanion.Tests.RemoteAccess
         }
 
         [Fact]
-        public async Task TheInstallsRemoteAccessStepPutsAFreshAcapOnTheCameraAndSetsItUpOnlyWhenSignedIn()
+        public async Task TheInstallStepPutsAFreshRemoteAccessAcapOnTheCameraAndSetsItUpOnlyWhenSignedIn()
         {
             var standIn = network.Cameras[0];
             var camera = InstallStepsTests.ToInstallCamera(standIn);
