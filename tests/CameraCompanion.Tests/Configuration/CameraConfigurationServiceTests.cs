@@ -3,8 +3,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
+using CameraCompanion.Configuration.Private.Cameras.Private;
 using CameraCompanion.Devices.Storage;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
+using CameraCompanion.Properties;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
@@ -86,6 +88,19 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.Equal("YYYY-MM-DD", read.DateFormat);
                 Assert.Equal("24", read.TimeFormat);
             }
+        }
+
+        [Fact]
+        public void TheOverlayDialogTakesOnlyTextWithLatin1Characters()
+        {
+            // Made as the overlay dialog's view model makes it (that view model takes the help service, which holds a WPF window).
+            var rule = new OverlayValidationRule();
+
+            Assert.False(rule.Validate(" "));
+            Assert.Equal(Resources.OverlayValidationRule_ErrorMessage, rule.ErrorMessage);
+            Assert.False(rule.Validate("Lobby \u2192 door"));
+            Assert.Equal(Resources.OverlayValidationRule_UnsupportedCharacters, rule.ErrorMessage);
+            Assert.True(rule.Validate("Caf\u00e9 entr\u00e9e"));
         }
 
         [Fact]

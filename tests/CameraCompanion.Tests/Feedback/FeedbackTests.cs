@@ -13,7 +13,7 @@ namespace CameraCompanion.Tests.Feedback
 {
     /// <summary>
     /// Feedback handed to the program's sender. The feedback dialog's view model takes the help service, whose launcher
-    /// holds a WPF window that the test host cannot load: its rules are checked by the build only.
+    /// holds a WPF window that the test host cannot load: its rule is checked as the view model makes it.
     /// </summary>
     public sealed class FeedbackTests : IDisposable
     {
@@ -39,6 +39,16 @@ namespace CameraCompanion.Tests.Feedback
                     Assert.Equal(program.Resolve<IProductVersion>().Value, json.RootElement.GetProperty("ProductVersion").GetString());
                 }
             }
+        }
+
+        [Fact]
+        public void TheDialogTakesOnlyAMessageWithText()
+        {
+            var rule = new FeedbackValidator();
+
+            Assert.True(rule.Validate("The live view stops after an hour."));
+            Assert.False(rule.Validate(" \t"));
+            Assert.False(rule.Validate(null));
         }
 
         [Fact]
