@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Xml.Linq;
@@ -14,7 +13,7 @@ using System.Xml.Linq;
 namespace DeviceStandIn
 {
     /// <summary>
-    /// The NAS's web interface on its address, port <see cref="Port"/>. Logging in (authLogin.cgi?user=&amp;pwd=, the password
+    /// The NAS's web interface on its address, port <see cref="Port"/> (started by StandInDevice.TryStartNasWebApi). Logging in (authLogin.cgi?user=&amp;pwd=, the password
     /// in QNAP's base-64 "ezEncode") with an admin of the NAS gives a session id (sid) that every other request names;
     /// a wrong password or an unknown sid is answered &lt;authPassed&gt;0&lt;/authPassed&gt;. The volume (one, "1") has the
     /// size and free room of the NAS's parameters Volume.TotalSizeMB and Volume.FreeSizeMB. Adding a user (wizReq.cgi
@@ -27,32 +26,7 @@ namespace DeviceStandIn
 
         private static readonly ConditionalWeakTable<StandInDevice, NasState> States = new ConditionalWeakTable<StandInDevice, NasState>();
 
-        /// <summary>Starts the web interface on the NAS's address; null (logged) when the port is taken there.</summary>
-        public static HttpServer TryStart(StandInDevice nas)
-        {
-            try
-            {
-                return new HttpServer(nas.IPAddress, request => Handle(nas, request), Port);
-            }
-            catch (SocketException e)
-            {
-                StandInNetwork.Trace("The NAS " + nas.SerialNumber + " has no web interface: port " + Port + " of " + nas.Address + " is taken (" + e.Message + ").");
-                return null;
-            }
-        }
-
-        /// <summary>A NAS user's quota in MB and the shares it may write to; null when it has none.</summary>
-        public static Tuple<int, IReadOnlyList<string>> UserQuota(StandInDevice nas, string userName)
-        {
-            var state = States.GetOrCreateValue(nas);
-            lock (state)
-            {
-                NasUserSettings settings;
-                return state.Users.TryGetValue(userName, out settings) ? Tuple.Create(settings.QuotaMB, (IReadOnlyList<string>)settings.Shares.ToList()) : null;
-            }
-        }
-
-        private static HttpResponse Handle(StandInDevice nas, HttpRequest request)
+        public static HttpResponse Handle(StandInDevice nas, HttpRequest request)
         {
             var state = States.GetOrCreateValue(nas);
             lock (state)
@@ -82,7 +56,7 @@ namespace DeviceStandIn
                     case "/cgi-bin/priv/privWizard.cgi":
                         return PrivWizard(nas, request);
                     case "/cgi-bin/wizReq.cgi":
-                        return AddUser(nas, state, request);
+                        return AddUser(nas, request);
                     case "/cgi-bin/sys/sysRequest.cgi":
                         state.RecycleBinEnabled = request.QueryValue("recycle_enable") != "0" && state.RecycleBinEnabled;
                         return Passed(new XElement("enable", state.RecycleBinEnabled ? "1" : "0"));
@@ -114,16 +88,14 @@ namespace DeviceStandIn
                 case "user" when request.QueryValue("apply") == "1":
                     foreach (var name in request.Query.Where(pair => pair.Key == "user_list").Select(pair => pair.Value))
                     {
-                        nas.RemoveUser(name);
-                        state.Users.Remove(name);
+                        nas.RemoveNasUser(name);
                     }
 
                     return Passed();
                 case "user":
                     return Passed(nas.Users.Select(user =>
                     {
-                        NasUserSettings settings;
-                        var quota = state.QuotaEnabled && state.Users.TryGetValue(user.Name, out settings) ? settings.QuotaMB : 0;
+                        var quota = state.QuotaEnabled ? nas.NasQuotaMB(user.Name) ?? 0 : 0;
                         return new XElement("user", new XElement("username", new XCData(user.Name)),
                             new XElement("QuotaSize", quota), new XElement("QuotaUsedSize", 0));
                     }).ToArray());
@@ -156,7 +128,7 @@ namespace DeviceStandIn
             }
         }
 
-        private static HttpResponse AddUser(StandInDevice nas, NasState state, HttpRequest request)
+        private static HttpResponse AddUser(StandInDevice nas, HttpRequest request)
         {
             var name = request.QueryValue("a_username");
             var password = Decode(request.QueryValue("a_passwd"));
@@ -169,22 +141,9 @@ namespace DeviceStandIn
             }
 
             var shares = Enumerable.Range(0, shareCount).Select(i => request.QueryValue("rw_share" + i.ToString(CultureInfo.InvariantCulture))).ToList();
-            if (shares.Any(share => !nas.Shares.Contains(share, StringComparer.OrdinalIgnoreCase)))
-            {
-                return Passed(new XElement("errorValue", "-2"));
-            }
-
-            if (nas.FindUser(name) == null)
-            {
-                nas.AddUser(new StandInUser(name, password, "viewer", false, request.QueryValue("a_description")));
-            }
-            else
-            {
-                nas.UpdateUser(name, user => new StandInUser(user.Name, password, user.Group, user.HasPtz, user.Comment));
-            }
-
-            state.Users[name] = new NasUserSettings(quota, shares);
-            return Passed();
+            return nas.SetNasUser(name, password, request.QueryValue("a_description"), quota, shares) == null
+                ? Passed()
+                : Passed(new XElement("errorValue", "-2"));
         }
 
         private static string Decode(string ezEncoded)
@@ -223,24 +182,9 @@ namespace DeviceStandIn
         {
             public HashSet<string> Sessions { get; } = new HashSet<string>();
 
-            public Dictionary<string, NasUserSettings> Users { get; } = new Dictionary<string, NasUserSettings>(StringComparer.OrdinalIgnoreCase);
-
             public bool QuotaEnabled { get; set; }
 
             public bool RecycleBinEnabled { get; set; } = true;
-        }
-
-        private sealed class NasUserSettings
-        {
-            public NasUserSettings(int quotaMB, IEnumerable<string> shares)
-            {
-                QuotaMB = quotaMB;
-                Shares = shares.ToList();
-            }
-
-            public int QuotaMB { get; }
-
-            public IList<string> Shares { get; }
         }
     }
 }

@@ -50,13 +50,6 @@ namespace DeviceStandIn
             }
         }
 
-        /// <summary>A NAS user's quota in MB, as its web interface set it (see NasWebApi); null when it has none.</summary>
-        public int? NasQuotaMB(string userName)
-        {
-            var quota = NasWebApi.UserQuota(this, userName);
-            return quota != null ? quota.Item1 : (int?)null;
-        }
-
         /// <summary>Sets a disk's state (status, file system) as a test needs it.</summary>
         public void SetDisk(string diskId, string status, string fileSystem)
         {

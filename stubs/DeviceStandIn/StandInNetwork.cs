@@ -1,4 +1,4 @@
-// Stand-in for the local network of IP cameras and a NAS: every device of devices.json on 127.0.0.1, started in-process by tests.
+// Stand-in for the local network of IP cameras and NASes: every device of devices.json on 127.0.0.1, started in-process by tests.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,7 +27,7 @@ namespace DeviceStandIn
                     servers.Add(server);
                     device.Port = server.Port;
                     device.Neighbours = devices.ToList();
-                    if (device.Kind == StandInDevice.NasKind && NasWebApi.TryStart(device) is HttpServer nasWebApi)
+                    if (device.Kind == StandInDevice.NasKind && device.TryStartNasWebApi() is HttpServer nasWebApi)
                     {
                         servers.Add(nasWebApi);
                     }
@@ -58,6 +58,7 @@ namespace DeviceStandIn
 
         public IReadOnlyList<StandInDevice> Cameras => Devices.Where(device => device.IsCamera).ToList();
 
+        /// <summary>The first NAS of devices.json (in the default file, the QNAP).</summary>
         public StandInDevice Nas => Devices.FirstOrDefault(device => device.Kind == StandInDevice.NasKind);
 
         /// <summary>Starts the devices of a devices.json (by default <see cref="DefaultDevicesFile"/>) on free ports.</summary>

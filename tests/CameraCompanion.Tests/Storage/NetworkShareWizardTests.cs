@@ -40,7 +40,9 @@ namespace CameraCompanion.Tests.Storage
 
                 await program.Resolve<INetworkShareDiscoveryService>().SearchAsync(device => { lock (found) found.Add(device); }, CancellationToken.None);
 
-                var nas = Assert.Single(found);
+                Assert.Equal(network.Devices.Where(device => !device.IsCamera).Select(device => device.FriendlyName).OrderBy(name => name),
+                    found.Select(device => device.Name).OrderBy(name => name));
+                var nas = Assert.Single(found, device => device.Name.Contains("Q193I00042"));
                 Assert.Equal("QNAP", nas.Manufacturer);
                 Assert.Equal(network.Nas.Address, nas.HostAddress);
                 Assert.StartsWith("http://" + network.Nas.Address, nas.AdminPageAddress);
