@@ -1,4 +1,4 @@
-// Stand-in for the network of IP cameras and a NAS: plays them on this machine until Ctrl+C.
+// Stand-in for the network of IP cameras and NASes: plays them on this machine until Ctrl+C.
 using System;
 using System.Globalization;
 using System.Linq;

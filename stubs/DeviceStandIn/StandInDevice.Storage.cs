@@ -1,6 +1,6 @@
 // Stand-in for an IP camera's storage as the camera keeps it: its disks (SD cards and the bound network share, each a parameter group
 // Storage.S<n> with DiskID, Status, FileSystem, Size, CleanupPolicyActive and CleanupMaxAge) and the network shares it knows, which it
-// reaches on the NAS of the same played network.
+// reaches on the NAS of the same played network at the share's address.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
