@@ -1,6 +1,6 @@
 // Stand-in for an IP camera's storage as the camera keeps it: its disks (SD cards and the bound network share, each a parameter group
 // Storage.S<n> with DiskID, Status, FileSystem, Size, CleanupPolicyActive and CleanupMaxAge) and the network shares it knows, which it
-// reaches on the NAS of the same played network.
+// reaches on the NAS of the same played network at the share's address.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,13 +48,6 @@ namespace DeviceStandIn
                     return cameraShares.ToList();
                 }
             }
-        }
-
-        /// <summary>A NAS user's quota in MB, as its web interface set it (see NasWebApi); null when it has none.</summary>
-        public int? NasQuotaMB(string userName)
-        {
-            var quota = NasWebApi.UserQuota(this, userName);
-            return quota != null ? quota.Item1 : (int?)null;
         }
 
         /// <summary>Sets a disk's state (status, file system) as a test needs it.</summary>
