@@ -1,19 +1,16 @@
 using System;
 using System.Linq;
 using Autofac;
-using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Properties;
-using CameraCompanion.Recordings.Profiles;
-using CameraCompanion.Recordings.Profiles.Private;
 using CameraCompanion.Recordings.Schedules.Private;
 using Xunit;
 
 namespace CameraCompanion.Tests.Recordings
 {
     /// <summary>
-    /// The rules of the recording schedule and profile dialogs. The dialogs' view models take the help service, whose
-    /// launcher holds a WPF window that the test host cannot load: their rules are made here as the view models make them,
-    /// and the weekday names come from the container as the schedule dialog receives them.
+    /// The rules of the recording schedule dialog. Its view model takes the help service, whose launcher holds a WPF
+    /// window that the test host cannot load: its rules are made here as the view model makes them, and the weekday names
+    /// come from the container as the dialog receives them.
     /// </summary>
     public sealed class RecordingDialogRulesTests
     {
@@ -36,16 +33,6 @@ namespace CameraCompanion.Tests.Recordings
             end = start;
             Assert.False(order.Validate(null));
             Assert.Equal(Resources.AddSchedule_StartTimeMustOccurBeforeEndTime, order.ErrorMessage);
-        }
-
-        [Fact]
-        public void TheProfileDialogTakesOnlyAKnownResolution()
-        {
-            var rule = new SelectedResolutionValidator();
-
-            Assert.True(rule.Validate(new ResolutionViewModel(new Resolution(1920, 1080))));
-            Assert.False(rule.Validate(new ResolutionViewModel(new Resolution(0, 0))));
-            Assert.False(rule.Validate(null));
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace CameraCompanion.Recordings.Profiles.Private
         public bool Validate(object value)
         {
             var resolutionViewModel = value as ResolutionViewModel;
-            return resolutionViewModel != null && !resolutionViewModel.Resolution.Equals(Resolution.UnknownResolution);
+            return resolutionViewModel != null && resolutionViewModel.Resolution != Resolution.UnknownResolution;
         }
     }
 }
