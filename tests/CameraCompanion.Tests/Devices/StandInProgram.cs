@@ -41,6 +41,16 @@ namespace CameraCompanion.Tests.Devices
             container.Resolve<ICameraService>().IsLoggedIn = true;
         }
 
+        /// <summary>A TCP port of this machine that nothing listens on now.</summary>
+        public static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         public T Resolve<T>()
         {
             return container.Resolve<T>();

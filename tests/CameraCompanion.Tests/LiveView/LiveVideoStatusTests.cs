@@ -46,7 +46,7 @@ namespace CameraCompanion.Tests.LiveViewWorkspace
             var camera = network.Cameras[0];
 
             var wrongPassword = await ShowLiveVideoAsync(camera.Address, camera.Port, new NetworkCredential(camera.AdminCredentials.UserName, "wrong"));
-            var unreachable = await ShowLiveVideoAsync("127.0.0.1", FreePort(), camera.AdminCredentials);
+            var unreachable = await ShowLiveVideoAsync("127.0.0.1", StandInProgram.FreePort(), camera.AdminCredentials);
 
             Assert.IsType<InvalidCredentialsStatus>(wrongPassword.Status);
             Assert.IsType<NoContactStatus>(unreachable.Status);
@@ -80,15 +80,6 @@ namespace CameraCompanion.Tests.LiveViewWorkspace
             await ended.Task.WaitAsync(Wait);
             status.ReportVideoControlStatus(ActualState.ConnectionError);
             return status;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
@@ -12,6 +11,7 @@ using CameraCompanion.Sites.Access.User;
 using CameraCompanion.Sites.Access.User.Private.CameraUsers;
 using CameraCompanion.Sites.LogIn;
 using Common.Settings;
+using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Xunit;
 
@@ -56,7 +56,7 @@ namespace CameraCompanion.Tests.LogIn
             using (var program = new SiteProgram(network))
             {
                 var camera = network.Cameras[1];
-                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort()));
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, StandInProgram.FreePort()));
                 program.Start();
 
                 var result = await program.Resolve<ILogInService>().LogInAsync(camera.AdminCredentials.Password, false, CancellationToken.None);
@@ -74,7 +74,7 @@ namespace CameraCompanion.Tests.LogIn
             using (var program = new SiteProgram(network, discoveryTimeout: 1))
             {
                 var camera = network.Cameras[0];
-                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort(), "ACCC8E0F0F0F"));
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, StandInProgram.FreePort(), "ACCC8E0F0F0F"));
                 program.Start();
 
                 var result = await program.Resolve<ILogInService>().LogInAsync(camera.AdminCredentials.Password, false, CancellationToken.None);
@@ -92,7 +92,7 @@ namespace CameraCompanion.Tests.LogIn
             {
                 var first = network.Cameras[0];
                 var operatorUser = first.Users.Single(user => user.Group == "operator");
-                program.CreateSite("Shop", operatorUser.Password, SiteProgram.Camera(first), SiteProgram.Camera(network.Cameras[1]), SiteProgram.Camera(first, FreePort(), "ACCC8E0F0F0F"));
+                program.CreateSite("Shop", operatorUser.Password, SiteProgram.Camera(first), SiteProgram.Camera(network.Cameras[1]), SiteProgram.Camera(first, StandInProgram.FreePort(), "ACCC8E0F0F0F"));
                 program.Start();
                 program.Resolve<ISettingsService>().WriteSetting(program.Resolve<IOperatorUserNameSetting>(), operatorUser.Name);
 
@@ -110,7 +110,7 @@ namespace CameraCompanion.Tests.LogIn
             using (var program = new SiteProgram(network))
             {
                 var camera = network.Cameras[0];
-                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, FreePort(), "ACCC8E0F0F0F"));
+                program.CreateSite("Shop", camera.AdminCredentials.Password, SiteProgram.Camera(camera, StandInProgram.FreePort(), "ACCC8E0F0F0F"));
                 program.Start();
                 var cts = new CancellationTokenSource(TimeSpan.FromMilliseconds(200));
 
@@ -119,15 +119,6 @@ namespace CameraCompanion.Tests.LogIn
                 Assert.Equal(LogInResult.Canceled, result);
                 Assert.False(program.Resolve<ICameraService>().IsLoggedIn);
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

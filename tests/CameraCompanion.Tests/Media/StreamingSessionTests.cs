@@ -123,7 +123,7 @@ namespace CameraCompanion.Tests.Media
         [Fact]
         public async Task CameraThatDoesNotAnswerEndsTheSessionAsNoContact()
         {
-            var information = new MediaServerInformation("127.0.0.1", FreePort(), camera.AdminCredentials, 0);
+            var information = new MediaServerInformation("127.0.0.1", StandInProgram.FreePort(), camera.AdminCredentials, 0);
             var point = new LiveConnectionPoint(information, Guid.NewGuid(), info => { }, rate => { }, new LiveMediaConfiguration(ProfileName));
             sessions.RegisterConnectionPoint(point);
 
@@ -209,15 +209,6 @@ namespace CameraCompanion.Tests.Media
             {
                 return errors.ToArray();
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

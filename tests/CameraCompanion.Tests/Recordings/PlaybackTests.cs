@@ -247,7 +247,7 @@ namespace CameraCompanion.Tests.Recordings
         {
             var wrongPassword = program.AddToSite(network.Cameras[0]);
             program.Resolve<ICameraService>().ChangePassword(wrongPassword.Id, "wrong");
-            var unreachable = new Camera(new CameraId(Guid.NewGuid()), "gone", "127.0.0.1", FreePort(), "5CF2A0199999", new NetworkCredential("root", "pass"), 0);
+            var unreachable = new Camera(new CameraId(Guid.NewGuid()), "gone", "127.0.0.1", StandInProgram.FreePort(), "5CF2A0199999", new NetworkCredential("root", "pass"), 0);
             program.Resolve<ICameraService>().AddRange(new[] { unreachable });
 
             Search();
@@ -338,15 +338,6 @@ namespace CameraCompanion.Tests.Recordings
             }
 
             return frames;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }

@@ -128,7 +128,7 @@ namespace CameraCompanion.Tests.SetupWizard
                 status = await list.Discovered(new DeviceConnectionInfo(oldFirmware.SerialNumber, oldFirmware.Address, oldFirmware.Port)).ConnectAsync();
                 Assert.Equal(CameraItemStatus.AlreadyAvailable, status);
 
-                var nothing = new DeviceConnectionInfo("none", "127.0.0.1", FreePort());
+                var nothing = new DeviceConnectionInfo("none", "127.0.0.1", StandInProgram.FreePort());
                 status = await list.Discovered(nothing).ConnectAsync();
                 Assert.Equal(CameraItemStatus.Error, status);
                 Assert.Single(list.InvalidItems);
@@ -232,15 +232,6 @@ namespace CameraCompanion.Tests.SetupWizard
             var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
             File.WriteAllText(file, text);
             return file;
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static async Task<IList<DeviceConnectionInfo>> SearchAsync(IDeviceDiscoveryService discovery, int expected)

@@ -65,7 +65,7 @@ namespace CameraCompanion.Tests.Sites
                 await RepairAsync(program, program.AddToSite(network.Device("5CF2A0100002")));
                 program.Resolve<ICameraService>().AddRange(new[]
                 {
-                    new Camera(new CameraId(Guid.NewGuid()), "gone", "127.0.0.1", FreePort(), "5CF2A01000FF", new NetworkCredential(), 0)
+                    new Camera(new CameraId(Guid.NewGuid()), "gone", "127.0.0.1", StandInProgram.FreePort(), "5CF2A01000FF", new NetworkCredential(), 0)
                 });
                 var changed = network.Device("5CF2A0100003");
                 program.AddToSite(changed);
@@ -120,15 +120,6 @@ namespace CameraCompanion.Tests.Sites
                     "vapix-cgi/pwdgrp.cgi?action=update&user=" + administrator.UserName + "&pwd=" + password));
                 Assert.StartsWith("Modified", answer);
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 }
