@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
@@ -68,7 +65,7 @@ namespace CameraCompanion.Tests.Configuration
         [Fact]
         public async Task RemovingTheRecordingsDeletesTheCamerasNasUserAndUnbindsItsShare()
         {
-            using (var network = StandInNetwork.Start(DevicesOfTheirOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var device = network.Device("5CF2A0100002");
@@ -104,22 +101,6 @@ namespace CameraCompanion.Tests.Configuration
 
                 Assert.NotNull(program.Resolve<ICameraService>().TryGetCamera(camera.Id));
             }
-        }
-
-        /// <summary>A copy of devices.json whose devices stand at loopback addresses of their own (the NAS's web interface has a fixed port).</summary>
-        private static string DevicesOfTheirOwn()
-        {
-            var devices = JsonNode.Parse(File.ReadAllText(StandInNetwork.DefaultDevicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
-            var bytes = RandomNumberGenerator.GetBytes(2);
-            var i = 1;
-            foreach (var device in devices["devices"].AsArray())
-            {
-                device["address"] = "127." + (1 + bytes[0] % 250) + "." + bytes[1] + "." + i++;
-            }
-
-            var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, devices.ToJsonString());
-            return file;
         }
     }
 }

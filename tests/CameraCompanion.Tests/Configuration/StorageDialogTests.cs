@@ -26,7 +26,7 @@ namespace CameraCompanion.Tests.Configuration
         [Fact]
         public async Task AShareChosenWithACleanUpAgeIsOnTheCameraAndReadBackWithItsShare()
         {
-            using (var network = StandInNetwork.Start(NasConfigurationTests.NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var device = network.Cameras[2];

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using Autofac;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Discovery.Private;
@@ -49,6 +52,25 @@ namespace CameraCompanion.Tests.Devices
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
+        }
+
+        /// <summary>
+        /// A copy of devices.json whose devices stand at loopback addresses of their own (127.x.y.z, at random), for the
+        /// servers a device answers on a fixed port of its own address (the NASes' web interfaces, the Remote Access setup).
+        /// </summary>
+        public static string DevicesOfTheirOwn()
+        {
+            var devices = JsonNode.Parse(File.ReadAllText(StandInNetwork.DefaultDevicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
+            var bytes = RandomNumberGenerator.GetBytes(2);
+            var i = 1;
+            foreach (var device in devices["devices"].AsArray())
+            {
+                device["address"] = "127." + (1 + bytes[0] % 250) + "." + bytes[1] + "." + i++;
+            }
+
+            var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
+            File.WriteAllText(file, devices.ToJsonString());
+            return file;
         }
 
         public T Resolve<T>()

@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Threading;
@@ -22,6 +21,7 @@ using CameraCompanion.RemoteAccess.Private.TelvonexWebHostAddresses;
 using CameraCompanion.SetupWizard.InstallCameras.Private;
 using CameraCompanion.Tests.LogIn;
 using CameraCompanion.Tests.SetupWizard.Install;
+using CameraCompanion.Tests.Devices;
 using CameraCompanion.Tests.SignIn;
 using Common.Settings;
 using DeviceStandIn;
@@ -41,7 +41,7 @@ namespace CameraCompanion.Tests.RemoteAccess
         private const string RemoteAccess = "RemoteAccess";
         private const string OneTimeSetup = "RemoteAccess.OneTimeSetup";
 
-        private readonly string devicesFile = OwnAddresses(StandInNetwork.DefaultDevicesFile);
+        private readonly string devicesFile = StandInProgram.DevicesOfTheirOwn();
         private readonly StandInNetwork network;
         private readonly WebServices webServices = new WebServices();
         private readonly SiteProgram program;
@@ -277,22 +277,6 @@ namespace CameraCompanion.Tests.RemoteAccess
         private static StandInApplication Acap(StandInDevice camera)
         {
             return camera.Applications.Single(application => application.Name == RemoteAccess);
-        }
-
-        /// <summary>A copy of a devices.json whose devices stand at a loopback address of their own (127.x.y.z, at random).</summary>
-        private static string OwnAddresses(string devicesFile)
-        {
-            var devices = JsonNode.Parse(File.ReadAllText(devicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
-            var bytes = RandomNumberGenerator.GetBytes(2);
-            var i = 1;
-            foreach (var device in devices["devices"].AsArray())
-            {
-                device["address"] = "127." + (1 + bytes[0] % 250) + "." + bytes[1] + "." + i++;
-            }
-
-            var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, devices.ToJsonString());
-            return file;
         }
     }
 }

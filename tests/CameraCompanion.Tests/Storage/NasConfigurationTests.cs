@@ -2,9 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
-using System.Text.Json;
-using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Devices.Storage;
@@ -31,7 +28,7 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task TheNasIsConfiguredAndTheCameraRecordsWithItsOwnUser()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var camera = network.Device("5CF2A0100002");
@@ -55,7 +52,7 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task TheNasRefusesAWrongAdministratorPassword()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var configuration = await program.Resolve<INasService>().BuildNasConfigurationAsync(network.Nas.Address,
@@ -69,7 +66,7 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task TheBuffaloNasIsRecognisedAndConfiguredForTheCamera()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var camera = network.Device("5CF2A0100002");
@@ -96,7 +93,7 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task TheBuffaloNasRefusesAWrongAdministratorPassword()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var configuration = await program.Resolve<INasService>().BuildNasConfigurationAsync(network.Device(BuffaloSerialNumber).Address,
@@ -110,7 +107,7 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task AVolumeWithoutRoomForTheCamerasIsNotConfigured()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 network.Nas.SetParameter("Volume.TotalSizeMB", "2000");
@@ -126,29 +123,13 @@ namespace CameraCompanion.Tests.Storage
         [Fact]
         public async Task AHostWithoutANasInterfaceIsNotAutoConfigurable()
         {
-            using (var network = StandInNetwork.Start(NasOfItsOwn()))
+            using (var network = StandInNetwork.Start(StandInProgram.DevicesOfTheirOwn()))
             using (var program = new StandInProgram(network))
             {
                 var camera = network.Device("5CF2A0100002");
 
                 Assert.False(await program.Resolve<INasService>().IsAutoConfigurableNasAsync(camera.Address, CancellationToken.None));
             }
-        }
-
-        /// <summary>A copy of devices.json whose devices stand at loopback addresses of their own (127.x.y.z, at random).</summary>
-        internal static string NasOfItsOwn()
-        {
-            var devices = JsonNode.Parse(File.ReadAllText(StandInNetwork.DefaultDevicesFile), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
-            var bytes = RandomNumberGenerator.GetBytes(2);
-            var i = 1;
-            foreach (var device in devices["devices"].AsArray())
-            {
-                device["address"] = "127." + (1 + bytes[0] % 250) + "." + bytes[1] + "." + i++;
-            }
-
-            var file = Path.Combine(Path.GetTempPath(), "cc-devices-" + Guid.NewGuid().ToString("N") + ".json");
-            File.WriteAllText(file, devices.ToJsonString());
-            return file;
         }
     }
 }
