@@ -135,13 +135,14 @@ namespace CameraCompanion.Tests.Cameras
             using (var container = LogIn())
             {
                 container.Resolve<IInternetSiteSetting>().Value = InternetSiteWith("ACCC8E000001", "192.168.0.20");
-                var service = container.Resolve<CameraService>();
+                var service = container.Resolve<ICameraService>();
                 service.AddRange(new[] { entrance, yard });
                 container.Resolve<IConnectionInfoService>().UpdateConnectionInfo(new[]
                 {
                     container.Resolve<IConnectionInfoConverter>().ConvertToRemote(new DeviceConnectionInfo("ACCC8E000001", "192.168.0.20", 80))
                 });
 
+                // What the camera settings page does when a card is dropped in its new place.
                 service.ReorderCameras(service.Cameras.Reverse().ToList());
             }
 

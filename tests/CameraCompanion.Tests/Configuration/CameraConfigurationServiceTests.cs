@@ -1,7 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Components.Configuration.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Configuration.Private.Cameras.Private;
 using CameraCompanion.Devices.Storage;
@@ -10,6 +13,7 @@ using CameraCompanion.Properties;
 using CameraCompanion.Recordings.ActionRules;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
+using Telvonex.Vapix.ActionRules;
 using Xunit;
 
 namespace CameraCompanion.Tests.Configuration
@@ -45,6 +49,30 @@ namespace CameraCompanion.Tests.Configuration
         }
 
         [Fact]
+        public async Task TheCardsAudioSwitchTurnsAudioOnTheCameraOnAndSelectsTheCard()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Cameras[1];
+                var camera = program.AddToSite(device);
+                var selected = 0;
+
+                // Made as the camera settings page's card makes it (the card takes the view service and cannot load here).
+                var audio = program.Resolve<Func<Camera, Action, IAudioSettingsViewModel>>()(camera, () => selected++);
+                audio.IsAudioEnabled = true;
+
+                for (var i = 0; i < 200 && device.GetParameter("Audio.A0.Enabled") != "yes"; i++)
+                {
+                    await Task.Delay(50);
+                }
+
+                Assert.Equal("yes", device.GetParameter("Audio.A0.Enabled"));
+                Assert.Equal(1, selected);
+            }
+        }
+
+        [Fact]
         public async Task ACameraWithoutRecordingRulesHasAConfigurationErrorThatRepairMends()
         {
             using (var network = StandInNetwork.Start())
@@ -64,6 +92,53 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.NotNull(observer.Last.ContinuousRecordConfiguration);
                 Assert.NotNull(observer.Last.MotionRecordConfiguration);
                 Assert.NotEmpty(device.ActionRules);
+            }
+        }
+
+        [Fact]
+        public async Task RepairBringsBackARemovedMotionRuleAndPointsARuleAtTheProgramsStreamProfile()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var camera = program.AddToSite(network.Cameras[1]);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                await service.RepairConfigurationErrorAsync(camera);
+                var vapixCamera = camera.ToVapixCamera(false, false);
+                var names = program.Resolve<IRecordActionRuleNameBuilder>();
+                var rules = await program.Resolve<IActionRuleService>().ListAllRecordingActionRulesOnDeviceAsync(vapixCamera, CancellationToken.None);
+                await program.Resolve<IActionRuleClient>().RemoveActionRuleAsync(vapixCamera, rules.Single(rule => rule.Name == names.GetMotionActionRuleName(vapixCamera)), CancellationToken.None);
+                var continuous = rules.Single(rule => rule.Name == names.GetContinuousActionRuleName(vapixCamera));
+                await program.Resolve<IActionRuleService>().UpdateActionRulesAsync(vapixCamera,
+                    new[] { program.Resolve<IActionRuleService>().TryUpdateActionRuleWithStreamProfile(vapixCamera, continuous, "Quality") }, CancellationToken.None);
+                await service.RefreshConfigurationAsync(camera);
+                Assert.Equal(ConfigurationStatus.ConfigurationError, observer.Last.Status);
+
+                await service.RepairConfigurationErrorAsync(camera);
+
+                Assert.Equal(ConfigurationStatus.Ok, observer.Last.Status);
+                Assert.NotNull(observer.Last.MotionRecordConfiguration);
+                Assert.Equal("ACC_Low", observer.Last.ContinuousRecordConfiguration.StreamProfile.Name);
+            }
+        }
+
+        [Fact]
+        public async Task RepairOfACameraThatCannotBeReachedCompletesAndTellsNoContact()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var camera = program.AddToSite(network.Cameras[1]);
+                var service = program.Resolve<ICameraConfigurationService>();
+                var observer = new Observer();
+                service.RegisterConfigurationObserver(camera, observer);
+                network.Dispose();
+
+                await service.RepairConfigurationErrorAsync(camera);
+
+                Assert.Equal(ConfigurationStatus.NoContact, observer.Last.Status);
             }
         }
 

@@ -119,6 +119,7 @@ namespace CameraCompanion.Tests.Configuration
                 Assert.Equal("800x450", high.VideoResolution.ToString());
                 Assert.Equal(12, high.FrameRate);
                 Assert.Equal("800x450", told.Last(data => data.Resolution.IsHigh).Resolution.ToString());
+                Assert.Equal(12, told.Last().FrameRate);
                 Assert.False(multistreaming.IsSelectedResolutionHighEnoughForMultistream);
                 Assert.Equal(settings.SelectedLowResolution.Resolution, settings.GetNewLowStreamProfile().VideoResolution);
             }

@@ -22,5 +22,7 @@ namespace CameraCompanion.Cameras
         void ChangeName(CameraId id, string name);
 
         void ChangePassword(CameraId id, string newPassword);
+
+        void ReorderCameras(IEnumerable<Camera> cameras);
     }
 }

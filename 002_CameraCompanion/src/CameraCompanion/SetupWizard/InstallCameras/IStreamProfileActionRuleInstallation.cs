@@ -15,5 +15,11 @@ namespace CameraCompanion.SetupWizard.InstallCameras
 
         /// <summary>Profiles and recording rules on the disk <paramref name="diskId"/> for one camera (its storage changed).</summary>
         Task InstallAsync(VapixCamera camera, string diskId);
+
+        /// <summary>
+        /// As <see cref="InstallAsync(VapixCamera, string)"/>, and brings back each recording rule the camera lacks and
+        /// points each rule that records another stream profile at the program's own (the configuration check's errors).
+        /// </summary>
+        Task RepairAsync(VapixCamera camera, string diskId);
     }
 }

@@ -47,7 +47,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             Func<StatusViewModelParameters, IStatusViewModel> statusViewModelProvider,
             Func<Camera, Action<Camera>, IRecordingSettingsViewModel> recordSettingsViewModelProvider,
             Func<Camera, IStorageSettingsViewModel> storageSettingsViewModelProvider,
-            Func<Camera, IAudioSettingsViewModel> audioSettingsViewModelProvider,
+            Func<Camera, Action, IAudioSettingsViewModel> audioSettingsViewModelProvider,
             IConfigurationErrorDialogViewModel configurationErrorDialogViewModel,
             IViewService viewService)
         {
@@ -67,7 +67,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             RecordingSettingsViewModel = recordSettingsViewModelProvider(Camera, parameters.ConcurrentRecordingsWarnAction);
             StorageSettingsViewModel = storageSettingsViewModelProvider(Camera);
             StatusViewModel = statusViewModelProvider(new StatusViewModelParameters(SelectCameraAndOpenStorageDialog, RepairConfigurationError));
-            AudioSettingsViewModel = audioSettingsViewModelProvider(Camera);
+            AudioSettingsViewModel = audioSettingsViewModelProvider(Camera, () => selectAction(this));
             VideoSettingsViewModel = videoSettingsViewModelProvider(this);
 
             // Bootstrap, refresh and sanity check camera configuration by registering observer

@@ -32,6 +32,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
         private readonly Func<IAddCamerasDialogViewModel> addCamerasDialogProvider;
         private readonly Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogProvider;
         private readonly ICameraConfigurationAdapterService cameraConfigurationAdapterService;
+        private readonly ICameraService cameraService;
         private readonly RelayCommand removeCameraCommand;
         private readonly RelayCommand rotateCameraClockwiseCommand;
         private readonly RelayCommand rotateCameraCounterclockwiseCommand;
@@ -44,7 +45,8 @@ namespace CameraCompanion.Components.Configuration.Cameras
             Func<RemovableCamera, IRemoveCameraDialogViewModel> removeCameraDialogProvider,
             ICameraConfigurationAdapterService cameraConfigurationAdapterService,
             Func<SetTimeParameter, ITimeSettingsCommand> timeSettingsCommandProvider,
-            Func<VideoOverlayParameters, IVideoOverlayCommand> videoOverlayCommandProvider)
+            Func<VideoOverlayParameters, IVideoOverlayCommand> videoOverlayCommandProvider,
+            ICameraService cameraService)
         {
             this.cameraConfigurationViewModelProvider = cameraConfigurationViewModelProvider;
             this.dispatcherService = dispatcherService;
@@ -52,6 +54,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             this.addCamerasDialogProvider = addCamerasDialogProvider;
             this.removeCameraDialogProvider = removeCameraDialogProvider;
             this.cameraConfigurationAdapterService = cameraConfigurationAdapterService;
+            this.cameraService = cameraService;
 
             Cameras = new ObservableCollection<ICameraConfigurationViewModel>();
             rotateCameraClockwiseCommand = new RelayCommand(() => SelectedCamera.RotateCameraClockwise(), CanRotate);
@@ -76,6 +79,24 @@ namespace CameraCompanion.Components.Configuration.Cameras
 
                 Set(value);
                 UpdateRotateCommands();
+            }
+        }
+
+        /// <summary>
+        /// Set by the list's drag and drop when a card has been dropped in its new place: the cards' order is stored in
+        /// the site, and the flag is cleared for the next drop.
+        /// </summary>
+        public bool ItemDropped
+        {
+            get { return Get<bool>(); }
+            set
+            {
+                Set(value);
+                if (value)
+                {
+                    cameraService.ReorderCameras(Cameras.Select(card => card.Camera).ToList());
+                    Set(false);
+                }
             }
         }
 

@@ -1,9 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
+using Telvonex.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Devices.Storage;
@@ -112,16 +114,28 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
             Update(await configurationTaskBuilder.GetCameraConfigurationAsync(camera));
         }
 
+        /// <summary>
+        /// Repairs what the configuration check reports; where it cannot (no storage, no contact, wrong password) the
+        /// refreshed status tells the user.
+        /// </summary>
         public async Task RepairConfigurationErrorAsync(Camera camera)
         {
             var configuration = await GetConfigurationAsync(camera);
             Log.Info("Repairs the stream profiles and recording rules of {0}", camera);
-            var diskId = configuration.SelectedStorageConfiguration?.DiskId
-                ?? configuration.ContinuousRecordConfiguration?.StorageId
-                ?? await GetDefaultDiskIdAsync(camera);
-            await streamProfileActionRuleInstallation.InstallAsync(
-                camera.ToVapixCamera(configuration.IsMultiplePortDevice, configuration.IsMultipleViewDevice),
-                diskId);
+            try
+            {
+                var diskId = configuration.SelectedStorageConfiguration?.DiskId
+                    ?? configuration.ContinuousRecordConfiguration?.StorageId
+                    ?? await GetDefaultDiskIdAsync(camera);
+                await streamProfileActionRuleInstallation.RepairAsync(
+                    camera.ToVapixCamera(configuration.IsMultiplePortDevice, configuration.IsMultipleViewDevice),
+                    diskId);
+            }
+            catch (Exception exception) when (exception is StorageConfigurationException || exception is VapixException)
+            {
+                Log.Warn("Could not repair the configuration of {0}: {1}", camera, exception.Message);
+            }
+
             await RefreshConfigurationAsync(camera);
         }
 

@@ -114,6 +114,9 @@ namespace CameraCompanion.Recordings.Profiles.Settings
             LowResolutions.SelectionChanged += OnSelectedLowResolutionChanged;
 
             InitializeResolutions();
+
+            LowFrameRateViewModel.PropertyChanged += (sender, e) => OnLowFrameRateChanged(LowFrameRateViewModel.SelectedFrameRate);
+            HighFrameRateViewModel.PropertyChanged += (sender, e) => OnHighFrameRateChanged(HighFrameRateViewModel.SelectedFrameRate);
         }
 
         public override void OnUnloaded()

@@ -99,6 +99,38 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
             }
         }
 
+        public async Task RepairAsync(VapixCamera camera, string diskId)
+        {
+            await InstallAsync(camera, diskId);
+
+            var actionRules = await actionRuleService.ListAllRecordingActionRulesOnDeviceAsync(camera, CancellationToken.None);
+            var configurations = scheduledRecordingService.ParseActionRulesToRecordConfigurations(
+                actionRules, camera.VideoSourceIndex, camera.IsMultiplePortDevice, camera.IsMultipleViewDevice).ToList();
+            var highStreamProfileName = streamProfileSettingsService.GetDefaultHighProfileName(camera);
+            var lowStreamProfileName = streamProfileSettingsService.GetDefaultLowProfileName(camera);
+
+            if (!configurations.Any(configuration => configuration.RecordingType.IsMotionOrCustomType()))
+            {
+                Log.Info("Bringing back the motion recording rule of {0}", camera);
+                await CreateDefaultMotionConfigurationAsync(camera, diskId, highStreamProfileName, !camera.IsMultipleViewDevice);
+            }
+
+            if (!configurations.Any(configuration => configuration.RecordingType == RecordingType.Continuous))
+            {
+                Log.Info("Bringing back the continuous recording rule of {0}", camera);
+                await CreateDefaultContinuousConfigurationAsync(camera, diskId, lowStreamProfileName);
+            }
+
+            foreach (var configuration in configurations.Where(c => c.StreamProfileName != highStreamProfileName && c.StreamProfileName != lowStreamProfileName))
+            {
+                Log.Info("Pointing the {0} recording rule of {1} at the program's stream profile", configuration.RecordingType, camera);
+                var streamProfileName = configuration.RecordingType == RecordingType.Continuous ? lowStreamProfileName : highStreamProfileName;
+                await scheduledRecordingService.SetScheduledRecordConfigurationAsync(camera, new ScheduledRecordConfiguration(
+                    configuration.RecordingType, configuration.StorageId, configuration.IsEnabled, streamProfileName, configuration.ActiveScheduleIds,
+                    configuration.PreBuffer, configuration.PostBuffer, configuration.ConditionDescriptions), null, true);
+            }
+        }
+
         public async Task CreateDefaultContinuousConfigurationAsync(VapixCamera camera, string storageId, string lowStreamProfileName)
         {
             Telvonex.Core.Contracts.Parameter.RequiresNotNull(camera);
