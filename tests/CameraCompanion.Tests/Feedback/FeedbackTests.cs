@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Autofac;
 using CameraCompanion.ApplicationWindow.Menu.Private.Feedback;
 using CameraCompanion.Components.Feedback.Private;
 using CameraCompanion.Tests.SignIn;
@@ -49,6 +50,27 @@ namespace CameraCompanion.Tests.Feedback
             Assert.True(rule.Validate("The live view stops after an hour."));
             Assert.False(rule.Validate(" \t"));
             Assert.False(rule.Validate(null));
+        }
+
+        [Fact]
+        public void TheDialogsOkCanExecuteOnlyWhileItsViewModelReportsNoError()
+        {
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new CameraCompanionModule());
+            using (var container = builder.Build())
+            {
+                // The help service is left out: its launcher holds a WPF window, and OK does not ask for help.
+                var dialog = (FeedbackDialogViewModel)container.Resolve<IFeedbackDialogViewModel>(TypedParameter.From<global::Common.Help.IHelpService>(null));
+                var requeried = 0;
+                dialog.OkCommand.CanExecuteChanged += (sender, e) => requeried++;
+
+                Assert.False(dialog.OkCommand.CanExecute(null));
+                dialog.CurrentItem = dialog.FeedbackItems.First();
+                Assert.False(dialog.OkCommand.CanExecute(null));
+                dialog.Message = "The live view stops after an hour.";
+                Assert.True(dialog.OkCommand.CanExecute(null));
+                Assert.NotEqual(0, requeried);
+            }
         }
 
         [Fact]

@@ -264,13 +264,15 @@ namespace Telvonex.UI.Mvvm
     {
         protected DialogViewModelBase()
         {
-            OkCommand = new RelayCommand(Ok);
+            var ok = new RelayCommand(Ok, () => string.IsNullOrEmpty(((IDataErrorInfo)this).Error));
+            OkCommand = ok;
+            PropertyChanged += (sender, e) => ok.RaiseCanExecuteChanged();
         }
 
         public ICommand DialogResultCommand { get; set; }
 
         /// <summary>
-        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
+        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it; it can execute while the view model reports no error.
         /// </summary>
         public ICommand OkCommand { get; private set; }
 
