@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using CameraCompanion.Tests.Workspace;
+using Common.Localization;
 using Common.Localization.Private;
 using Common.Settings;
 using Xunit;
@@ -33,6 +35,16 @@ namespace CameraCompanion.Tests.Common
         public void EnglishIsChosenWhenNoLanguageFolderExists()
         {
             Assert.Equal("en", CreateService().GetCurrentLanguageCode());
+        }
+
+        [Fact]
+        public void TheBuildOutputsFoldersLeaveTheDefaultLanguage()
+        {
+            using (var program = new TestProgram())
+            {
+                Assert.True(Directory.Exists(Path.Combine(program.Resolve<IEntryAssemblyPath>().Value, "FilePlayer")));
+                Assert.Equal("en", program.Resolve<ILocalizationService>().GetCurrentLanguageCode());
+            }
         }
 
         [Fact]

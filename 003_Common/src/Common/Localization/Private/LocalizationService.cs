@@ -33,7 +33,7 @@ namespace Common.Localization.Private
                 {
                     try
                     {
-                        var culture = new global::System.Globalization.CultureInfo(languageDirectory);
+                        var culture = global::System.Globalization.CultureInfo.GetCultureInfo(languageDirectory, true);
                         return culture.Name;
                     }
                     catch (ArgumentException)
