@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Properties;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Export.Private;
 using CameraCompanion.Sites.Import;
@@ -12,10 +13,27 @@ using Xunit;
 namespace CameraCompanion.Tests.Sites
 {
     /// <summary>
-    /// Site files: a site's cameras exported to a file and imported as a site again.
+    /// Site files: a site's cameras exported to a file and imported as a site again; the file dialogs' filters.
     /// </summary>
     public class SiteFileTests
     {
+        [Fact]
+        public void TheFileDialogsFiltersAreDescriptionAndPatternPairsOfTheFilesWrittenAndRead()
+        {
+            var filters = new[]
+            {
+                (Resources.Export_SaveFileFilter, "*.accs"), (Resources.Import_SiteFilter, "*.accs"),
+                (Resources.SystemReport_SaveFileFilter, "*.zip"), (Resources.ConfigurationSheetControlViewModel_PDFDocument, "*.pdf")
+            };
+            foreach (var (filter, pattern) in filters)
+            {
+                var pair = filter.Split('|');
+                Assert.Equal(2, pair.Length);
+                Assert.False(string.IsNullOrWhiteSpace(pair[0]));
+                Assert.Equal(pattern, pair[1]);
+            }
+        }
+
         [Fact]
         public async Task ExportedSiteFileImportedAgainGivesASiteWithTheSameCameras()
         {
