@@ -79,7 +79,7 @@ namespace CameraCompanion.Tests.SetupWizard
                 page.Password = SitePassword;
                 page.ConfirmPassword = SitePassword;
 
-                foreach (var invalidName in new[] { "", "  ", "Shop;Office", "Office" })
+                foreach (var invalidName in new[] { "", "  ", "Shop;Office", "Office", "Home" })
                 {
                     page.SiteName = invalidName;
                     Assert.False(page.Validate(), invalidName);

@@ -4,6 +4,7 @@ using CameraCompanion.Components.Configuration.Sites.UserAccess;
 using CameraCompanion.Sites;
 using CameraCompanion.Sites.Access.Password;
 using CameraCompanion.Sites.CreateSite.Private;
+using CameraCompanion.Sites.Import;
 using CameraCompanion.Sites.Name.Private;
 
 namespace CameraCompanion.Components.SetupWizard.CreateSite
@@ -14,8 +15,11 @@ namespace CameraCompanion.Components.SetupWizard.CreateSite
     /// </summary>
     internal class CreateSiteControlViewModel : WizardPageViewModelBase, ICreateSiteControlViewModel
     {
-        public CreateSiteControlViewModel(ISiteService siteService)
+        private readonly IImportSiteService importSiteService;
+
+        public CreateSiteControlViewModel(ISiteService siteService, IImportSiteService importSiteService)
         {
+            this.importSiteService = importSiteService;
             UseSitePassword = true;
 
             RegisterValidators(() => SiteName, new SiteNameValidationRule(siteService));
@@ -59,6 +63,12 @@ namespace CameraCompanion.Components.SetupWizard.CreateSite
         public override HelpId HelpId
         {
             get { return HelpId.CreateSitePage; }
+        }
+
+        /// <summary>A new site's name differs from every site's, the current site's too (the rename rule accepts that one).</summary>
+        protected override bool OnValidate()
+        {
+            return !importSiteService.IsSiteNameUsedByAnySite(SiteName?.Trim()) && base.OnValidate();
         }
 
         public override void ApplyConfigurationResult(ConfigurationResult configurationResult)
