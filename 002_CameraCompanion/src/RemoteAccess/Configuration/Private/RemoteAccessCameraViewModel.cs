@@ -474,7 +474,7 @@ namespace CameraCompanion.RemoteAccess.Configuration.Private
                 }
             }
 
-            return status == AcapStatus.Ok || status == AcapStatus.Running;
+            return status == AcapStatus.Ok || status == AcapStatus.Running || status == AcapStatus.Started;
         }
 
         private async Task<bool> HandleNotInstalledStatusAsync(CancellationToken ct)
