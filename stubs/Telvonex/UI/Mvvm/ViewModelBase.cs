@@ -272,7 +272,7 @@ namespace Telvonex.UI.Mvvm
         public ICommand DialogResultCommand { get; set; }
 
         /// <summary>
-        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it; it can execute while the view model reports no error.
+        /// Closes the dialog with the result true when <see cref="OnOk"/> allows it.
         /// </summary>
         public ICommand OkCommand { get; private set; }
 
