@@ -264,7 +264,9 @@ namespace Telvonex.UI.Mvvm
     {
         protected DialogViewModelBase()
         {
-            OkCommand = new RelayCommand(Ok);
+            var ok = new RelayCommand(Ok, () => string.IsNullOrEmpty(((IDataErrorInfo)this).Error));
+            OkCommand = ok;
+            PropertyChanged += (sender, e) => ok.RaiseCanExecuteChanged();
         }
 
         public ICommand DialogResultCommand { get; set; }
