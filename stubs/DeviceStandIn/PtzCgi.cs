@@ -9,7 +9,7 @@ namespace DeviceStandIn
     /// com/ptz.cgi?camera=N (the video source, 1 by default): continuouspantiltmove=pan,tilt and continuouszoommove=zoom
     /// (speeds -100..100, 0 stops), gotoserverpresetname=NAME, move=up|down|left|right (a quarter of the view),
     /// rzoom=steps, center=x,y with imagewidth and imageheight (points the head there), query=presetposall (lines
-    /// presetposnoN=NAME) and query=position (pan=..\r\ntilt=..\r\nzoom=..). Needs an operator with the PTZ right (else 401); a camera without PTZ
+    /// presetposnoN=NAME) and query=position (pan=..\r\ntilt=..\r\nzoom=..). Needs a user with the PTZ right (else 401); a camera without PTZ
     /// answers 404, an unknown preset or request 400.
     /// </summary>
     internal static class PtzCgi
@@ -19,7 +19,7 @@ namespace DeviceStandIn
         public static HttpResponse Handle(StandInDevice device, HttpRequest request)
         {
             var user = Authentication.Authenticate(request, device);
-            if (user == null || !user.HasRightsOf("operator") || !user.HasPtz)
+            if (user == null || !user.HasPtz)
             {
                 return Authentication.Challenge(device);
             }

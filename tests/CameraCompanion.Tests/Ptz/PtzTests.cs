@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
@@ -6,6 +7,7 @@ using CameraCompanion.Devices.Parameters;
 using CameraCompanion.LiveView.Joystick.Private;
 using CameraCompanion.LiveView.MechanicalPtz;
 using CameraCompanion.LiveView.MechanicalPtz.Private;
+using CameraCompanion.Sites.Access.User.Private.CameraUsers;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
 using Telvonex.Vapix;
@@ -64,6 +66,23 @@ namespace CameraCompanion.Tests.Ptz
                 await Assert.ThrowsAsync<VapixException>(() => program.Resolve<IPtzService>().GotoPresetAsync(ptzDevice, "Garden"));
 
                 Assert.Equal(new PtzPosition(0, -30, 1), device.PtzPosition(0));
+            }
+        }
+
+        [Fact]
+        public async Task SiteViewerAccountWithThePtzRightMovesTheCamera()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Device(PtzCamera);
+                var camera = AddToSite(program, device);
+                await program.Resolve<IUserAccessService>().AddOrUpdateViewerAccountAsync("viewer1", true);
+
+                var viewer = new PtzDevice(camera.Id, camera.Address, camera.Port, new NetworkCredential("ACCViewer", "viewer1"), camera.VideoSourceIndex);
+                await program.Resolve<IPtzService>().GotoPresetAsync(viewer, "Entrance");
+
+                Assert.Equal(new PtzPosition(45.5, -20, 2500), device.PtzPosition(0));
             }
         }
 
