@@ -7,6 +7,9 @@
 // information (an identity matrix), then one frame per 1/fps second stamped with the camera's clock: a JPEG of the
 // camera's colour at the stream's resolution when the codec is jpeg, otherwise a stand-in payload naming the source,
 // profile and frame (the stand-in encodes no H.264), with a sync point each second. It runs until the client leaves.
+// When the stream asks audio (audio=1) and the camera's audio is on (Audio.A<source>.Enabled=yes), the media types
+// name its audio too ("audio <encoding>", the encoding of its AudioSource) and each video frame is followed by an audio
+// frame (major format 2) of the same time.
 // A recording (recordingid=) is played by RecordedStream.
 using System;
 using System.Collections.Generic;
@@ -94,9 +97,12 @@ namespace DeviceStandIn
                 fps = DefaultFrameRate;
             }
 
+            var audio = Value(parameters, "audio") == "1" && device.GetParameter("Audio.A" + (camera - 1) + ".Enabled") == "yes"
+                ? device.GetParameter("AudioSource.A" + (device.GetParameter("Audio.A" + (camera - 1) + ".Source") ?? "0") + ".AudioEncoding")
+                : null;
             var size = resolution.ToLowerInvariant().Split('x');
             var stream = new LiveStream(device, camera, profileName, codec,
-                int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture), fps);
+                int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture), fps, audio);
             return new HttpResponse(200, "OK", ContentType, new byte[0]) { StreamedBody = stream.WriteAsync };
         }
 
@@ -145,8 +151,9 @@ namespace DeviceStandIn
             private readonly int width;
             private readonly int height;
             private readonly int fps;
+            private readonly string audio;
 
-            public LiveStream(StandInDevice device, int camera, string profile, string codec, int width, int height, int fps)
+            public LiveStream(StandInDevice device, int camera, string profile, string codec, int width, int height, int fps, string audio)
             {
                 this.device = device;
                 this.camera = camera;
@@ -155,12 +162,14 @@ namespace DeviceStandIn
                 this.width = width;
                 this.height = height;
                 this.fps = fps;
+                this.audio = audio;
             }
 
             public async Task WriteAsync(Stream stream, CancellationToken ct)
             {
                 var now = device.UtcTime;
-                await WriteFrameAsync(stream, 4, true, now, Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "video {0} {1} {2}", codec, width, height)), ct);
+                await WriteFrameAsync(stream, 4, true, now, Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "video {0} {1} {2}", codec, width, height)
+                    + (audio != null ? "\naudio " + audio : string.Empty)), ct);
                 var identity = new double[] { 1, 0, 0, 0, 1, 0, 0, 0, 1 };
                 await WriteFrameAsync(stream, 5, true, now, identity.SelectMany(BitConverter.GetBytes).ToArray(), ct);
 
@@ -174,7 +183,13 @@ namespace DeviceStandIn
                         var isSyncPoint = jpeg != null || frame % fps == 0;
                         var data = jpeg ?? Encoding.UTF8.GetBytes(string.Format(CultureInfo.InvariantCulture, "{0} {1} camera {2} profile {3} frame {4}",
                             codec, device.SerialNumber, camera, profile, frame));
-                        await WriteFrameAsync(stream, 1, isSyncPoint, device.UtcTime, data, ct);
+                        var time = device.UtcTime;
+                        await WriteFrameAsync(stream, 1, isSyncPoint, time, data, ct);
+                        if (audio != null)
+                        {
+                            await WriteFrameAsync(stream, 2, true, time, Encoding.UTF8.GetBytes(audio + " " + device.SerialNumber + " frame " + frame), ct);
+                        }
+
                         await Task.Delay(interval, ct);
                     }
                 }

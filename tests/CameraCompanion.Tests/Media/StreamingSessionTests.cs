@@ -90,6 +90,20 @@ namespace CameraCompanion.Tests.Media
         }
 
         [Fact]
+        public async Task CameraAudioReachesTheClientWhenTheProfileAsksItAndTheCameraHasItOn()
+        {
+            camera.SetParameter("StreamProfile.S0.Parameters", "videocodec=h264&resolution=640x360&fps=10&audio=1");
+            var off = await ReadSessionAsync(12);
+            camera.SetParameter("Audio.A0.Enabled", "yes");
+            var on = await ReadSessionAsync(12);
+
+            Assert.Null(off.OfType<MediaTypeFrame>().First().MediaTypes.AudioMediaType);
+            Assert.DoesNotContain(off, frame => frame.MajorFormat == MajorFormat.Audio);
+            Assert.Equal("audio g711", on.OfType<MediaTypeFrame>().First().MediaTypes.AudioMediaType.ToString());
+            Assert.Contains(on, frame => frame.MajorFormat == MajorFormat.Audio);
+        }
+
+        [Fact]
         public async Task ClientThatLeavesEndsTheCameraStream()
         {
             var point = Register(camera.AdminCredentials, ProfileName, info => { });
@@ -174,6 +188,17 @@ namespace CameraCompanion.Tests.Media
             var point = new LiveConnectionPoint(information, Guid.NewGuid(), videoInfoAction, rate => { }, new LiveMediaConfiguration(profile));
             sessions.RegisterConnectionPoint(point);
             return point;
+        }
+
+        private async Task<List<MediaFrame>> ReadSessionAsync(int count)
+        {
+            var point = Register(camera.AdminCredentials, ProfileName, info => { });
+            using (var client = new HttpClient())
+            using (var response = await client.GetAsync(program.Resolve<IUrlBuilder>().CreateLiveUrl(point.Identifier), HttpCompletionOption.ResponseHeadersRead))
+            using (var stream = await response.Content.ReadAsStreamAsync())
+            {
+                return await ReadFramesAsync(stream, count);
+            }
         }
 
         private static async Task<List<MediaFrame>> ReadFramesAsync(Stream stream, int count)
