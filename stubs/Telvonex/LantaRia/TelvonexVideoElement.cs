@@ -1,8 +1,9 @@
 // Stand-in for the maker's library LantaRia (DirectShow video element): the WPF element that plays a video source.
-// A renderer that renders nothing: it opens its source (the program's streaming-session URL), reads the stream of
-// frames there (the wire form of the Telvonex.MediaStreaming stand-in) and reports what it reads: the natural size and
-// audio of the stream's media type, buffering until the first video frame, the position of the frames shown, the end
-// of the stream and a broken stream; it keeps its state and the values set and raises its events on its dispatcher.
+// A renderer that renders nothing: it opens its source (the program's streaming-session URL; VideoSource: opened at the
+// stream's first video frame, a connection error when the stream ends before it), reads the stream of frames there (the
+// wire form of the Telvonex.MediaStreaming stand-in) and reports what it reads: the natural size and audio of the
+// stream's media type, buffering until the first video frame, the position of the frames shown, the end of the stream
+// and a broken stream; it keeps its state and the values set and raises its events on its dispatcher.
 // A recording's stream is read at the pace it would be shown (its frame times at the speed ratio, held while paused).
 using System;
 using System.IO;
@@ -18,12 +19,6 @@ namespace LantaRia
     {
         // E_INVALIDARG: the source is not a URL.
         private const int InvalidSource = unchecked((int)0x80070057);
-
-        // HRESULT_FROM_WIN32(ERROR_CONNECTION_REFUSED): the source did not open.
-        private const int ConnectionRefused = unchecked((int)0x800704C9);
-
-        // VFW_E_NOT_FOUND: the source answered with no stream.
-        private const int NoStream = unchecked((int)0x80040216);
 
         private CancellationTokenSource reading;
 
@@ -81,8 +76,9 @@ namespace LantaRia
             return IntPtr.Zero;
         }
 
-        // Opens the source in place of the one open: connects and reads the answer's head; the callback runs on the
-        // element's dispatcher, and EndOpen throws when the source did not open. The stream is read from then on.
+        // Opens the source in place of the one open: connects and reads up to the stream's first video frame; the graph
+        // then stands stopped and the callback runs on the element's dispatcher, and EndOpen throws when the source did
+        // not open. The stream is read from then on. A source closed or replaced before it opened calls nothing back.
         public IAsyncResult BeginOpen(string source, AsyncCallback callback, object userState)
         {
             Uri url;
@@ -103,11 +99,10 @@ namespace LantaRia
             this.NaturalHeight = 0;
 
             this.SetBuffering(true);
-            this.SetState(VideoPlayerState.Stopped);
 
             var result = new TaskCompletionSource<object>(userState);
             // No async lambda here: its state machine would be a class the container's scan takes.
-            OpenStreamAsync(url, cancellation.Token).ContinueWith(opened =>
+            VideoSource.OpenAsync(url, cancellation.Token).ContinueWith(opened =>
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -117,10 +112,11 @@ namespace LantaRia
                     }
                     else if (opened.IsCanceled)
                     {
-                        result.SetCanceled();
+                        return;
                     }
                     else
                     {
+                        this.SetState(VideoPlayerState.Stopped);
                         result.SetResult(null);
                         Task.Run(() => this.ReadAsync(opened.Result, open, cancellation.Token));
                     }
@@ -137,34 +133,10 @@ namespace LantaRia
             ((Task)asyncResult).GetAwaiter().GetResult();
         }
 
-        private static async Task<Stream> OpenStreamAsync(Uri url, CancellationToken ct)
-        {
-            var client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
-            HttpResponseMessage response;
-            try
-            {
-                response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, ct);
-            }
-            catch (HttpRequestException e)
-            {
-                client.Dispose();
-                throw new TelvonexVideoException("The video source did not open: " + e.Message, ConnectionRefused);
-            }
-
-            if (!response.IsSuccessStatusCode)
-            {
-                response.Dispose();
-                client.Dispose();
-                throw new TelvonexVideoException("The video source has no stream: " + (int)response.StatusCode + " " + response.ReasonPhrase, NoStream);
-            }
-
-            return await response.Content.ReadAsStreamAsync(ct);
-        }
-
         // Reads the stream's frames until it ends, breaks or another source is opened. A recording's stream (its stream
         // information gives its start position) is played as a renderer would: each frame shown when its time has come at
         // the speed ratio, none while paused, the position counted from the start position.
-        private async Task ReadAsync(Stream stream, int open, CancellationToken ct)
+        private async Task ReadAsync(VideoSource source, int open, CancellationToken ct)
         {
             DateTime? firstVideoTime = null;
             TimeSpan? startPosition = null;
@@ -172,11 +144,11 @@ namespace LantaRia
             DateTime lastShown = DateTime.MinValue;
             try
             {
-                using (stream)
+                using (source.Stream)
                 {
                     while (true)
                     {
-                        var frame = await MediaFrameFormat.ReadAsync(stream, ct);
+                        var frame = source.Frames.Count > 0 ? source.Frames.Dequeue() : await MediaFrameFormat.ReadAsync(source.Stream, ct);
                         if (frame == null || frame.MajorFormat == MajorFormat.EndOfStream)
                         {
                             this.OnDispatcher(open, () => this.OnGraphEvent(GraphEventCode.Complete, 0));

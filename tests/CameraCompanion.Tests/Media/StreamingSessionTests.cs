@@ -11,7 +11,9 @@ using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.Video;
 using CameraCompanion.Tests.Devices;
+using CameraCompanion.Media.Video.Private;
 using DeviceStandIn;
+using LantaRia;
 using Telvonex.MediaStreaming;
 using Xunit;
 
@@ -132,6 +134,21 @@ namespace CameraCompanion.Tests.Media
             await OpenAndReadToEndAsync(program.Resolve<IUrlBuilder>().CreateLiveUrl(point.Identifier));
 
             Assert.Equal(new[] { StreamingSessionError.UnauthorizedAccess }, await NextErrorsAsync());
+        }
+
+        [Fact]
+        public async Task VideoElementOpensASessionAtItsFirstFrameAndOneThatNeverStartsIsAConnectionError()
+        {
+            var urls = program.Resolve<IUrlBuilder>();
+            var refused = Register(new NetworkCredential(camera.AdminCredentials.UserName, "wrong"), ProfileName, info => { });
+
+            var error = await Assert.ThrowsAsync<TelvonexVideoException>(() => VideoSource.OpenAsync(urls.CreateLiveUrl(refused.Identifier), CancellationToken.None));
+            var opened = await VideoSource.OpenAsync(urls.CreateLiveUrl(Register(camera.AdminCredentials, ProfileName, info => { }).Identifier), CancellationToken.None);
+            opened.Stream.Dispose();
+
+            Assert.Equal(ActualState.ConnectionError, program.Resolve<IVideoExceptionHandler>().GetErrorStateForException(error));
+            Assert.Equal(MajorFormat.Video, opened.Frames.Last().MajorFormat);
+            Assert.Contains(opened.Frames, frame => frame is MediaTypeFrame);
         }
 
         [Fact]
