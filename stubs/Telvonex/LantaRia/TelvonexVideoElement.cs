@@ -7,6 +7,7 @@
 // A recording's stream is read at the pace it would be shown (its frame times at the speed ratio, held while paused).
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
@@ -116,6 +117,11 @@ namespace LantaRia
                     }
                     else
                     {
+                        foreach (var mediaTypes in opened.Result.Frames.OfType<MediaTypeFrame>())
+                        {
+                            this.SetMediaTypes(mediaTypes.MediaTypes);
+                        }
+
                         this.SetState(VideoPlayerState.Stopped);
                         result.SetResult(null);
                         Task.Run(() => this.ReadAsync(opened.Result, open, cancellation.Token));
@@ -158,13 +164,7 @@ namespace LantaRia
                         var mediaTypes = (frame as MediaTypeFrame)?.MediaTypes;
                         if (mediaTypes != null)
                         {
-                            this.OnDispatcher(open, () =>
-                            {
-                                this.NaturalWidth = mediaTypes.VideoMediaType?.Width ?? 0;
-                                this.NaturalHeight = mediaTypes.VideoMediaType?.Height ?? 0;
-                                this.HasAudio = mediaTypes.AudioMediaType != null;
-                                this.InvalidateMeasure();
-                            });
+                            this.OnDispatcher(open, () => this.SetMediaTypes(mediaTypes));
                         }
                         else if (frame.MajorFormat == MajorFormat.StreamInfo)
                         {
@@ -204,6 +204,15 @@ namespace LantaRia
                     this.OnGraphEvent(GraphEventCode.Complete, 0);
                 });
             }
+        }
+
+        // The natural size and audio of the stream's media types.
+        private void SetMediaTypes(TelvonexMediaTypeArray mediaTypes)
+        {
+            this.NaturalWidth = mediaTypes.VideoMediaType?.Width ?? 0;
+            this.NaturalHeight = mediaTypes.VideoMediaType?.Height ?? 0;
+            this.HasAudio = mediaTypes.AudioMediaType != null;
+            this.InvalidateMeasure();
         }
 
         // The start position a recording's stream information gives ("...;position=<ticks>;..."); null for a live stream.
