@@ -8,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Media.Status;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.Video;
@@ -18,6 +19,7 @@ using CameraCompanion.Recordings.Private;
 using CameraCompanion.Recordings.Timeline;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
+using Telvonex.Dewarp;
 using Telvonex.MediaStreaming;
 using Xunit;
 
@@ -228,6 +230,29 @@ namespace CameraCompanion.Tests.Recordings
             Assert.Equal(clip.RecordingStartTime.AddMinutes(2), video.AbsolutePosition);
             video.ActualState = ActualState.MediaEnded;
             Assert.Equal(1, ends);
+        }
+
+        /// <summary>
+        /// The playback video's dewarp members (the live view's main video has the same, from the same parameters cache,
+        /// but its view model holds WPF types). The dewarp view given back by the view's behaviour is a DewarpData, a WPF
+        /// type, and is not made here.
+        /// </summary>
+        [Fact]
+        public async Task PlaybackVideoOfAFisheyeCameraIsDewarpedWithTheCamerasTiltOrientation()
+        {
+            device.SetParameter("Properties.Image.Dewarp", "yes");
+            device.SetParameter("ImageSource.I0.CameraTiltOrientation", "-90");
+            await program.Resolve<IDeviceParametersCache>().GetRefreshedParametersAsync(camera.Id, CancellationToken.None);
+            playback.SetSelectedCamera(camera);
+            Search();
+            var clip = (await TriggerAsync(e => e.RecordingClip != null)).RecordingClip;
+            var video = program.Resolve<Func<PlaybackVideoParameters, IPlaybackVideoControlViewModel>>()(
+                new PlaybackVideoParameters(program.Resolve<IPlaybackStatusControlViewModel>(), camera, clip, false));
+
+            await ((PlaybackVideoControlViewModel)video).OnLoadedAsync();
+
+            Assert.Equal(TiltOrientation.Ceiling, video.TiltOrientation);
+            Assert.True(video.IsDewarpEffectSupported);
         }
 
         [Fact]

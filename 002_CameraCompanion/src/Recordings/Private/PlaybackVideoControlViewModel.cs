@@ -1,11 +1,14 @@
 using System;
+using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
 using Telvonex.Core.Threading;
 using Telvonex.Dewarp;
+using Telvonex.Vapix;
 using Telvonex.UI.Mvvm;
 using LantaRia;
 using CameraCompanion.Cameras;
+using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Media.Status;
 using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamingSessions;
@@ -28,6 +31,7 @@ namespace CameraCompanion.Recordings.Private
         private readonly IStreamingSessionService streamingSessionService;
         private readonly IUrlBuilder urlBuilder;
         private readonly IPlaybackService playbackService;
+        private readonly IDeviceParametersCache parametersCache;
         private readonly IPlaybackStatusControlViewModel statusControlViewModel;
         private readonly bool isThumbnail;
         private readonly double frameRateLimit;
@@ -46,7 +50,8 @@ namespace CameraCompanion.Recordings.Private
             IUrlBuilder urlBuilder,
             IPlaybackService playbackService,
             IFrameRateLimitMainPlayback frameRateLimitMainPlayback,
-            IFrameRateLimitThumbnailPlayback frameRateLimitThumbnailPlayback)
+            IFrameRateLimitThumbnailPlayback frameRateLimitThumbnailPlayback,
+            IDeviceParametersCache parametersCache)
         {
             Parameter.RequiresNotNull(parameters, "parameters");
             Parameter.RequiresNotNull(streamingSessionService, "streamingSessionService");
@@ -56,6 +61,7 @@ namespace CameraCompanion.Recordings.Private
             this.streamingSessionService = streamingSessionService;
             this.urlBuilder = urlBuilder;
             this.playbackService = playbackService;
+            this.parametersCache = parametersCache;
             statusControlViewModel = parameters.StatusControlViewModel;
             isThumbnail = parameters.IsThumbnail;
             frameRateLimit = isThumbnail ? frameRateLimitThumbnailPlayback.Value : frameRateLimitMainPlayback.Value;
@@ -183,22 +189,31 @@ namespace CameraCompanion.Recordings.Private
         }
 
         /// <summary>
-        /// Gets a value indicating whether the video is dewarped: the recordings are played as recorded.
+        /// Gets a value indicating whether the video is dewarped: a fisheye camera's, which has a tilt orientation.
         /// </summary>
         public bool IsDewarpEffectSupported
         {
-            get { return DewarpData != null; }
+            get { return TiltOrientation != TiltOrientation.NotApplicable; }
         }
 
+        /// <summary>
+        /// Gets or sets the view of the dewarped video, as the view's dewarp behaviour gives it back (null while the whole
+        /// fisheye picture is shown).
+        /// </summary>
         public DewarpData DewarpData
         {
-            get { return null; }
+            get { return Get<DewarpData>(); }
+            set { Set(value); }
         }
 
         public TiltOrientation TiltOrientation
         {
             get { return Get<TiltOrientation>(); }
-            set { Set(value); }
+            set
+            {
+                Set(value);
+                OnPropertiesChanged(() => IsDewarpEffectSupported);
+            }
         }
 
         public bool ReuseControl
@@ -248,6 +263,26 @@ namespace CameraCompanion.Recordings.Private
             lock (syncRoot)
             {
                 return lastFrameTime.HasValue ? DateTime.UtcNow - lastFrameTime.Value : (TimeSpan?)null;
+            }
+        }
+
+        /// <summary>
+        /// Takes the camera's tilt orientation from the parameters cache.
+        /// </summary>
+        public override async Task OnLoadedAsync()
+        {
+            await base.OnLoadedAsync();
+            try
+            {
+                TiltOrientation = (await parametersCache.GetParametersAsync(Camera.Id)).TiltOrientation;
+            }
+            catch (CameraRemovedException exception)
+            {
+                log.Info("Camera {0} was removed when retrieving its tilt orientation, {1}", Camera, exception);
+            }
+            catch (VapixException exception)
+            {
+                log.Info("Exception when retrieving the tilt orientation of {0}, {1}", Camera, exception);
             }
         }
 

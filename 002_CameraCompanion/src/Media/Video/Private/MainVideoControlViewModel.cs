@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Common.KeyboardManagement;
+using Telvonex.Dewarp;
 using Telvonex.Vapix.Ptz;
 using CameraCompanion.Cameras;
 using CameraCompanion.Components.LiveView.Ptz;
@@ -106,6 +107,27 @@ namespace CameraCompanion.Media.Video.Private
             set { Set(value); }
         }
 
+        /// <summary>
+        /// Gets or sets the tilt orientation of a fisheye camera, from the parameters cache (not applicable otherwise).
+        /// </summary>
+        public TiltOrientation TiltOrientation
+        {
+            get { return Get<TiltOrientation>(); }
+            set
+            {
+                Set(value);
+                OnPropertiesChanged(() => IsDewarpEffectSupported);
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether the video is dewarped: a fisheye camera's, which has a tilt orientation.
+        /// </summary>
+        public bool IsDewarpEffectSupported
+        {
+            get { return TiltOrientation != TiltOrientation.NotApplicable; }
+        }
+
         public ICommand PtzCenterOnPointCommand { get; private set; }
 
         public ICommand PtzZoomCommand { get; private set; }
@@ -179,6 +201,7 @@ namespace CameraCompanion.Media.Video.Private
         protected override void NotifyCapabilitiesUpdated(CachedParameters cachedParameters)
         {
             HasPtzSupport = cachedParameters.HasPtzSupport;
+            TiltOrientation = cachedParameters.TiltOrientation;
 
             mechanicalPtzCommands.HasPtzSupport = cachedParameters.HasPtzSupport;
             mechanicalPtzCommands.HasZoomSupport = cachedParameters.HasZoomSupport;
