@@ -10,8 +10,10 @@ using System.Threading.Tasks;
 using CameraCompanion.Media.Streaming;
 using CameraCompanion.Media.StreamingSessions;
 using CameraCompanion.Media.Video;
+using CameraCompanion.Media.Video.Private;
 using CameraCompanion.Tests.Devices;
 using DeviceStandIn;
+using LantaRia;
 using Telvonex.MediaStreaming;
 using Xunit;
 
@@ -90,6 +92,20 @@ namespace CameraCompanion.Tests.Media
         }
 
         [Fact]
+        public async Task CameraAudioReachesTheClientWhenTheProfileAsksItAndTheCameraHasItOn()
+        {
+            camera.SetParameter("StreamProfile.S0.Parameters", "videocodec=h264&resolution=640x360&fps=10&audio=1");
+            var off = await ReadSessionAsync(12);
+            camera.SetParameter("Audio.A0.Enabled", "yes");
+            var on = await ReadSessionAsync(12);
+
+            Assert.Null(off.OfType<MediaTypeFrame>().First().MediaTypes.AudioMediaType);
+            Assert.DoesNotContain(off, frame => frame.MajorFormat == MajorFormat.Audio);
+            Assert.Equal("audio g711", on.OfType<MediaTypeFrame>().First().MediaTypes.AudioMediaType.ToString());
+            Assert.Contains(on, frame => frame.MajorFormat == MajorFormat.Audio);
+        }
+
+        [Fact]
         public async Task ClientThatLeavesEndsTheCameraStream()
         {
             var point = Register(camera.AdminCredentials, ProfileName, info => { });
@@ -118,6 +134,21 @@ namespace CameraCompanion.Tests.Media
             await OpenAndReadToEndAsync(program.Resolve<IUrlBuilder>().CreateLiveUrl(point.Identifier));
 
             Assert.Equal(new[] { StreamingSessionError.UnauthorizedAccess }, await NextErrorsAsync());
+        }
+
+        [Fact]
+        public async Task VideoElementOpensASessionAtItsFirstFrameAndOneThatNeverStartsIsAConnectionError()
+        {
+            var urls = program.Resolve<IUrlBuilder>();
+            var refused = Register(new NetworkCredential(camera.AdminCredentials.UserName, "wrong"), ProfileName, info => { });
+
+            var error = await Assert.ThrowsAsync<TelvonexVideoException>(() => VideoSource.OpenAsync(urls.CreateLiveUrl(refused.Identifier), CancellationToken.None));
+            var opened = await VideoSource.OpenAsync(urls.CreateLiveUrl(Register(camera.AdminCredentials, ProfileName, info => { }).Identifier), CancellationToken.None);
+            opened.Stream.Dispose();
+
+            Assert.Equal(ActualState.ConnectionError, program.Resolve<IVideoExceptionHandler>().GetErrorStateForException(error));
+            Assert.Equal(MajorFormat.Video, opened.Frames.Last().MajorFormat);
+            Assert.Contains(opened.Frames, frame => frame is MediaTypeFrame);
         }
 
         [Fact]
@@ -174,6 +205,17 @@ namespace CameraCompanion.Tests.Media
             var point = new LiveConnectionPoint(information, Guid.NewGuid(), videoInfoAction, rate => { }, new LiveMediaConfiguration(profile));
             sessions.RegisterConnectionPoint(point);
             return point;
+        }
+
+        private async Task<List<MediaFrame>> ReadSessionAsync(int count)
+        {
+            var point = Register(camera.AdminCredentials, ProfileName, info => { });
+            using (var client = new HttpClient())
+            using (var response = await client.GetAsync(program.Resolve<IUrlBuilder>().CreateLiveUrl(point.Identifier), HttpCompletionOption.ResponseHeadersRead))
+            using (var stream = await response.Content.ReadAsStreamAsync())
+            {
+                return await ReadFramesAsync(stream, count);
+            }
         }
 
         private static async Task<List<MediaFrame>> ReadFramesAsync(Stream stream, int count)
