@@ -21,6 +21,8 @@ namespace LantaRia
         // E_INVALIDARG: the source is not a URL.
         private const int InvalidSource = unchecked((int)0x80070057);
 
+        private readonly ValleRa.DewarpingTransform dewarpingTransform = new ValleRa.DewarpingTransform();
+
         private CancellationTokenSource reading;
 
         private Uri source;
@@ -71,10 +73,10 @@ namespace LantaRia
             this.SelectedRenderHardwareStrategy = strategy;
         }
 
-        // The graph holds no dewarp filter.
+        // The graph's dewarp filter, while one is asked for (a COM pointer, as the program takes it).
         public IntPtr GetDewarpingTransform()
         {
-            return IntPtr.Zero;
+            return UseDewarpingTransform ? System.Runtime.InteropServices.Marshal.GetIUnknownForObject(dewarpingTransform) : IntPtr.Zero;
         }
 
         // Opens the source in place of the one open: connects and reads up to the stream's first video frame; the graph
