@@ -8,6 +8,7 @@ using CameraCompanion.Components.Configuration.Cameras;
 using CameraCompanion.Configuration.ConfigurationTasks;
 using CameraCompanion.Configuration.Private.Cameras.Private;
 using CameraCompanion.Devices.Storage;
+using CameraCompanion.Media.StreamProfiles;
 using CameraCompanion.Media.StreamProfiles.Resolutions;
 using CameraCompanion.Properties;
 using CameraCompanion.Recordings.ActionRules;
@@ -96,7 +97,7 @@ namespace CameraCompanion.Tests.Configuration
         }
 
         [Fact]
-        public async Task RepairBringsBackARemovedMotionRuleAndPointsARuleAtTheProgramsStreamProfile()
+        public async Task RepairBringsBackARemovedMotionRuleAndStreamProfileAndPointsARuleAtTheProgramsStreamProfile()
         {
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
@@ -113,6 +114,8 @@ namespace CameraCompanion.Tests.Configuration
                 var continuous = rules.Single(rule => rule.Name == names.GetContinuousActionRuleName(vapixCamera));
                 await program.Resolve<IActionRuleService>().UpdateActionRulesAsync(vapixCamera,
                     new[] { program.Resolve<IActionRuleService>().TryUpdateActionRuleWithStreamProfile(vapixCamera, continuous, "Quality") }, CancellationToken.None);
+                var profiles = program.Resolve<IStreamProfileService>();
+                await profiles.RemoveStreamProfilesAsync(vapixCamera, await profiles.GetStreamProfilesAsync(vapixCamera, new[] { "ACC_Low" }, CancellationToken.None));
                 await service.RefreshConfigurationAsync(camera);
                 Assert.Equal(ConfigurationStatus.ConfigurationError, observer.Last.Status);
 
