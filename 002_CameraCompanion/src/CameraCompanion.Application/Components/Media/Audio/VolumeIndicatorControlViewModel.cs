@@ -35,6 +35,7 @@ namespace CameraCompanion.Components.Media.Audio
 
             Volume = volumeSetting.Value;
             IsMuted = muteSetting.Value;
+            manuallyMuted = muteSetting.Value;
             MuteCommand = new RelayCommand(EnableDisableAudio);
         }
 
@@ -217,7 +218,7 @@ namespace CameraCompanion.Components.Media.Audio
                 DisableAudio(false);
             }
 
-            if (playbackService.SpeedRatio == 1.0 && !manuallyMuted)
+            if (playbackService.SpeedRatio == 1.0 && !manuallyMuted && IsMuted)
             {
                 EnableAudio();
             }

@@ -32,6 +32,7 @@ namespace CameraCompanion.Media.Audio
 
             this.Volume = volumeSetting.Value;
             this.IsMuted = muteSetting.Value;
+            this.manuallyMuted = muteSetting.Value;
 
             this.MuteCommand = new RelayCommand(this.EnableDisableAudio);
         }
@@ -196,7 +197,7 @@ namespace CameraCompanion.Media.Audio
                 this.DisableAudio(false);
             }
 
-            if (this.playbackService.SpeedRatio == 1.0 && !this.manuallyMuted)
+            if (this.playbackService.SpeedRatio == 1.0 && !this.manuallyMuted && this.IsMuted)
             {
                 this.EnableAudio();
             }
