@@ -9,6 +9,10 @@ namespace CameraCompanion.LiveView
     {
         private TimeSpan highQualityTimeout;
 
+        public HighQualityTimeoutSerializable()
+        {
+        }
+
         public HighQualityTimeoutSerializable(TimeSpan highQualityTimeout)
         {
             this.highQualityTimeout = highQualityTimeout;
