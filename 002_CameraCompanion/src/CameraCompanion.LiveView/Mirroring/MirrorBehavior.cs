@@ -83,13 +83,29 @@ namespace CameraCompanion.LiveView.Mirroring
             {
                 var child = VisualTreeHelper.GetChild(depObj, i);
 
-                if (child is T result || (result = GetChildOfType<T>(child)) != null)
+                if (child is T result || (result = FindChildOfType<T>(child)) != null)
                 {
                     return result;
                 }
             }
 
             throw Asserter.FailException("A child of type {0} could not be found", typeof(T));
+        }
+
+        private static T FindChildOfType<T>(DependencyObject depObj)
+            where T : DependencyObject
+        {
+            for (var i = 0; i < VisualTreeHelper.GetChildrenCount(depObj); i++)
+            {
+                var child = VisualTreeHelper.GetChild(depObj, i);
+
+                if (child is T result || (result = FindChildOfType<T>(child)) != null)
+                {
+                    return result;
+                }
+            }
+
+            return null;
         }
     }
 }
