@@ -78,7 +78,7 @@ namespace CameraCompanion.Tests.Recordings
         }
 
         [Fact]
-        public void ShortClipOfItsOwnAtTheEdgeOfOtherClipsIsDropped()
+        public void ShortClipOfItsOwnBetweenTwoOtherClipsIsDropped()
         {
             // Three seconds of low quality alone after a continuous recording, and three seconds between two recordings.
             var continuous = Recording("cont", 1920, 1080, 15, 0, 20, RecordingCategory.Continuous);
@@ -89,8 +89,8 @@ namespace CameraCompanion.Tests.Recordings
 
             var trimmed = RecordingSplitter.TrimRecordingClips(Schedule(continuous, lowAfter, before, lowBetween, after));
 
-            Assert.Equal(new[] { "cont 0-20", "before 25-30", "lowBetween 30-30.05", "after 30.05-35" }, Describe(trimmed.RecordingClips));
-            Assert.Equal(new[] { "cont 0-20", "before 25-30", "lowBetween 30-30.05", "after 30.05-35" }, Describe(trimmed.LowQualityClips));
+            Assert.Equal(new[] { "cont 0-20", "lowAfter 20-20.05", "before 25-30", "after 30.05-35" }, Describe(trimmed.RecordingClips));
+            Assert.Equal(new[] { "cont 0-20", "lowAfter 20-20.05", "before 25-30", "after 30.05-35" }, Describe(trimmed.LowQualityClips));
         }
 
         [Fact]

@@ -181,7 +181,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
                 bool clipIsShorterThanLimit = clip.ClipLength < ShortClipLengthLimit;
                 return clipIsShorterThanLimit
                     && clips.Contains(nextClip => nextClip.ClipStartTime == clip.ClipStopTime)
-                    ^ clips.Contains(previousClip => previousClip.ClipStopTime == clip.ClipStartTime);
+                    && clips.Contains(previousClip => previousClip.ClipStopTime == clip.ClipStartTime);
             }).ToList();
         }
 
