@@ -244,7 +244,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
             int retVal = AssociatedObject.Items.IndexOf(itemToRemove);
             IList list = AssociatedObject.ItemsSource as IList;
 
-            if (itemToRemove != null && list != null)
+            if (itemToRemove != null && list != null && retVal != -1)
             {
                 list.RemoveAt(retVal);
             }
@@ -315,6 +315,11 @@ namespace CameraCompanion.Components.Configuration.Cameras
         /// </summary>
         private void CreateOrUpdateDraggedAdorner(Point currentPosition)
         {
+            if (draggedListItem == null)
+            {
+                return;
+            }
+
             if (dragAdorner == null)
             {
                 AdornerLayer layer = AdornerLayer.GetAdornerLayer(AssociatedObject);
