@@ -198,7 +198,13 @@ namespace CameraCompanion.Tests.Configuration
             Assert.Equal(86400, estimate.EstimatedStoragePerDayInKilobytes);
             Assert.Equal(0, otherBitrate.Bitrate);
 
+            observer.OnNext(new VideoDataRate(preview, 1024));
             observer.OnNext(new VideoDataRate(preview, 0));
+            Assert.Equal(0, bitrate.Bitrate);
+            Assert.Equal(0, estimate.EstimatedStoragePerDayInKilobytes);
+
+            // The rate reported just before the stop does not come back at the next sample.
+            await Task.Delay(TimeSpan.FromSeconds(2.5));
             Assert.Equal(0, bitrate.Bitrate);
             Assert.Equal(0, estimate.EstimatedStoragePerDayInKilobytes);
         }

@@ -29,7 +29,7 @@ namespace CameraCompanion.Recordings.Profiles.Settings.Private.Bitrate
             base.OnLoaded();
 
             observableDataRate
-                .Where(dataRate => dataRate.VideoId.Equals(videoId) && dataRate.CurrentDataRate != 0)
+                .Where(dataRate => dataRate.VideoId.Equals(videoId))
                 .Sample(TimeSpan.FromSeconds(1))
                 .Select(dataRate => dataRate.CurrentDataRate*ByteToBitFactor)
                 .Subscribe(bitrate =>

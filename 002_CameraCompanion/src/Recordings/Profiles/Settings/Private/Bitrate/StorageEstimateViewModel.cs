@@ -32,7 +32,7 @@ namespace CameraCompanion.Recordings.Profiles.Settings.Private.Bitrate
             base.OnLoaded();
 
             observableDataRate
-            .Where(dataRate => dataRate.VideoId.Equals(videoId) && dataRate.CurrentDataRate != 0)
+            .Where(dataRate => dataRate.VideoId.Equals(videoId))
             .Sample(storageSampleTimeProvider.SampleTime)
             .Select((dataRate => dataRate.CurrentDataRate))
             .Subscribe(CalculateEstimatedStoragePerDay);

@@ -31,7 +31,7 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
             base.OnLoaded();
 
             observableDataRate
-                .Where(dataRate => dataRate.VideoId.Equals(videoId) && dataRate.CurrentDataRate != 0)
+                .Where(dataRate => dataRate.VideoId.Equals(videoId))
                 .Sample(storageSampleTimeProvider.SampleTime)
                 .Select(dataRate => dataRate.CurrentDataRate)
                 .Subscribe(CalculateEstimatedStoragePerDay);
