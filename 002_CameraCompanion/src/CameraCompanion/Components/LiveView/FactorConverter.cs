@@ -18,7 +18,7 @@ namespace CameraCompanion.Components.LiveView
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var intValue = (double)value;
-            var factor = double.Parse((string)parameter, culture);
+            var factor = double.Parse((string)parameter, CultureInfo.InvariantCulture);
             return intValue * factor;
         }
 
