@@ -43,8 +43,14 @@ namespace CameraCompanion.LiveView.Thumbnails.Private
 
             set
             {
+                var oldVideo = this.video;
+                var wasStreaming = oldVideo.IsStreamingEnabled;
+                oldVideo.IsStreamingEnabled = false;
                 this.camera = value;
                 this.UpdateVideo();
+                this.video.IsSelected = oldVideo.IsSelected;
+                this.video.IsStreamingEnabled = wasStreaming;
+                this.NotifyAllPropertiesChanged();
             }
         }
 

@@ -28,8 +28,14 @@ namespace CameraCompanion.Components.LiveView.Private.Thumbnails
             }
             set
             {
+                var oldVideo = video;
+                var wasStreaming = oldVideo.IsStreamingEnabled;
+                oldVideo.IsStreamingEnabled = false;
                 camera = value;
                 UpdateVideo();
+                video.IsSelected = oldVideo.IsSelected;
+                video.IsStreamingEnabled = wasStreaming;
+                NotifyAllPropertiesChanged();
             }
         }
 
