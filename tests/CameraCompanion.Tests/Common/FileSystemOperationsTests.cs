@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Common.FileSystem.Private;
 using Xunit;
 
@@ -13,6 +14,26 @@ namespace CameraCompanion.Tests.Common
 
             Assert.Equal("Entrance-Door_20261210-083005.jpg", name);
             Assert.Throws<ArgumentException>(() => new FileSystemOperations().GetTimestampedFileName(" ", DateTime.Now, ".jpg"));
+        }
+
+        [Fact]
+        public void TimestampWithMillisecondsTakesATimePatternWithoutSeconds()
+        {
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            culture.DateTimeFormat.ShortDatePattern = "yyyy-MM-dd";
+            culture.DateTimeFormat.LongTimePattern = "HH.mm";
+            var before = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            try
+            {
+                var name = new FileSystemOperations().GetTimestampedFileName("Door", new DateTime(2026, 12, 10, 8, 30, 5), ".jpg", includeMilliseconds: true);
+
+                Assert.Equal("Door_2026-12-10_08.30.jpg", name);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = before;
+            }
         }
     }
 }

@@ -336,7 +336,10 @@ namespace Common.FileSystem.Private
             if (includeMilliseconds)
             {
                 var split = format.Split(new[] { "ss" }, StringSplitOptions.None);
-                format = split[0] + "ss.fff" + split[1];
+                if (split.Length > 1)
+                {
+                    format = split[0] + "ss.fff" + split[1];
+                }
             }
 
             return format;

@@ -484,7 +484,9 @@ namespace CameraCompanion.Components.Recordings.FrameByFrame
         {
             var longTimePattern = CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern;
             var longTimepatternParts = longTimePattern.Split(new []{"ss"}, StringSplitOptions.None);
-            timeFormat = longTimepatternParts[0] + "ss.fff" + longTimepatternParts[1];
+            timeFormat = longTimepatternParts.Length > 1
+                ? longTimepatternParts[0] + "ss.fff" + longTimepatternParts[1]
+                : longTimePattern;
         }
 
         /// <summary>
