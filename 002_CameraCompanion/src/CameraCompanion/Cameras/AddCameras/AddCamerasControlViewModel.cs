@@ -182,7 +182,7 @@ namespace CameraCompanion.Cameras.AddCameras
                 foreach (var camera in Cameras.GetDiscoveredItems())
                     camera.ResetPasswordAndCancelConnect(configurationResult.Password);
 
-                foreach (var camera in Cameras.GetCameraItems())
+                foreach (var camera in Cameras.GetCameraItems().ToList())
                 {
                     if (camera.InternetCameraInfo != null)
                     {
@@ -193,7 +193,7 @@ namespace CameraCompanion.Cameras.AddCameras
                     }
                 }
 
-                foreach (var passwordPortCamera in Cameras.GetPasswordItems())
+                foreach (var passwordPortCamera in Cameras.GetPasswordItems().ToList())
                 {
                     if (passwordPortCamera.InternetCameraInfo != null && passwordPortCamera.InternetCameraInfo.IsAddedFromOtherSite)
                     {

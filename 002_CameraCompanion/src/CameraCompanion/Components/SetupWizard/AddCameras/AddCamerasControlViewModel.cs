@@ -203,7 +203,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
                     discoveredItem.ResetPasswordAndCancelConnect(configurationResult.Password);
                 }
 
-                foreach (var cameraItem in Cameras.GetCameraItems())
+                foreach (var cameraItem in Cameras.GetCameraItems().ToList())
                 {
                     if (cameraItem.InternetCameraInfo != null)
                     {
@@ -221,7 +221,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
                     }
                 }
 
-                foreach (var passwordItem in Cameras.GetPasswordItems())
+                foreach (var passwordItem in Cameras.GetPasswordItems().ToList())
                 {
                     if (passwordItem.InternetCameraInfo != null && passwordItem.InternetCameraInfo.IsAddedFromOtherSite)
                     {
