@@ -222,7 +222,20 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
             var ct = this.connectCancellationTokenSource.Token;
             this.isConnecting = true;
 
-            this.Status = await this.TryConnectAsync(ct);
+            try
+            {
+                this.Status = await this.TryConnectAsync(ct);
+            }
+            catch (OperationCanceledException)
+            {
+                this.isConnecting = false;
+                if (this.password != this.oldPassword)
+                {
+                    return await this.ConnectAsync();
+                }
+
+                this.Status = CameraItemStatus.Canceled;
+            }
 
             this.isConnecting = false;
 
@@ -461,6 +474,7 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
                 if (logInResult.LogInResult == CameraCompanion.LogIn.LogInResultForDevice.InvalidCredentials &&
                     this.password != this.oldPassword)
                 {
+                    this.oldPassword = this.password;
                     var connectResult = await this.ConnectAsync();
                     return connectResult;
                 }
