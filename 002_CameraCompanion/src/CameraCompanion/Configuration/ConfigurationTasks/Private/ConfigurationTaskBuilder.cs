@@ -349,7 +349,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
 
                     if ((storageStatus == StorageStatus.NetworkShare || storageStatus == StorageStatus.SDCard) && selectedStorageConfiguration != null)
                     {
-                        oldestRecording = await GetOldestRecordingAsync(camera, configuration.IsMultiplePortDevice, selectedStorageConfiguration.DiskId);
+                        oldestRecording = await GetOldestRecordingAsync(currentCamera, configuration.IsMultiplePortDevice, selectedStorageConfiguration.DiskId);
                     }
                 }
                 catch (NoContactException exception)
