@@ -270,11 +270,16 @@ namespace CameraCompanion.Tests.Configuration
 
                 Assert.True(observer.Last.ContinuousRecordConfiguration.IsEnabled);
                 Assert.Equal("true", ContinuousRule(device));
+                await service.SetCameraRecordConfigurationAsync(Enabled(observer.Last.MotionRecordConfiguration, true), camera);
 
                 await service.DeactivateRecordConfigurationsAsync(camera);
 
                 Assert.False(observer.Last.ContinuousRecordConfiguration.IsEnabled);
                 Assert.Equal("false", ContinuousRule(device));
+                // The motion rule turned off keeps its buffers: five seconds before the motion and thirty after.
+                var motion = observer.Last.MotionRecordConfiguration;
+                Assert.Equal(new[] { 5000, 30000 }, new[] { motion.PreBuffer, motion.PostBuffer });
+                Assert.False(motion.IsEnabled);
             }
         }
 

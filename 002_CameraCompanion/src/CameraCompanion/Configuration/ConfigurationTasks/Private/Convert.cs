@@ -9,7 +9,7 @@ namespace CameraCompanion.Configuration.ConfigurationTasks.Private
     {
         public static CameraRecordConfiguration ToDisabledConfiguration(CameraRecordConfiguration cameraRecordConfiguration)
         {
-            return new CameraRecordConfiguration(cameraRecordConfiguration.RecordingType, cameraRecordConfiguration.StreamProfile, cameraRecordConfiguration.StorageId, false, cameraRecordConfiguration.Schedules, cameraRecordConfiguration.MotionDetectionWindow, cameraRecordConfiguration.ActiveScheduleIds, cameraRecordConfiguration.PostBuffer, cameraRecordConfiguration.PostBuffer, cameraRecordConfiguration.ConditionDescriptions, cameraRecordConfiguration.EnabledActionRuleNames);
+            return new CameraRecordConfiguration(cameraRecordConfiguration.RecordingType, cameraRecordConfiguration.StreamProfile, cameraRecordConfiguration.StorageId, false, cameraRecordConfiguration.Schedules, cameraRecordConfiguration.MotionDetectionWindow, cameraRecordConfiguration.ActiveScheduleIds, cameraRecordConfiguration.PreBuffer, cameraRecordConfiguration.PostBuffer, cameraRecordConfiguration.ConditionDescriptions, cameraRecordConfiguration.EnabledActionRuleNames);
         }
             
     }
