@@ -32,9 +32,9 @@ namespace CameraCompanion.Devices.Discovery
 				return false;
 			}
 
-			return Address == device.Address &&
-					InterfaceAddress == device.InterfaceAddress &&
-					LinkLocal == device.LinkLocal &&
+			return Equals(Address, device.Address) &&
+					Equals(InterfaceAddress, device.InterfaceAddress) &&
+					Equals(LinkLocal, device.LinkLocal) &&
 					SerialNumber == device.SerialNumber;
 		}
 
