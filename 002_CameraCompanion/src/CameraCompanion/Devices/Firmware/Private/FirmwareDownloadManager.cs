@@ -46,7 +46,7 @@ namespace CameraCompanion.Devices.Firmware.Private
             {
                 await task;
             }
-            catch (Exception ex) when (ex is OperationCanceledException || ex is TelvonexWebException)
+            catch (Exception)
             {
                 lock (syncObj)
                 {
@@ -135,7 +135,13 @@ namespace CameraCompanion.Devices.Firmware.Private
 
             public void DownloadProgressNotifier(DownloadTaskProgress progress)
             {
-                foreach (var downloadProgressItem in downloadProgresses)
+                Action<DownloadTaskProgress>[] items;
+                lock (downloadProgresses)
+                {
+                    items = downloadProgresses.ToArray();
+                }
+
+                foreach (var downloadProgressItem in items)
                 {
                     downloadProgressItem(progress);
                 }
@@ -143,7 +149,10 @@ namespace CameraCompanion.Devices.Firmware.Private
 
             public void AddDownloadProgress(Action<DownloadTaskProgress> progress)
             {
-                downloadProgresses.Add(progress);
+                lock (downloadProgresses)
+                {
+                    downloadProgresses.Add(progress);
+                }
             }
         }
     }
