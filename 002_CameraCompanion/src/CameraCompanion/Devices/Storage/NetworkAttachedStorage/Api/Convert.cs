@@ -9,7 +9,7 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
                 return quotaMB;
             }
 
-            return (int)System.Math.Round(quotaMB / 1024.0 + 0.5);
+            return (int)System.Math.Ceiling(quotaMB / 1024.0);
         }
     }
 }
