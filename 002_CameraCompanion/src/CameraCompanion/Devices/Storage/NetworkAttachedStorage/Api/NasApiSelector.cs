@@ -83,6 +83,12 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
         private async Task<INasApi> StartNasApiSearchAsync(string host, Task<INasApi> apiTask)
         {
             var result = await apiTask;
+            if (result == null)
+            {
+                Log.Info("No NAS API found: {0}", host);
+                return null;
+            }
+
             Log.Info("Successfully retrieved NAS API: {0}", host);
 
             lock (this.syncLock)
