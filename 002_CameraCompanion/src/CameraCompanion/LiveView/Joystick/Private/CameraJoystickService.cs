@@ -80,13 +80,18 @@ namespace CameraCompanion.LiveView.Joystick.Private
             int tiltSpeed = CalcuclateJoystickMovement(joystickMoveEventArgs.Y);
             int zoomSpeed = CalcuclateJoystickMovement(joystickMoveEventArgs.Z);
 
+            if (this.movements == null)
+            {
+                return;
+            }
+
             this.movements.Add(new CameraMovement(panSpeed, tiltSpeed, zoomSpeed));
             Log.Debug("Added joystick movement in event. X: {0} Y: {1} Z: {2}", panSpeed, tiltSpeed, zoomSpeed);
         }
 
         private void OnJoystickButtonDown(object sender, JoystickButtonDownEventArgs e)
         {
-            if (e.ButtonIndex < PresetButtons)
+            if (e.ButtonIndex < PresetButtons && this.ptzPresetIndexCollection != null)
             {
                 this.ptzPresetIndexCollection.Add(e.ButtonIndex);
                 Log.Debug("Added joystick button in event. ButtonIndex: {0}", e.ButtonIndex);
