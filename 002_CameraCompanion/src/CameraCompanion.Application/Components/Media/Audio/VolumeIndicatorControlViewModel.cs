@@ -33,7 +33,13 @@ namespace CameraCompanion.Components.Media.Audio
             this.volumeSetting = volumeSetting;
             this.muteSetting = muteSetting;
 
-            Volume = volumeSetting.Value;
+            previousVolume = volumeSetting.Value;
+            Volume = muteSetting.Value ? 0 : previousVolume;
+            if (volumeSetting.Value != previousVolume)
+            {
+                volumeSetting.Value = previousVolume;
+            }
+
             IsMuted = muteSetting.Value;
             manuallyMuted = muteSetting.Value;
             MuteCommand = new RelayCommand(EnableDisableAudio);
@@ -261,6 +267,7 @@ namespace CameraCompanion.Components.Media.Audio
         {
             previousVolume = Volume;
             Volume = 0;
+            volumeSetting.Value = previousVolume;
             IsMuted = true;
             manuallyMuted = mutedManually;
         }

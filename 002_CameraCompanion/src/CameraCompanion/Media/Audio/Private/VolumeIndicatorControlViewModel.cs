@@ -30,7 +30,13 @@ namespace CameraCompanion.Media.Audio
             this.volumeSetting = volumeSetting;
             this.muteSetting = muteSetting;
 
-            this.Volume = volumeSetting.Value;
+            this.previousVolume = volumeSetting.Value;
+            this.Volume = muteSetting.Value ? 0 : this.previousVolume;
+            if (this.volumeSetting.Value != this.previousVolume)
+            {
+                this.volumeSetting.Value = this.previousVolume;
+            }
+
             this.IsMuted = muteSetting.Value;
             this.manuallyMuted = muteSetting.Value;
 
@@ -236,6 +242,7 @@ namespace CameraCompanion.Media.Audio
         {
             this.previousVolume = this.Volume;
             this.Volume = 0;
+            this.volumeSetting.Value = this.previousVolume;
             this.IsMuted = true;
             this.manuallyMuted = mutedManually;
         }
