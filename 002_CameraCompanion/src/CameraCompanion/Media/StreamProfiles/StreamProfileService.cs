@@ -646,6 +646,11 @@ namespace CameraCompanion.Media.StreamProfiles
         private async Task RemovePredefinedStreamProfileAsync(VapixDevice device, NameValueCollection response)
         {
             var profileId = FindProfileIdsToRemove(response);
+            if (profileId == null)
+            {
+                Log.Info("No predefined stream profile to remove on camera: {0}:{1}", device.Address, device.Port);
+                return;
+            }
 
             try
             {
