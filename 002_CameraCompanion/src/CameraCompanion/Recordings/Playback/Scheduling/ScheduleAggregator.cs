@@ -52,6 +52,7 @@ namespace CameraCompanion.Recordings.Playback.Scheduling
             {
                 Log.Debug("Clear schedules");
                 cameraSchedules.Clear();
+                cameraIds.Clear();
                 Log.Debug("Add search tasks to schedule");
                 cameraIds.AddRange(searchTasks.Keys);
             }
