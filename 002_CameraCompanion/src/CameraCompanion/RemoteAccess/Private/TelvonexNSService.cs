@@ -45,6 +45,8 @@ namespace CameraCompanion.RemoteAccess.Private
 			try
 			{
 				await this.telvonexNSClient.RegisterAsync(device, ct);
+				Log.Info("Set TelvonexNS Enabled Yes in: {0}", camera);
+				await this.paramClient.SetParametersAsync(device, CreateTelvonexNsRequest(true), CancellationToken.None);
 				return;
 			}
 			catch (VapixException exception)
