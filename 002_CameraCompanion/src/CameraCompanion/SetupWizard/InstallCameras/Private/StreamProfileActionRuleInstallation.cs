@@ -268,7 +268,7 @@ namespace CameraCompanion.SetupWizard.InstallCameras.Private
 
         private async Task SetScheduledRecordConfigurationAsync(VapixCamera vapixDevice, ScheduledRecordConfiguration scheduledRec, string storageId)
         {
-            ScheduledRecordConfiguration migratedScheduledRec = new ScheduledRecordConfiguration(scheduledRec.RecordingType, storageId, scheduledRec.IsEnabled, scheduledRec.StreamProfileName, scheduledRec.ActiveScheduleIds, scheduledRec.PreBuffer, scheduledRec.PostBuffer);
+            ScheduledRecordConfiguration migratedScheduledRec = new ScheduledRecordConfiguration(scheduledRec.RecordingType, storageId, scheduledRec.IsEnabled, scheduledRec.StreamProfileName, scheduledRec.ActiveScheduleIds, scheduledRec.PreBuffer, scheduledRec.PostBuffer, scheduledRec.ConditionDescriptions);
             try
             {
                 await this.scheduledRecordingService.SetScheduledRecordConfigurationAsync(vapixDevice, migratedScheduledRec, null, true);
