@@ -84,7 +84,7 @@ namespace CameraCompanion.Common.UI.Behaviors.PopupBehaviors
                 case HorizontalPlacement.Left:
                     return -popupSize.Width;
                 case HorizontalPlacement.Right:
-                    return 0;
+                    return targetSize.Width;
                 case HorizontalPlacement.Center:
                     return -(popupSize.Width / 2d) + (targetSize.Width / 2d);
                 default:
