@@ -50,7 +50,7 @@ namespace CameraCompanion.Media.Video {
         }
 
         public bool IsStreamingEnabled {
-            get { return this.RequestedState == RequestedState.Play; }
+            get { return this.RequestedState == RequestedState.Play && this.ConnectionUrl != null; }
             set {
                 if (value && this.IsAllowedToStart) {
                     this.StartLiveViewAsync().FailOnFaulted();

@@ -78,7 +78,7 @@ namespace CameraCompanion.Components.LiveView
         {
             get
             {
-                return RequestedState == RequestedState.Play;
+                return RequestedState == RequestedState.Play && ConnectionUrl != null;
             }
 
             set
