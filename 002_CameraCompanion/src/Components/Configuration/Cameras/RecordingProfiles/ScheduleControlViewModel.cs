@@ -264,8 +264,7 @@ namespace CameraCompanion.Components.Configuration.Cameras.RecordingProfiles
             {
                 await
                     this.scheduleService
-                        .RemoveRecordScheduleAsync(this.camera.Address, this.camera.Port, this.camera.Credentials, this.SelectedSchedule.Id)
-                        .ConfigureAwait(false);
+                        .RemoveRecordScheduleAsync(this.camera.Address, this.camera.Port, this.camera.Credentials, this.SelectedSchedule.Id);
                 await this.RefreshScheduleListAsync().ConfigureAwait(false);
             }
             catch (VapixException)
@@ -333,7 +332,7 @@ namespace CameraCompanion.Components.Configuration.Cameras.RecordingProfiles
             this.IsSchedulesUpdated = true;
             try
             {
-                var result = await this.scheduleService.ListRecordSchedulesAsync(this.camera.Address, this.camera.Port, this.camera.Credentials).ConfigureAwait(false);
+                var result = await this.scheduleService.ListRecordSchedulesAsync(this.camera.Address, this.camera.Port, this.camera.Credentials);
                 this.HandleListSchedulesResponse(result, selectScheduleId);
             }
             catch (VapixException)
