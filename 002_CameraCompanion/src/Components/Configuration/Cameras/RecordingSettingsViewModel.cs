@@ -466,7 +466,7 @@ namespace CameraCompanion.Components.Configuration.Cameras
                 conditionDescriptionsList,
                 recordConfiguration.EnabledActionRuleNames)
             };
-            if (profileDialogViewModel.IsSchedulesUpdated)
+            if (profileDialogViewModel.IsSchedulesUpdated && indirectlyAffectedConfiguration != null)
             {
                 // Different scheduling ids need to be applied to profiles,
                 // because of editing schedules which is common for both profiles
