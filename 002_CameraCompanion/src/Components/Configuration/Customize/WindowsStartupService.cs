@@ -24,7 +24,7 @@ namespace CameraCompanion.Components.Configuration.Customize
             {
                 if (registryKey != null)
                 {
-                    registryKey.SetValue(this.productNameSetting.Value, Assembly.GetEntryAssembly().Location);
+                    registryKey.SetValue(this.productNameSetting.Value, "\"" + Assembly.GetEntryAssembly().Location + "\"");
                 }
             }  
         }
