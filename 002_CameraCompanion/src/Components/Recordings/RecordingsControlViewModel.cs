@@ -103,7 +103,7 @@ namespace CameraCompanion.Components.Recordings
             {
                 if (this.PlaybackControlViewModel.HasAudio)
                 {
-                    this.UpdateVolume(this.VolumeIndicatorControlViewModel);
+                    this.TogglePlaybackVolume(this.PlaybackToolBarViewModel);
                     return Visibility.Visible;
                 }
 
@@ -206,7 +206,7 @@ namespace CameraCompanion.Components.Recordings
         {
             if (this.PlaybackControlViewModel.PlaybackVideoControlViewModel != null)
             {
-                this.PlaybackControlViewModel.PlaybackVideoControlViewModel.Volume = viewModel.Volume;
+                this.PlaybackControlViewModel.PlaybackVideoControlViewModel.Volume = this.PlaybackToolBarViewModel.SpeedRatio != this.PlaybackToolBarViewModel.DefaultSpeedRatio ? 0 : viewModel.Volume;
             }
         }
 
