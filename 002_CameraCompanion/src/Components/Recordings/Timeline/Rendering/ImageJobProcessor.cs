@@ -54,7 +54,16 @@ namespace CameraCompanion.Components.Recordings.Timeline.Rendering
             int timelineWidth,
             TaskCompletionSource<Brush> tcs)
         {
-            var timelineBrush = await this.timelineRenderer.RenderTimelineAsync(recordings, interval, timelineWidth);
+            Brush timelineBrush = null;
+            try
+            {
+                timelineBrush = await this.timelineRenderer.RenderTimelineAsync(recordings, interval, timelineWidth);
+            }
+            catch (Exception ex)
+            {
+                tcs.TrySetException(ex);
+            }
+
             this.SetResultAndStartQueuedJob(timelineBrush, tcs);
         }
 

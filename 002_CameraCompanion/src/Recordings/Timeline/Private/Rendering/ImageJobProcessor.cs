@@ -55,7 +55,16 @@ namespace CameraCompanion.Recordings.Timeline.Private.Rendering
             int timelineWidth,
             TaskCompletionSource<Brush> tcs)
         {
-            var timelineBrush = await this.timelineRenderer.RenderTimelineAsync(recordings, interval, timelineWidth);
+            Brush timelineBrush = null;
+            try
+            {
+                timelineBrush = await this.timelineRenderer.RenderTimelineAsync(recordings, interval, timelineWidth);
+            }
+            catch (Exception ex)
+            {
+                tcs.TrySetException(ex);
+            }
+
             this.SetResultAndStartQueuedJob(timelineBrush, tcs);
         }
 
