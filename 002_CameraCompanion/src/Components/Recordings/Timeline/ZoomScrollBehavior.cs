@@ -192,6 +192,7 @@ namespace CameraCompanion.Components.Recordings.Timeline
         private static double horizontalScrollOffset;
         private const int TicksBetweenTouches = 500;
         private double zoomAtManipulationStart;
+        private double horizontalOffsetAtManipulationStart;
         private bool isZooming;
         private int timeAtLastTouch;
 
@@ -297,6 +298,7 @@ namespace CameraCompanion.Components.Recordings.Timeline
         private void ManipulationStarted(object sender, ManipulationStartedEventArgs e)
         {
             zoomAtManipulationStart = ZoomLevel;
+            horizontalOffsetAtManipulationStart = ImageScrollViewer.HorizontalOffset;
             timeAtLastTouch = e.Timestamp;
             isZooming = false;
         }
@@ -317,7 +319,7 @@ namespace CameraCompanion.Components.Recordings.Timeline
                 }
 
                 //The actual touch translation seems a bit off, so only using the horizontal one for now.
-                var horizontalOffsetToSet = ImageScrollViewer.HorizontalOffset - e.CumulativeManipulation.Translation.X;
+                var horizontalOffsetToSet = horizontalOffsetAtManipulationStart - e.CumulativeManipulation.Translation.X;
                 ImageScrollViewer.ScrollToHorizontalOffset(horizontalOffsetToSet);
             }
         }
