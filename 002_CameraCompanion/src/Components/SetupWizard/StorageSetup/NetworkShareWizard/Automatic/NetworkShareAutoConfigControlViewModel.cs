@@ -475,6 +475,8 @@ namespace CameraCompanion.Components.SetupWizard.StorageSetup.NetworkShareWizard
 
         private void ConvertToCameraNasInfoList(IEnumerable<IWizardStorageCameraViewModel> wizardCameras)
         {
+            CameraNasInfoList.Clear();
+
             // Get all cameras, even skipped ones.
             foreach (IWizardStorageCameraViewModel wizardStorageCameraViewModel in wizardCameras)
             {
