@@ -24,13 +24,13 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
         }
 
         [SuppressMessage("Microsoft.Maintainability", "CA1500:VariableNamesShouldNotMatchFieldNames", MessageId = "removeCameraOperation", Justification = "Equal name to a field is allowed for private stuff.")]
-        public Task<bool> RemoveAsync(Camera cameraToRemove, CancellationToken ct)
+        public async Task<bool> RemoveAsync(Camera cameraToRemove, CancellationToken ct)
         {
             Log.Info("Removing camera {0} from site and re-configuring connected NAS.", cameraToRemove);
 
             try
             {
-                return this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
+                return await this.removeCameraOperation.RemoveAsync(cameraToRemove, ct);
             }
             catch (WebException ex)
             {
@@ -50,7 +50,7 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.RemoveCameras
                 Log.Warn("Network share was not found. {0}", ex);
             }
 
-            return TaskBuilder.FromResult(false);
+            return false;
         }
     }
 }
