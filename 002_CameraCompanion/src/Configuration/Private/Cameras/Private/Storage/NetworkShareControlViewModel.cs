@@ -139,7 +139,10 @@ namespace CameraCompanion.Configuration.Private.Cameras.Private.Storage
                         return this.StorageConfiguration.NetworkShare.UserName;
                     }
 
-                    return this.StorageConfiguration.NetworkShareInfo.UserName;
+                    if (this.StorageConfiguration.NetworkShareInfo != null)
+                    {
+                        return this.StorageConfiguration.NetworkShareInfo.UserName;
+                    }
                 }
 
                 return string.Empty;
