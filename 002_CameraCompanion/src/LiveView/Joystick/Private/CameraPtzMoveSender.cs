@@ -30,7 +30,7 @@ namespace CameraCompanion.LiveView.Joystick.Private
                 if (parameters.HasPtzSupport || parameters.HasZoomSupport)
                 {
                     var ptzDevice = new PtzDevice(camera.Id, camera.Address, camera.Port, camera.Credentials, camera.VideoSourceIndex);
-                    await SendMovementsAsync(ptzDevice, movements, parameters.HasPtzSupport, ct);
+                    await SendMovementsAsync(ptzDevice, movements, parameters.HasZoomSupport, ct);
                 }
             }
             catch (OperationCanceledException)
@@ -63,8 +63,15 @@ namespace CameraCompanion.LiveView.Joystick.Private
             }
             finally
             {
-                SendPtzMovementAsync(ptzDevice, new CameraMovement(0, 0, 0), isZoomSupported, CancellationToken.None).FailOnFaulted();
+                StopMovementAsync(ptzDevice, isZoomSupported).FailOnFaulted();
             }
+        }
+
+        private async Task StopMovementAsync(PtzDevice ptzDevice, bool isZoomSupported)
+        {
+            var stopMovement = new CameraMovement(0, 0, 0);
+            await SendPtzMovementAsync(ptzDevice, stopMovement, isZoomSupported, CancellationToken.None);
+            currentCameraMovement = stopMovement;
         }
 
         private async Task SendPtzMovementAsync(PtzDevice ptzDevice, CameraMovement cameraMovement, bool isZoomSupported, CancellationToken ct)
