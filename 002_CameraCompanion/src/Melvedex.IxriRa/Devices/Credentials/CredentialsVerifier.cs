@@ -50,6 +50,7 @@ namespace CameraCompanion.Devices.Credentials
         private Task CreateCredentialsTaskAsync(VapixDevice device, CancellationToken token)
         {
             var tsc = new TaskCompletionSource<object>();
+            token.Register(() => tsc.TrySetCanceled());
             Task.Run(() =>
             {
                 var task = paramClient.GetParametersAsync(device, UserGroup.ViewerGroup, new[] { Telvonex.Vapix.Parameters.Properties.System.SerialNumber }, token);
