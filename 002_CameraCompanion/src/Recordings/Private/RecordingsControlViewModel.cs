@@ -215,7 +215,7 @@ namespace CameraCompanion.Recordings.Private {
 
         private void UpdateVolume(IVolumeIndicatorControlViewModel viewModel) {
             if (this.PlaybackControlViewModel.PlaybackVideoControlViewModel != null) {
-                this.PlaybackControlViewModel.PlaybackVideoControlViewModel.Volume = viewModel.Volume;
+                this.PlaybackControlViewModel.PlaybackVideoControlViewModel.Volume = this.PlaybackToolBarViewModel.SpeedRatio != this.PlaybackToolBarViewModel.DefaultSpeedRatio ? 0 : viewModel.Volume;
             }
         }
 
