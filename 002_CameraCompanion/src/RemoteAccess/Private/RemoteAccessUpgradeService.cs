@@ -77,7 +77,8 @@ namespace CameraCompanion.RemoteAccess.Private
                         return RemoteAccessUpgradeResult.AcapIncompatibleAndRemote;
                     }
 
-                    if (upgradeStatus.All(x => x == AcapUpgradeStatus.UpgradedSuccessfully ||
+                    if (upgradeStatus.Length > 0 &&
+                        upgradeStatus.All(x => x == AcapUpgradeStatus.UpgradedSuccessfully ||
                                                x == AcapUpgradeStatus.NoNeedToUpgrade ||
                                                x == AcapUpgradeStatus.UnknownAcapCompatibility))
                     {
