@@ -19,7 +19,8 @@ namespace CameraCompanion.Recordings.Schedules.Private
 
         public bool Equals(VeventWeeklyRecurrence other)
         {
-            return this.Days.ToList().Intersect(other.Days).Count() == this.Days.Count;
+            return other != null
+                && this.Days.Distinct().OrderBy(d => d).SequenceEqual(other.Days.Distinct().OrderBy(d => d));
         }
     }
 }
