@@ -196,7 +196,7 @@ namespace CameraCompanion.Recordings.Schedules.Private
                 return DayOfWeek.Saturday;
             }
 
-            throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Unexpected weekday: {0}", weekday));
+            throw new Rfc5545ParseException(string.Format(CultureInfo.InvariantCulture, "Unexpected weekday: {0}", weekday));
         }
 
         private static IList<string> ParseCommaDelimitedList(string paramList)
@@ -250,10 +250,10 @@ namespace CameraCompanion.Recordings.Schedules.Private
                     return VeventRecurrenceType.Secondly;
                 }                
                 
-                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Unexpected recurrence type: {0}", matchValue));
+                throw new Rfc5545ParseException(string.Format(CultureInfo.InvariantCulture, "Unexpected recurrence type: {0}", matchValue));
             }
 
-            throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Unable to parse the recurrence type of RRULE:{0}.", freqValue));
+            throw new Rfc5545ParseException(string.Format(CultureInfo.InvariantCulture, "Unable to parse the recurrence type of RRULE:{0}.", freqValue));
         }
     }
 }
