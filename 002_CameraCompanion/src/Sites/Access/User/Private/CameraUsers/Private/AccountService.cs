@@ -87,10 +87,18 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
             var removeResults = new Dictionary<VapixDevice, Task<bool>>();
             foreach(var vapixDevice in vapixDevices)
             {
-                var users = await this.usersClient.ListAllUsersAsync(vapixDevice);
-                if(users.Any(u => u.Name == userName))
+                try
                 {
-                    removeResults.Add(vapixDevice, removeUserDelegate.Invoke(vapixDevice));
+                    var users = await this.usersClient.ListAllUsersAsync(vapixDevice);
+                    if(users.Any(u => u.Name == userName))
+                    {
+                        removeResults.Add(vapixDevice, removeUserDelegate.Invoke(vapixDevice));
+                    }
+                }
+                catch(Telvonex.Vapix.VapixException e)
+                {
+                    Log.Warn("Could not get user accounts for device: {0}:{1}, Error: {2}", vapixDevice.Address, vapixDevice.Port, e.Message);
+                    removeResults.Add(vapixDevice, Task.FromResult(false));
                 }
             }
 
