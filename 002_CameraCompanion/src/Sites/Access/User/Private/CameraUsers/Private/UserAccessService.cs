@@ -39,6 +39,11 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
         {
             Dictionary<VapixDevice, Task<bool>> results = GetDevices().ToDictionary(device => device, device => this.accountService.AddOrUpdateOperatorAccountAsync(device, newPassword, hasPtzAccess));
 
+            if(results.Count == 0)
+            {
+                return TaskBuilder.FromResult(GetAccountOperationResult(results));
+            }
+
             return Task.Factory.ContinueWhenAll(results.Values.ToArray(), tasks => GetAccountOperationResult(results));
         }
 
@@ -46,18 +51,33 @@ namespace CameraCompanion.Sites.Access.User.Private.CameraUsers.Private
         {
             Dictionary<VapixDevice, Task<bool>> results = GetDevices().ToDictionary(device => device, device => this.accountService.AddOrUpdateViewerAccountAsync(device, newPassword, hasPtzAccess));
 
+            if(results.Count == 0)
+            {
+                return TaskBuilder.FromResult(GetAccountOperationResult(results));
+            }
+
             return Task.Factory.ContinueWhenAll(results.Values.ToArray(), tasks => GetAccountOperationResult(results));
         }
 
         public async Task<AccountOperationResult> RemoveOperatorAccountAsync()
         {
             Dictionary<VapixDevice, Task<bool>> results = await this.accountService.RemoveOperatorAccountsAsync(GetDevices());
+            if(results.Count == 0)
+            {
+                return GetAccountOperationResult(results);
+            }
+
             return await Task.Factory.ContinueWhenAll(results.Values.ToArray(), tasks => GetAccountOperationResult(results));
         }
 
         public async Task<AccountOperationResult> RemoveViewerAccountAsync()
         {
             Dictionary<VapixDevice, Task<bool>> results = await this.accountService.RemoveViewerAccountsAsync(GetDevices());
+
+            if(results.Count == 0)
+            {
+                return GetAccountOperationResult(results);
+            }
 
             return await Task.Factory.ContinueWhenAll(results.Values.ToArray(), tasks => GetAccountOperationResult(results));
         }
