@@ -45,9 +45,14 @@ namespace CameraCompanion.Sites.InternetSites.Private
                 internetSiteStore.StoreSite(internetSite);
             }
 
-            await UpdateAsync(syncSites: false);
-
-            lock (syncLock) internetSiteStore.IsDownloading = false;
+            try
+            {
+                await UpdateAsync(syncSites: false);
+            }
+            finally
+            {
+                lock (syncLock) internetSiteStore.IsDownloading = false;
+            }
         }
 
         public async Task UpdateAsync()
@@ -62,11 +67,16 @@ namespace CameraCompanion.Sites.InternetSites.Private
                 internetSiteStore.IsDownloading = true;
             }
 
-            Telvonex.Core.Logging.Log.Info("Start updating internet cameras");
-            await UpdateAsync(syncSites: true);
-            Telvonex.Core.Logging.Log.Info("Finished updating internet cameras");
-
-            lock (syncLock) internetSiteStore.IsDownloading = false;
+            try
+            {
+                Telvonex.Core.Logging.Log.Info("Start updating internet cameras");
+                await UpdateAsync(syncSites: true);
+                Telvonex.Core.Logging.Log.Info("Finished updating internet cameras");
+            }
+            finally
+            {
+                lock (syncLock) internetSiteStore.IsDownloading = false;
+            }
         }
 
         public void Cancel()
