@@ -102,14 +102,21 @@ namespace CameraCompanion.Sites.InternetSites.Private.Srv.Private
 
             for (var x = 0; x < nbrOfAdditionals; x++)
             {
+                var name = dataReader.ReadDomainName();
+                var type = dataReader.ReadUInt16();
+                var recordClass = dataReader.ReadUInt16();
+                var ttl = dataReader.ReadUInt32();
+                var dataLength = dataReader.ReadUInt16();
+                var data = dataReader.ReadBytes(dataLength);
+
                 additionals.Add(
                     new Additional(
-                        dataReader.ReadDomainName(),
-                        dataReader.ReadUInt16(),
-                        dataReader.ReadUInt16(),
-                        dataReader.ReadUInt32(),
-                        dataReader.ReadUInt16(),
-                        new IPAddress(dataReader.ReadBytes(4))));
+                        name,
+                        type,
+                        recordClass,
+                        ttl,
+                        dataLength,
+                        data.Length == 4 || data.Length == 16 ? new IPAddress(data) : IPAddress.Any));
             }
 
             return additionals;
