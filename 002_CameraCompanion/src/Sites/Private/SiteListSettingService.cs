@@ -95,7 +95,7 @@ namespace CameraCompanion.Sites.Private
                list[siteToUpdateIndex] = newSite;
                this.siteList.Value = list;
 
-               if (this.currentSite.Value.Id.Equals(siteId))
+               if (this.currentSite.Value != null && this.currentSite.Value.Id.Equals(siteId))
                {
                   this.currentSite.Value = newSite;
                }
