@@ -51,8 +51,11 @@ namespace CameraCompanion.SignIn.Private
         private void CenterWindowOnScreen()
         {
             var screen = GetCurrentScreen();
-            Left = screen.Bounds.X + (screen.Bounds.Width - ActualWidth) / 2;
-            Top = screen.Bounds.Y + (screen.Bounds.Height - ActualHeight) / 2;
+            var fromDevice = PresentationSource.FromVisual(this).CompositionTarget.TransformFromDevice;
+            var origin = fromDevice.Transform(new System.Windows.Point(screen.Bounds.X, screen.Bounds.Y));
+            var size = fromDevice.Transform(new Vector(screen.Bounds.Width, screen.Bounds.Height));
+            Left = origin.X + (size.X - ActualWidth) / 2;
+            Top = origin.Y + (size.Y - ActualHeight) / 2;
         }
 
         private static Screen GetCurrentScreen()
