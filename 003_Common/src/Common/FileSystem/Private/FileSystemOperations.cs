@@ -319,6 +319,10 @@ namespace Common.FileSystem.Private
             {
                 Log.Warn("Could not read file. Error: {0}", exception.Message);
             }
+            catch (IOException exception)
+            {
+                Log.Warn("Could not read file. Error: {0}", exception.Message);
+            }
 
             return string.Empty;
         }
