@@ -92,6 +92,11 @@ namespace System.Windows
                     var frameworkElement = child as FrameworkElement;
                     if (frameworkElement == null || frameworkElement.Name != childName)
                     {
+                        foundChild = TryFindChild<T>(child, childName);
+                        if (foundChild != null)
+                        {
+                            break;
+                        }
                         continue;
                     }
                     // if the child's name is of the request name
