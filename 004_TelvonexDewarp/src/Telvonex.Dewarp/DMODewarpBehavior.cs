@@ -38,19 +38,19 @@ namespace Telvonex.Dewarp
 
 		private static readonly DependencyProperty EffectLevelProperty = DependencyProperty.Register("EffectLevel", typeof(double), typeof(DMODewarpBehavior), new PropertyMetadata(EffectLevelPropertyChanged));
 
-		private static readonly DoubleAnimation DewarpOnAnimation = new DoubleAnimation(0, 1, EffectAnimationDuration)
+		private readonly DoubleAnimation DewarpOnAnimation = new DoubleAnimation(0, 1, EffectAnimationDuration)
 		{
 			AccelerationRatio = AnimationAccelerationRatio,
 			DecelerationRatio = AnimationDecelerationRatio
 		};
 
-		private static readonly DoubleAnimation DewarpOffAnimation = new DoubleAnimation(1, 0, EffectAnimationDuration)
+		private readonly DoubleAnimation DewarpOffAnimation = new DoubleAnimation(1, 0, EffectAnimationDuration)
 		{
 			AccelerationRatio = AnimationAccelerationRatio,
 			DecelerationRatio = AnimationDecelerationRatio
 		};
 
-		private static readonly Vector3DAnimation PTZAnimation = new Vector3DAnimation
+		private readonly Vector3DAnimation PTZAnimation = new Vector3DAnimation
 		{
 			AccelerationRatio = AnimationAccelerationRatio,
 			DecelerationRatio = AnimationDecelerationRatio,
