@@ -381,7 +381,9 @@ namespace Telvonex.Dewarp
                 return;
             }
 
-            var keyBindings = owner.InputBindings.OfType<DewarpKeyBinding>().ToList();
+            var keyBindings = owner.InputBindings.OfType<DewarpKeyBinding>()
+                .Where(k => DewarpKeyBindings != null && DewarpKeyBindings.Cast<DewarpKeyBinding>().Contains(k))
+                .ToList();
             foreach (DewarpKeyBinding keyBinding in keyBindings)
             {
                 owner.InputBindings.Remove(keyBinding);
