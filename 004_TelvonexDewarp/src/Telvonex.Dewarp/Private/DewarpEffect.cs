@@ -52,6 +52,7 @@ namespace Telvonex.Dewarp.Private
         {
             if (RotationData == default(Vector3D))
             {
+                BeginAnimation(RotationDataProperty, null);
                 SetValue(RotationDataProperty, newDewarpData.RotationData);
             }
             else
