@@ -102,22 +102,22 @@ namespace CameraCompanion.LiveView.Joystick.Private.JoystickDevice.Private
 
         private void JoystickDeviceMove(object sender, JoystickMoveEventArgs joystickMoveEventArgs)
         {
-            var withinThresholdOfXTelvonex = MovementIsWithinThreshold(joystickMoveEventArgs.X, this.currentJoystickMove.X);
-            var withinThresholdOfYTelvonex = MovementIsWithinThreshold(InvertTelvonex(joystickMoveEventArgs.Y), this.currentJoystickMove.Y);
-            var withinThresholdOfZTelvonex = MovementIsWithinThreshold(joystickMoveEventArgs.Z, this.currentJoystickMove.Z);
+            var withinThresholdOfXAxis = MovementIsWithinThreshold(joystickMoveEventArgs.X, this.currentJoystickMove.X);
+            var withinThresholdOfYAxis = MovementIsWithinThreshold(InvertAxis(joystickMoveEventArgs.Y), this.currentJoystickMove.Y);
+            var withinThresholdOfZAxis = MovementIsWithinThreshold(joystickMoveEventArgs.Z, this.currentJoystickMove.Z);
 
-            if (withinThresholdOfXTelvonex && withinThresholdOfYTelvonex && withinThresholdOfZTelvonex)
+            if (withinThresholdOfXAxis && withinThresholdOfYAxis && withinThresholdOfZAxis)
             {
                 return;
             }
 
-            this.currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertTelvonex(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
+            this.currentJoystickMove = new JoystickMoveEventArgs(joystickMoveEventArgs.X, InvertAxis(joystickMoveEventArgs.Y), joystickMoveEventArgs.Z);
             JoystickMove(sender, this.currentJoystickMove);
         }
 
-        private static int InvertTelvonex(int telvonexValue)
+        private static int InvertAxis(int axisValue)
         {
-            return telvonexValue * -1;
+            return axisValue * -1;
         }
 
         private bool MovementIsWithinThreshold(int value, int oldValue)

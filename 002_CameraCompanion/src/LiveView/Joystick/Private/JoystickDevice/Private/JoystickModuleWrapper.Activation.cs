@@ -31,9 +31,9 @@ namespace CameraCompanion.LiveView.Joystick.Private.JoystickDevice.Private
                 this.currentJoystickDevice.OnStatusChange += JoystickDeviceStatusChange;
                 this.currentJoystickDevice.OnError += JoystickDeviceError;
 
-                this.SetConfiguration(JoystickTelvonexX, this.DeadZone, this.Overlap, DefaultInvertedTelvonex);
-                this.SetConfiguration(JoystickTelvonexY, this.DeadZone, this.Overlap, DefaultInvertedYTelvonex);
-                this.SetConfiguration(JoystickTelvonexZ, this.DeadZone, this.Overlap, DefaultInvertedTelvonex);
+                this.SetConfiguration(JoystickAxisX, this.DeadZone, this.Overlap, DefaultInvertedAxis);
+                this.SetConfiguration(JoystickAxisY, this.DeadZone, this.Overlap, DefaultInvertedYAxis);
+                this.SetConfiguration(JoystickAxisZ, this.DeadZone, this.Overlap, DefaultInvertedAxis);
                 this.currentJoystickDevice.Activate();
             }
             catch (COMException comException)

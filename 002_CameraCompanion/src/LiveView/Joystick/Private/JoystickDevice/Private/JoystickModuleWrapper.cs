@@ -13,14 +13,14 @@ namespace CameraCompanion.LiveView.Joystick.Private.JoystickDevice.Private
         private const int GenericOverlap = 50;
         private const int TelvonexDeadZone = 50;
         private const int TelvonexOverlap = 10;
-        private const int JoystickTelvonexX = 0;
-        private const int JoystickTelvonexY = 1;
-        private const int JoystickTelvonexZ = 2;
+        private const int JoystickAxisX = 0;
+        private const int JoystickAxisY = 1;
+        private const int JoystickAxisZ = 2;
         private const int DefaultThreshold = 1;
         private const int DefaultSensitivity = 1;
         private const float DefaultCurveCoeff = 0.5f;
-        private const bool DefaultInvertedYTelvonex = false;
-        private const bool DefaultInvertedTelvonex = false;
+        private const bool DefaultInvertedYAxis = false;
+        private const bool DefaultInvertedAxis = false;
         private const int JoystickActivatedStatus = 7;
 
         private bool hasTelvonexName;
@@ -67,11 +67,11 @@ namespace CameraCompanion.LiveView.Joystick.Private.JoystickDevice.Private
             return joystick.Name.Contains(TelvonexJoystickName);
         }
 
-        private void SetConfiguration(int telvonex, int deadzone, int overlap, bool invertedTelvonex)
+        private void SetConfiguration(int axis, int deadzone, int overlap, bool invertedAxis)
         {
             try
             {
-                this.currentJoystickDevice.SetConfiguration(telvonex, deadzone, overlap, DefaultThreshold, DefaultSensitivity, DefaultCurveCoeff, invertedTelvonex);
+                this.currentJoystickDevice.SetConfiguration(axis, deadzone, overlap, DefaultThreshold, DefaultSensitivity, DefaultCurveCoeff, invertedAxis);
             }
             catch (COMException comException)
             {
