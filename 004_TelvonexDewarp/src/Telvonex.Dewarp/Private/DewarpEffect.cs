@@ -105,8 +105,8 @@ namespace Telvonex.Dewarp.Private
                 return (from - newPan) <= Math.PI ? from : newPan + RotationData.Z + (Math.PI / 2);
             }
 
-            const double TwoHundredToDegreesInRadians = Math.PI / 2;
-            var to = newPan + RotationData.Z - TwoHundredToDegreesInRadians;
+            const double NinetyDegrees = Math.PI / 2;
+            var to = newPan + RotationData.Z - NinetyDegrees;
             return (to + RotationData.Z) <= TwoHundredSeventyDegrees ? to : newPan + RotationData.Z - TwoHundredSeventyDegrees;
         }
     }

@@ -49,17 +49,17 @@ namespace CameraCompanion.Devices.Credentials
 
         private Task CreateCredentialsTaskAsync(VapixDevice device, CancellationToken token)
         {
-            var tsc = new TaskCompletionSource<object>();
-            token.Register(() => tsc.TrySetCanceled());
+            var tcs = new TaskCompletionSource<object>();
+            token.Register(() => tcs.TrySetCanceled());
             Task.Run(() =>
             {
                 var task = paramClient.GetParametersAsync(device, UserGroup.ViewerGroup, new[] { Telvonex.Vapix.Parameters.Properties.System.SerialNumber }, token);
-                tsc.TrySetOutcome(task);
+                tcs.TrySetOutcome(task);
 
                 Log.Debug("CreateCredentialsTaskAsync. Address: {0}", device.Address);
             }, token).FailOnFaulted();
 
-            return tsc.Task;
+            return tcs.Task;
         }
 
         private static void ValidateTask(Task<NetworkCredential> task)

@@ -217,7 +217,7 @@ namespace CameraCompanion.Components.Media.Audio
         /// Updates the UI when the speed ratio of the playbackService changes.
         /// Mutes the sound if the playback speed si not set to 1x.
         /// </summary>
-        private void NotifySpeedRatioUpdated(object sedner, EventArgs e)
+        private void NotifySpeedRatioUpdated(object sender, EventArgs e)
         {
             if (playbackService.SpeedRatio != 1.0 && !IsMuted)
             {

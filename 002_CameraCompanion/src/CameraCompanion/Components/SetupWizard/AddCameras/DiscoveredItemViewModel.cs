@@ -179,14 +179,14 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
         public async Task<CameraItemStatus> ContactCameraAsync(CancellationToken ct)
         {
             Log.Info("Adding Camera with address: {0}, serial: {1}", this.Address, this.SerialNumber);
-            var credentialChani = this.credentialsProposer.CreateSuggestedCredentials(this.password, true);
+            var suggestedCredentials = this.credentialsProposer.CreateSuggestedCredentials(this.password, true);
 
             try
             {
                 var networkCredential = await this.credentialsVerifier.GetCorrectCredentialsAsync(
                                                 this.Address,
                                                 this.Port,
-                                                credentialChani,
+                                                suggestedCredentials,
                                                 ct);
 
                 var credential = networkCredential;

@@ -194,9 +194,9 @@ namespace CameraCompanion.Media.Audio
 
         /// <summary>   Event handler. Invoked when the notify speed ratio updated. </summary>
         ///
-        /// <param name="sedner">   The sedner. </param>
+        /// <param name="sender">   The sender. </param>
         /// <param name="e">        Event information. </param>
-        private void NotifySpeedRatioUpdated(object sedner, EventArgs e)
+        private void NotifySpeedRatioUpdated(object sender, EventArgs e)
         {
             if (this.playbackService.SpeedRatio != 1.0 && !this.IsMuted)
             {
