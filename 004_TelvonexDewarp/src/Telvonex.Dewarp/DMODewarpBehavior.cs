@@ -38,13 +38,13 @@ namespace Telvonex.Dewarp
 
 		private static readonly DependencyProperty EffectLevelProperty = DependencyProperty.Register("EffectLevel", typeof(double), typeof(DMODewarpBehavior), new PropertyMetadata(EffectLevelPropertyChanged));
 
-		private readonly DoubleAnimation DewarpOnAnimation = new DoubleAnimation(0, 1, EffectAnimationDuration)
+		private readonly DoubleAnimation DewarpOnAnimation = new DoubleAnimation(MinEffectLevel, MaxEffectLevel, EffectAnimationDuration)
 		{
 			AccelerationRatio = AnimationAccelerationRatio,
 			DecelerationRatio = AnimationDecelerationRatio
 		};
 
-		private readonly DoubleAnimation DewarpOffAnimation = new DoubleAnimation(1, 0, EffectAnimationDuration)
+		private readonly DoubleAnimation DewarpOffAnimation = new DoubleAnimation(MaxEffectLevel, MinEffectLevel, EffectAnimationDuration)
 		{
 			AccelerationRatio = AnimationAccelerationRatio,
 			DecelerationRatio = AnimationDecelerationRatio

@@ -22,7 +22,7 @@ namespace Telvonex.Dewarp
             var dewarpedBytes = await SoftwareDewarpService.DewarpImageInSoftwareAsync(bitmapToDewarp, bitmap.PixelWidth, bitmap.PixelHeight, dewarpData);
 
             var dewarpedBitmap = new WriteableBitmap(bitmap.PixelWidth, bitmap.PixelHeight, 96, 96, PixelFormats.Pbgra32, null);
-            dewarpedBitmap.WritePixels(new System.Windows.Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight), dewarpedBytes, 4 * bitmap.PixelWidth, 0);
+            dewarpedBitmap.WritePixels(new System.Windows.Int32Rect(0, 0, bitmap.PixelWidth, bitmap.PixelHeight), dewarpedBytes, BytesPerPixel * bitmap.PixelWidth, 0);
             dewarpedBitmap.Freeze();
 
             Log.Info("Dewarped snapshot created");
