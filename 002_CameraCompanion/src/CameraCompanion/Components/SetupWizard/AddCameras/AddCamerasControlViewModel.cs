@@ -23,7 +23,6 @@ using CameraCompanion.Devices.Discovery;
 using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.Sites;
 using CameraCompanion.Devices.DeviceConnection;
-using CameraCompanion.Sites.InternetSites;
 using CameraCompanion.Cameras.AddCameras;
 
 namespace CameraCompanion.Components.SetupWizard.AddCameras

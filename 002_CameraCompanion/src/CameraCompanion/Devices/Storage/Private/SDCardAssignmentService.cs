@@ -9,8 +9,6 @@ using Telvonex.Vapix;
 using Telvonex.Vapix.ActionRules;
 using Telvonex.Vapix.Disks;
 using Telvonex.Vapix.Parameters;
-using Telvonex.Vapix.Parameters;
-using Telvonex.Vapix;
 using CameraCompanion.Cameras;
 using CameraCompanion.Devices.Parameters;
 using CameraCompanion.Recordings.Schedules;

@@ -3,7 +3,6 @@ namespace CameraCompanion.Devices.Storage.NetworkAttachedStorage.Api
     using System.Collections.Generic;
 
     using Telvonex.Core.Contracts;
-    using Telvonex.Core.Contracts;
 
     public class NewNasUser
     {

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Telvonex.Core.Contracts;
 using Telvonex.Core.Logging;
-using Telvonex.Core.Contracts;
 using Telvonex.Core.Threading;
 using Common.Net;
 
