@@ -225,7 +225,7 @@ namespace DeviceStandIn
         protected static async Task<int?> ReadInt32Async(SslStream stream)
         {
             var bytes = await ReadAsync(stream, 4);
-            return bytes == null ? (int?)null : IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bytes, 0));
+            return bytes == null ? null : IPAddress.NetworkToHostOrder(BitConverter.ToInt32(bytes, 0));
         }
 
         protected static async Task<byte[]> ReadAsync(SslStream stream, int length)

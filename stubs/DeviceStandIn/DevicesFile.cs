@@ -84,7 +84,7 @@ namespace DeviceStandIn
             var stop = Text(recording, "stop");
             return new StandInRecording(null, Text(recording, "disk"),
                 recording.TryGetProperty("source", out var source) ? source.GetInt32() : 1,
-                Time(Text(recording, "start")), stop != null ? Time(stop) : (DateTime?)null, Text(recording, "rule"),
+                Time(Text(recording, "start")), stop != null ? Time(stop) : null, Text(recording, "rule"),
                 int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture),
                 recording.TryGetProperty("fps", out var fps) ? fps.GetInt32() : MediaStream.DefaultFrameRate,
                 recording.TryGetProperty("locked", out var locked) && locked.GetBoolean(), null, Text(recording, "codec") ?? StandInRecording.DefaultCodec);

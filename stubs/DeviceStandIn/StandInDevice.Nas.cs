@@ -17,7 +17,7 @@ namespace DeviceStandIn
             lock (sync)
             {
                 int quotaMB;
-                return nasQuotasMB.TryGetValue(userName, out quotaMB) ? quotaMB : (int?)null;
+                return nasQuotasMB.TryGetValue(userName, out quotaMB) ? quotaMB : null;
             }
         }
 

@@ -262,7 +262,7 @@ namespace CameraCompanion.Recordings.Private
         {
             lock (syncRoot)
             {
-                return lastFrameTime.HasValue ? DateTime.UtcNow - lastFrameTime.Value : (TimeSpan?)null;
+                return lastFrameTime.HasValue ? DateTime.UtcNow - lastFrameTime.Value : null;
             }
         }
 

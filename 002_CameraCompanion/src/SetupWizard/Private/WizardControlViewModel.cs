@@ -76,7 +76,7 @@ namespace CameraCompanion.SetupWizard.Private
 
         public HelpId HelpId
         {
-            get { return ((IHelpSource)CurrentWizardPage).HelpId; }
+            get { return CurrentWizardPage.HelpId; }
         }
 
         protected override void CompleteWizard()

@@ -12,7 +12,7 @@ namespace Telvonex.UI.Mvvm
         private readonly Func<object, bool> canExecute;
 
         public RelayCommand(Action execute, Func<bool> canExecute = null)
-            : this(parameter => execute(), canExecute == null ? (Func<object, bool>)null : parameter => canExecute())
+            : this(parameter => execute(), canExecute == null ? null : parameter => canExecute())
         {
         }
 

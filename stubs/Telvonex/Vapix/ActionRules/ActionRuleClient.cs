@@ -141,7 +141,7 @@ namespace Telvonex.Vapix.ActionRules
                 Attribute(element, "Enabled") == "true",
                 ReadAction(action),
                 failover != null ? ReadAction(failover) : null,
-                timeout != null ? TimeSpan.FromSeconds(int.Parse(timeout, CultureInfo.InvariantCulture)) : (TimeSpan?)null,
+                timeout != null ? TimeSpan.FromSeconds(int.Parse(timeout, CultureInfo.InvariantCulture)) : null,
                 start != null ? ReadEvent(start) : null,
                 element.Elements("Condition").Select(ReadEvent).ToList(),
                 element.Elements("Schedule").Select(schedule => Attribute(schedule, "Id")).ToList());

@@ -84,7 +84,7 @@ namespace Telvonex.Vapix.Recordings
         private static DateTimeOffset? LocalTime(string value)
         {
             DateTimeOffset result;
-            return DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ? result : (DateTimeOffset?)null;
+            return DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out result) ? result : null;
         }
 
         private static RecordingStatus Status(string value)
@@ -113,7 +113,7 @@ namespace Telvonex.Vapix.Recordings
         private static DateTime? Time(string value)
         {
             DateTime result;
-            return DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out result) ? result : (DateTime?)null;
+            return DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal, out result) ? result : null;
         }
     }
 }
