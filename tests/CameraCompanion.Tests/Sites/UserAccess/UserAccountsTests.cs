@@ -138,7 +138,26 @@ namespace CameraCompanion.Tests.Sites.UserAccess
         }
 
         [Fact]
-        public async Task UnreachableCameraIsReportedAndTheOthersGetTheAccount()
+        public async Task AccountsChangeWithoutErrorWhereNoCameraHasOrNeedsThem()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var userAccess = program.Resolve<IUserAccessService>();
+
+                // A site without cameras yet.
+                Assert.True((await userAccess.AddOrUpdateOperatorAccountAsync("operator1", false)).Successful);
+                Assert.True((await userAccess.AddOrUpdateViewerAccountAsync("viewer1", false)).Successful);
+                Assert.True((await userAccess.RemoveOperatorAccountAsync()).Successful);
+
+                // Cameras that do not have the account.
+                AddAllCameras(program, network);
+                Assert.True((await userAccess.RemoveViewerAccountAsync()).Successful);
+            }
+        }
+
+        [Fact]
+        public async Task UnreachableCameraIsReportedAndTheOthersGetAndLoseTheAccount()
         {
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
@@ -159,6 +178,12 @@ namespace CameraCompanion.Tests.Sites.UserAccess
 
                 // The state is read from the cameras that answer.
                 Assert.Equal(AccountExist.OnAllCameras, (await userAccess.GetAccountStatesAsync()).OperatorAccount.AccountExist);
+
+                var removed = await userAccess.RemoveOperatorAccountAsync();
+
+                Assert.False(removed.Successful);
+                Assert.Equal(new[] { id }, removed.CamerasWithError.Select(camera => camera.Id));
+                Assert.All(network.Cameras, camera => Assert.DoesNotContain(camera.Users, user => user.Name == Operator));
             }
         }
 
