@@ -31,6 +31,24 @@ namespace CameraCompanion.Tests.Sites
             }
         }
 
+        [Fact]
+        public void SiteIsRenamedWhileNoSiteIsCurrent()
+        {
+            using (var program = new TestProgram())
+            {
+                var site = program.Resolve<ISiteService>().AddNewSite("Office");
+                var siteList = program.Resolve<ISiteListSettingService>();
+                var renamed = false;
+                siteList.SiteNameChanged += (sender, e) => renamed = true;
+
+                siteList.RenameSite(site.Id, "Head office");
+
+                Assert.True(renamed);
+                Assert.Null(siteList.CurrentSite);
+                Assert.Equal("Head office", siteList.Sites.Single().Name);
+            }
+        }
+
         [Theory]
         [InlineData("", nameof(Resources.CreateSite_EmptySiteName))]
         [InlineData("   ", nameof(Resources.CreateSite_EmptySiteName))]
