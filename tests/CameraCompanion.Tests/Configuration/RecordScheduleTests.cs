@@ -45,7 +45,7 @@ namespace CameraCompanion.Tests.Configuration
         }
 
         [Fact]
-        public async Task SchedulesWithNoNameOrNoWeeklyDefinitionAreHidden()
+        public async Task SchedulesWithNoNameOrNoReadableWeeklyDefinitionAreHidden()
         {
             using (var network = StandInNetwork.Start())
             using (var program = new StandInProgram(network))
@@ -59,8 +59,11 @@ namespace CameraCompanion.Tests.Configuration
 
                 await client.AddScheduleAsync(device, new Schedule(null, "", definition), CancellationToken.None);
                 await client.AddScheduleAsync(device, new Schedule(null, "Not weekly", "no calendar"), CancellationToken.None);
+                // Rules this program does not read: an ordinal weekday and an unknown frequency.
+                await client.AddScheduleAsync(device, new Schedule(null, "First Sunday", definition.Replace("BYDAY=SU", "BYDAY=1SU")), CancellationToken.None);
+                await client.AddScheduleAsync(device, new Schedule(null, "Fortnightly", definition.Replace("FREQ=WEEKLY", "FREQ=FORTNIGHTLY")), CancellationToken.None);
 
-                Assert.Equal(3, (await client.ListSchedulesAsync(device, CancellationToken.None)).Count);
+                Assert.Equal(5, (await client.ListSchedulesAsync(device, CancellationToken.None)).Count);
                 Assert.Equal("Nights", (await schedules.ListRecordSchedulesAsync(device, CancellationToken.None)).Single().Name);
             }
         }
