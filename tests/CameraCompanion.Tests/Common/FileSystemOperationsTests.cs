@@ -1,5 +1,7 @@
 using System;
 using System.Globalization;
+using System.IO;
+using System.Threading.Tasks;
 using Common.FileSystem.Private;
 using Xunit;
 
@@ -14,6 +16,14 @@ namespace CameraCompanion.Tests.Common
 
             Assert.Equal("Entrance-Door_20261210-083005.jpg", name);
             Assert.Throws<ArgumentException>(() => new FileSystemOperations().GetTimestampedFileName(" ", DateTime.Now, ".jpg"));
+        }
+
+        [Fact]
+        public async Task MissingFileIsReadAsEmpty()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), "cc-missing-" + Guid.NewGuid().ToString("N") + ".txt");
+
+            Assert.Equal(string.Empty, await new FileSystemOperations().ReadFileAsync(missing));
         }
 
         [Fact]
