@@ -129,6 +129,54 @@ namespace CameraCompanion.Tests.Ptz
             }
         }
 
+        [Fact]
+        public async Task JoystickMovementPansTheCameraAgainAfterItsStop()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            {
+                var device = network.Device(PtzCamera);
+                var camera = AddToSite(program, device);
+                var sender = program.Resolve<ICameraPtzMoveSender>();
+
+                // Two sessions of the same sender, each the same movement then its stop: the second moves the camera on.
+                for (var session = 0; session < 2; session++)
+                {
+                    using (var cancel = new CancellationTokenSource())
+                    {
+                        var from = device.PtzPosition(0).Pan;
+                        var movements = new ItemWaiter<CameraMovement>(cancel.Token);
+                        var sending = sender.StartSendingCameraMovementsAsync(camera, movements, cancel.Token);
+                        movements.Add(new CameraMovement(100, 0, 0));
+                        await WaitUntil(() => device.PtzPosition(0).Pan > from + 5);
+                        cancel.Cancel();
+                        await sending;
+                        await WaitUntil(() => Stopped(device));
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public async Task JoystickZoomsACameraThatZoomsButCannotPanOrTilt()
+        {
+            using (var network = StandInNetwork.Start())
+            using (var program = new StandInProgram(network))
+            using (var cancel = new CancellationTokenSource())
+            {
+                var device = network.Device(PtzCamera);
+                device.SetParameter("PTZ.Support.S1.ContinuousPan", "false");
+                device.SetParameter("PTZ.Support.S1.ContinuousTilt", "false");
+                var movements = new ItemWaiter<CameraMovement>(cancel.Token);
+                var sending = program.Resolve<ICameraPtzMoveSender>().StartSendingCameraMovementsAsync(AddToSite(program, device), movements, cancel.Token);
+
+                movements.Add(new CameraMovement(0, 0, 50));
+                await WaitUntil(() => device.PtzPosition(0).Zoom > 100);
+                cancel.Cancel();
+                await sending;
+            }
+        }
+
         /// <summary>
         /// Adds the camera to the site and has the parameters cache learn what it can do (nothing in the build hands the
         /// site's cameras to the cache yet).
