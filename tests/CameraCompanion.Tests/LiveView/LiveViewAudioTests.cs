@@ -2,6 +2,7 @@ using System;
 using CameraCompanion.LiveView.Audio.Private;
 using CameraCompanion.LiveView.Private;
 using CameraCompanion.Tests.Devices;
+using CameraCompanion.Tests.Workspace;
 using DeviceStandIn;
 using Xunit;
 
@@ -9,7 +10,7 @@ namespace CameraCompanion.Tests.LiveViewWorkspace
 {
     /// <summary>
     /// The live view's audio volume and mute, kept in the live view's settings; the mute button mutes and gives the volume
-    /// back.
+    /// back, also when the program has started again in between.
     /// </summary>
     public sealed class LiveViewAudioTests : IDisposable
     {
@@ -44,6 +45,26 @@ namespace CameraCompanion.Tests.LiveViewWorkspace
             Assert.False(volume.IsMuted);
             Assert.Equal(40, volume.Volume);
             Assert.False(program.Resolve<ILiveViewMuteSetting>().Value);
+        }
+
+        [Fact]
+        public void TheMuteButtonGivesTheVolumeBackAfterTheProgramStartsAgain()
+        {
+            using (var muted = new TestProgram())
+            {
+                var volume = muted.Resolve<ILiveViewVolumeIndicatorViewModel>();
+                volume.Volume = 40;
+                volume.MuteCommand.Execute(null);
+
+                using (var restarted = muted.Restart())
+                {
+                    volume = restarted.Resolve<ILiveViewVolumeIndicatorViewModel>();
+                    Assert.True(volume.IsMuted);
+
+                    volume.MuteCommand.Execute(null);
+                    Assert.Equal(40, volume.Volume);
+                }
+            }
         }
 
         [Fact]
