@@ -6,6 +6,7 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using CameraCompanion.Devices.Firmware;
+using CameraCompanion.Devices.Firmware.Private;
 using CameraCompanion.SetupWizard;
 using CameraCompanion.SetupWizard.InstallCameras;
 using CameraCompanion.SetupWizard.InstallCameras.Private;
@@ -174,6 +175,28 @@ namespace CameraCompanion.Tests.SetupWizard.Install
             await Assert.ThrowsAsync<CameraInstallException>(() => firmware.InstallFirmwareAsync(installCamera, product, (s, c) => { }, CancellationToken.None));
 
             Assert.Equal(before, camera.Firmware);
+        }
+
+        [Fact]
+        public async Task ADownloadThatFailedOnTheDiskIsMadeAgainTheNextTime()
+        {
+            await program.SignInAsync(WebServices.Email, WebServices.Password);
+            var camera = network.Cameras[1];
+            AddFirmware(camera.Model, "99.3.0");
+            var installCamera = ToInstallCamera(camera);
+            var firmware = program.Resolve<IFirmwareInstallation>();
+            var product = await ProductAsync(camera);
+            var path = program.Resolve<IFirmwareFileOperations>().GetFirmwarePath(product.FirmwareList.Single(), product.Name);
+            File.Delete(path);
+
+            // A folder where the download's part file goes fails the download; once it is gone, the next download is made.
+            Directory.CreateDirectory(path + FirmwareFileOperations.PartSuffix);
+            var failed = await Record.ExceptionAsync(() => firmware.DownloadFirmwaresAsync(new[] { installCamera }, new[] { product }, (s, c) => { }, CancellationToken.None));
+            Directory.Delete(path + FirmwareFileOperations.PartSuffix);
+            Assert.IsType<UnauthorizedAccessException>(failed);
+
+            await firmware.DownloadFirmwaresAsync(new[] { installCamera }, new[] { product }, (s, c) => { }, CancellationToken.None);
+            Assert.True(File.Exists(path));
         }
 
         private async Task<Product> ProductAsync(StandInDevice camera)
