@@ -413,7 +413,7 @@ namespace CameraCompanion.Settings
                                                                  "https://ws03.vendor.example/"
                                                              }
                                                      },
-                           TelvonexSoapWebServiceHost = "http://soap.vendor.example"
+                           TelvonexSoapWebServiceHost = "https://soap.vendor.example"
                        })
         {
         }
