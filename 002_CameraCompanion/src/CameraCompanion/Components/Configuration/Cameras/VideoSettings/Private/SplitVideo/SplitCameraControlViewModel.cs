@@ -69,9 +69,9 @@ namespace CameraCompanion.Components.Configuration.Cameras.VideoSettings.Private
 
       this.dataRateObserver.OnNext(new VideoDataRate(this.videoId, 0.0));
 
-      await RestartLiveViewAsync();
-
       this.isUsingDefaultStreamProfile = false;
+
+      await RestartLiveViewAsync();
     }
 
     protected override ILiveMediaConfiguration GetLiveViewConfig(int videoSourceIndex, CachedParameters capabilities)
