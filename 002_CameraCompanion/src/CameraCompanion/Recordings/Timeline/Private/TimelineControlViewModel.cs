@@ -341,14 +341,14 @@ namespace CameraCompanion.Recordings.Timeline.Private
                         exportViewModel.RemoveExportItem(camToRemove);
                     }
                 }
+
+                if (!CanExpand)
+                {
+                    IsTimelineAggregated = false;
+                }
+
+                NotifyAllPropertiesChanged();
             });
-
-            if (!CanExpand)
-            {
-                IsTimelineAggregated = false;
-            }
-
-            NotifyAllPropertiesChanged();
         }
 
         public void UpdateCameras(IEnumerable<Camera> camerasToUpdate)
