@@ -99,7 +99,8 @@ namespace CameraCompanion.RemoteAccess.Certificates.Private
                 remoteCertificateData.DeviceCertificates.AddOrUpdate(deviceCert.Key, deviceCert.Value);
             }
 
-            return remoteCertificateData;
+            return new CertificateData(remoteCertificateData.ApplicationCertificate ?? localCertificateData.ApplicationCertificate,
+                remoteCertificateData.DeviceCertificates, remoteCertificateData.Version);
         }
 
         private async Task<CertificateData> GetCertificateDataAsync(CancellationToken ct)
