@@ -92,11 +92,11 @@ namespace CameraCompanion.Components.SetupWizard.AddCameras
         /// <summary>
         /// Gets a value indicating whether the device is supported or not.
         /// </summary>
-        public static CameraItemStatus Status
+        public CameraItemStatus Status
         {
             get
             {
-                return CameraItemStatus.Ok;
+                return this.status;
             }
         }
 
