@@ -99,7 +99,7 @@ namespace CameraCompanion.Tests.RemoteAccess
 
             var stop = await program.Resolve<IAcapStartStopService>().StopAsync(camera.ToVapixDevice(), CancellationToken.None);
 
-            Assert.Equal(AcapStatus.Started, stop);
+            Assert.Equal(AcapStatus.Stopped, stop);
             Assert.False(Acap(standIn).IsRunning);
             Assert.Equal(AcapStatus.Stopped, await program.Resolve<IAcapStatusService>().GetStatusAsync(camera, CancellationToken.None));
             Assert.Equal(AcapBackupRequestResult.Failed, await program.Resolve<IAcapBackupService>().RequestBackupAsync(camera, CancellationToken.None));

@@ -53,7 +53,7 @@ namespace CameraCompanion.RemoteAccess.Acap.Private
             {
                 var stopResult = await applicationClient.StopApplicationAsync(device, "RemoteAccess", ct);
                 return stopResult == ApplicationControlResult.Success
-                    ? AcapStatus.Started
+                    ? AcapStatus.Stopped
                     : AcapStatus.Error;
             }
             catch (NoContactException e)
