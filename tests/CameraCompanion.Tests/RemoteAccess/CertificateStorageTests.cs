@@ -81,6 +81,30 @@ namespace CameraCompanion.Tests.RemoteAccess
         }
 
         [Fact]
+        public async Task ANewApplicationCertificateSavedOnAnOldVersionIsKeptWhereTheStoredDataHoldsNone()
+        {
+            using (var certificate = NewApplicationCertificate())
+            using (var first = await SignedInAsync(WebServices.Email, WebServices.Password))
+            using (var second = await SignedInAsync(WebServices.Email, WebServices.Password))
+            {
+                var secondData = second.Resolve<ICertificateDataService>();
+                await secondData.GetStoredCertificatesAsync(CancellationToken.None);
+
+                // The first saves version 1, with a device certificate only; the second still holds nothing stored.
+                await first.Resolve<ICertificateDataService>().SaveDeviceCertificateAsync(Entrance, new DeviceCertificate("8F:21:AA:03"), CancellationToken.None);
+                await secondData.SaveApplicationCertificateAsync(certificate, CancellationToken.None);
+
+                using (var third = await SignedInAsync(WebServices.Email, WebServices.Password))
+                {
+                    var stored = await third.Resolve<ICertificateDataService>().GetStoredCertificatesAsync(CancellationToken.None);
+                    Assert.Equal(certificate.Thumbprint, stored.ApplicationCertificate?.Thumbprint);
+                    Assert.Equal("8F:21:AA:03", stored.DeviceCertificates[Entrance].Fingerprint);
+                    Assert.Equal(2, stored.Version);
+                }
+            }
+        }
+
+        [Fact]
         public async Task CertificatesAreNeitherReadNorSavedWithoutValidCredentials()
         {
             using (var program = new WebServicesProgram(WebServicesProgram.HostOf(webServices)))
