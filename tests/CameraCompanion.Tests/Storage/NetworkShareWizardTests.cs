@@ -229,6 +229,11 @@ namespace CameraCompanion.Tests.Storage
                 Assert.True(updates > 0);
                 Assert.True(page.Validate());
                 Assert.False(configuration.IsAnyUserMissing());
+
+                // Back on the share's page, the same share name is given on another host: the cameras are set to the new share.
+                configuration.CurrentNetworkShareInfo = new NetworkShareInfo("Recordings", "nas-2.local", "Recordings");
+                await page.ApplyConfigurationResultAsync(configuration, true);
+                Assert.Equal("nas-2.local", row.ShareDeviceInfo.Address);
             }
         }
 

@@ -107,7 +107,7 @@ namespace CameraCompanion.Devices.Storage.NetworkShares.Wizard.Private.AddUsers
             }
             else
             {
-                if (SelectedShare.ShareName != configuration.CurrentNetworkShareInfo.ShareName)
+                if (SelectedShare.ShareName != configuration.CurrentNetworkShareInfo.ShareName || SelectedShare.Address != configuration.CurrentNetworkShareInfo.Address)
                 {
                     SelectedShare = new NetworkShareInfo(configuration.CurrentNetworkShareInfo.NiceName, configuration.CurrentNetworkShareInfo.Address,
                     configuration.CurrentNetworkShareInfo.ShareName);
