@@ -74,9 +74,9 @@ namespace CameraCompanion.Media.StreamProfiles.Resolutions.Private
             else
             {
                 var deviceExclusions = exclusions.Select(camera => GetDeviceKey(camera.ToVapixDevice()));
-                foreach (var key in cachedResolutions.Keys.Where(key => !deviceExclusions.Contains(key)).ToList())
+                lock (resolutionLock)
                 {
-                    lock (resolutionLock)
+                    foreach (var key in cachedResolutions.Keys.Where(key => !deviceExclusions.Contains(key)).ToList())
                     {
                         cachedResolutions.Remove(key);
                     }
