@@ -40,7 +40,7 @@ namespace Common.Net
                     Log.Debug("POST {0}, content: {1}", uri, contentData);
                     return await httpClient.UploadStringAsync(uri, credentials, contentData, ctSource.Token).ConfigureAwait(false);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (!ct.IsCancellationRequested)
                 {
                     throw new WebException("Timeout when connecting to: " + uri);
                 }
@@ -60,7 +60,7 @@ namespace Common.Net
                     Log.Debug("POST {0}, content: {1}, type: {2}", uri, contentData, contentType);
                     return await httpClient.UploadStringAsync(uri, credentials, contentData, contentType, ctSource.Token).ConfigureAwait(false);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (!ct.IsCancellationRequested)
                 {
                     throw new WebException("Timeout when connecting to: " + uri);
                 }
@@ -85,7 +85,7 @@ namespace Common.Net
                     Log.Debug("GET {0}", uri);
                     return await httpClient.DownloadStringAsync(uri, credentials, ctSource.Token).ConfigureAwait(false);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (!ct.IsCancellationRequested)
                 {
                     throw new WebException("Timeout when connecting to: " + uri);
                 }
