@@ -62,7 +62,7 @@ namespace Common.Net
                 {
                     return await request(linkedSource.Token).ConfigureAwait(false);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (!ct.IsCancellationRequested)
                 {
                     throw new WebException("Timeout when connecting to: " + uri);
                 }
