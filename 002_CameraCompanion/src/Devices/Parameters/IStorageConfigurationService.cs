@@ -15,7 +15,8 @@ namespace CameraCompanion.Devices.Parameters
 
         /// <summary>
         /// Makes the storage ready on the camera (a new share is added, bound and mounted; an SD card formatted and
-        /// mounted) and answers it as the camera now has it.
+        /// mounted) and answers the disk the camera now has for it; its share and clean-up age are read with
+        /// <see cref="RetrieveStorageConfigurationsAsync"/>.
         /// </summary>
         /// <exception cref="StorageConfigurationException">The storage could not be made ready.</exception>
         Task<StorageConfiguration> SetStorageConfigurationAsync(StorageConfiguration storageConfiguration, Camera camera);
